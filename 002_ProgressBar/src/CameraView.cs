@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CameraView : MonoBehaviour {
+	public bool followPlayer;
+	public float distance = 1;
+}

@@ -1,0 +1,127 @@
+using UnityEngine;
+				
+				public class Interest : MonoBehaviour
+				{
+    private GameManager gameManager;
+					
+					// REQUIRED as to what we want the player to see 
+    public string interestText; // what's in the box
+    public bool onEntry; // do you need to enter into this trigger to see it? []
+    public bool viewOnce; // no -> does not get marked viewed []
+    public bool victory; // no -> will not end the game {}
+    public bool displayOnPlayer; // draw display art
+    public Sprite displayOnPlayerUL ;
+    public Sprite displayOnPlayerUR ;
+    public Sprite displayOnPlayerBL ;
+    public Sprite displayOnPlayerBR ;
+					
+					// OPTIONAL
+    public int difficulty = 99 ; // null -> n/a [DEFAULT = 99]
+    public float displayTime = 3f;
+    public string displayOnPlayerText = string.Empty;
+    public string objectiveOnEntry = string.Empty;
+					
+					// OPTIONAL PURCHASABLE OPTIONS
+    public bool purchasable; // False -> Will be inspectable at a later time
+    public int itemToPurchase = -1 ; // ItemManager.Types.x
+    public int itemToPurchaseCount = 1 ;
+    public int itemToPurchaseCost = 50 ;
+    public bool viewed ;
+					
+					void Awake()
+				    {
+        if (purchasable)
+				        {
+            gameManager = FindObjectOfType (typeof(GameManager)) as GameManager;
+            BuildPurchaseText () ;
+				        }
+				    }
+					
+					
+					public void BuildPurchaseText()
+				    {
+        if (!purchasable)
+				        {
+            return ;
+				        }
+						
+						// Check if we display the quantity
+						var checkDisplayQuantity = ShowCount(itemToPurchase) ;
+						var tmp = string.Empty ;
+						
+						// Build the name of it
+						tmp += gameManager.NameToName (itemToPurchase);
+						if (checkDisplayQuantity == true)
+				        {
+            tmp += " (x" + itemToPurchaseCount + ")";
+				        }
+						
+						displayOnPlayerText = tmp ;
+						
+						// Next set the content that will be appended inside the interest box itself
+						// Here, we will also consider the amount if necessary
+						var str = "<color=yellow>";
+						str += gameManager.NameToName (itemToPurchase);
+						if (checkDisplayQuantity == true)
+				        {
+            str += " (x" + itemToPurchaseCount.ToString() + ")";
+				        }
+						str += "<BR>Price:</color> ";
+						str += itemToPurchaseCost.ToString ();
+						
+						interestText = str ;
+						
+						Debug.Log ("Built purchasable text string");
+				    }
+					
+					/// <summary>
+					/// Every time this is purchased, we will add (1/10) to the total cost for the next time
+					/// </summary>
+					public void AddToCost()
+				    {
+        if (purchasable == false)
+				        {
+            return ;
+				        }
+						
+						itemToPurchaseCost += itemToPurchaseCost / 10 ;
+						BuildPurchaseText () ;
+				    }
+					
+					public void IncreaseCost(int inc)
+				    {
+        if (purchasable == false)
+				        {
+            return ;
+				        }
+						
+						itemToPurchaseCost += inc ;
+						BuildPurchaseText () ;
+				    }
+					
+					public bool ShowCount (int item)
+				    {
+        if (item == (int)ItemManager.Types.IT_FLAMMABLE_LIQUID // 1
+										|| item == (int)ItemManager.Types.IT_LIGHTER // 28
+										|| item == (int)ItemManager.Types.IT_TERMITE // 31
+										|| item == (int)ItemManager.Types.IT_POISON // 32
+										|| item == (int)ItemManager.Types.IT_ELECTRIC_GENERATOR // 8
+										|| item == (int)ItemManager.Types.IT_TAPER // 34
+										|| item == (int)ItemManager.Types.IT_CANDLE // 15
+										|| item == (int)ItemManager.Types.IT_CAMPFIRE // 35
+										|| item == (int)ItemManager.Types.IT_BURNING_CANDLE // 36
+										|| item == (int)ItemManager.Types.IT_BURNING_TAPER // 37
+										|| item == (int)ItemManager.Types.IT_BATTERY // 11
+										|| item == (int)ItemManager.Types.IT_JAR // 2
+										|| item == (int)ItemManager.Types.IT_FLAMMABLE_FUEL // 9
+										|| item == (int)ItemManager.Types.IT_BARRICADE_PLANK // 38
+										|| item == (int)ItemManager.Types.IT_FIRE_STARTER // 16
+										|| item == (int)ItemManager.Types.IT_BOMB // 12
+										)
+				        {
+            return true ;
+				        }
+        
+						return false ;
+				    }
+				}
