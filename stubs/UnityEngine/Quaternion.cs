@@ -58,6 +58,49 @@ namespace UnityEngine
             return a >= 360f ? 0f : a;
         }
 
+        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            Vector3 a = from.normalized, b = to.normalized;
+            float d = Vector3.Dot(a, b);
+            if (d < -0.999999f)
+            {
+                Vector3 axis = Vector3.Cross(new Vector3(1f, 0f, 0f), a);
+                if (axis.sqrMagnitude < 1E-6f) axis = Vector3.Cross(new Vector3(0f, 1f, 0f), a);
+                return AngleAxis(180f, axis);
+            }
+            Vector3 c = Vector3.Cross(a, b);
+            return Normalized(new Quaternion(c.x, c.y, c.z, 1f + d));
+        }
+
+        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, new Vector3(0f, 1f, 0f));
+
+        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        {
+            Vector3 f = forward.normalized, r = Vector3.Cross(upwards, f);
+            if (r.sqrMagnitude < 1E-10f) return FromToRotation(new Vector3(0f, 0f, 1f), f);
+            r = r.normalized;
+            Vector3 u = Vector3.Cross(f, r);
+            // rotation matrix with columns r, u, f
+            float t = r.x + u.y + f.z;
+            if (t > 0f)
+            {
+                float s = (float)Math.Sqrt(t + 1f) * 2f;
+                return new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, 0.25f * s);
+            }
+            if (r.x > u.y && r.x > f.z)
+            {
+                float s = (float)Math.Sqrt(1f + r.x - u.y - f.z) * 2f;
+                return new Quaternion(0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s);
+            }
+            if (u.y > f.z)
+            {
+                float s = (float)Math.Sqrt(1f + u.y - r.x - f.z) * 2f;
+                return new Quaternion((u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s);
+            }
+            float s2 = (float)Math.Sqrt(1f + f.z - r.x - u.y) * 2f;
+            return new Quaternion((f.x + r.z) / s2, (f.y + u.z) / s2, 0.25f * s2, (r.y - u.x) / s2);
+        }
+
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         public static Quaternion Inverse(Quaternion q)
