@@ -65,7 +65,8 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> s_Values;
-        internal static string s_Path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", Application.companyName, Application.productName, "prefs");
+        internal static readonly string s_HomePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", Application.companyName, Application.productName, "prefs");
+        internal static string s_Path = s_HomePath;
 
         static Dictionary<string, object> Values
         {
@@ -90,7 +91,7 @@ namespace UnityEngine
 
         internal static void Reload(string path)
         {
-            s_Path = path;
+            s_Path = path ?? s_HomePath;
             s_Values = null;
         }
 

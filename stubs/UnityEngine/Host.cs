@@ -19,7 +19,7 @@ namespace UnityStandIn
         public static bool QuitRequested { get { return Application.s_Quit; } }
         public static IList<string> OpenedUrls { get { return Application.s_OpenedUrls; } }
 
-        /// <summary>Forgets every object, scene, resource, input and log; PlayerPrefs are read from prefsPath.</summary>
+        /// <summary>Forgets every object, scene, resource, input and log; PlayerPrefs are read from prefsPath (null: the user's home).</summary>
         public static void Reset(string prefsPath)
         {
             foreach (var go in GameObject.s_All.ToList()) go.m_Destroyed = true;
