@@ -180,8 +180,8 @@ public class Zombie : Photon.MonoBehaviour
         }
 
         if (gameManager.victoryController == null
-            || gameManager.victoryController.state == VictoryController.State.ST_WON
-            || gameManager.victoryController.state == VictoryController.State.ST_LOST
+            || gameManager.victoryController.state == VictoryController.EndState.VICTORY
+            || gameManager.victoryController.state == VictoryController.EndState.TEAMWIPE
            )
         {
 
@@ -398,7 +398,7 @@ public class Zombie : Photon.MonoBehaviour
             return;
         }
 
-        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.State.ST_LOST)
+        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.EndState.TEAMWIPE)
         {
 
             if (PhotonNetwork.isMasterClient && animationState != EnemyState.IDLE)
@@ -510,7 +510,7 @@ public class Zombie : Photon.MonoBehaviour
             return;
         }
 
-        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.State.ST_LOST)
+        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.EndState.TEAMWIPE)
         {
             if (PhotonNetwork.isMasterClient && animationState != EnemyState.IDLE)
             {
@@ -546,7 +546,7 @@ public class Zombie : Photon.MonoBehaviour
             return;
         }
 
-        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.State.ST_LOST)
+        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.EndState.TEAMWIPE)
         {
             if (PhotonNetwork.isMasterClient && animationState != EnemyState.IDLE)
             {
@@ -576,7 +576,7 @@ public class Zombie : Photon.MonoBehaviour
             return;
         }
 
-        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.State.ST_LOST)
+        if (gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.EndState.TEAMWIPE)
         {
             if (PhotonNetwork.isMasterClient && animationState != EnemyState.IDLE)
             {
@@ -630,17 +630,17 @@ public class Zombie : Photon.MonoBehaviour
             {
                 switch (player.player.inventory.items[player.player.inventory.equippedItem].name)
                 {
-                    case (int)ItemName.ITEM_MACHETE:
+                    case Items.Knife:
                         dmg = 80;
                         knockbackForce = 35f;
                         critChance = 40;
                         break;
-                    case (int)ItemName.ITEM_TWOHANDEDSWORD:
+                    case Items.Axe:
                         dmg = 130;
                         knockbackForce = 45f;
                         critChance = 45;
                         break;
-                    case (int)ItemName.ITEM_WARRIORSWORD:
+                    case Items.Pick:
                         dmg = 150;
                         knockbackForce = 45f;
                         critChance = 50;
@@ -658,7 +658,7 @@ public class Zombie : Photon.MonoBehaviour
                 knockbackForce *= 2f;
 
                 if (gameManager.GetSteamStats() != null)
-                    gameManager.GetSteamStats().IncrementStat((int)GameStat.MeleeCriticalHits, 1, true);
+                    gameManager.GetSteamStats().IncrementStat(Stats.STAT_TOTAL_CRITICAL, 1, true);
             }
 
             TakeDamage(dmg, true, collision.gameObject.transform.parent.gameObject);
@@ -670,7 +670,7 @@ public class Zombie : Photon.MonoBehaviour
             f.y += Mathf.Sin(rot);
             ApplyForce(f * knockbackForce);
 
-            photonView.RPC("PlaySound", PhotonTargets.All, SFX.CRITICAL_HIT_MELEE);
+            photonView.RPC("PlaySound", PhotonTargets.All, Sounds.CRITICAL);
 
             if (didCrit)
             {
@@ -704,7 +704,7 @@ public class Zombie : Photon.MonoBehaviour
 
         if (showEffects)
         {
-            photonView.RPC("PlaySound", PhotonTargets.All, SFX.ZOMBIE_HIT);
+            photonView.RPC("PlaySound", PhotonTargets.All, Sounds.ZOMBIEHIT);
         }
 
         if (enemy.health <= 0)
@@ -720,30 +720,30 @@ public class Zombie : Photon.MonoBehaviour
                 }
 
                 if (gameManager.GetSteamStats() != null)
-                    gameManager.GetSteamStats().IncrementStat((int)GameStat.Kills, 1, true);
+                    gameManager.GetSteamStats().IncrementStat(Stats.STAT_ALL_KILLS, 1, true);
 
-                if (enemy.type == (int)ZType.Walker || enemy.type == (int)ZType.DestructoZ || enemy.type == (int)ZType.Bloated || enemy.type == (int)ZType.Necro ||
-                    enemy.type == (int)ZType.LabBloater || enemy.type == (int)ZType.LabEnemy || enemy.type == (int)ZType.CrawlerNecro || enemy.type == (int)ZType.CrawlingTorso)
+                if (enemy.type == EnemyTypes.Zombie || enemy.type == EnemyTypes.ZombieSeek || enemy.type == EnemyTypes.ZombiePoison || enemy.type == EnemyTypes.ZombieStrong ||
+                    enemy.type == EnemyTypes.ZombieSeekFire || enemy.type == EnemyTypes.ZombieSeekStrong || enemy.type == EnemyTypes.ZombieSeekPoison || enemy.type == EnemyTypes.ZombieSeekElectric)
                 {
                     if (gameManager.GetSteamStats() != null)
-                        gameManager.GetSteamStats().IncrementStat((int)GameStat.KillsZombies, 1, true);
+                        gameManager.GetSteamStats().IncrementStat(Stats.STAT_ZOMBIE_KILLS, 1, true);
                 }
-                else if (enemy.type == (int)ZType.Biter || enemy.type == (int)ZType.Brute || enemy.type == (int)ZType.Freak || enemy.type == (int)ZType.Lab ||
-                        enemy.type == (int)ZType.LabBloater || enemy.type == (int)ZType.ZedCascade || enemy.type == (int)ZType.TorridCrawler)
+                else if (enemy.type == EnemyTypes.BruteUnkillableSeek || enemy.type == EnemyTypes.Brute || enemy.type == EnemyTypes.ZombieSeekBrute || enemy.type == EnemyTypes.BruteElectric ||
+                        enemy.type == EnemyTypes.BruteFire || enemy.type == EnemyTypes.ZombieSeekBruteFire || enemy.type == EnemyTypes.ZombieSeekBruteElectric)
                 {
                     if (gameManager.GetSteamStats() != null)
-                        gameManager.GetSteamStats().IncrementStat((int)GameStat.KillsBruteZombies, 1, true);
+                        gameManager.GetSteamStats().IncrementStat(Stats.STAT_BRUTE_KILLS, 1, true);
                 }
-                else if (enemy.type == (int)ZType.BoneBiter || enemy.type == (int)ZType.Hound || enemy.type == (int)ZType.SinkhandBiter || enemy.type == (int)ZType.SinkhandHound ||
-                    enemy.type == (int)ZType.TorridBiter || enemy.type == (int)ZType.TorridHound)
+                else if (enemy.type == EnemyTypes.Hound || enemy.type == EnemyTypes.ZombieHoundSeek || enemy.type == EnemyTypes.HoundNormal || enemy.type == EnemyTypes.HoundElectric ||
+                    enemy.type == EnemyTypes.ZombieHoundSeekNormal || enemy.type == EnemyTypes.ZombieHoundSeekElectric)
                 {
                     if (gameManager.GetSteamStats() != null)
-                        gameManager.GetSteamStats().IncrementStat((int)GameStat.KillsHounds, 1, true);
+                        gameManager.GetSteamStats().IncrementStat(Stats.STAT_HOUND_KILLS, 1, true);
                 }
-                else if (enemy.type == (int)ZType.Horrific || enemy.type == (int)ZType.RagedMonstrosity)
+                else if (enemy.type == EnemyTypes.Monstrosity || enemy.type == EnemyTypes.ZombieSeekMonstrosity)
                 {
                     if (gameManager.GetSteamStats() != null)
-                        gameManager.GetSteamStats().IncrementStat((int)GameStat.KillsMonstrosity, 1, true);
+                        gameManager.GetSteamStats().IncrementStat(Stats.STAT_MONSTROSITY_KILLS, 1, true);
                 }
             }
 
@@ -996,8 +996,8 @@ public class Zombie : Photon.MonoBehaviour
 
             photonView.RPC("UpdateAttackState", PhotonTargets.Others, true, 4f);
             photonView.RPC("SpawnBloodStrike", PhotonTargets.All, new Vector3(hit2d.transform.position.x, hit2d.transform.position.y, transform.position.z));
-            pScript.photonView.RPC("PlaySound", PhotonTargets.All, SFX.WILHELM);
-            photonView.RPC("PlaySound", PhotonTargets.All, SFX.EAT);
+            pScript.photonView.RPC("PlaySound", PhotonTargets.All, Sounds.PLAYERHIT);
+            photonView.RPC("PlaySound", PhotonTargets.All, Sounds.ZOMBIEEAT);
 
             gameManager.VibrateController(1f, 0.5f, 0.5f);
 
@@ -1036,7 +1036,7 @@ public class Zombie : Photon.MonoBehaviour
             photonView.RPC("UpdateAttackState", PhotonTargets.Others, true, 1.5f);
             photonView.RPC("SpawnBloodStrike", PhotonTargets.All, new Vector3(hit2d.point.x, hit2d.point.y, transform.position.z));
 
-            photonView.RPC("PlaySound", PhotonTargets.All, SFX.STRIKE);
+            photonView.RPC("PlaySound", PhotonTargets.All, Sounds.STRIKEHIT);
 
             gameManager.VibrateController(1f, 0.5f, 0.5f);
 
@@ -1084,7 +1084,7 @@ public class Zombie : Photon.MonoBehaviour
             }
 
             photonView.RPC("UpdateAttackState", PhotonTargets.Others, true, 2f);
-            photonView.RPC("PlaySound", PhotonTargets.All, SFX.VOMIT);
+            photonView.RPC("PlaySound", PhotonTargets.All, Sounds.VOMIT);
 
             return true;
         }
@@ -1176,37 +1176,37 @@ public class Zombie : Photon.MonoBehaviour
     {
         switch (sound)
         {
-            case SFX.WILHELM:
+            case Sounds.PLAYERHIT:
                 if (playerHitSFX != null)
                 {
                     hitSource.PlayOneShot(playerHitSFX);
                 }
                 break;
-            case SFX.ZOMBIE_HIT:
+            case Sounds.ZOMBIEHIT:
                 if (zombieHitSFX != null)
                 {
                     hitSource.PlayOneShot(zombieHitSFX);
                 }
                 break;
-            case SFX.STRIKE:
+            case Sounds.STRIKEHIT:
                 if (strikeSFX != null)
                 {
                     hitSource.PlayOneShot(strikeSFX);
                 }
                 break;
-            case SFX.EAT:
+            case Sounds.ZOMBIEEAT:
                 if (eatSFX != null)
                 {
                     hitSource.PlayOneShot(eatSFX);
                 }
                 break;
-            case SFX.VOMIT:
+            case Sounds.VOMIT:
                 if (vomitSFX != null)
                 {
                     hitSource.PlayOneShot(vomitSFX);
                 }
                 break;
-            case SFX.CRITICAL_HIT_MELEE:
+            case Sounds.CRITICAL:
                 if (criticalSFX != null)
                 {
                     hitSource.PlayOneShot(criticalSFX);
@@ -1286,10 +1286,10 @@ public class Zombie : Photon.MonoBehaviour
             {
                 for (int i = 0; i < enemy.dropItems.Length; i++)
                 {
-                    if (enemy.dropItems[i].name != (int)ItemName.ITEM_NONE)
+                    if (enemy.dropItems[i].name != Items.DefaultItem)
                     {
                         gameManager.DiscardItem(new InventoryItem(enemy.dropItems[i].name, enemy.dropItems[i].count), transform.position, transform.rotation);
-                        enemy.dropItems[i].name = (int)ItemName.ITEM_NONE;
+                        enemy.dropItems[i].name = Items.DefaultItem;
                         enemy.dropItems[i].count = 0;
                     }
                 }
@@ -1318,37 +1318,36 @@ public class Zombie : Photon.MonoBehaviour
         //NON-PUN spawn the zombie death effects locally.
         switch (enemy.type)
         {
-            case (int)ZType.Walker:
-            case (int)ZType.DestructoZ:
-            case (int)ZType.LabBloater:
-            case (int)ZType.LabEnemy:
-            case (int)ZType.Necro:
-            case (int)ZType.CascadeBloy:
-            case (int)ZType.Bloated:
-            case (int)ZType.CrawlerNecro:
-            case (int)ZType.CrawlingTorso:
+            case EnemyTypes.Zombie:
+            case EnemyTypes.ZombieSeek:
+            case EnemyTypes.ZombieSeekFire:
+            case EnemyTypes.ZombieSeekStrong:
+            case EnemyTypes.ZombieStrong:
+            case EnemyTypes.ZombiePoison:
+            case EnemyTypes.ZombieSeekPoison:
+            case EnemyTypes.ZombieSeekElectric:
             default:
                 gameManager.InstantiatePrefabLocal("Zombie Die", transform.position, transform.rotation);
                 break;
-            case (int)ZType.Biter:
-            case (int)ZType.Brute:
-            case (int)ZType.Freak:
-            case (int)ZType.Lab:
-            case (int)ZType.LabEnemyCrawler:
-            case (int)ZType.ZedCascade:
-            case (int)ZType.TorridCrawler:
+            case EnemyTypes.BruteUnkillableSeek:
+            case EnemyTypes.Brute:
+            case EnemyTypes.ZombieSeekBrute:
+            case EnemyTypes.BruteElectric:
+            case EnemyTypes.BruteFire:
+            case EnemyTypes.ZombieSeekBruteFire:
+            case EnemyTypes.ZombieSeekBruteElectric:
                 gameManager.InstantiatePrefabLocal("Zombie Brute Die", transform.position, transform.rotation);
                 break;
-            case (int)ZType.BoneBiter:
-            case (int)ZType.Hound:
-            case (int)ZType.SinkhandBiter:
-            case (int)ZType.SinkhandHound:
-            case (int)ZType.TorridBiter:
-            case (int)ZType.TorridHound:
+            case EnemyTypes.Hound:
+            case EnemyTypes.ZombieHoundSeek:
+            case EnemyTypes.HoundNormal:
+            case EnemyTypes.HoundElectric:
+            case EnemyTypes.ZombieHoundSeekNormal:
+            case EnemyTypes.ZombieHoundSeekElectric:
                 gameManager.InstantiatePrefabLocal("Zombie Hound Die", transform.position, transform.rotation);
                 break;
-            case (int)ZType.Horrific:
-            case (int)ZType.RagedMonstrosity:
+            case EnemyTypes.Monstrosity:
+            case EnemyTypes.ZombieSeekMonstrosity:
                 gameManager.InstantiatePrefabLocal("Zombie Monstrosity Die", transform.position, transform.rotation);
                 break;
         }
