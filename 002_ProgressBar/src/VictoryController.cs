@@ -354,7 +354,7 @@ public class VictoryController: Photon.PunBehaviour
 		{
 			if(!teamWipeRegistered && gameManager.GetSteamInventory() != null)
 			{
-				gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_MULTIPLAYER_TEAMWIPES, 1, true);
+				gameManager.GetSteamStats().IncrementStat(Stats.STAT_SCENARIOS_FAILED, 1, true);
 			}
 			teamWipeRegistered = true;
 		}
@@ -369,7 +369,7 @@ public class VictoryController: Photon.PunBehaviour
 
 		if(!teamWipeRegistered && gameManager.GetSteamStats() != null)
 		{
-			gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_MULTIPLAYER_TEAMWIPES, 1, true);
+			gameManager.GetSteamStats().IncrementStat(Stats.STAT_SCENARIOS_FAILED, 1, true);
 		}
 		teamWipeRegistered = true;
 
@@ -386,7 +386,7 @@ public class VictoryController: Photon.PunBehaviour
 
 		if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
 		{
-			gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_VICTORIES, 1, true);
+			gameManager.GetSteamStats().IncrementStat(Stats.STAT_SCENARIOS_CLEARED, 1, true);
 		}
 
         if(SceneManager.GetActiveScene().name != "Tutorial")
@@ -395,7 +395,7 @@ public class VictoryController: Photon.PunBehaviour
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
-                    gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_EASY_VICTORIES, 1, true);
+                    gameManager.GetSteamStats().IncrementStat(Stats.STAT_NORMAL_CLEARS, 1, true);
                 }
             }  
 
@@ -403,7 +403,7 @@ public class VictoryController: Photon.PunBehaviour
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
-                    gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_MED_VICTORIES, 1, true);
+                    gameManager.GetSteamStats().IncrementStat(Stats.STAT_HARD_CLEARS, 1, true);
                 }
             }
 
@@ -411,7 +411,7 @@ public class VictoryController: Photon.PunBehaviour
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
-                    gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_HARD_VICTORIES, 1, true);
+                    gameManager.GetSteamStats().IncrementStat(Stats.STAT_BIOHAZARD_CLEARS, 1, true);
                 }
             }   
 
@@ -421,7 +421,7 @@ public class VictoryController: Photon.PunBehaviour
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
-                    gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_PACIFIST, 1, true);
+                    gameManager.GetSteamStats().IncrementStat(Stats.STAT_PACIFISM_CLEARS, 1, true);
                 }
             }              
         }
@@ -430,7 +430,7 @@ public class VictoryController: Photon.PunBehaviour
         {
 			if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
 			{
-				gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVELTUTORIAL, 1, true);
+				gameManager.GetSteamStats().IncrementStat(Stats.STAT_TUTORIAL_CLEAR, 1, true);
 			}
         }
 
@@ -438,7 +438,7 @@ public class VictoryController: Photon.PunBehaviour
         {
 			if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
 			{
-				gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVEL1, 1, true);
+				gameManager.GetSteamStats().IncrementStat(Stats.STAT_OUTBREAK_CLEAR, 1, true);
 			}
         }
 
@@ -446,7 +446,7 @@ public class VictoryController: Photon.PunBehaviour
         {
 			if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
 			{
-				gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVELCHASM1, 1, true);
+				gameManager.GetSteamStats().IncrementStat(Stats.STAT_CHASMAL_CLEAR, 1, true);
 			}
         }
 
@@ -454,7 +454,7 @@ public class VictoryController: Photon.PunBehaviour
         {
 			if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
 			{
-				gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVELBADLANDS1, 1, true);
+				gameManager.GetSteamStats().IncrementStat(Stats.STAT_MIASMA_CLEAR, 1, true);
 			}
         }
 
@@ -462,19 +462,19 @@ public class VictoryController: Photon.PunBehaviour
         {
 			if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
 			{
-				gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVELVAMPFUN, 1, true);
+				gameManager.GetSteamStats().IncrementStat(Stats.STAT_ENKINDLE_CLEAR, 1, true);
 			}
         }
 
         if(gameManager.GetSteamStats() != null
-            && gameManager.GetSteamStats().GetStatValue(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVEL1) > 0
-            && gameManager.GetSteamStats().GetStatValue(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVELCHASM1) > 0
-            && gameManager.GetSteamStats().GetStatValue(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVELBADLANDS1) > 0
-            && gameManager.GetSteamStats().GetStatValue(LORMETROSteamManager.StatName.STAT_COMPLETE_LEVELVAMPFUN) > 0
-            && gameManager.GetSteamStats().GetStatValue(LORMETROSteamManager.StatName.STAT_COMPLETE_ALLLEVELS) <= 0
+            && gameManager.GetSteamStats().GetStatValue(Stats.STAT_OUTBREAK_CLEAR) > 0
+            && gameManager.GetSteamStats().GetStatValue(Stats.STAT_CHASMAL_CLEAR) > 0
+            && gameManager.GetSteamStats().GetStatValue(Stats.STAT_MIASMA_CLEAR) > 0
+            && gameManager.GetSteamStats().GetStatValue(Stats.STAT_ENKINDLE_CLEAR) > 0
+            && gameManager.GetSteamStats().GetStatValue(Stats.STAT_ALL_SCN_CLEAR) <= 0
             && !teamVictoryRegistered)
         {
-            gameManager.GetSteamStats().IncrementStat(LORMETROSteamManager.StatName.STAT_COMPLETE_ALLLEVELS, 1, true); 
+            gameManager.GetSteamStats().IncrementStat(Stats.STAT_ALL_SCN_CLEAR, 1, true); 
         }
 
         teamVictoryRegistered = true;
