@@ -68,32 +68,32 @@ public class SteamStatsAndAchievements : MonoBehaviour
 	// Our current list of Stats
 	public Stat_t[] m_Stats =
 	{
-		new Stat_t(Stat.SCENARIOS_CLEARED, "Scenarios Cleared", "Clears of non-tutorial scenarios."),
-		new Stat_t(Stat.SCENARIOS_FAILED, "Scenarios Failed", "Failures across non-tutorial scenarios."),
-		new Stat_t(Stat.TOTAL_DEATHS, "Deaths", "Times the player has died."),
-		new Stat_t(Stat.ALL_KILLS, "Total Kills", "Kills across all enemy types."),
-		new Stat_t(Stat.ZOMBIE_KILLS, "Zombie Kills", "Kills across all basic zombie types."),
-		new Stat_t(Stat.BRUTE_KILLS, "Brute Kills", "Kills across all brute types."),
-		new Stat_t(Stat.HOUND_KILLS, "Hound Kills", "Kills across all hound types."),
-		new Stat_t(Stat.MONSTROSITY_KILLS, "Monstrosity Kills", "Kills across all monstrosity types."),
-		new Stat_t(Stat.TOTAL_FIRE, "Total Attacks", "Attacks across melee and ranged weapons."),
-		new Stat_t(Stat.TOTAL_FIRE_HIT, "Successful Hits", "Attacks that landed on enemies."),
-		new Stat_t(Stat.TOTAL_FIRE_MISS, "Missed Hits", "Attacks that didn't hit an enemy."),
-		new Stat_t(Stat.TOTAL_CRITICAL, "Critical Hits", "Critical hits on an enemy."),
-		new Stat_t(Stat.BAR_BUILT, "Barricades Built", "Barricades built across all modes."),
-		new Stat_t(Stat.HEAL_USED, "Heals", "Healing items across all types used."),
-		new Stat_t(Stat.PUZZLE_USED, "Puzzles Solved", "Puzzles of any type solved."),
-		new Stat_t(Stat.TUTORIAL_CLEARS, "Tutorial Clears", "Clears of the Tutorial scenario."),
-		new Stat_t(Stat.OUTBREAK_CLEARS, "Outbreak Clears", "Clears of the Outbreak scenario."),
-		new Stat_t(Stat.CHASMAL_CLEARS, "Chasmal Clears", "Clears of the Chasmal scenario."),
-		new Stat_t(Stat.MIASMA_CLEARS, "Miasma Clears", "Clears of the Miasma scenario."),
-		new Stat_t(Stat.ENKINDLE_CLEARS, "Enkindle Clears", "Clears of the Enkindle scenario."),
-		new Stat_t(Stat.NORMAL_CLEARS, "Normal Clears", "Non-tutorial clears on Normal difficulty."),
-		new Stat_t(Stat.HARD_CLEARS, "Hard Clears", "Non-tutorial clears on Hard difficulty."),
-		new Stat_t(Stat.BIOHAZARD_CLEARS, "Biohazard Clears", "Non-tutorial clears on Biohazard difficulty."),
-		new Stat_t(Stat.PACIFISM, "Pacifism Clears", "Non-tutorial clears on Hard/Biohazard with one or fewer kills."),
-		new Stat_t(Stat.MAX_WAVE, "Max Onslaught Wave", "Highest Onslaught wave survived on any map."),
-		new Stat_t(Stat.ON_BUY, "Onslaught Purchases", "Equipment purchased across all Onslaught scenarios.")
+		new Stat_t(Stats.STAT_SCENARIOS_CLEARED, "Scenarios Cleared", "Clears of non-tutorial scenarios."),
+		new Stat_t(Stats.STAT_SCENARIOS_FAILED, "Scenarios Failed", "Failures across non-tutorial scenarios."),
+		new Stat_t(Stats.STAT_TOTAL_DEATHS, "Deaths", "Times the player has died."),
+		new Stat_t(Stats.STAT_ALL_KILLS, "Total Kills", "Kills across all enemy types."),
+		new Stat_t(Stats.STAT_ZOMBIE_KILLS, "Zombie Kills", "Kills across all basic zombie types."),
+		new Stat_t(Stats.STAT_BRUTE_KILLS, "Brute Kills", "Kills across all brute types."),
+		new Stat_t(Stats.STAT_HOUND_KILLS, "Hound Kills", "Kills across all hound types."),
+		new Stat_t(Stats.STAT_MONSTROSITY_KILLS, "Monstrosity Kills", "Kills across all monstrosity types."),
+		new Stat_t(Stats.STAT_TOTAL_FIRE, "Total Attacks", "Attacks across melee and ranged weapons."),
+		new Stat_t(Stats.STAT_TOTAL_FIRE_HIT, "Successful Hits", "Attacks that landed on enemies."),
+		new Stat_t(Stats.STAT_TOTAL_FIRE_MISS, "Missed Hits", "Attacks that didn't hit an enemy."),
+		new Stat_t(Stats.STAT_TOTAL_CRITICAL, "Critical Hits", "Critical hits on an enemy."),
+		new Stat_t(Stats.STAT_BAR_BUILT, "Barricades Built", "Barricades built across all modes."),
+		new Stat_t(Stats.STAT_HEAL_USED, "Heals", "Healing items across all types used."),
+		new Stat_t(Stats.STAT_PUZZLE_USED, "Puzzles Solved", "Puzzles of any type solved."),
+		new Stat_t(Stats.STAT_TUTORIAL_CLEAR, "Tutorial Clears", "Clears of the Tutorial scenario."),
+		new Stat_t(Stats.STAT_OUTBREAK_CLEAR, "Outbreak Clears", "Clears of the Outbreak scenario."),
+		new Stat_t(Stats.STAT_CHASMAL_CLEAR, "Chasmal Clears", "Clears of the Chasmal scenario."),
+		new Stat_t(Stats.STAT_MIASMA_CLEAR, "Miasma Clears", "Clears of the Miasma scenario."),
+		new Stat_t(Stats.STAT_ENKINDLE_CLEAR, "Enkindle Clears", "Clears of the Enkindle scenario."),
+		new Stat_t(Stats.STAT_NORMAL_CLEARS, "Normal Clears", "Non-tutorial clears on Normal difficulty."),
+		new Stat_t(Stats.STAT_HARD_CLEARS, "Hard Clears", "Non-tutorial clears on Hard difficulty."),
+		new Stat_t(Stats.STAT_BIOHAZARD_CLEARS, "Biohazard Clears", "Non-tutorial clears on Biohazard difficulty."),
+		new Stat_t(Stats.STAT_PACIFISM_CLEARS, "Pacifism Clears", "Non-tutorial clears on Hard/Biohazard with one or fewer kills."),
+		new Stat_t(Stats.STAT_MAX_WAVE, "Max Onslaught Wave", "Highest Onslaught wave survived on any map."),
+		new Stat_t(Stats.STAT_ON_BUY, "Onslaught Purchases", "Equipment purchased across all Onslaught scenarios.")
 	};
 
 	// Our achievement list
@@ -493,7 +493,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 			SteamUserStats.SetStat("NORMAL_CLEARS", m_nNormalClears);
 			SteamUserStats.SetStat("HARD_CLEARS", m_nHardClears);
 			SteamUserStats.SetStat("BIOHAZARD_CLEARS", m_nBiohazardClears);
-			SteamUserStats.SetStat("PACIFISM", m_nPacifismClears);
+			SteamUserStats.SetStat("PACIFISM_CLEARS", m_nPacifismClears);
 			SteamUserStats.SetStat("TOTAL_CRITICAL", m_nTotalCritical);
 			SteamUserStats.SetStat("ALL_SCN_CLEAR", m_nAllScnClear);
 			SteamUserStats.SetStat("MAX_WAVE", m_nMaxWave);
@@ -514,7 +514,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 	/// queued for the next store in Update. The value only reaches Steam through that store, and
 	/// only once stats are valid.
 	/// </summary>
-	public void IncrementStat(int stat, int inc, bool pushUpdate)
+	public void IncrementStat(int stat, int inc = 1, bool pushUpdate = true)
 	{
 		// A zero or negative increment is ignored. A counter never goes down through this method,
 		// and such a call never queues a store.
@@ -522,113 +522,113 @@ public class SteamStatsAndAchievements : MonoBehaviour
 
 		switch (stat)
 		{
-			case Stat.ALL_KILLS:
+			case Stats.STAT_ALL_KILLS:
 				m_nAllKills += inc;
 				break;
 
-			case Stat.SCENARIOS_CLEARED:
+			case Stats.STAT_SCENARIOS_CLEARED:
 				m_nScenariosCleared += inc;
 				break;
 
-			case Stat.SCENARIOS_FAILED:
+			case Stats.STAT_SCENARIOS_FAILED:
 				m_nScenariosFailed += inc;
 				break;
 
-			case Stat.ZOMBIE_KILLS:
+			case Stats.STAT_ZOMBIE_KILLS:
 				m_nZombieKills += inc;
 				break;
 
-			case Stat.BRUTE_KILLS:
+			case Stats.STAT_BRUTE_KILLS:
 				m_nBruteKills += inc;
 				break;
 
-			case Stat.HOUND_KILLS:
+			case Stats.STAT_HOUND_KILLS:
 				m_nHoundKills += inc;
 				break;
 
-			case Stat.MONSTROSITY_KILLS:
+			case Stats.STAT_MONSTROSITY_KILLS:
 				m_nMonstrosityKills += inc;
 				break;
 
-			case Stat.TOTAL_FIRE:
+			case Stats.STAT_TOTAL_FIRE:
 				m_nTotalFire += inc;
 				break;
 
-			case Stat.TOTAL_FIRE_HIT:
+			case Stats.STAT_TOTAL_FIRE_HIT:
 				m_nTotalFireHit += inc;
 				break;
 
-			case Stat.TOTAL_FIRE_MISS:
+			case Stats.STAT_TOTAL_FIRE_MISS:
 				m_nTotalFireMiss += inc;
 				break;
 
-			case Stat.HEAL_USED:
+			case Stats.STAT_HEAL_USED:
 				m_nHealUsed += inc;
 				break;
 
-			case Stat.PUZZLE_USED:
+			case Stats.STAT_PUZZLE_USED:
 				m_nPuzzleUsed += inc;
 				break;
 
-			case Stat.TOTAL_DEATHS:
+			case Stats.STAT_TOTAL_DEATHS:
 				m_nTotalDeaths += inc;
 				break;
 
-			case Stat.TUTORIAL_CLEARS:
+			case Stats.STAT_TUTORIAL_CLEAR:
 				m_nTutorialClear += inc;
 				break;
 
-			case Stat.OUTBREAK_CLEARS:
+			case Stats.STAT_OUTBREAK_CLEAR:
 				m_nOutbreakClear += inc;
 				break;
 
-			case Stat.CHASMAL_CLEARS:
+			case Stats.STAT_CHASMAL_CLEAR:
 				m_nChasmalClear += inc;
 				break;
 
-			case Stat.MIASMA_CLEARS:
+			case Stats.STAT_MIASMA_CLEAR:
 				m_nMiasmaClear += inc;
 				break;
 
-			case Stat.ENKINDLE_CLEARS:
+			case Stats.STAT_ENKINDLE_CLEAR:
 				m_nEnkindleClear += inc;
 				break;
 
-			case Stat.NORMAL_CLEARS:
+			case Stats.STAT_NORMAL_CLEARS:
 				m_nNormalClears += inc;
 				break;
 
-			case Stat.HARD_CLEARS:
+			case Stats.STAT_HARD_CLEARS:
 				m_nHardClears += inc;
 				break;
 
-			case Stat.BIOHAZARD_CLEARS:
+			case Stats.STAT_BIOHAZARD_CLEARS:
 				m_nBiohazardClears += inc;
 				break;
 
-			case Stat.PACIFISM:
+			case Stats.STAT_PACIFISM_CLEARS:
 				m_nPacifismClears += inc;
 				break;
 
-			case Stat.TOTAL_CRITICAL:
+			case Stats.STAT_TOTAL_CRITICAL:
 				m_nTotalCritical += inc;
 				break;
 
-			case Stat.ALL_SCN_CLEAR:
+			case Stats.STAT_ALL_SCN_CLEAR:
 				m_nAllScnClear += inc;
 				break;
 
-			case Stat.MAX_WAVE:
+			case Stats.STAT_MAX_WAVE:
 				// Adds to the value rather than taking a maximum. For example, MAX_WAVE of 5 with
 				// inc 1 becomes 6.
 				m_nMaxWave += inc;
 				break;
 
-			case Stat.BAR_BUILT:
+			case Stats.STAT_BAR_BUILT:
 				m_nBarBuilt += inc;
 				break;
 
-			case Stat.ON_BUY:
+			case Stats.STAT_ON_BUY:
 				m_nOnBuy += inc;
 				break;
 			
@@ -849,111 +849,111 @@ public class SteamStatsAndAchievements : MonoBehaviour
 		int returnVal = 0;
 		switch (id)
 		{
-			case Stat.ALL_KILLS:
+			case Stats.STAT_ALL_KILLS:
 				returnVal = m_nAllKills;
 				break;
 				
-			case Stat.SCENARIOS_CLEARED:
+			case Stats.STAT_SCENARIOS_CLEARED:
 				returnVal = m_nScenariosCleared;
 				break;
 
-			case Stat.SCENARIOS_FAILED:
+			case Stats.STAT_SCENARIOS_FAILED:
 				returnVal = m_nScenariosFailed;
 				break;
 
-			case Stat.ZOMBIE_KILLS:
+			case Stats.STAT_ZOMBIE_KILLS:
 				returnVal = m_nZombieKills;
 				break;
 
-			case Stat.BRUTE_KILLS:
+			case Stats.STAT_BRUTE_KILLS:
 				returnVal = m_nBruteKills;
 				break;
 
-			case Stat.HOUND_KILLS:
+			case Stats.STAT_HOUND_KILLS:
 				returnVal = m_nHoundKills;
 				break;
 
-			case Stat.MONSTROSITY_KILLS:
+			case Stats.STAT_MONSTROSITY_KILLS:
 				returnVal = m_nMonstrosityKills;
 				break;
 
-			case Stat.TOTAL_FIRE:
+			case Stats.STAT_TOTAL_FIRE:
 				returnVal = m_nTotalFire;
 				break;
 
-			case Stat.TOTAL_FIRE_HIT:
+			case Stats.STAT_TOTAL_FIRE_HIT:
 				returnVal = m_nTotalFireHit;
 				break;
 
-			case Stat.TOTAL_FIRE_MISS:
+			case Stats.STAT_TOTAL_FIRE_MISS:
 				returnVal = m_nTotalFireMiss;
 				break;
 
-			case Stat.HEAL_USED:
+			case Stats.STAT_HEAL_USED:
 				returnVal = m_nHealUsed;
 				break;
 
-			case Stat.PUZZLE_USED:
+			case Stats.STAT_PUZZLE_USED:
 				returnVal = m_nPuzzleUsed;
 				break;
 
-			case Stat.TOTAL_DEATHS:
+			case Stats.STAT_TOTAL_DEATHS:
 				returnVal = m_nTotalDeaths;
 				break;
 
-			case Stat.TUTORIAL_CLEARS:
+			case Stats.STAT_TUTORIAL_CLEAR:
 				returnVal = m_nTutorialClear;
 				break;
 
-			case Stat.OUTBREAK_CLEARS:
+			case Stats.STAT_OUTBREAK_CLEAR:
 				returnVal = m_nOutbreakClear;
 				break;
 
-			case Stat.CHASMAL_CLEARS:
+			case Stats.STAT_CHASMAL_CLEAR:
 				returnVal = m_nChasmalClear;
 				break;
 
-			case Stat.MIASMA_CLEARS:
+			case Stats.STAT_MIASMA_CLEAR:
 				returnVal = m_nMiasmaClear;
 				break;
 
-			case Stat.ENKINDLE_CLEARS:
+			case Stats.STAT_ENKINDLE_CLEAR:
 				returnVal = m_nEnkindleClear;
 				break;
 
-			case Stat.NORMAL_CLEARS:
+			case Stats.STAT_NORMAL_CLEARS:
 				returnVal = m_nNormalClears;
 				break;
 
-			case Stat.HARD_CLEARS:
+			case Stats.STAT_HARD_CLEARS:
 				returnVal = m_nHardClears;
 				break;
 
-			case Stat.BIOHAZARD_CLEARS:
+			case Stats.STAT_BIOHAZARD_CLEARS:
 				returnVal = m_nBiohazardClears;
 				break;
 
-			case Stat.PACIFISM:
+			case Stats.STAT_PACIFISM_CLEARS:
 				returnVal = m_nPacifismClears;
 				break;
 
-			case Stat.TOTAL_CRITICAL:
+			case Stats.STAT_TOTAL_CRITICAL:
 				returnVal = m_nTotalCritical;
 				break;
 
-			case Stat.ALL_SCN_CLEAR:
+			case Stats.STAT_ALL_SCN_CLEAR:
 				returnVal = m_nAllScnClear;
 				break;
 
-			case Stat.MAX_WAVE:
+			case Stats.STAT_MAX_WAVE:
 				returnVal = m_nMaxWave;
 				break;
 
-			case Stat.BAR_BUILT:
+			case Stats.STAT_BAR_BUILT:
 				returnVal = m_nBarBuilt;
 				break;
 
-			case Stat.ON_BUY:
+			case Stats.STAT_ON_BUY:
 				returnVal = m_nOnBuy;
 				break;
 			
