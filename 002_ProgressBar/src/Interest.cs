@@ -23,7 +23,7 @@ using UnityEngine;
 					
 					// OPTIONAL PURCHASABLE OPTIONS
     public bool purchasable; // False -> Will be inspectable at a later time
-    public int itemToPurchase = -1 ; // ItemManager.Types.x
+    public int itemToPurchase = -1 ; // Items.x
     public int itemToPurchaseCount = 1 ;
     public int itemToPurchaseCost = 50 ;
     public bool viewed ;
@@ -101,22 +101,22 @@ using UnityEngine;
 					
 					public bool ShowCount (int item)
 				    {
-        if (item == (int)ItemManager.Types.IT_FLAMMABLE_LIQUID // 1
-										|| item == (int)ItemManager.Types.IT_LIGHTER // 28
-										|| item == (int)ItemManager.Types.IT_TERMITE // 31
-										|| item == (int)ItemManager.Types.IT_POISON // 32
-										|| item == (int)ItemManager.Types.IT_ELECTRIC_GENERATOR // 8
-										|| item == (int)ItemManager.Types.IT_TAPER // 34
-										|| item == (int)ItemManager.Types.IT_CANDLE // 15
-										|| item == (int)ItemManager.Types.IT_CAMPFIRE // 35
-										|| item == (int)ItemManager.Types.IT_BURNING_CANDLE // 36
-										|| item == (int)ItemManager.Types.IT_BURNING_TAPER // 37
-										|| item == (int)ItemManager.Types.IT_BATTERY // 11
-										|| item == (int)ItemManager.Types.IT_JAR // 2
-										|| item == (int)ItemManager.Types.IT_FLAMMABLE_FUEL // 9
-										|| item == (int)ItemManager.Types.IT_BARRICADE_PLANK // 38
-										|| item == (int)ItemManager.Types.IT_FIRE_STARTER // 16
-										|| item == (int)ItemManager.Types.IT_BOMB // 12
+        if (item == Items.Handgun // 1
+										|| item == Items.Pistol // 28
+										|| item == Items.PistolB // 31
+										|| item == Items.PistolC // 32
+										|| item == Items.Shotgun // 8
+										|| item == Items.ShotgunB // 34
+										|| item == Items.AssaultRifle // 15
+										|| item == Items.AssaultRifleB // 35
+										|| item == Items.GrenadeLauncherA // 36
+										|| item == Items.GrenadeLauncherB // 37
+										|| item == Items.Magnum // 11
+										|| item == Items.HandgunMagazine // 2
+										|| item == Items.ShotgunShells // 9
+										|| item == Items.GrenadeAmmo // 38
+										|| item == Items.AssaultRifleRounds // 16
+										|| item == Items.MagnumRounds // 12
 										)
 				        {
             return true ;

@@ -8,7 +8,7 @@ public class Item : MonoBehaviour {
 
 	// Item state
 	public InventoryItem item;
-	public int startupItemType = (int)ItemID.ITEM_EMPTY;
+	public int startupItemType = Items.DefaultItem;
 	public int startupItemAmount;
 
 	// Lock state
@@ -48,7 +48,7 @@ public class Item : MonoBehaviour {
 		} else {
 			// Online, the local copy is emptied at once so it reads as empty while the master
 			// client's destroy is pending.
-			item.name = (int)ItemID.ITEM_EMPTY;
+			item.name = Items.DefaultItem;
 			item.count = 0;
 			photonView.RPC ("DestroyMe", PhotonTargets.MasterClient);
 		}
