@@ -88,7 +88,7 @@ public class PowerUp : MonoBehaviour
         {
             DamageEnemies();
             // The sound is sent through the current player's view so every client hears it.
-            gameManager.curPlayer.photonView.RPC("PlaySound", PhotonTargets.All, (int)Sounds.PowerupNuke);
+            gameManager.curPlayer.photonView.RPC("PlaySound", PhotonTargets.All, Sounds.POWERUPDAMAGE);
         }
 
         // Award credits
@@ -97,7 +97,7 @@ public class PowerUp : MonoBehaviour
             // AwardCredits runs on every client and adds to that client's own player, so all
             // players get the credits, not just the one who picked it up.
             photonView.RPC("AwardCredits", PhotonTargets.All);
-            gameManager.curPlayer.photonView.RPC("PlaySound", PhotonTargets.All, (int)Sounds.PickupOther);
+            gameManager.curPlayer.photonView.RPC("PlaySound", PhotonTargets.All, Sounds.POWERUPCREDITS);
         }        
      
         // Instantiate explosion effect object
