@@ -25,7 +25,7 @@ public class SplashFader : MonoBehaviour {
     bool sceneStarting = false;
     Image guiTexture;
 
-    public Player rwPlayer;
+    public Rewired.Player rwPlayer;
 
     /// <summary>
     /// While above zero, skip input is ignored. This keeps the press that finished a typewriter
