@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PolyNav2D;
 
 /// <summary>
 /// A* search over PathNode graphs whose links are indices into allNodes.
