@@ -35,7 +35,6 @@ namespace UnityEngine
         static readonly HashSet<Component> s_Awoken = new HashSet<Component>(ReferenceEqualityComparer.Instance);
         static readonly HashSet<Component> s_Enabled = new HashSet<Component>(ReferenceEqualityComparer.Instance);
         static readonly HashSet<Component> s_Started = new HashSet<Component>(ReferenceEqualityComparer.Instance);
-        internal static Action<float> s_PhysicsStep;
         static float s_FixedAccumulator;
 
         internal static void Reset()
@@ -229,7 +228,7 @@ namespace UnityEngine
                 try
                 {
                     Pass("FixedUpdate");
-                    s_PhysicsStep?.Invoke(Time.fixedDeltaTime);
+                    Physics2D.Step(Time.fixedDeltaTime);
                     Coroutines.Resume(Coroutine.Wait.Fixed);
                 }
                 finally
