@@ -7,7 +7,7 @@ using System.Text;
 namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum DepthTextureMode { None = 0, Depth = 1 }
 
     public class Texture : Object
     {
@@ -18,7 +18,6 @@ namespace UnityEngine
     public class Texture2D : Texture { }
     public class RenderTexture : Texture { }
     public class Sprite : Object { }
-    public class RuntimeAnimatorController : Object { }
 
     public class Font : Object
     {
