@@ -220,6 +220,7 @@ namespace UnityEngine
             Time.s_Time += Time.s_Delta;
             SceneManagement.SceneManager.ProcessPending();
             RunStarts();
+            PhotonNetwork.Service();
             s_FixedAccumulator += Time.s_Delta;
             while (Time.fixedDeltaTime > 0f && s_FixedAccumulator >= Time.fixedDeltaTime)
             {
