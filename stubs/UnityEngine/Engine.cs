@@ -175,6 +175,7 @@ namespace UnityEngine
             s_Down.Clear();
             s_Up.Clear();
             s_ButtonsDown.Clear();
+            Rewired.ReInput.EndFrame();
         }
 
         public static bool anyKey { get { return s_Held.Count > 0 || s_ButtonsHeld.Count > 0; } }

@@ -37,6 +37,7 @@ namespace UnityStandIn
             Log.Clear();
             Exceptions.Clear();
             PlayerPrefs.Reload(prefsPath);
+            OutsidePackages.Reset();
             Resetting?.Invoke();
         }
 
