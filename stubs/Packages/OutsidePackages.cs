@@ -7,6 +7,7 @@ namespace UnityStandIn
         {
             Rewired.ReInput.Reset();
             Steamworks.SteamAPI.Reset();
+            SpriteTile.Tile.Reset();
         }
     }
 }
