@@ -1,0 +1,206 @@
+using ProgressBar;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+
+/// <summary>UI — widgets and small components (UI-*).</summary>
+public class UiTests : HostTest
+{
+    [Fact]
+    public void DropdownOpenFlagFollowsSelectionAtEndOfFrameAndHoverAtOnce()
+    {
+        AmISelected flag = null;
+        Load("Options", () =>
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            flag = new GameObject("Dropdown").AddComponent<AmISelected>();
+        });
+        EventSystem.current.SetSelectedGameObject(flag.gameObject);
+        Host.Step();
+        Assert.True(flag.selected);
+        EventSystem.current.SetSelectedGameObject(null);
+        Host.Step();
+        Assert.False(flag.selected);
+        flag.OnPointerEnter(null);
+        Assert.True(flag.pointerOnMe);
+        flag.OnPointerExit(null);
+        Assert.False(flag.pointerOnMe);
+    }
+
+    [Fact]
+    public void HideOnPlatformHidesOnlyForSteam()
+    {
+        GameObject steam = null, store = null;
+        Load("MainMenu", () =>
+        {
+            steam = new GameObject("Store Button");
+            steam.AddComponent<HideOnPlatform>().steam = true;
+            store = new GameObject("Xbox Button");
+            store.AddComponent<HideOnPlatform>().xbox = true;
+        });
+        Assert.False(steam.activeSelf);
+        Assert.True(store.activeSelf);
+    }
+
+    [Fact]
+    public void AlertTextFadesInHoldsAndFadesOut()
+    {
+        UITextFader fader = null;
+        Load("Lab", () => fader = new GameObject("Alert Text", typeof(Text)).AddComponent<UITextFader>());
+        Assert.Equal(0f, fader.text.color.a);
+        fader.FadeIn("Wave 2", 2f);
+        Host.Run(1.05f);
+        Assert.Equal("Wave 2", fader.text.text);
+        Assert.True(fader.text.color.a >= 1f);
+        Host.Run(1.9f);
+        Assert.True(fader.text.enabled);
+        Assert.True(fader.text.color.a >= 1f);
+        Host.Run(1.2f);
+        Assert.False(fader.text.enabled);
+    }
+
+    [Fact]
+    public void AlertTextWithoutTextHidesItself()
+    {
+        GameObject go = null;
+        Load("Lab", () => go = new GameObject("Alert").AddComponent<UITextFader>().gameObject);
+        Assert.False(go.activeSelf);
+    }
+
+    [Fact]
+    public void RandomTipReplacesLineBreakTags()
+    {
+        Text tip = null;
+        Load("Credits", () =>
+        {
+            tip = new GameObject("Tip").AddComponent<Text>();
+            var switcher = new GameObject("Tips").AddComponent<UITextSwitcher>();
+            switcher.text = new[] { "Reload<BR>often" };
+            switcher.textUI = tip;
+        });
+        Assert.Equal("Reload\noften", tip.text);
+    }
+
+    [Fact]
+    public void SpriteFlipbookShowsNextFrameEverySpeedSeconds()
+    {
+        Image image = null;
+        var frames = new[] { new Sprite(), new Sprite(), new Sprite() };
+        Load("Lab", () =>
+        {
+            image = new GameObject("Spinner").AddComponent<Image>();
+            image.gameObject.AddComponent<AnimateUI>().frames = frames;
+        });
+        Assert.Same(frames[1], image.sprite);
+        Host.Run(0.25f);
+        Assert.Same(frames[2], image.sprite);
+        Host.Run(0.25f);
+        Assert.Same(frames[0], image.sprite);
+    }
+
+    [Fact]
+    public void RadialProgressEasesToValueAndCompletesOnce()
+    {
+        ProgressRadialBehaviour bar = null;
+        Text label = null;
+        int completed = 0;
+        Load("Lab", () =>
+        {
+            bar = new GameObject("Progress", typeof(Image)).AddComponent<ProgressRadialBehaviour>();
+            label = new GameObject("Label").AddComponent<Text>();
+            Set(bar, "m_AttachedText", label);
+            bar.ProgressSpeed = 1f;
+            bar.TriggerOnComplete = true;
+            var done = new ProgressBar.Utils.OnCompleteEvent();
+            done.AddListener(() => completed++);
+            Set(bar, "OnCompleteMethods", done);
+        });
+        bar.Value = 50f;
+        Host.Run(0.25f);
+        Assert.Equal(0.25f, bar.GetComponent<Image>().fillAmount, 1);
+        bar.IncrementValue(80f);
+        Host.Run(1f);
+        Assert.Equal(1f, bar.GetComponent<Image>().fillAmount);
+        Assert.Equal("100 %", label.text);
+        Assert.Equal(1, completed);
+        bar.DecrementValue(150f);
+        Host.Run(1.1f);
+        Assert.Equal(0f, bar.GetComponent<Image>().fillAmount);
+    }
+
+    [Fact]
+    public void AnimatorSpeedIsSetBeforeAutoDestroyReadsIt()
+    {
+        GameObject blast = null;
+        Load("Lab", () =>
+        {
+            blast = new GameObject("Blast");
+            var animator = blast.AddComponent<Animator>();
+            animator.stateInfo = new AnimatorStateInfo { length = 1f };
+            blast.AddComponent<AnimationConfig>().speed = 2f;
+            blast.AddComponent<AnimationAutoDestroy>().delay = 0.25f;
+        });
+        Assert.Equal(2f, blast.GetComponent<Animator>().speed);
+        Host.Run(0.7f);
+        Assert.False(blast == null);
+        Host.Run(0.1f);
+        Assert.True(blast == null);
+    }
+
+    [Fact]
+    public void FogFilterFeedsItsMaterialAndBlits()
+    {
+        CameraFilterPack_3D_Fog_Smoke fog = null;
+        var matrix = new Texture2D();
+        Host.AddResource("CameraFilterPack_3D_Matrix1", matrix);
+        Load("Lab", () =>
+        {
+            var cam = new GameObject("Main Camera").AddComponent<Camera>();
+            cam.farClipPlane = 500f;
+            fog = cam.gameObject.AddComponent<CameraFilterPack_3D_Fog_Smoke>();
+            fog.SCShader = Shader.Find("CameraFilterPack/3D_Fog_Smoke");
+            fog.MatrixSpeed = 1.5f;
+        });
+        Call(fog, "OnRenderImage", new RenderTexture { width = 640, height = 360 }, new RenderTexture());
+        var material = Get<Material>(fog, "SCMaterial");
+        Assert.Equal(3f, material.floats["_MatrixSpeed"]);
+        Assert.Equal(2f, material.floats["_FarCamera"]);
+        Assert.Same(matrix, material.textures["_MainTex2"]);
+        Assert.Equal(DepthTextureMode.Depth, fog.GetComponent<Camera>().depthTextureMode);
+        fog.enabled = false;
+        Assert.True(material == null);
+    }
+
+    [Fact]
+    public void DemoCameraOrbitsTheOriginLookingAtIt()
+    {
+        Transform cam = null;
+        Load("Demo", () => cam = new GameObject("Camera").AddComponent<SENBDLCameraAnimation>().transform);
+        Host.Run(1f);
+        float distance = cam.position.magnitude;
+        Assert.InRange(distance, 15f, 50f);
+        Assert.True((cam.forward + cam.position / distance).magnitude < 0.01f);
+    }
+
+    [Fact]
+    public void DecalGrowsThenFadesAndIsDestroyed()
+    {
+        SpriteExpander decal = null;
+        Load("Lab", () =>
+        {
+            decal = new GameObject("Blood Pool", typeof(SpriteRenderer)).AddComponent<SpriteExpander>();
+            decal.transform.localScale = new Vector3(0.1f, 0.1f, 1f);
+            decal.newScale = new Vector3(1f, 1f, 1f);
+            decal.timeTilFadeout = 1f;
+            decal.fadeSpeed = 1f;
+        });
+        Host.Run(0.5f);
+        Assert.InRange(decal.transform.localScale.x, 0.2f, 0.95f);
+        Host.Run(1f);
+        Assert.InRange(decal.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f);
+        Host.Run(1f);
+        Assert.True(decal == null);
+    }
+}
