@@ -13,8 +13,8 @@ public static class Scenes
     static void Splash()
     {
         new GameObject("GameScripts");
-        new GameObject("SteamManager");
-        new GameObject("SteamScript");
+        new GameObject("SteamManager").AddComponent<SteamManager>();
+        new GameObject("SteamScript").AddComponent<SteamScript>();
         new GameObject("SteamStatsAndAchievements");
         new GameObject("SteamInventoryService");
         new GameObject("Splash Image");
