@@ -203,4 +203,110 @@ public class UiTests : HostTest
         Host.Run(1f);
         Assert.True(decal == null);
     }
+
+    [Fact]
+    public void GamepadHintShowsOnlyWhileAJoystickIsPluggedIn()
+    {
+        GameObject hint = null;
+        Load("MainMenu", () => hint = new GameObject("Gamepad Hint", typeof(GamePadUI)));
+        Assert.False(hint.activeSelf);
+        var pad = RewiredInput.ConnectJoystick();
+        Assert.True(hint.activeSelf);
+        RewiredInput.DisconnectJoystick(pad);
+        Assert.False(hint.activeSelf);
+        pad = RewiredInput.ConnectJoystick();
+        Object.Destroy(hint);
+        Host.Step();
+        RewiredInput.DisconnectJoystick(pad);
+        Assert.True(hint.activeSelf);
+    }
+
+    [Fact]
+    public void SteamLayoutMovesTheElementKeepingItsDepth()
+    {
+        Transform steam = null, store = null;
+        Load("MainMenu", () =>
+        {
+            var moved = new GameObject("Quit Button", typeof(Button)).AddComponent<RepositionOnPlatform>();
+            moved.transform.localPosition = new Vector3(1f, 2f, 5f);
+            moved.steam = true;
+            moved.steamX = 40f;
+            moved.steamY = -80f;
+            steam = moved.transform;
+            store = new GameObject("Store Button").AddComponent<RepositionOnPlatform>().transform;
+            store.localPosition = new Vector3(1f, 2f, 5f);
+        });
+        Assert.Equal(new Vector3(40f, -80f, 5f), steam.localPosition);
+        Assert.Equal(new Vector3(1f, 2f, 5f), store.localPosition);
+    }
+
+    [Fact]
+    public void CanvasReferenceResolutionFollowsTheCameraAspect()
+    {
+        Camera cam = null;
+        CanvasScaler hud = null, map = null, remap = null;
+        Load("Lab", () =>
+        {
+            cam = new GameObject("Main Camera").AddComponent<Camera>();
+            hud = new GameObject("HUD").AddComponent<CanvasScaler>();
+            map = new GameObject("Map Canvas").AddComponent<CanvasScaler>();
+            map.tag = "Map";
+            remap = new GameObject("Canvas").AddComponent<CanvasScaler>();
+            remap.transform.SetParent(new GameObject("ControlMapper").transform);
+            new GameObject("UI Scaler").AddComponent<ScaleCanvas>();
+        });
+        Assert.Equal(new Vector2(1280f, 720f), hud.referenceResolution);
+        cam.aspect = 2.4f;
+        Host.Step();
+        Assert.Equal(new Vector2(1920f, 1080f), hud.referenceResolution);
+        cam.aspect = 32f / 9f;
+        Host.Step();
+        Assert.Equal(new Vector2(2560f, 1440f), hud.referenceResolution);
+        Assert.Equal(new Vector2(800f, 600f), map.referenceResolution);
+        Assert.Equal(new Vector2(800f, 600f), remap.referenceResolution);
+    }
+
+    [Fact]
+    public void TypeProxyRestartsItsTypewriter()
+    {
+        Text line = null;
+        TypeProxy proxy = null;
+        Load("Splash", () =>
+        {
+            line = new GameObject("Caption").AddComponent<Text>();
+            line.text = "Day one";
+            line.gameObject.AddComponent<TypeWriter.Typewriter>();
+            proxy = new GameObject("Screen 1").AddComponent<TypeProxy>();
+            proxy.typeWriter = line.gameObject;
+        });
+        Host.Run(1f);
+        Assert.Equal("Day one", line.text);
+        proxy.StartMessage();
+        Assert.Equal("", line.text);
+        Host.Run(0.1f);
+        Assert.InRange(line.text.Length, 1, 6);
+    }
+
+    [Fact]
+    public void BloodSplatTurnsToBloodFadesAndGoesAfterTwoSeconds()
+    {
+        _2dxFX_Blood blood = null;
+        Load("Lab", () =>
+        {
+            blood = new GameObject("Splat").AddComponent<_2dxFX_Blood>();
+            blood.Blood = 1f;
+            var fx = blood.gameObject.AddComponent<BloodFXSpriteAnimate>();
+            fx.bloodDistortionSpeed = 2f;
+            fx.turnToBloodSpeed = 0.3f;
+        });
+        Host.Run(1f);
+        Assert.InRange(blood.TurnToBlood, 0.29f, 0.32f);
+        Assert.Equal(0f, blood.Blood);
+        Assert.InRange(blood._Alpha, 0.58f, 0.62f);
+        Host.Run(0.9f);
+        Assert.Equal(0.43f, blood.TurnToBlood);
+        Assert.False(blood == null);
+        Host.Run(0.1f);
+        Assert.True(blood == null);
+    }
 }
