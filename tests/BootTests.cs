@@ -44,4 +44,25 @@ public class BootTests : HostTest
         Assert.False(music == null);
         Assert.NotNull(GameObject.Find("Menu"));
     }
+
+    [Fact]
+    public void BusyIconRestartsClearPulsesForItsTimeThenFadesOut()
+    {
+        Image icon = null;
+        Load("Options", () => icon = new GameObject("Loading Icon", typeof(Image), typeof(LoadingIcon)).GetComponent<Image>());
+        Assert.Equal(0f, icon.color.a);
+        var busy = icon.GetComponent<LoadingIcon>();
+        busy.Enable(1f);
+        Host.Run(0.5f);
+        busy.Enable(2.5f);
+        Assert.Equal(0f, icon.color.a);
+        Host.Run(1f);
+        Assert.InRange(icon.color.a, 0.9f, 1.05f);
+        Host.Run(1f);
+        Assert.InRange(icon.color.a, -0.05f, 0.1f);
+        Host.Run(0.75f);
+        Assert.InRange(icon.color.a, 0.05f, 0.4f);
+        Host.Run(1f);
+        Assert.InRange(icon.color.a, -0.05f, 0.02f);
+    }
 }

@@ -203,4 +203,29 @@ public class UiTests : HostTest
         Host.Run(1f);
         Assert.True(decal == null);
     }
+
+    [Fact]
+    public void ImpactLightFlashesPinnedToTheHitForItsTimeAndRestarts()
+    {
+        LightTimer impact = null;
+        Light light = null;
+        Load("Lab", () =>
+        {
+            impact = new GameObject("Bullet Impact").AddComponent<LightTimer>();
+            light = new GameObject("Light").AddComponent<Light>();
+            light.transform.SetParent(impact.transform);
+        });
+        Assert.False(light.enabled);
+        var hit = new Vector3(3f, 1f, 0f);
+        impact.Play(hit);
+        impact.transform.position = Vector3.zero;
+        Host.Run(0.1f);
+        Assert.True(light.enabled);
+        Assert.True(impact.transform.position == hit);
+        impact.Play(hit);
+        Host.Run(0.17f);
+        Assert.True(light.enabled);
+        Host.Run(0.07f);
+        Assert.False(light.enabled);
+    }
 }
