@@ -75,6 +75,7 @@ namespace UnityEngine
                 }
                 return m_Transform;
             }
+            if (typeof(UI.Graphic).IsAssignableFrom(componentType)) AddComponent(typeof(RectTransform));
             var c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
             Lifecycle.ComponentAdded(c);
