@@ -208,11 +208,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public int GetPersistentEventCount() { return 0; }
-
-        protected void Call(params object[] args)
-        {
-            foreach (var d in m_Calls.ToList()) d.DynamicInvoke(args);
-        }
     }
 
     [Serializable]
