@@ -3,7 +3,6 @@
 // the game quits or the time limit passes, printing the game's log.
 using System;
 using System.Globalization;
-using System.IO;
 using UnityEngine;
 using UnityStandIn;
 
@@ -17,6 +16,7 @@ public static class Program
         Scenes.Register();
         Host.Start("Splash");
         Host.Run(seconds);
+        PlayerPrefs.Save();
         Console.WriteLine(Host.QuitRequested ? "The game quit." : "Time limit reached; the active scene is " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ".");
         return 0;
     }
