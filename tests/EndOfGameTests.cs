@@ -1,0 +1,231 @@
+using System;
+using LORMETRO.Widgets.Table;
+using ProgressBar;
+using Rewired;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>END — end of game and platform services.</summary>
+public class EndOfGameTests : HostTest, IDisposable
+{
+    // A test fails too when a game script threw inside the frame loop.
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Assert.Empty(Host.Exceptions);
+    }
+
+    // The boot objects kept across scenes, found by name.
+    static SteamStatsAndAchievements Stats() { return new GameObject("SteamStatsAndAchievements").AddComponent<SteamStatsAndAchievements>(); }
+
+    static SteamInventoryService Items() { return new GameObject("SteamInventoryService").AddComponent<SteamInventoryService>(); }
+
+    // Boots Steam stats in a first scene and lets them load, as the title screen does before the menus.
+    static SteamStatsAndAchievements Booted(params (string name, int value)[] stored)
+    {
+        foreach (var s in stored) SteamUserStats.s_Stored[s.name] = s.value;
+        SteamStatsAndAchievements ssa = null;
+        Load("TitleScreen", () => ssa = Stats());
+        Host.Step();
+        Host.Step();
+        return ssa;
+    }
+
+    static string Scene() { return SceneManager.GetActiveScene().name; }
+
+    [Fact]
+    public void SteamStatsLoadTheStoredValuesAndTheAchievementTexts()
+    {
+        SteamUserStats.s_Schema["FIRST_KILL"] = ("Blooded", "One down");
+        var ssa = Booted(("ALL_KILLS", 5), ("PACIFISM_CLEARS", 2), ("ON_BUY", 7));
+        Assert.Equal(5, ssa.GetStatValue(0));
+        Assert.Equal(2, ssa.GetStatValue(19));
+        Assert.Equal(7, ssa.GetStatValue(26));
+        Assert.Equal("Blooded", ssa.GetAchName(0));
+        Assert.Equal("One down", ssa.GetAchDesc(0));
+        Assert.Equal("Undead Slayer", ssa.GetAchName(1));
+        Host.AddScene("MainMenu", null);
+        Host.Start("MainMenu");
+        Assert.True(ssa != null);
+    }
+
+    [Fact]
+    public void CountingAStatStoresItOnlyWhenPushed()
+    {
+        var ssa = Booted(("HOUND_KILLS", 1));
+        ssa.IncrementStat(5, 2, false);
+        ssa.IncrementStat(5, 0, true);
+        ssa.IncrementStat(5, -3, true);
+        ssa.IncrementStat(99, 4, false);
+        Host.Step();
+        Assert.Equal(3, ssa.GetStatValue(5));
+        Assert.Equal(0, ssa.GetStatValue(99));
+        Assert.Equal(1, SteamUserStats.s_Stored["HOUND_KILLS"]);
+        ssa.IncrementStat(5);
+        Host.Step();
+        Assert.Equal(4, SteamUserStats.s_Stored["HOUND_KILLS"]);
+    }
+
+    [Fact]
+    public void AchievementsUnlockAtTheirThresholds()
+    {
+        foreach (string a in new[] { "FIRST_KILL", "TWENTY_KILLS", "HUNDRED_KILLS", "FIRST_WAVE", "FIFTH_WAVE" }) SteamUserStats.s_Schema[a] = (a, a);
+        var ssa = Booted(("ALL_KILLS", 19));
+        Assert.Contains("FIRST_KILL", SteamUserStats.s_StoredAchieved);
+        Assert.DoesNotContain("TWENTY_KILLS", SteamUserStats.s_StoredAchieved);
+        ssa.IncrementStat(0, 1);
+        ssa.IncrementStat(24, 2);
+        Host.Step();
+        Assert.Contains("TWENTY_KILLS", SteamUserStats.s_StoredAchieved);
+        Assert.Contains("FIRST_WAVE", SteamUserStats.s_StoredAchieved);
+        Assert.DoesNotContain("HUNDRED_KILLS", SteamUserStats.s_StoredAchieved);
+        Assert.DoesNotContain("FIFTH_WAVE", SteamUserStats.s_StoredAchieved);
+        Assert.True(ssa.GetAchUnlocked(1));
+        Assert.False(ssa.GetAchUnlocked(2));
+    }
+
+    [Fact]
+    public void SavedStatsReadBackAfterAReload()
+    {
+        var ssa = Booted(("TOTAL_FIRE", 40), ("TOTAL_FIRE_HIT", 30));
+        ssa.IncrementStat(7, 10);
+        ssa.IncrementStat(8, 8);
+        ssa.IncrementStat(19, 1);
+        Host.Step();
+        Assert.Equal(12, SteamUserStats.s_Stored["TOTAL_FIRE_MISS"]);
+        ssa.enabled = false;
+        ssa.enabled = true;
+        Host.Step();
+        Host.Step();
+        Assert.Equal(50, ssa.GetStatValue(7));
+        Assert.Equal(1, ssa.GetStatValue(19));
+    }
+
+    [Fact]
+    public void SteamInventoryIsFetchedAtStart()
+    {
+        SteamInventory.Add(new SteamItemDef_t(100), 2);
+        SteamInventoryService sis = null;
+        Load("TitleScreen", () => sis = Items());
+        Host.Step();
+        Assert.True(sis.DoesPlayerHaveItem(100));
+        Assert.True(sis.DoesPlayerHaveItem(new SteamItemDef_t(100)));
+        Assert.False(sis.DoesPlayerHaveItem(101));
+    }
+
+    [Fact]
+    public void PlaytimeDropAndPromoGrantFetchTheInventoryAgain()
+    {
+        SteamInventoryService sis = null;
+        Load("TitleScreen", () => sis = Items());
+        Host.Step();
+        SteamInventory.Add(new SteamItemDef_t(200), 1);
+        Host.Step();
+        Assert.False(sis.DoesPlayerHaveItem(200));
+        sis.CheckAndAwardItem(0);
+        Host.Step();
+        Host.Step();
+        Assert.True(sis.DoesPlayerHaveItem(200));
+        SteamInventory.Add(new SteamItemDef_t(300), 1);
+        sis.CheckAndAwardPromoItems();
+        Host.Step();
+        Host.Step();
+        Assert.True(sis.DoesPlayerHaveItem(300));
+    }
+
+    [Fact]
+    public void XboxLiveStandInRemovesItself()
+    {
+        GameObject xbl = null;
+        Load("TitleScreen", () => xbl = new GameObject("XBL").AddComponent<XBLiveServices>().gameObject);
+        Host.Step();
+        Assert.True(xbl == null);
+    }
+
+    [Fact]
+    public void StatGatedButtonNeedsEveryStatAtItsValue()
+    {
+        Booted(("SCENARIOS_CLEARED", 2), ("HARD_CLEARS", 1));
+        Button open = null, shut = null;
+        Load("MainMenu", () =>
+        {
+            new GameObject("GameScripts").AddComponent<GameManager>();
+            new GameObject("EventSystem", typeof(EventSystem));
+            open = Gate(new[] { 1, 17 }, new[] { 2, 1 });
+            shut = Gate(new[] { 1, 17 }, new[] { 2, 2 });
+        });
+        Assert.True(open.interactable);
+        Assert.False(shut.interactable);
+    }
+
+    static Button Gate(int[] stats, int[] values)
+    {
+        var b = new GameObject("Gated").AddComponent<Button>();
+        b.interactable = false;
+        var gate = b.gameObject.AddComponent<StatRequiredToEnable>();
+        gate.stats = stats;
+        gate.values = values;
+        return b;
+    }
+
+    // The stats menu scene: "GameScripts", an EventSystem, the Fader and the two tables.
+    static StatsMenu StatsScene(out Table stats, out Table achievements)
+    {
+        Table s = null, a = null;
+        StatsMenu menu = null;
+        Load("Stats", () =>
+        {
+            var gm = new GameObject("GameScripts").AddComponent<GameManager>();
+            gm.clickSFX = new AudioClip();
+            new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("Fader", typeof(Image)).AddComponent<Fader>();
+            s = new GameObject("StatsListView", typeof(RectTransform)).AddComponent<Table>();
+            a = new GameObject("AchievementsListView", typeof(RectTransform)).AddComponent<Table>();
+            s.gameObject.AddComponent<TableNavigate>();
+            a.gameObject.AddComponent<TableNavigate>();
+            menu = new GameObject("Menu").AddComponent<StatsMenu>();
+            menu.achievementUnlockedImage = new Sprite();
+        });
+        stats = s;
+        achievements = a;
+        return menu;
+    }
+
+    static string Cell(Table t, int row, int col) { return t.rows[row].datum.elements[col].value; }
+
+    [Fact]
+    public void StatsMenuListsEveryStatAndAchievement()
+    {
+        SteamUserStats.s_Schema["FIRST_KILL"] = ("Blooded", "One down");
+        SteamUserStats.s_StoredAchieved.Add("FIRST_KILL");
+        var ssa = Booted(("SCENARIOS_CLEARED", 4), ("ON_BUY", 9));
+        Object.DontDestroyOnLoad(ssa.gameObject);
+        StatsScene(out Table stats, out Table achievements);
+        Host.Step();
+        Assert.Equal(ssa.m_Stats.Length, stats.rows.Count);
+        Assert.Equal(new[] { "Scenarios Cleared", "Clears of non-tutorial scenarios.", "4" }, new[] { Cell(stats, 0, 0), Cell(stats, 0, 1), Cell(stats, 0, 2) });
+        Assert.Equal("9", Cell(stats, stats.rows.Count - 1, 2));
+        Assert.Equal(ssa.GetAchCount(), achievements.rows.Count);
+        Assert.Equal(new[] { "Blooded", "One down", "1" }, new[] { Cell(achievements, 0, 0), Cell(achievements, 0, 1), Cell(achievements, 0, 2) });
+        Assert.Equal("2", Cell(achievements, 1, 2));
+    }
+
+    [Fact]
+    public void LeavingTheStatsMenuLoadsTheMainMenu()
+    {
+        Object.DontDestroyOnLoad(Booted().gameObject);
+        Host.AddScene("MainMenu", null);
+        StatsScene(out _, out _);
+        RewiredInput.Press("Cancel");
+        Host.Step();
+        RewiredInput.Release("Cancel");
+        Host.Run(1f);
+        Assert.Equal("MainMenu", Scene());
+    }
+}
