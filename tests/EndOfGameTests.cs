@@ -228,4 +228,88 @@ public class EndOfGameTests : HostTest, IDisposable
         Host.Run(1f);
         Assert.Equal("MainMenu", Scene());
     }
+
+    // An offline level with its end screen, as GameManager.Start, the Fader and VictoryController look them up;
+    // the panels the victory closes are there but shut. Not at a game build index, so the game is not set up.
+    static GameManager Level(string scene, Action more = null)
+    {
+        PhotonNetwork.offlineMode = true;
+        PhotonNetwork.CreateRoom("Offline");
+        GameManager gm = null;
+        Load(scene, () =>
+        {
+            new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("Main Camera", typeof(Camera));
+            gm = new GameObject("GameScripts").AddComponent<GameManager>();
+            gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+            gm.clickSFX = new AudioClip();
+            new GameObject("Fader", typeof(Image)).AddComponent<Fader>();
+            foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "Load Text", "InspectionText", "PlayerLocationText", "PlayerToxicText", "PlayerHordeText" }) new GameObject(n, typeof(Text));
+            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
+            new GameObject("BlockadeBar");
+            new GameObject("ProgressBarLabelInside", typeof(Image), typeof(ProgressBarBehaviour));
+            new GameObject("Nav", typeof(PolyNav2D));
+            new GameObject("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
+            new GameObject("Map Fader", typeof(Image));
+            new GameObject("Map", typeof(TORVATRA.DMMap));
+            new GameObject("Map Control", typeof(MapController));
+            new GameObject("InspectionView", typeof(Image));
+            new GameObject("Inspection", typeof(InspectionController));
+            var view = new GameObject("VictoryView").transform;
+            new GameObject("Victory Image", typeof(Image)).transform.SetParent(view);
+            foreach (string n in new[] { "A Button", "Y Button", "Left Bumper Button", "Right Bumper Button", "Back Button", "Victory Play Timer" }) new GameObject(n).transform.SetParent(view);
+            foreach (string n in new[] { "Main Victory FadeOut", "Victory Options Gradient", "Victory Controls Gradient" }) new GameObject(n);
+            foreach (string n in new[] { "Exit Victory", "Score Toggle", "Next Player", "Prev Player", "Continue Next" }) new GameObject(n, typeof(Button));
+            new GameObject("Scores ListView2", typeof(RectTransform), typeof(Table));
+            var vc = new GameObject("Victory", typeof(AudioSource)).AddComponent<VictoryController>();
+            vc.victoryBanner = new Sprite();
+            vc.deadBanner = new Sprite();
+            vc.wipeBanner = new Sprite();
+            var shut = new GameObject("Closed Panels");
+            shut.SetActive(false);
+            gm.inventoryController = shut.AddComponent<InventoryController>();
+            gm.noteController = shut.AddComponent<NoteController>();
+            gm.ingameOptionsController = shut.AddComponent<IngameOptionsController>();
+            gm.lockController = shut.AddComponent<LockController>();
+            gm.controlsController = shut.AddComponent<ControlsController>();
+            gm.optionsController = shut.AddComponent<OptionsController>();
+            more?.Invoke();
+        });
+        return gm;
+    }
+
+    static GameObject Find(string name) { return GameObject.Find(name); }
+
+    static void Click(GameObject button) { button.GetComponent<Button>().onClick.Invoke(); }
+
+    [Fact]
+    public void EndScreenStartsHiddenAndItsExitLeavesForTheMainMenu()
+    {
+        Host.AddScene("MainMenu", null);
+        var gm = Level("Outbreak");
+        var vc = gm.victoryController;
+        Assert.NotNull(vc);
+        Assert.Null(Find("VictoryView"));
+        Assert.False(Find("Next Player") || Find("Prev Player") || Find("Continue Next"));
+        Assert.True(vc.scores.activeSelf);
+        Click(vc.exit);
+        Host.Run(1f);
+        Assert.Equal("MainMenu", Scene());
+        Assert.False(PhotonNetwork.offlineMode);
+    }
+
+    [Fact]
+    public void VictoryCallShowsTheEndScreenOverTheHud()
+    {
+        var gm = Level("Outbreak");
+        gm.SetRoomProperty("Level", "Outbreak");
+        gm.photonView.RPC("Victory", PhotonTargets.All);
+        Assert.True(gm.victoryController.inUse);
+        Assert.True(Find("VictoryView"));
+        Assert.Null(PhotonNetwork.room.customProperties["Level"]);
+        Assert.False(gm.blockadeBar.activeSelf);
+        foreach (string n in new[] { "PlayerLocationText", "PlayerObjectiveText", "PlayerMiddleAlertText", "PlayerLocationEnterText" }) Assert.Null(Find(n));
+        Assert.Same(gm.victoryController.scores, EventSystem.current.currentSelectedGameObject);
+        Assert.Equal(VictoryController.EndState.VICTORY, gm.victoryController.state);
+    }
 }
