@@ -312,4 +312,112 @@ public class EndOfGameTests : HostTest, IDisposable
         Assert.Same(gm.victoryController.scores, EventSystem.current.currentSelectedGameObject);
         Assert.Equal(VictoryController.EndState.VICTORY, gm.victoryController.state);
     }
+
+    [Fact]
+    public void VictoryCountsTheClearOnceAndTheFullCampaign()
+    {
+        SteamStatsAndAchievements ssa = null;
+        foreach (string n in new[] { "CHASMAL_CLEARS", "MIASMA_CLEARS", "ENKINDLE_CLEARS" }) SteamUserStats.s_Stored[n] = 1;
+        var gm = Level("Outbreak", () => ssa = Stats());
+        gm.gameDifficulty = 1;
+        PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "kills", 1 } });
+        Host.Step();
+        Host.Step();
+        gm.victoryController.Enable(2);
+        gm.victoryController.Enable(2);
+        Host.Step();
+        foreach (string n in new[] { "SCENARIOS_CLEARED", "HARD_CLEARS", "PACIFISM_CLEARS", "OUTBREAK_CLEARS", "ALL_SCN_CLEAR" }) Assert.Equal(1, SteamUserStats.s_Stored[n]);
+        Assert.Equal(0, SteamUserStats.s_Stored["NORMAL_CLEARS"]);
+        Assert.Same(gm.victoryController.victoryBanner, Find("Victory Image").GetComponent<Image>().sprite);
+    }
+
+    [Fact]
+    public void DeathOfflineIsATeamWipeCountedOnce()
+    {
+        var gm = Level("Chasmal", () => Stats());
+        Host.Step();
+        Host.Step();
+        gm.victoryController.Enable(0);
+        gm.victoryController.Enable(0);
+        Host.Step();
+        Assert.Equal(1, SteamUserStats.s_Stored["SCENARIOS_FAILED"]);
+        Assert.Equal(0, SteamUserStats.s_Stored["SCENARIOS_CLEARED"]);
+        Assert.Equal(VictoryController.EndState.TEAMWIPE, gm.victoryController.state);
+        Assert.Same(gm.victoryController.wipeBanner, Find("Victory Image").GetComponent<Image>().sprite);
+    }
+
+    [Fact]
+    public void ScoreboardShowsEachPlayersNameCharacterHealthKillsAndAccuracy()
+    {
+        var gm = Level("Outbreak");
+        PhotonNetwork.player.name = "Ann";
+        PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "chr", 1 }, { "Health", 20 }, { "MaxHealth", 100 }, { "Poison", 0 }, { "kills", 3 }, { "svalid", 1 }, { "sfire", 4 } });
+        gm.victoryController.Enable(2);
+        Host.Step();
+        var table = Find("Scores ListView2").GetComponent<Table>();
+        Assert.Equal("<color=silver>Accuracy</color>", table.headerRow.datum.elements[5].value);
+        string[] row = { "1", "<color=yellow>Ann</color>", "Alendra", "<color=red>Danger</color>", "<color=white>3</color>", "<color=white>25.00%</color>" };
+        for (int i = 0; i < row.Length; i++) Assert.Equal(row[i], Cell(table, 0, i));
+        Assert.Equal("", Cell(table, 1, 1));
+        Assert.Null(Find("Continue Next"));
+    }
+
+    [Fact]
+    public void ScoreToggleHidesAndShowsTheTableAndBanner()
+    {
+        var gm = Level("Outbreak");
+        gm.victoryController.Enable(2);
+        string[] parts = { "Scores ListView2", "Main Victory FadeOut", "Victory Options Gradient", "Victory Controls Gradient", "Victory Image", "Victory Play Timer" };
+        Click(Find("Score Toggle"));
+        foreach (string n in parts) Assert.Null(Find(n));
+        Click(Find("Score Toggle"));
+        foreach (string n in parts) Assert.NotNull(Find(n));
+    }
+
+    [Fact]
+    public void EndScreenHidesUnderAMenuAndComesBackOnResume()
+    {
+        var gm = Level("Outbreak");
+        gm.victoryController.Enable(2);
+        string[] parts = { "Exit Victory", "Score Toggle", "Scores ListView2", "Victory Image", "A Button", "Back Button", "Victory Play Timer" };
+        gm.victoryController.ShowHideAll(false);
+        foreach (string n in parts) Assert.Null(Find(n));
+        gm.ResumeGame();
+        foreach (string n in parts) Assert.NotNull(Find(n));
+        Assert.Same(gm.victoryController.scores, EventSystem.current.currentSelectedGameObject);
+    }
+
+    [Fact]
+    public void GameOverPanelStartsHiddenAndShowsWithItsExit()
+    {
+        Host.AddScene("MainMenu", null);
+        GameOverController over = null;
+        var gm = Level("Outbreak", () =>
+        {
+            new GameObject("GameOverView");
+            new GameObject("Exit GameOver", typeof(Button));
+            over = new GameObject("Game Over").AddComponent<GameOverController>();
+        });
+        Assert.Same(over, gm.gameOverController);
+        Assert.Null(Find("GameOverView"));
+        over.Enable();
+        Assert.True(over.inUse);
+        Assert.NotNull(Find("GameOverView"));
+        Assert.Same(Find("Exit GameOver"), EventSystem.current.currentSelectedGameObject);
+        Click(Find("Exit GameOver"));
+        Host.Run(1f);
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void PlaytimeShowsOnTheEndScreen()
+    {
+        Text shown = null;
+        var gm = Level("Outbreak", () => new GameObject("Timer").AddComponent<IngameTimeElapsed>().displayText = shown = new GameObject("Playtime", typeof(Text)).GetComponent<Text>());
+        Host.Run(65f, 0.1f);
+        Assert.Equal("", shown.text);
+        gm.victoryController.Enable(2);
+        Host.Run(0.1f);
+        Assert.Equal("<color=yellow>Playtime:</color> 00:01:05", shown.text);
+    }
 }
