@@ -420,4 +420,114 @@ public class EndOfGameTests : HostTest, IDisposable
         Host.Run(0.1f);
         Assert.Equal("<color=yellow>Playtime:</color> 00:01:05", shown.text);
     }
+
+    static Transform Child(Transform parent, string name, params Type[] types)
+    {
+        var t = new GameObject(name, types).transform;
+        t.SetParent(parent, false);
+        return t;
+    }
+
+    // A player as the level spawns it ("Mason2": tag, body, what Player.Awake caches, eight empty slots).
+    static Player Spawn(Vector3 at, bool mine = true)
+    {
+        Host.Prefab("Mason2", go =>
+        {
+            go.tag = "Player";
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<Animator>();
+            go.AddComponent<LineRenderer>();
+            var p = go.AddComponent<Player>();
+            p.photonView = go.AddComponent<PhotonView>();
+            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem(0, 0);
+            var t = go.transform;
+            Child(t, "PlayerSprite", typeof(SpriteRenderer));
+            foreach (string n in new[] { "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Child(t, n);
+            Child(t, "Melee", typeof(TrailRenderer));
+            Child(Child(t, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
+            var hint = Child(t, "Hint");
+            foreach (string n in new[] { "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR" }) Child(hint, n, typeof(SpriteRenderer));
+            Child(hint, "HintText", typeof(TextMesh));
+        });
+        var me = PhotonNetwork.Instantiate("Mason2", at, Quaternion.identity, 0).GetComponent<Player>();
+        me.player.mainPlayer = mine;
+        me.victoryController = Object.FindObjectOfType<VictoryController>();
+        return me;
+    }
+
+    // The evac zone: a trigger circle of radius 1 at (5, 0) with its readout.
+    static TextMesh Zone()
+    {
+        var zone = new GameObject("Evac");
+        zone.transform.position = new Vector3(5f, 0f, 0f);
+        zone.AddComponent<CircleCollider2D>().isTrigger = true;
+        zone.AddComponent<VictoryZone>();
+        return Child(zone.transform, "Readout", typeof(TextMesh)).GetComponent<TextMesh>();
+    }
+
+    static void Move(Component c, float x)
+    {
+        c.transform.position = new Vector3(x, 0f, 0f);
+        Host.Step();
+    }
+
+    [Fact]
+    public void EvacZoneCountsThePlayersInsideAndWinsWhenAllAreIn()
+    {
+        TextMesh readout = null;
+        var gm = Level("Outbreak", () => readout = Zone());
+        Player a = Spawn(Vector3.zero), b = Spawn(new Vector3(-2f, 0f, 0f), false);
+        Host.Run(1.1f);
+        Assert.Equal("Evac Zone\n0/2", readout.text);
+        Move(a, 5f);
+        Assert.Equal("Evac Zone\n1/2", readout.text);
+        Assert.False(gm.victoryController.inUse);
+        Move(a, 0f);
+        Assert.Equal("Evac Zone\n0/2", readout.text);
+        Move(a, 5f);
+        Move(b, 5.2f);
+        Assert.True(gm.victoryController.inUse);
+        Assert.Equal(VictoryController.EndState.VICTORY, gm.victoryController.state);
+        Move(b, 0f);
+        Assert.Equal("Evac Zone\n2/2", readout.text);
+    }
+
+    [Fact]
+    public void EvacZoneRefusesVictoryWhileAMonsterIsNear()
+    {
+        GameObject zombie = null;
+        TextMesh readout = null;
+        var gm = Level("Outbreak", () =>
+        {
+            readout = Zone();
+            zombie = new GameObject("Zombie", typeof(CircleCollider2D), typeof(Rigidbody2D));
+            zombie.tag = "Zombie";
+            zombie.layer = LayerMask.NameToLayer("Enemies");
+            zombie.transform.position = new Vector3(5.5f, 0f, 0f);
+        });
+        Player a = Spawn(Vector3.zero);
+        Move(a, 5f);
+        Assert.Equal("<color=red>Evac Zone\n1/1</color>", readout.text);
+        Assert.False(gm.victoryController.inUse);
+        Assert.Equal("The evac zone must be clear of monsters!", GameObject.Find("InspectionText").GetComponent<Text>().text);
+        Object.Destroy(zombie);
+        Host.Run(1.1f);
+        Assert.True(gm.victoryController.inUse);
+    }
+
+    [Fact]
+    public void SpectatingStartsOnTheLocalPlayerAndCyclesThroughAll()
+    {
+        var gm = Level("Outbreak");
+        Player other = Spawn(Vector3.zero, false), me = Spawn(Vector3.one);
+        gm.victoryController.Enable(2);
+        var all = Object.FindObjectsOfType<Player>();
+        Assert.Same(me, all[gm.victoryController.whoSpectate]);
+        gm.victoryController.NextPlayerButton();
+        Assert.Same(other, all[gm.victoryController.whoSpectate]);
+        gm.victoryController.PrevPlayerButton();
+        gm.victoryController.PrevPlayerButton();
+        Assert.Same(other, all[gm.victoryController.whoSpectate]);
+    }
 }
