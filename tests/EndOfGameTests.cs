@@ -520,14 +520,24 @@ public class EndOfGameTests : HostTest, IDisposable
     public void SpectatingStartsOnTheLocalPlayerAndCyclesThroughAll()
     {
         var gm = Level("Outbreak");
-        Player other = Spawn(Vector3.zero, false), me = Spawn(Vector3.one);
+        Player other = Spawn(new Vector3(4f, 0f, 0f), false), me = Spawn(Vector3.zero);
         gm.victoryController.Enable(2);
+        gm.firstTimeSetupDone = true;
         var all = Object.FindObjectsOfType<Player>();
         Assert.Same(me, all[gm.victoryController.whoSpectate]);
-        gm.victoryController.NextPlayerButton();
+        Tap("NextPlayer");
         Assert.Same(other, all[gm.victoryController.whoSpectate]);
-        gm.victoryController.PrevPlayerButton();
-        gm.victoryController.PrevPlayerButton();
+        Tap("PrevPlayer");
+        Tap("PrevPlayer");
         Assert.Same(other, all[gm.victoryController.whoSpectate]);
+        Host.Run(1f);
+        Assert.True(GameObject.Find("Main Camera").transform.position.x > 1f);
+    }
+
+    static void Tap(string action)
+    {
+        RewiredInput.Press(action);
+        Host.Step();
+        RewiredInput.Release(action);
     }
 }
