@@ -540,4 +540,26 @@ public class EndOfGameTests : HostTest, IDisposable
         Host.Step();
         RewiredInput.Release(action);
     }
+
+    [Fact]
+    public void EquippedSteamItemsAreConsumedIntoTheLocalPlayersInventory()
+    {
+        SteamInventory.Add(new SteamItemDef_t(100), 2);
+        SteamInventory.Add(new SteamItemDef_t(200), 1);
+        SteamInventory.Add(new SteamItemDef_t(305), 1);
+        SteamInventoryService sis = null;
+        Level("Outbreak", () => sis = Items());
+        Host.Step();
+        PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "ew", "Handgun" }, { "ea", "Handgun Bullets" }, { "eh", "Gold Salve" } });
+        Player me = Spawn(Vector3.zero);
+        Assert.Null(PhotonNetwork.player.customProperties["ew"]);
+        Host.Step();
+        Host.Step();
+        var got = Array.ConvertAll(me.player.inventory.items, i => (i.name, i.count));
+        Assert.Contains((1, 15), got);
+        Assert.Contains((2, 45), got);
+        Assert.Contains((10, 1), got);
+        Assert.True(sis.DoesPlayerHaveItem(100));
+        Assert.False(sis.DoesPlayerHaveItem(200) || sis.DoesPlayerHaveItem(305));
+    }
 }
