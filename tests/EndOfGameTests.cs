@@ -231,10 +231,13 @@ public class EndOfGameTests : HostTest, IDisposable
 
     // An offline level with its end screen, as GameManager.Start, the Fader and VictoryController look them up;
     // the panels the victory closes are there but shut. Not at a game build index, so the game is not set up.
-    static GameManager Level(string scene, Action more = null)
+    static GameManager Level(string scene, Action more = null, bool online = false)
     {
-        PhotonNetwork.offlineMode = true;
-        PhotonNetwork.CreateRoom("Offline");
+        PhotonNetwork.offlineMode = !online;
+        if (online) PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonNetwork.CreateRoom("Room");
+        Host.Run(0.1f);
         GameManager gm = null;
         Load(scene, () =>
         {
@@ -561,5 +564,58 @@ public class EndOfGameTests : HostTest, IDisposable
         Assert.Contains((10, 1), got);
         Assert.True(sis.DoesPlayerHaveItem(100));
         Assert.False(sis.DoesPlayerHaveItem(200) || sis.DoesPlayerHaveItem(305));
+    }
+
+    static void Props(PhotonPlayer p, int chr, int health, int poison = 0)
+    {
+        p.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "chr", chr }, { "Health", health }, { "MaxHealth", 100 }, { "Poison", poison } });
+    }
+
+    [Fact]
+    public void ScoreboardNamesEachHealthState()
+    {
+        var gm = Level("Outbreak");
+        gm.victoryController.Enable(2);
+        var table = Find("Scores ListView2").GetComponent<Table>();
+        foreach (var (health, poison, shown) in new[] { (0, 1, "<color=white>Dead</color>"), (20, 1, "<color=magenta>Poison</color>"), (40, 0, "<color=orange>Caution</color>"), (60, 0, "<color=yellow>Warning</color>"), (75, 0, "<color=green>Fine</color>") })
+        {
+            Props(PhotonNetwork.player, 0, health, poison);
+            Click(Find("Score Toggle"));
+            Assert.Equal(shown, Cell(table, 0, 3));
+        }
+    }
+
+    [Fact]
+    public void OnlineScoreboardColoursEachRoleAndTheHostMayContinueWithTheParty()
+    {
+        var gm = Level("Outbreak", null, true);
+        var bob = PhotonServer.AddPlayer("Bob");
+        Host.Run(0.1f);
+        Props(PhotonNetwork.player, 0, 100);
+        Props(bob, 3, 100);
+        PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { PhotonNetwork.player.ID + "SP", 1 }, { bob.ID + "SP", 2 } });
+        Host.Run(0.1f);
+        Assert.NotNull(Find("Next Player"));
+        gm.victoryController.Enable(2);
+        var table = Find("Scores ListView2").GetComponent<Table>();
+        int b = Cell(table, 0, 1) == "Bob" ? 0 : 1;
+        Assert.Equal(new[] { "2", "Bob", "<color=green>Quies</color>" }, new[] { Cell(table, b, 0), Cell(table, b, 1), Cell(table, b, 2) });
+        Assert.Equal(new[] { "1", "<color=blue>Mason</color>" }, new[] { Cell(table, 1 - b, 0), Cell(table, 1 - b, 2) });
+        Click(Find("Continue Next"));
+        Host.Run(0.1f);
+        Assert.Equal(1, PhotonNetwork.room.customProperties["rst"]);
+        Assert.Equal(0, PhotonNetwork.room.customProperties["bg"]);
+    }
+
+    [Fact]
+    public void TheLastDeathOnlineCountsAFailure()
+    {
+        var gm = Level("Miasma", () => Stats(), true);
+        PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { PhotonNetwork.player.ID + "SP", 0 } });
+        Host.Run(0.1f);
+        gm.victoryController.Enable(0);
+        Host.Step();
+        Assert.Same(gm.victoryController.deadBanner, Find("Victory Image").GetComponent<Image>().sprite);
+        Assert.Equal(1, SteamUserStats.s_Stored["SCENARIOS_FAILED"]);
     }
 }

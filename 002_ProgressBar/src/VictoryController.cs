@@ -352,7 +352,7 @@ public class VictoryController: Photon.PunBehaviour
 
 		if(players == null || players.Length == 0 || players.Length == 1)
 		{
-			if(!teamWipeRegistered && gameManager.GetSteamInventory() != null)
+			if(!teamWipeRegistered && gameManager.GetSteamStats() != null)
 			{
 				gameManager.GetSteamStats().IncrementStat(Stats.STAT_SCENARIOS_FAILED, 1, true);
 			}
