@@ -618,4 +618,35 @@ public class EndOfGameTests : HostTest, IDisposable
         Assert.Same(gm.victoryController.deadBanner, Find("Victory Image").GetComponent<Image>().sprite);
         Assert.Equal(1, SteamUserStats.s_Stored["SCENARIOS_FAILED"]);
     }
+
+    static void Tap(KeyCode key)
+    {
+        Host.Press(key);
+        Host.Step();
+        Host.Release(key);
+        Host.Step();
+    }
+
+    [Fact]
+    public void EditorKeysGrantConsumeAndResetForTesting()
+    {
+        Application.s_Editor = true;
+        SteamUserStats.s_Schema["FIRST_KILL"] = ("Blooded", "One down");
+        var ssa = Booted(("ALL_KILLS", 5));
+        var sis = Items();
+        Host.Step();
+        Tap(KeyCode.F9);
+        Host.Step();
+        Assert.True(sis.DoesPlayerHaveItem(100) && sis.DoesPlayerHaveItem(113) && sis.DoesPlayerHaveItem(305));
+        Tap(KeyCode.F7);
+        Host.Step();
+        Host.Step();
+        Assert.False(sis.DoesPlayerHaveItem(100) || sis.DoesPlayerHaveItem(200));
+        Assert.True(sis.DoesPlayerHaveItem(101));
+        Tap(KeyCode.F10);
+        Assert.Equal(0, ssa.GetStatValue(0));
+        Assert.True(ssa.GetAchUnlocked(0));
+        Tap(KeyCode.F11);
+        Assert.False(ssa.GetAchUnlocked(0));
+    }
 }

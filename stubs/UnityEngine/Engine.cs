@@ -41,7 +41,9 @@ namespace UnityEngine
     {
         internal static bool s_Quit;
         internal static readonly List<string> s_OpenedUrls = new List<string>();
-        public static bool isEditor { get { return false; } }
+        // A player build; the tests may run the game as the editor does.
+        internal static bool s_Editor;
+        public static bool isEditor { get { return s_Editor; } }
         public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string companyName { get { return "DefaultCompany"; } }

@@ -33,6 +33,7 @@ namespace UnityStandIn
             Time.s_Frame = 0;
             Time.timeScale = 1f;
             Application.s_Quit = false;
+            Application.s_Editor = false;
             Application.s_OpenedUrls.Clear();
             Log.Clear();
             Exceptions.Clear();
