@@ -214,6 +214,10 @@ public class EndOfGameTests : HostTest, IDisposable
         Assert.Equal(ssa.GetAchCount(), achievements.rows.Count);
         Assert.Equal(new[] { "Blooded", "One down", "1" }, new[] { Cell(achievements, 0, 0), Cell(achievements, 0, 1), Cell(achievements, 0, 2) });
         Assert.Equal("2", Cell(achievements, 1, 2));
+        stats.GetComponent<TableNavigate>().Focus(true);
+        achievements.SetSelected(1, 0, true);
+        Assert.False(stats.GetComponent<TableNavigate>().hasFocus);
+        Assert.True(achievements.GetComponent<TableNavigate>().hasFocus);
     }
 
     [Fact]
