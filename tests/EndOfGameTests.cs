@@ -1,7 +1,6 @@
 using System;
 using LORMETRO.Widgets.Table;
 using ProgressBar;
-using Rewired;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -205,7 +204,6 @@ public class EndOfGameTests : HostTest, IDisposable
         SteamUserStats.s_Schema["FIRST_KILL"] = ("Blooded", "One down");
         SteamUserStats.s_StoredAchieved.Add("FIRST_KILL");
         var ssa = Booted(("SCENARIOS_CLEARED", 4), ("ON_BUY", 9));
-        Object.DontDestroyOnLoad(ssa.gameObject);
         StatsScene(out Table stats, out Table achievements);
         Host.Step();
         Assert.Equal(ssa.m_Stats.Length, stats.rows.Count);
@@ -223,7 +221,7 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void LeavingTheStatsMenuLoadsTheMainMenu()
     {
-        Object.DontDestroyOnLoad(Booted().gameObject);
+        Booted();
         Host.AddScene("MainMenu", null);
         StatsScene(out _, out _);
         RewiredInput.Press("Cancel");
