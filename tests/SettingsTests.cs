@@ -1,0 +1,446 @@
+using System;
+using System.Linq;
+using ExitGames.Client.Photon;
+using Rewired.UI.ControlMapper;
+using TORVATRA;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+
+/// <summary>SET — settings screens.</summary>
+public class SettingsTests : HostTest
+{
+    static GameObject Make(string name, Transform parent, params Type[] types)
+    {
+        var go = new GameObject(name, types);
+        if (parent) go.transform.SetParent(parent);
+        return go;
+    }
+
+    static T W<T>(string name, Transform parent = null) where T : Component { return Make(name, parent, typeof(T)).GetComponent<T>(); }
+
+    // Any scene object by name, hidden ones included.
+    static GameObject Obj(string name) { return GameObject.Live(false).Last(g => g.name == name); }
+
+    static T Find<T>(string name) { return Obj(name).GetComponent<T>(); }
+
+    static GameManager GM { get { return UnityEngine.Object.FindObjectOfType<GameManager>(); } }
+
+    static void Tap(string action)
+    {
+        RewiredInput.Press(action);
+        Host.Step();
+        RewiredInput.Release(action);
+    }
+
+    // What every scene with the game manager holds: event system, "GameScripts", fader, busy icon.
+    static GameManager Scripts()
+    {
+        new GameObject("EventSystem", typeof(EventSystem));
+        var gm = new GameObject("GameScripts").AddComponent<GameManager>();
+        gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+        gm.clickSFX = new AudioClip();
+        new GameObject("Fader", typeof(Image), typeof(Fader));
+        new GameObject("Load Text", typeof(Text));
+        new GameObject("Loading Icon", typeof(Image), typeof(LoadingIcon));
+        Host.AddScene("MainMenu", () => new GameObject("Menu"));
+        return gm;
+    }
+
+    // The widgets both options screens share; the quality dropdown reports when its list is open.
+    static void Widgets(Transform parent)
+    {
+        foreach (string n in new[] { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" }) W<Slider>(n, parent);
+        foreach (string n in new[] { "AmbientAudioToggle", "FullscreenToggle", "VSyncToggle" }) W<Toggle>(n, parent);
+        W<Dropdown>("ResolutionDropdown", parent);
+        W<Dropdown>("QualityDropdown", parent).gameObject.AddComponent<AmISelected>();
+    }
+
+    // The main menu's "Options" scene, its widgets wired to the screen as in the inspector.
+    static Options Menu()
+    {
+        Options o = null;
+        Load("Options", () =>
+        {
+            Scripts();
+            new GameObject("Load Screen");
+            new GameObject("Music", typeof(AudioSource)).tag = "Audio";
+            o = new GameObject("Options").AddComponent<Options>();
+            Widgets(null);
+            W<Dropdown>("CharacterDropdown").onValueChanged.AddListener(o.InitiateDefaultCharacterChange);
+            W<Dropdown>("RegionDropdown").onValueChanged.AddListener(o.InitiateDefaultRegion);
+            Find<Slider>("BrightnessSlider").onValueChanged.AddListener(o.InitiateBrightnessChange);
+            Find<Slider>("VoiceSlider").onValueChanged.AddListener(o.InitiateVoiceAudioChange);
+            Find<Slider>("VolumeSlider").onValueChanged.AddListener(o.InitiateGlobalAudioChange);
+            Find<Slider>("TurnSlider").onValueChanged.AddListener(o.InitiateTurnSensitivityChange);
+            Find<Toggle>("AmbientAudioToggle").onValueChanged.AddListener(o.InitiateAmbientAudioChange);
+            Find<Toggle>("FullscreenToggle").onValueChanged.AddListener(o.InitiateFullscreenChange);
+            Find<Toggle>("VSyncToggle").onValueChanged.AddListener(o.InitiateVSyncChange);
+            Find<Dropdown>("ResolutionDropdown").onValueChanged.AddListener(o.InitiateResolutionChange);
+            Find<Dropdown>("QualityDropdown").onValueChanged.AddListener(o.InitiateQualityChange);
+        });
+        return o;
+    }
+
+    // A level with the three overlays, as GM.InitializeGame leaves it: the local player handed to them, setup done.
+    static GameManager Game()
+    {
+        GameManager gm = null;
+        Load("Lab", () =>
+        {
+            gm = Scripts();
+            gm.firstTimeSetupDone = true;
+            new GameObject("Map Location", typeof(Text));
+            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
+            new GameObject("PlayerObjectiveText", typeof(Text));
+            Make("ProgressBarLabelInside", new GameObject("BlockadeBar").transform, typeof(Image), typeof(ProgressBar.ProgressBarBehaviour));
+            new GameObject("Map", typeof(DMMap));
+            W<Image>("Map Fader").color = Color.clear;
+            new GameObject("Map Controller", typeof(MapController));
+            new GameObject("Nav", typeof(PolyNav2D));
+            new GameObject("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
+            new GameObject("Rain", typeof(AudioSource), typeof(AmbientRain));
+
+            var view = new GameObject("OptionsView").transform;
+            foreach (string n in new[] { "Back to Main", "Back to Defaults", "ApplyVideoButton", "ApplyAudioButton", "ApplyUserButton", "Controls" }) W<Button>(n, view);
+            Widgets(view);
+            var controlsView = new GameObject("ControlsView").transform;
+            var mapper = W<ControlMapper>("ControlMapper", controlsView);
+            var lobby = new GameObject("LobbyView").transform;
+            foreach (string n in new[] { "Exit Lobby", "Cancel Lobby", "ReturnToMultiplayerLobby" }) W<Button>(n, lobby);
+            W<Text>("Game Information Text", lobby);
+            for (int i = 1; i <= 4; i++)
+            {
+                var bg = Make("Player" + i + "Background", lobby).transform;
+                W<Button>("PKick", bg);
+                W<Text>("Label", W<Button>("PMute", bg).transform);
+                var health = Make("Player Health Background", bg).transform;
+                W<Image>("PVitalSigns", health);
+                W<Image>("PVitalSignsDead", health);
+                W<Text>("PHealthText", health);
+                W<Text>("PlayerNameText", bg);
+                for (int j = 1; j <= 8; j++)
+                {
+                    var slot = W<Image>("PSlot" + j, bg).transform;
+                    W<Text>("PSlot" + j + "Name", slot);
+                    W<Text>("PSlot" + j + "Count", slot);
+                    W<Image>("PSlot" + j + "Image", slot);
+                }
+            }
+
+            var overlays = new GameObject("Overlays");
+            var options = overlays.AddComponent<OptionsController>();
+            var controls = overlays.AddComponent<ControlsController>();
+            var ingame = overlays.AddComponent<IngameOptionsController>();
+            mapper.ScreenClosedEvent += controls.ExitButton;
+
+            // The local player and the overlays this job does not use, as placed objects whose scripts do not run here.
+            var held = new GameObject("Held");
+            held.SetActive(false);
+            gm.curPlayer = held.AddComponent<Player>();
+            options.curPlayerScript = controls.curPlayerScript = ingame.curPlayerScript = gm.curPlayer;
+            options.curPlayer = controls.curPlayer = ingame.curPlayer = gm.curPlayer.player;
+            gm.inventoryController = held.AddComponent<InventoryController>();
+            gm.lockController = held.AddComponent<LockController>();
+            gm.noteController = held.AddComponent<NoteController>();
+            gm.gameOverController = held.AddComponent<GameOverController>();
+            gm.victoryController = held.AddComponent<VictoryController>();
+        });
+        return gm;
+    }
+
+    static void Offline()
+    {
+        PhotonNetwork.offlineMode = true;
+        PhotonNetwork.CreateRoom("Offline");
+    }
+
+    // This client makes a room online, which the named players then join.
+    static PhotonPlayer[] Online(params string[] others)
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonNetwork.player.name = "Me";
+        PhotonNetwork.CreateRoom("Room");
+        Host.Run(0.1f);
+        var players = others.Select(PhotonServer.AddPlayer).ToArray();
+        Host.Run(0.1f);
+        return players;
+    }
+
+    [Fact]
+    public void SettingsScreenShowsSavedValuesAndDefaultsForTheRest()
+    {
+        PlayerPrefs.SetInt("vsync.txt", 0);
+        PlayerPrefs.SetFloat("brightness.txt", 0.2f);
+        PlayerPrefs.SetFloat("voiceAudio.txt", 0.6f);
+        PlayerPrefs.SetInt("ambientAudio.txt", 0);
+        PlayerPrefs.SetInt("defaultCharacter.txt", 3);
+        PlayerPrefs.SetInt("defaultRegion.txt", 9);
+        Menu();
+        Assert.False(Obj("Load Screen").activeSelf);
+        Assert.False(Obj("Load Text").activeSelf);
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.False(Find<Toggle>("VSyncToggle").isOn);
+        Assert.True(Find<Toggle>("FullscreenToggle").isOn);
+        Assert.Equal(0.2f, Find<Slider>("BrightnessSlider").value);
+        Assert.Equal(0.6f, Find<Slider>("VoiceSlider").value);
+        Assert.Equal(0.5f, Find<Slider>("VolumeSlider").value);
+        Assert.Equal(0.35f, Find<Slider>("TurnSlider").value);
+        Assert.False(Find<Toggle>("AmbientAudioToggle").isOn);
+        Assert.Equal(3, Find<Dropdown>("CharacterDropdown").value);
+        Assert.Equal(9, Find<Dropdown>("RegionDropdown").value);
+        var resolution = Find<Dropdown>("ResolutionDropdown");
+        Assert.Equal(new[] { "1280x720", "1600x900", "1920x1080", "2560x1440" }, resolution.options.Select(o => o.text));
+        Assert.Equal(2, resolution.value);
+        Assert.Equal(2, Find<Dropdown>("QualityDropdown").value);
+    }
+
+    [Fact]
+    public void ApplyVideoSavesQualityVsyncBrightnessAndChangesTheScreenFramesLater()
+    {
+        var options = Menu();
+        Find<Dropdown>("ResolutionDropdown").value = 0;
+        Find<Dropdown>("QualityDropdown").value = 0;
+        Find<Toggle>("FullscreenToggle").isOn = false;
+        Find<Toggle>("VSyncToggle").isOn = false;
+        Find<Slider>("BrightnessSlider").value = 0.1f;
+        options.ApplyVideo();
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
+        Assert.Equal(0, PlayerPrefs.GetInt("quality.txt"));
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.Equal(0, PlayerPrefs.GetInt("vsync.txt", 1));
+        Assert.Equal(0.1f, PlayerPrefs.GetFloat("brightness.txt"));
+        Assert.Equal(1920, Screen.width);
+        Host.Run(0.2f);
+        Assert.Equal(1280, Screen.width);
+        Assert.Equal(720, Screen.height);
+        Assert.False(Screen.fullScreen);
+        Assert.Equal(0, Find<Dropdown>("ResolutionDropdown").value);
+        Assert.True(Find<Image>("Loading Icon").color.a > 0f);
+    }
+
+    [Fact]
+    public void ApplyAudioSetsListenerVolumeStopsOrPlaysMenuMusicAndSaves()
+    {
+        var options = Menu();
+        var music = GameObject.FindWithTag("Audio").GetComponent<AudioSource>();
+        music.Play();
+        Find<Slider>("VolumeSlider").value = 0.9f;
+        Find<Slider>("VoiceSlider").value = 0.4f;
+        Find<Toggle>("AmbientAudioToggle").isOn = false;
+        options.ApplyAudio();
+        Assert.Equal(0.3f, AudioListener.volume, 4);
+        Assert.False(music.isPlaying);
+        Assert.Equal(0.4f, PlayerPrefs.GetFloat("voiceAudio.txt"));
+        Assert.Equal(0.9f, PlayerPrefs.GetFloat("globalAudio.txt"));
+        Assert.Equal(0, PlayerPrefs.GetInt("ambientAudio.txt", 1));
+        Find<Toggle>("AmbientAudioToggle").isOn = true;
+        options.ApplyAudio();
+        Assert.True(music.isPlaying);
+        Assert.Equal(1, PlayerPrefs.GetInt("ambientAudio.txt"));
+    }
+
+    [Fact]
+    public void ApplyPlayerSavesCharacterTurnAndRegionAndTheNextConnectionUsesTheRegion()
+    {
+        var options = Menu();
+        Find<Dropdown>("CharacterDropdown").value = 2;
+        Find<Slider>("TurnSlider").value = 0.6f;
+        Find<Dropdown>("RegionDropdown").value = 9;
+        options.ApplyPlayer();
+        Assert.Equal(2, PlayerPrefs.GetInt("defaultCharacter.txt"));
+        Assert.Equal(0.6f, PlayerPrefs.GetFloat("turnSensitivity.txt"));
+        Assert.Equal(9, PlayerPrefs.GetInt("defaultRegion.txt"));
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Assert.Equal(CloudRegionCode.us, PhotonNetwork.networkingPeer.CloudRegion);
+    }
+
+    [Fact]
+    public void ResetPutsEveryWidgetAndSavedSettingBackToDefaults()
+    {
+        PlayerPrefs.SetInt("vsync.txt", 0);
+        PlayerPrefs.SetFloat("brightness.txt", 0.5f);
+        PlayerPrefs.SetFloat("voiceAudio.txt", 0.2f);
+        PlayerPrefs.SetFloat("globalAudio.txt", 0.9f);
+        PlayerPrefs.SetInt("ambientAudio.txt", 0);
+        PlayerPrefs.SetInt("defaultCharacter.txt", 3);
+        PlayerPrefs.SetFloat("turnSensitivity.txt", 0.8f);
+        PlayerPrefs.SetInt("defaultRegion.txt", 4);
+        QualitySettings.SetQualityLevel(0);
+        Screen.SetResolution(1280, 720, false);
+        Menu().ResetToDefaults();
+        Host.Run(0.2f);
+        Assert.Equal(2, Find<Dropdown>("QualityDropdown").value);
+        Assert.True(Find<Toggle>("FullscreenToggle").isOn);
+        Assert.True(Find<Toggle>("VSyncToggle").isOn);
+        Assert.True(Find<Toggle>("AmbientAudioToggle").isOn);
+        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" }.Select(n => Find<Slider>(n).value));
+        Assert.Equal(0, Find<Dropdown>("CharacterDropdown").value);
+        Assert.Equal(0, Find<Dropdown>("RegionDropdown").value);
+        Assert.Equal(new[] { 2, 1, 1, 0, 0 }, new[] { "quality.txt", "vsync.txt", "ambientAudio.txt", "defaultCharacter.txt", "defaultRegion.txt" }.Select(k => PlayerPrefs.GetInt(k, -1)));
+        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "brightness.txt", "voiceAudio.txt", "globalAudio.txt", "turnSensitivity.txt" }.Select(k => PlayerPrefs.GetFloat(k)));
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.True(Screen.fullScreen);
+    }
+
+    [Fact]
+    public void EscapeLeavesSettingsForMainMenuButNotWhileADropdownIsOpen()
+    {
+        Menu();
+        EventSystem.current.SetSelectedGameObject(Obj("QualityDropdown"));
+        Host.Step();
+        Tap("Escape");
+        Host.Run(0.5f);
+        Assert.Equal("Options", SceneManager.GetActiveScene().name);
+        EventSystem.current.SetSelectedGameObject(Obj("VoiceSlider"));
+        Host.Step();
+        var clicks = GM.GetComponent<AudioSource>().oneShots;
+        Tap("Cancel");
+        Assert.Equal(new[] { GM.clickSFX }, clicks);
+        Host.Run(0.5f);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void InGameOptionsOpenBlockThePlayerAndCloseWithBackButNotEscapeOverAnOpenDropdown()
+    {
+        Offline();
+        var gm = Game();
+        var player = gm.curPlayer.player;
+        Tap("Options");
+        Assert.True(Obj("OptionsView").activeSelf);
+        Assert.True(gm.optionsController.inUse);
+        Assert.True(player.blockPlayerAction);
+        Assert.Same(Obj("Back to Main"), EventSystem.current.currentSelectedGameObject);
+        EventSystem.current.SetSelectedGameObject(Obj("QualityDropdown"));
+        Host.Step();
+        Tap("Escape");
+        Assert.True(gm.optionsController.inUse);
+        Find<Button>("Back to Main").onClick.Invoke();
+        Assert.False(Obj("OptionsView").activeSelf);
+        Assert.False(gm.optionsController.inUse);
+        Assert.False(player.blockPlayerAction);
+        Assert.Equal(0.5f, gm.curPlayer.useCooldown);
+    }
+
+    [Fact]
+    public void InGameApplyVideoLightsTheLevelAtOnce()
+    {
+        Offline();
+        Game();
+        Tap("Options");
+        Find<Slider>("BrightnessSlider").value = 0.4f;
+        Find<Toggle>("VSyncToggle").isOn = false;
+        Find<Button>("ApplyVideoButton").onClick.Invoke();
+        Assert.Equal(new Color(0.4f, 0.4f, 0.4f), RenderSettings.ambientLight);
+        Assert.Equal(0.4f, PlayerPrefs.GetFloat("brightness.txt"));
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.Equal(0, PlayerPrefs.GetInt("vsync.txt", 1));
+    }
+
+    [Fact]
+    public void InGameApplyAudioStopsRainAndDangerMusicAndRestartsRain()
+    {
+        Offline();
+        var gm = Game();
+        var rain = Obj("Rain").GetComponents<AudioSource>();
+        gm.monsterMusic.music = new[] { new AudioClip() };
+        gm.monsterMusic.StartRising();
+        Tap("Options");
+        Find<Slider>("VolumeSlider").value = 0.6f;
+        Find<Toggle>("AmbientAudioToggle").isOn = false;
+        Find<Button>("ApplyAudioButton").onClick.Invoke();
+        Assert.Equal(0.2f, AudioListener.volume, 4);
+        Assert.All(rain, s => Assert.False(s.isPlaying));
+        Assert.False(Get<bool>(gm.monsterMusic, "musicRising"));
+        Assert.Equal(0, PlayerPrefs.GetInt("ambientAudio.txt", 1));
+        Assert.Equal(0.6f, PlayerPrefs.GetFloat("globalAudio.txt"));
+        Assert.Equal(1f, PlayerPrefs.GetFloat("voiceAudio.txt"));
+        Find<Toggle>("AmbientAudioToggle").isOn = true;
+        Find<Button>("ApplyAudioButton").onClick.Invoke();
+        Assert.All(rain, s => Assert.True(s.isPlaying));
+    }
+
+    [Fact]
+    public void InGameApplyUserSetsThePlayersTurnSensitivity()
+    {
+        Offline();
+        var gm = Game();
+        Tap("Options");
+        Find<Slider>("TurnSlider").value = 0.6f;
+        Find<Button>("ApplyUserButton").onClick.Invoke();
+        Assert.Equal(0.6f, gm.curPlayer.turnSensitivity);
+        Assert.Equal(0.6f, PlayerPrefs.GetFloat("turnSensitivity.txt"));
+    }
+
+    [Fact]
+    public void InGameBackToDefaultsResetsWidgetsPlayerLightAndSavedSettings()
+    {
+        PlayerPrefs.SetFloat("brightness.txt", 0.5f);
+        PlayerPrefs.SetFloat("turnSensitivity.txt", 0.8f);
+        PlayerPrefs.SetFloat("globalAudio.txt", 0.9f);
+        PlayerPrefs.SetInt("ambientAudio.txt", 0);
+        PlayerPrefs.SetInt("vsync.txt", 0);
+        QualitySettings.SetQualityLevel(1);
+        Offline();
+        var gm = Game();
+        Tap("Options");
+        Find<Button>("Back to Defaults").onClick.Invoke();
+        Assert.Equal(2, Find<Dropdown>("QualityDropdown").value);
+        Assert.True(Find<Toggle>("VSyncToggle").isOn);
+        Assert.True(Find<Toggle>("AmbientAudioToggle").isOn);
+        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" }.Select(n => Find<Slider>(n).value));
+        Assert.Equal(0.35f, gm.curPlayer.turnSensitivity);
+        Assert.Equal(new Color(0.03f, 0.03f, 0.03f), RenderSettings.ambientLight);
+        Assert.Equal(new[] { 2, 1, 1 }, new[] { "quality.txt", "vsync.txt", "ambientAudio.txt" }.Select(k => PlayerPrefs.GetInt(k, -1)));
+        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "brightness.txt", "voiceAudio.txt", "globalAudio.txt", "turnSensitivity.txt" }.Select(k => PlayerPrefs.GetFloat(k)));
+    }
+
+    [Fact]
+    public void ControlsOpenTheRemapperAndClosingItReturnsToOptions()
+    {
+        Offline();
+        var gm = Game();
+        var mapper = Find<ControlMapper>("ControlMapper");
+        Tap("Options");
+        Find<Button>("Controls").onClick.Invoke();
+        Assert.False(Obj("OptionsView").activeSelf);
+        Assert.True(Obj("ControlsView").activeSelf);
+        Assert.True(mapper.isOpen);
+        Assert.True(gm.controlsController.inUse);
+        Assert.True(gm.curPlayer.player.blockPlayerAction);
+        mapper.Close(true);
+        Assert.False(Obj("ControlsView").activeSelf);
+        Assert.False(gm.controlsController.inUse);
+        Assert.True(Obj("OptionsView").activeSelf);
+        Assert.True(gm.optionsController.inUse);
+    }
+
+    [Fact]
+    public void LobbyOverlayOpensOnLobbyAndClosesWithCancel()
+    {
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "chr", 1 } });
+        Offline();
+        var gm = Game();
+        gm.gameScenario = 2;
+        gm.gameDifficulty = 1;
+        Tap("Lobby");
+        Assert.True(Obj("LobbyView").activeSelf);
+        Assert.True(gm.ingameOptionsController.inUse);
+        Assert.True(gm.curPlayer.player.blockPlayerAction);
+        Assert.Same(Obj("Cancel Lobby"), EventSystem.current.currentSelectedGameObject);
+        Assert.Equal("<color=yellow>Scenario:</color> Chasmal     <color=yellow>Difficulty:</color> Hard", Find<Text>("Game Information Text").text);
+        Assert.Equal("Alendra", Obj("Player1Background").transform.Find("PlayerNameText").GetComponent<Text>().text);
+        Assert.False(Obj("Player2Background").activeSelf);
+        Assert.False(Obj("ReturnToMultiplayerLobby").activeSelf);
+        Find<Button>("Cancel Lobby").onClick.Invoke();
+        Assert.False(Obj("LobbyView").activeSelf);
+        Assert.False(gm.ingameOptionsController.inUse);
+        Assert.False(gm.curPlayer.player.blockPlayerAction);
+        Assert.Same(Obj("Exit Lobby"), EventSystem.current.currentSelectedGameObject);
+    }
+}
