@@ -94,6 +94,7 @@ public class SettingsTests : HostTest
             gm = Scripts();
             gm.firstTimeSetupDone = true;
             new GameObject("Map Location", typeof(Text));
+            new GameObject("Spawn").tag = "Spawn";
             foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
             new GameObject("PlayerObjectiveText", typeof(Text));
             Make("ProgressBarLabelInside", new GameObject("BlockadeBar").transform, typeof(Image), typeof(ProgressBar.ProgressBarBehaviour));
@@ -158,9 +159,17 @@ public class SettingsTests : HostTest
         PhotonNetwork.CreateRoom("Offline");
     }
 
-    // This client makes a room online, which the named players then join.
+    // This client makes a room online, which the named players then join; each is given a spawn/colour, and
+    // each level holds the voice prefab.
     static PhotonPlayer[] Online(params string[] others)
     {
+        Host.Prefab("PhotonVoicePrefab", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<AudioSource>();
+            go.AddComponent<PhotonVoiceSpeaker>();
+            go.AddComponent<PhotonVoiceRecorder>();
+        });
         PhotonNetwork.ConnectToBestCloudServer("1");
         Host.Run(0.1f);
         PhotonNetwork.player.name = "Me";
@@ -168,6 +177,7 @@ public class SettingsTests : HostTest
         Host.Run(0.1f);
         var players = others.Select(PhotonServer.AddPlayer).ToArray();
         Host.Run(0.1f);
+        for (int i = 0; i < PhotonNetwork.playerList.Length; i++) PhotonNetwork.room.SetCustomProperties(new Hashtable { { PhotonNetwork.playerList[i].ID + "SP", i } });
         return players;
     }
 
@@ -442,5 +452,119 @@ public class SettingsTests : HostTest
         Assert.False(gm.ingameOptionsController.inUse);
         Assert.False(gm.curPlayer.player.blockPlayerAction);
         Assert.Same(Obj("Exit Lobby"), EventSystem.current.currentSelectedGameObject);
+    }
+
+    static Text Label(int player, string child) { return Obj("Player" + player + "Background").transform.Find(child).GetComponentInChildren<Text>(); }
+
+    static Button Row(int player, string button) { return Obj("Player" + player + "Background").transform.Find(button).GetComponent<Button>(); }
+
+    [Fact]
+    public void RosterShowsEachPlayersStateSlotsAndTeamColourAndFollowsChanges()
+    {
+        var others = Online("Ann", "Bob");
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "chr", 0 }, { "Health", 100 }, { "Slot0Name", 1 }, { "Slot0Count", 12 } });
+        others[0].SetCustomProperties(new Hashtable { { "chr", 1 }, { "Health", 20 }, { "MaxHealth", 100 }, { "Poison", 0 }, { "Slot0Name", 2 }, { "Slot0Count", 30 } });
+        others[1].SetCustomProperties(new Hashtable { { "chr", 3 }, { "Health", 0 }, { "MaxHealth", 100 }, { "Poison", 0 } });
+        var gm = Game();
+        gm.gameScenario = 2;
+        gm.inputFieldBackground = new Sprite();
+        gm.transparentSprite = new Sprite();
+        Tap("Lobby");
+        Assert.Equal("<color=yellow>Scenario:</color> Chasmal     <color=yellow>Difficulty:</color> Normal", Find<Text>("Game Information Text").text);
+        Assert.Equal(new[] { "Fine", "Danger", "Dead" }, new[] { 1, 2, 3 }.Select(i => Label(i, "Player Health Background/PHealthText").text));
+        Assert.Equal("<color=red>Mason</color>\n<color=green>*</color><Color=yellow>Me</color>", Label(1, "PlayerNameText").text);
+        Assert.Equal("<color=blue>Alendra</color>\nAnn", Label(2, "PlayerNameText").text);
+        Assert.Equal("<color=green>Quies</color>\nBob", Label(3, "PlayerNameText").text);
+        Assert.Equal("12", Label(1, "PSlot1/PSlot1Count").text);
+        Assert.Equal("30", Label(2, "PSlot1/PSlot1Count").text);
+        Assert.Same(gm.inputFieldBackground, Obj("Player3Background").transform.Find("PSlot6").GetComponent<Image>().sprite);
+        Assert.Same(gm.transparentSprite, Obj("Player3Background").transform.Find("PSlot7").GetComponent<Image>().sprite);
+        Assert.False(Obj("Player4Background").activeSelf);
+        Assert.False(Row(1, "PKick").interactable);
+        Assert.True(Row(2, "PKick").interactable);
+        Assert.True(Find<Button>("ReturnToMultiplayerLobby").interactable);
+        others[0].SetCustomProperties(new Hashtable { { "Health", 60 } });
+        Host.Run(3f);
+        Assert.Equal("Warning", Label(2, "Player Health Background/PHealthText").text);
+        PhotonServer.RemovePlayer(others[1]);
+        Host.Run(0.1f);
+        Assert.False(Obj("Player3Background").activeSelf);
+    }
+
+    static PhotonVoiceRecorder Voices(PhotonPlayer other)
+    {
+        var ann = new GameObject("Ann Voice", typeof(AudioSource), typeof(PhotonVoiceSpeaker));
+        ann.AddComponent<PhotonView>().ownerId = other.ID;
+        var mine = new GameObject("My Voice", typeof(AudioSource), typeof(PhotonVoiceSpeaker));
+        mine.AddComponent<PhotonView>().ownerId = PhotonNetwork.player.ID;
+        var rec = mine.AddComponent<PhotonVoiceRecorder>();
+        rec.Transmit = true;
+        return rec;
+    }
+
+    [Fact]
+    public void MuteTogglesOthersVoiceVolumeAndOwnMicrophone()
+    {
+        PlayerPrefs.SetFloat("voiceAudio.txt", 0.7f);
+        var ann = Online("Ann")[0];
+        Game();
+        var rec = Voices(ann);
+        var voice = Obj("Ann Voice").GetComponent<AudioSource>();
+        Tap("Lobby");
+        Assert.Equal(0.7f, voice.volume);
+        Assert.Equal("Mute", Label(2, "PMute").text);
+        Row(2, "PMute").onClick.Invoke();
+        Assert.Equal(0f, voice.volume);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["spk2"]);
+        Assert.Equal("Unmute", Label(2, "PMute").text);
+        Row(2, "PMute").onClick.Invoke();
+        Assert.Equal(0.7f, voice.volume);
+        Assert.Equal(0, PhotonNetwork.player.customProperties["spk2"]);
+        Assert.Equal("Mute", Label(2, "PMute").text);
+        Row(1, "PMute").onClick.Invoke();
+        Assert.False(rec.Transmit);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["mtr"]);
+        Assert.Equal("Unmute", Label(1, "PMute").text);
+    }
+
+    [Fact]
+    public void HostKicksAnotherPlayerAndTheKickedPlayerLandsOnMainMenuWithANotice()
+    {
+        var ann = Online("Ann")[0];
+        var gm = Game();
+        Tap("Lobby");
+        Row(1, "PKick").onClick.Invoke();
+        Row(2, "PKick").onClick.Invoke();
+        Assert.Equal(new[] { (ann, gm.photonView, "KickPlayer") }, PhotonServer.Sent.Select(r => (r.to, r.view, r.method)));
+        PhotonServer.SetMasterClient(ann);
+        Host.Run(0.1f);
+        Row(2, "PKick").onClick.Invoke();
+        Assert.Single(PhotonServer.Sent);
+        PhotonServer.RPC(ann, gm.photonView, "KickPlayer");
+        Host.Run(0.5f);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(PhotonNetwork.connected);
+        Assert.Equal(0, PlayerPrefs.GetInt("errorType.txt", -1));
+        Assert.Equal("Kicked from Game", PlayerPrefs.GetString("errorTitle.txt"));
+        Assert.Equal("You have been kicked from the game by the server administrator.", PlayerPrefs.GetString("errorText.txt"));
+    }
+
+    [Fact]
+    public void NewMasterRecreatesTheVoiceRecorderKeepingItMuted()
+    {
+        var ann = Online("Ann")[0];
+        var gm = Game();
+        gm.ingameOptionsController.RestartRecorder();
+        var old = UnityEngine.Object.FindObjectOfType<PhotonVoiceRecorder>();
+        Assert.True(old.Transmit);
+        Tap("Lobby");
+        Row(1, "PMute").onClick.Invoke();
+        PhotonServer.SetMasterClient(ann);
+        Host.Run(0.1f);
+        Assert.True(old == null);
+        var rec = Assert.Single(UnityEngine.Object.FindObjectsOfType<PhotonVoiceRecorder>());
+        Assert.True(rec.photonView.isMine);
+        Assert.False(rec.Transmit);
+        Assert.False(rec.toTransmit);
     }
 }

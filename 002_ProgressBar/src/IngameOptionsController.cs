@@ -152,9 +152,9 @@ public class IngameOptionsController : Photon.PunBehaviour {
 				        speakers[i] = allSpk[j];
 
 				        if (myRec.Transmit) {
-				            muteButtons[i].GetComponentInChildren<Text>().text = "Mute";
+				            muteButtons[i].GetComponentInChildren<Text>(true).text = "Mute";
 				        } else {
-				            muteButtons[i].GetComponentInChildren<Text>().text = "Unmute";
+				            muteButtons[i].GetComponentInChildren<Text>(true).text = "Unmute";
 				        }
 				    }
 				    else
@@ -170,11 +170,11 @@ public class IngameOptionsController : Photon.PunBehaviour {
 
 				        	gameManager.SetPlayerProperty("spk" + speakers[i].GetComponent<PhotonView>().owner.ID.ToString(), 0);
 				        	speakers[i].GetComponent<AudioSource>().volume = audioVolume;
-				        	muteButtons[i].GetComponentInChildren<Text>().text = "Mute";
+				        	muteButtons[i].GetComponentInChildren<Text>(true).text = "Mute";
 				        } else {
 				        	gameManager.SetPlayerProperty("spk" + speakers[i].GetComponent<PhotonView>().owner.ID.ToString(), 1);
 				        	speakers[i].GetComponent<AudioSource>().volume = 0;
-				        	muteButtons[i].GetComponentInChildren<Text>().text = "Unmute";
+				        	muteButtons[i].GetComponentInChildren<Text>(true).text = "Unmute";
 				        }
 				    }
 				}

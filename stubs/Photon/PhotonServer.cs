@@ -1,11 +1,26 @@
 // Stand-in for the Photon cloud's other clients, for tests: rooms of other clients on the in-process server, and
-// other players joining, leaving and taking over as master client in the local client's room. What they do
-// reaches the local client on a later frame, as over the network.
+// other players joining, leaving, taking over as master client in the local client's room and sending it RPCs, and
+// the RPCs it sends them. What they do reaches the local client on a later frame, as over the network.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 public static class PhotonServer
 {
+    // RPCs this client sent to one other player: that player, the view, the method and its arguments.
+    public static readonly List<(PhotonPlayer to, PhotonView view, string method, object[] args)> Sent = new List<(PhotonPlayer, PhotonView, string, object[])>();
+
+    static PhotonServer() { UnityStandIn.Host.Resetting += Sent.Clear; }
+
+    // Another player's client calls an RPC on this client's copy of a view; it arrives on a later frame.
+    public static void RPC(PhotonPlayer sender, PhotonView view, string method, params object[] args)
+    {
+        PhotonNetwork.Later(() =>
+        {
+            if (view) view.Receive(method, args, sender);
+        });
+    }
+
     // Another client's room; its first player (default "Host") is the master client.
     public static Room AddRoom(string name, RoomOptions options, params string[] playerNames)
     {

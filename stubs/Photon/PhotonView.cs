@@ -103,6 +103,7 @@ public class PhotonView : Photon.MonoBehaviour
 
     public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
     {
+        if (PhotonNetwork.inRoom && targetPlayer != null && !targetPlayer.isLocal) PhotonServer.Sent.Add((targetPlayer, this, methodName, parameters));
         Send(methodName, targetPlayer != null && targetPlayer.isLocal, parameters);
     }
 
@@ -113,9 +114,14 @@ public class PhotonView : Photon.MonoBehaviour
             Debug.LogWarning("RPCs can only be sent in rooms: \"" + methodName + "\" was not sent.");
             return;
         }
-        if (!here) return;
+        if (here) Receive(methodName, args, PhotonNetwork.player);
+    }
+
+    // Runs the [PunRPC] methods of this view's object, as sent by sender.
+    internal void Receive(string methodName, object[] args, PhotonPlayer sender)
+    {
         args = args ?? new object[0];
-        object[] withInfo = args.Concat(new object[] { new PhotonMessageInfo(PhotonNetwork.player) }).ToArray();
+        object[] withInfo = args.Concat(new object[] { new PhotonMessageInfo(sender) }).ToArray();
         bool found = false;
         foreach (UnityEngine.MonoBehaviour c in GetComponents<UnityEngine.MonoBehaviour>())
         {
