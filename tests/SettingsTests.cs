@@ -50,10 +50,17 @@ public class SettingsTests : HostTest
         return gm;
     }
 
+    static readonly string[] SliderNames = { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" };
+    static readonly float[] Defaults = { 0.03f, 1f, 0.5f, 0.35f };
+
+    static float[] Sliders() { return SliderNames.Select(n => Find<Slider>(n).value).ToArray(); }
+
+    static float[] Saved() { return new[] { "brightness.txt", "voiceAudio.txt", "globalAudio.txt", "turnSensitivity.txt" }.Select(k => PlayerPrefs.GetFloat(k)).ToArray(); }
+
     // The widgets both options screens share; the quality dropdown reports when its list is open.
     static void Widgets(Transform parent)
     {
-        foreach (string n in new[] { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" }) W<Slider>(n, parent);
+        foreach (string n in SliderNames) W<Slider>(n, parent);
         foreach (string n in new[] { "AmbientAudioToggle", "FullscreenToggle", "VSyncToggle" }) W<Toggle>(n, parent);
         W<Dropdown>("ResolutionDropdown", parent);
         W<Dropdown>("QualityDropdown", parent).gameObject.AddComponent<AmISelected>();
@@ -288,11 +295,11 @@ public class SettingsTests : HostTest
         Assert.True(Find<Toggle>("FullscreenToggle").isOn);
         Assert.True(Find<Toggle>("VSyncToggle").isOn);
         Assert.True(Find<Toggle>("AmbientAudioToggle").isOn);
-        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" }.Select(n => Find<Slider>(n).value));
+        Assert.Equal(Defaults, Sliders());
         Assert.Equal(0, Find<Dropdown>("CharacterDropdown").value);
         Assert.Equal(0, Find<Dropdown>("RegionDropdown").value);
         Assert.Equal(new[] { 2, 1, 1, 0, 0 }, new[] { "quality.txt", "vsync.txt", "ambientAudio.txt", "defaultCharacter.txt", "defaultRegion.txt" }.Select(k => PlayerPrefs.GetInt(k, -1)));
-        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "brightness.txt", "voiceAudio.txt", "globalAudio.txt", "turnSensitivity.txt" }.Select(k => PlayerPrefs.GetFloat(k)));
+        Assert.Equal(Defaults, Saved());
         Assert.Equal(2, QualitySettings.GetQualityLevel());
         Assert.True(Screen.fullScreen);
     }
@@ -353,23 +360,26 @@ public class SettingsTests : HostTest
     }
 
     [Fact]
-    public void InGameApplyAudioStopsRainAndDangerMusicAndRestartsRain()
+    public void InGameApplyAudioSetsVolumesStopsRainAndDangerMusicAndRestartsRain()
     {
-        Offline();
+        var ann = Online("Ann")[0];
         var gm = Game();
+        Voices(ann);
         var rain = Obj("Rain").GetComponents<AudioSource>();
         gm.monsterMusic.music = new[] { new AudioClip() };
         gm.monsterMusic.StartRising();
         Tap("Options");
         Find<Slider>("VolumeSlider").value = 0.6f;
+        Find<Slider>("VoiceSlider").value = 0.3f;
         Find<Toggle>("AmbientAudioToggle").isOn = false;
         Find<Button>("ApplyAudioButton").onClick.Invoke();
         Assert.Equal(0.2f, AudioListener.volume, 4);
+        Assert.Equal(0.3f, Obj("Ann Voice").GetComponent<AudioSource>().volume);
         Assert.All(rain, s => Assert.False(s.isPlaying));
         Assert.False(Get<bool>(gm.monsterMusic, "musicRising"));
         Assert.Equal(0, PlayerPrefs.GetInt("ambientAudio.txt", 1));
         Assert.Equal(0.6f, PlayerPrefs.GetFloat("globalAudio.txt"));
-        Assert.Equal(1f, PlayerPrefs.GetFloat("voiceAudio.txt"));
+        Assert.Equal(0.3f, PlayerPrefs.GetFloat("voiceAudio.txt"));
         Find<Toggle>("AmbientAudioToggle").isOn = true;
         Find<Button>("ApplyAudioButton").onClick.Invoke();
         Assert.All(rain, s => Assert.True(s.isPlaying));
@@ -403,11 +413,11 @@ public class SettingsTests : HostTest
         Assert.Equal(2, Find<Dropdown>("QualityDropdown").value);
         Assert.True(Find<Toggle>("VSyncToggle").isOn);
         Assert.True(Find<Toggle>("AmbientAudioToggle").isOn);
-        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" }.Select(n => Find<Slider>(n).value));
+        Assert.Equal(Defaults, Sliders());
         Assert.Equal(0.35f, gm.curPlayer.turnSensitivity);
         Assert.Equal(new Color(0.03f, 0.03f, 0.03f), RenderSettings.ambientLight);
         Assert.Equal(new[] { 2, 1, 1 }, new[] { "quality.txt", "vsync.txt", "ambientAudio.txt" }.Select(k => PlayerPrefs.GetInt(k, -1)));
-        Assert.Equal(new[] { 0.03f, 1f, 0.5f, 0.35f }, new[] { "brightness.txt", "voiceAudio.txt", "globalAudio.txt", "turnSensitivity.txt" }.Select(k => PlayerPrefs.GetFloat(k)));
+        Assert.Equal(Defaults, Saved());
     }
 
     [Fact]
