@@ -577,4 +577,38 @@ public class SettingsTests : HostTest
         Assert.False(rec.Transmit);
         Assert.False(rec.toTransmit);
     }
+
+    [Fact]
+    public void ExitLobbyLeavesTheGameForMainMenuWithoutADisconnectNotice()
+    {
+        var ann = Online("Ann")[0];
+        Game();
+        var mine = Voices(ann).gameObject;
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "kills", 5 } });
+        Tap("Lobby");
+        Find<Button>("Exit Lobby").onClick.Invoke();
+        Host.Run(0.5f);
+        Assert.True(mine == null);
+        Assert.Equal(0, PhotonNetwork.player.customProperties["kills"]);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(PhotonNetwork.connected);
+        Assert.False(PlayerPrefs.HasKey("errorTitle.txt"));
+    }
+
+    [Fact]
+    public void HostTakesThePartyBackToGameSetup()
+    {
+        Host.AddScene("GameSetup", () => new GameObject("Setup"));
+        Online("Ann");
+        PhotonNetwork.room.SetCustomProperties(new Hashtable { { "Level", "Lab" }, { "bg", 1 } });
+        Game();
+        Tap("Lobby");
+        Find<Button>("ReturnToMultiplayerLobby").onClick.Invoke();
+        var room = PhotonNetwork.room.customProperties;
+        Assert.Null(room["Level"]);
+        Assert.Equal(1, room["rst"]);
+        Assert.Equal(0, room["bg"]);
+        Host.Run(0.5f);
+        Assert.Equal("GameSetup", SceneManager.GetActiveScene().name);
+    }
 }
