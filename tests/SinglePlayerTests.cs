@@ -55,18 +55,12 @@ public class SinglePlayerTests : HostTest
         Make("AmmoChoice", null, sp.OpenAmmoChoice);
         Make("HealingChoice", null, sp.OpenHealingChoice);
         Make("Start", null, sp.StartGame);
-        Transform panel = Make("Scenario Choices").transform;
-        string[] names = { "Tutorial", "", "Chasmal", "Miasma", "Enkindle", "Lab", "Lyceum", "Sunken", "Torrid" };
-        for (int i = 0; i < names.Length; i++) { int v = i; if (i != 1) Make(names[i], panel, () => sp.InitiateScenarioChange(v)); }
-        panel = Make("Difficulty Choices").transform;
-        names = new[] { "Normal", "Hard", "Biohazard" };
-        for (int i = 0; i < names.Length; i++) { int v = i; Make(names[i], panel, () => sp.InitiateDifficultyChange(v)); }
-        panel = Make("Character Choices").transform;
-        names = new[] { "Mason", "Alendra", "Ethan", "Quies" };
-        for (int i = 0; i < names.Length; i++) { int v = i; Make(names[i], panel, () => sp.InitiateCharacterChange(v)); }
+        Choices("Scenario Choices", sp.InitiateScenarioChange, "Tutorial", "", "Chasmal", "Miasma", "Enkindle", "Lab", "Lyceum", "Sunken", "Torrid");
+        Choices("Difficulty Choices", sp.InitiateDifficultyChange, "Normal", "Hard", "Biohazard");
+        Choices("Character Choices", sp.InitiateCharacterChange, "Mason", "Alendra", "Ethan", "Quies");
         Make("None Weapon", kinds[0], () => sp.SetEquipWeapon("None"));
         Make("Exit Weapon", kinds[0], sp.CloseInventorySelectWeapon);
-        names = new[] { "Handgun", "Handgun B", "Handgun C", "Handgun D", "Magnum", "Shotgun A", "Shotgun B", "Assault Rifle A", "Assault Rifle B", "Knife", "Axe", "Pick", "Grenade Launcher A", "Grenade Launcher B",
+        string[] names = { "Handgun", "Handgun B", "Handgun C", "Handgun D", "Magnum", "Shotgun A", "Shotgun B", "Assault Rifle A", "Assault Rifle B", "Knife", "Axe", "Pick", "Grenade Launcher A", "Grenade Launcher B",
             "Handgun Bullets", "Shotgun Shells", "Grenade Rounds", "Assault Rifle Rounds", "Magnum Rounds", "Green Salve", "Red Salve", "Blue Salve", "Purple Salve", "Gold Salve", "First Aid Spray" };
         for (int i = 0; i < names.Length; i++)
         {
@@ -77,6 +71,58 @@ public class SinglePlayerTests : HostTest
         }
     }
 
+    // A panel of choice buttons, each picking its index (an empty name: no button).
+    static void Choices(string panel, System.Action<int> pick, params string[] names)
+    {
+        Transform t = Make(panel).transform;
+        for (int i = 0; i < names.Length; i++)
+        {
+            int v = i;
+            if (names[i] != "") Make(names[i], t, () => pick(v));
+        }
+    }
+
+    // A game level: the HUD, map, navigation, camera and spawn point GameManager and the fader look up; the
+    // controllers GameManager hands the player to (on an inactive object: their own views are not needed here);
+    // the tile level and the character's prefab with the children and components Player looks up.
+    static void LevelScene(string tileLevel, string character)
+    {
+        var gm = Scripts();
+        var views = new GameObject("Views");
+        views.SetActive(false);
+        foreach (FieldInfo f in typeof(GameManager).GetFields())
+        {
+            if (f.Name.EndsWith("Controller") && f.Name != "chatBoxController" && f.Name != "mapController") f.SetValue(gm, views.AddComponent(f.FieldType));
+        }
+        foreach (string n in new[] { "Load Text", "Map Location", "PlayerObjectiveText" }) Make(n, null, null, typeof(Text));
+        foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) Make(n, null, null, typeof(Text), typeof(UITextFader));
+        Make("BlockadeBar");
+        Make("ProgressBarLabelInside", null, null, typeof(Image), typeof(ProgressBar.ProgressBarBehaviour));
+        Make("Sound - Monster Music", null, null, typeof(AudioSource), typeof(MonsterMusic));
+        Make("Nav", null, null, typeof(PolyNav2D));
+        Make("Map", null, null, typeof(TORVATRA.DMMap)).GetComponent<TORVATRA.DMMap>().configs.AddRange(new[] { new TORVATRA.DMMapConfig(), new TORVATRA.DMMapConfig() });
+        Make("Main Camera", null, null, typeof(Camera)).tag = "MainCamera";
+        var spawn = Make("Spawn");
+        spawn.tag = "Spawn";
+        spawn.transform.position = new Vector3(3f, 4f, 0f);
+        Host.AddResource(tileLevel, new TextAsset("tiles"));
+        Host.Prefab(character, go =>
+        {
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<LineRenderer>();
+            var p = go.AddComponent<Player>();
+            p.photonView = go.AddComponent<PhotonView>();
+            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem();
+            foreach (string n in new[] { "PlayerSprite", "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Make(n, go.transform, null, typeof(SpriteRenderer));
+            Make("Melee", go.transform, null, typeof(TrailRenderer));
+            Make("SpinnerText", Make("LoadingIndicator", go.transform).transform, null, typeof(TextMesh));
+            Transform hint = Make("Hint", go.transform).transform;
+            foreach (string n in new[] { "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR" }) Make(n, hint, null, typeof(SpriteRenderer));
+            Make("HintText", hint, null, typeof(TextMesh));
+        });
+    }
+
     static void Click(string button) { GameObject.Find(button).GetComponent<Button>().onClick.Invoke(); }
 
     static object Prop(string key) { return PhotonNetwork.player.customProperties[key]; }
@@ -84,6 +130,13 @@ public class SinglePlayerTests : HostTest
     T Field<T>(string field) { return Get<T>(sp, field); }
 
     string Text(string field) { return Field<Text>(field).text; }
+
+    static void Back(string action)
+    {
+        RewiredInput.Press(action);
+        Host.Step();
+        RewiredInput.Release(action);
+    }
 
     GameObject Selected { get { return EventSystem.current.currentSelectedGameObject; } }
 
@@ -246,21 +299,77 @@ public class SinglePlayerTests : HostTest
     }
 
     [Fact]
+    public void StartGameLoadsTheChosenLevelOfflineAndSetsUpTheChosenCharacter()
+    {
+        PhotonNetwork.offlineMode = true;
+        PhotonNetwork.CreateRoom("Offline");
+        Host.AddScene("MainMenu", null);
+        Load("SinglePlayer", SinglePlayerScene);
+        Host.AddScene("Lab", () => LevelScene("enkindle", "Alendra2"));
+        Click("Scenario Choice");
+        Click("Lab");
+        Click("Difficulty Choice");
+        Click("Hard");
+        Click("Character Choice");
+        Click("Alendra");
+        Click("Start");
+        Assert.Equal("Loading <color=yellow>Lab</color>\non <color=yellow>Hard</color>", Text("loadText"));
+        Assert.True(Field<GameObject>("loadScreen").activeSelf);
+        Host.Run(1f);
+        Assert.Equal("Lab", SceneManager.GetActiveScene().name);
+        GameManager level = Object.FindObjectOfType<GameManager>();
+        Assert.True(level.firstTimeSetupDone);
+        Player p = level.curPlayer;
+        Assert.StartsWith("Alendra2", p.name);
+        Assert.Equal(new Vector3(3f, 4f, 0f), p.transform.position);
+        Assert.True(p.player.mainPlayer && p.player.lockpick);
+        Assert.Equal(150, PhotonNetwork.player.customProperties["Health"]);
+        Assert.Equal(17, PhotonNetwork.player.customProperties["Slot0Name"]);
+        Assert.Equal(130, PhotonNetwork.player.GetScore());
+        Assert.Equal("Onslaught", level.middleAlert.text.text);
+        Assert.Equal("Lab", GameObject.Find("Map Location").GetComponent<Text>().text);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void BackOutClosesTheOpenPanelFirstThenReturnsToMainMenu()
     {
         Host.AddScene("MainMenu", null);
         Load("SinglePlayer", SinglePlayerScene);
         Click("Difficulty Choice");
-        RewiredInput.Press("Cancel");
-        Host.Step();
-        RewiredInput.Release("Cancel");
+        Back("Cancel");
         Assert.False(Field<GameObject>("difficultyChoices").activeSelf);
         Assert.Equal("SinglePlayer", SceneManager.GetActiveScene().name);
-        RewiredInput.Press("Escape");
-        Host.Step();
-        RewiredInput.Release("Escape");
+        Back("Escape");
         Assert.Contains(gm.clickSFX, gm.GetComponent<AudioSource>().oneShots);
         Host.Run(0.5f);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void BackOutIsIgnoredWhileADropdownIsOpenOrTheLevelIsLoading()
+    {
+        Host.AddScene("MainMenu", null);
+        GameObject dropdown = null;
+        Load("SinglePlayer", () =>
+        {
+            SinglePlayerScene();
+            dropdown = Make("Region Dropdown", null, null, typeof(AmISelected));
+        });
+        Host.AddScene("Tutorial", null);
+        Click("Scenario Choice");
+        EventSystem.current.SetSelectedGameObject(dropdown);
+        Host.Step();
+        Back("Escape");
+        Assert.True(Field<GameObject>("scenarioChoices").activeSelf);
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("Start"));
+        Host.Step();
+        Back("Escape");
+        Assert.False(Field<GameObject>("scenarioChoices").activeSelf);
+        Click("Start");
+        Back("Escape");
+        Assert.Empty(gm.GetComponent<AudioSource>().oneShots);
+        Host.Run(0.5f);
+        Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);
     }
 }
