@@ -266,6 +266,9 @@ public class SinglePlayerTests : HostTest
         Assert.Equal("Green Salve", Prop("eh"));
         Assert.False(Field<GameObject>("consumableHealing").activeSelf);
         Assert.Equal("greenHerbSprite", Field<Image>("item2").sprite.name);
+        Click("WeaponChoice");
+        Click("None Weapon");
+        Assert.Equal("None", Prop("ew"));
     }
 
     [Fact]
@@ -336,6 +339,8 @@ public class SinglePlayerTests : HostTest
     {
         Host.AddScene("MainMenu", null);
         Load("SinglePlayer", SinglePlayerScene);
+        Click("WeaponChoice");
+        Click("None Weapon");
         Click("Difficulty Choice");
         Back("Cancel");
         Assert.False(Field<GameObject>("difficultyChoices").activeSelf);
@@ -344,6 +349,7 @@ public class SinglePlayerTests : HostTest
         Assert.Contains(gm.clickSFX, gm.GetComponent<AudioSource>().oneShots);
         Host.Run(0.5f);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(PhotonNetwork.player.customProperties.ContainsKey("ew"));
     }
 
     [Fact]
