@@ -183,7 +183,19 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 sizeDelta = new Vector2(100f, 100f);
+        Vector2 m_SizeDelta = new Vector2(100f, 100f);
+
+        // A size change tells the object's UI components, as Unity's layout does.
+        public Vector2 sizeDelta
+        {
+            get { return m_SizeDelta; }
+            set
+            {
+                if (m_SizeDelta == value) return;
+                m_SizeDelta = value;
+                if (gameObject.activeInHierarchy) foreach (var b in GetComponents<EventSystems.UIBehaviour>()) Messages.Call(b, "OnRectTransformDimensionsChange");
+            }
+        }
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
