@@ -237,4 +237,217 @@ public class WidgetTests : HostTest
         Host.Run(2f);
         Assert.Equal(0f, bar.value);
     }
+
+    [Fact]
+    public void OrbitCameraCirclesItsTargetAtItsOwnHeightLookingAtIt()
+    {
+        CarCamAround cam = null;
+        Transform car = null;
+        Load("Garage", () =>
+        {
+            car = new GameObject("Car").transform;
+            car.position = new Vector3(10f, 0f, 0f);
+            cam = new GameObject("Camera").AddComponent<CarCamAround>();
+            cam.transform.position = new Vector3(10f, 2f, -5f);
+            cam.target = car;
+        });
+        Host.Run(3f);
+        Vector3 want = car.position - Quaternion.Euler(0f, -45f - 30f * cam.rot, 0f) * Vector3.forward * 5f;
+        want.y = 2f;
+        Assert.InRange((cam.transform.position - want).magnitude, 0f, 0.4f);
+        Assert.InRange((cam.transform.forward - (car.position - cam.transform.position).normalized).magnitude, 0f, 0.001f);
+    }
+
+    [Fact]
+    public void SpinnersStartAtRandomAnglesThenTurnAtTheirSpeed()
+    {
+        Transform a = null, b = null;
+        Load("Lab", () =>
+        {
+            Transform Fan()
+            {
+                var r = new GameObject("Fan").AddComponent<Rotate>();
+                r.speed = new Vector3(0f, 0f, 90f);
+                return r.transform;
+            }
+            a = Fan();
+            b = Fan();
+        });
+        float start = a.eulerAngles.z;
+        Assert.NotEqual(start, b.eulerAngles.z);
+        Host.Run(0.5f);
+        Assert.Equal(start + 45f, a.eulerAngles.z, 1);
+    }
+
+    [Fact]
+    public void LowHealthGreysAndScratchesTheScreenAndFadesWithoutAPlayer()
+    {
+        GameManager gm = null;
+        NoiseAndScratches noise = null;
+        CameraFilterPack_Color_GrayScale grey = null;
+        GameObject bare = null;
+        Load("Credits", () =>
+        {
+            gm = Menu();
+            var hero = new GameObject("Player");
+            hero.SetActive(false);
+            gm.curPlayer = hero.AddComponent<Player>();
+            gm.curPlayer.player.health = 25;
+            var cam = new GameObject("Main Camera");
+            noise = cam.AddComponent<NoiseAndScratches>();
+            grey = cam.AddComponent<CameraFilterPack_Color_GrayScale>();
+            cam.AddComponent<CameraHealthEffects>();
+            bare = new GameObject("Map Camera", typeof(CameraHealthEffects));
+        });
+        Assert.False(bare.activeSelf);
+        Host.Run(10f);
+        Assert.Equal(0.45f, grey._Fade, 3);
+        Assert.Equal(0.215f, noise.scratchIntensityMax, 3);
+        Assert.Equal(0.31f, noise.grainIntensityMax, 3);
+        gm.curPlayer = null;
+        Host.Run(1f);
+        Assert.InRange(grey._Fade, -0.01f, 0f);
+        Assert.Equal(0.02f, noise.scratchIntensityMax);
+        Assert.Equal(0.08f, noise.grainIntensityMax);
+    }
+
+    [Fact]
+    public void OrbitingCubeGlowsInThePulsedInverseOfTheMainCube()
+    {
+        GameObject cube = null;
+        Load("Demo", () =>
+        {
+            new GameObject("Main Cube").AddComponent<SENBDLGlobal>().glowColor = new Color(1f, 0.2f, 0f);
+            cube = new GameObject("Orbiting Cube", typeof(MeshRenderer), typeof(Light));
+            cube.GetComponent<MeshRenderer>().material = new Material(null);
+            cube.AddComponent<SENBDLGlowingOrbitingCube>();
+        });
+        Host.Run(0.3f);
+        Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), cube.transform.localScale);
+        Color glow = cube.GetComponent<Light>().color;
+        Assert.Equal(8.2f, glow.g / glow.r, 3);
+        Assert.Equal(10f, glow.b / glow.r, 3);
+        Assert.Equal(glow, cube.GetComponent<MeshRenderer>().material.colors["_EmissionColor"]);
+    }
+
+    [Fact]
+    public void RoomCoverFadesAwayOnceThePlayerWalksIn()
+    {
+        SpriteRenderer cover = null;
+        GameObject hero = null, zombie = null;
+        PhotonNetwork.offlineMode = true;
+        Load("Lab", () =>
+        {
+            cover = new GameObject("Room Cover", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            cover.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            cover.gameObject.AddComponent<RoomFadeIn>();
+            GameObject Walker(string name, string tag)
+            {
+                var go = new GameObject(name, typeof(BoxCollider2D), typeof(Rigidbody2D));
+                go.tag = tag;
+                go.transform.position = new Vector3(5f, 0f, 0f);
+                return go;
+            }
+            hero = Walker("Player", "Player");
+            zombie = Walker("Zombie", "Enemy");
+        });
+        zombie.transform.position = Vector3.zero;
+        Host.Run(0.5f);
+        Assert.Equal(1f, cover.color.a);
+        hero.transform.position = Vector3.zero;
+        Host.Run(0.5f);
+        Assert.InRange(cover.color.a, 0.55f, 0.65f);
+        Host.Run(0.8f);
+        Assert.True(cover == null);
+    }
+
+    [Fact]
+    public void MapLabelFollowsItsIconAndShowsOnlyOnTheFullscreenMap()
+    {
+        DMMap map = null;
+        Load("Lab", () =>
+        {
+            map = new GameObject("Map").AddComponent<DMMap>();
+            map.configs.Add(new DMMapConfig { name = "Minimap" });
+            map.configs.Add(new DMMapConfig { name = "Fullscreen" });
+            var exit = new GameObject("Exit Door", typeof(DMMapIcon)).AddComponent<DMMapIconLabel>();
+            exit.transform.position = new Vector3(2f, 1f, 0f);
+            exit.text = "Exit";
+            exit.color = Color.green;
+            exit.offset = new Vector3(0f, 12f, 0f);
+        });
+        Host.Step();
+        Text label = map.iconContainer.transform.Find("Icon_Label").GetComponent<Text>();
+        Assert.Equal("Exit", label.text);
+        Assert.Equal(10, label.fontSize);
+        Assert.Equal(Color.green, label.color);
+        Assert.False(label.enabled);
+        map.loadedConfig = 1;
+        Host.Step();
+        Assert.True(label.enabled);
+        Assert.Equal(new Vector3(20f, 22f, 0f), label.transform.localPosition);
+    }
+
+    [Fact]
+    public void DestroyedMapPointLeavesItsShape()
+    {
+        DMMapShape outline = null;
+        DMMapPoint corner = null;
+        Load("Lab", () =>
+        {
+            outline = new GameObject("Room Outline").AddComponent<DMMapShape>();
+            for (int i = 0; i < 3; i++)
+            {
+                corner = new GameObject("Point " + i).AddComponent<DMMapPoint>();
+                corner.parentShape = outline;
+                outline.points.Add(corner);
+            }
+        });
+        Object.Destroy(corner.gameObject);
+        Host.Step();
+        Assert.Equal(2, outline.points.Count);
+        Assert.DoesNotContain(corner, outline.points);
+        Assert.Null(corner.parentShape);
+    }
+
+    [Fact]
+    public void TableLaysItsColumnsOutAgainWhenItsBodyWidens()
+    {
+        Table table = null;
+        Load("MainMenu", () => table = Listing("Server List", 2, null));
+        var cell = (RectTransform)table.rows[0].transform.GetChild(0);
+        Assert.Equal(100f, cell.sizeDelta.x);
+        ((RectTransform)table.transform).sizeDelta = new Vector2(300f, 100f);
+        ((RectTransform)table.bodyScroller.transform).sizeDelta = new Vector2(300f, 80f);
+        Host.Step();
+        Assert.Equal(300f, cell.sizeDelta.x);
+    }
+
+    [Fact]
+    public void AsyncCoroutineRunsItsMiddleOnAWorkerThread()
+    {
+        Spectator owner = null;
+        Load("Lab", () => owner = new GameObject("Loader").AddComponent<Spectator>());
+        var threads = new List<int>();
+        bool done = false;
+        IEnumerator Work()
+        {
+            threads.Add(Thread.CurrentThread.ManagedThreadId);
+            yield return Ninja.JumpBack;
+            threads.Add(Thread.CurrentThread.ManagedThreadId);
+            yield return Ninja.JumpToUnity;
+            threads.Add(Thread.CurrentThread.ManagedThreadId);
+            done = true;
+        }
+        owner.StartCoroutineAsync(Work());
+        for (int i = 0; i < 200 && !done; i++)
+        {
+            Host.Step();
+            Thread.Sleep(5);
+        }
+        Assert.True(done);
+        int main = Thread.CurrentThread.ManagedThreadId;
+        Assert.Equal(new[] { main, threads[1], main }, threads);
+        Assert.NotEqual(main, threads[1]);
+    }
 }
