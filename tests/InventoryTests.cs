@@ -17,7 +17,7 @@ public class InventoryTests : HostTest, IDisposable
         Assert.Empty(Host.Exceptions);
     }
 
-    // An offline level as GameManager.Start finds it, with the message box and what more adds.
+    // An offline level as GameManager.Start finds it, with the message box, the menus closed (those more adds register in their stead), and what more adds.
     static GameManager Level(Action more = null)
     {
         PhotonNetwork.offlineMode = true;
@@ -37,6 +37,16 @@ public class InventoryTests : HostTest, IDisposable
             new GameObject("Sound - Monster Music", typeof(AudioSource)).AddComponent<MonsterMusic>();
             new GameObject("InspectionView").AddComponent<Image>();
             new GameObject("Inspection").AddComponent<InspectionController>();
+            var menus = new GameObject("Menus");
+            menus.SetActive(false);
+            gm.controlsController = menus.AddComponent<ControlsController>();
+            gm.optionsController = menus.AddComponent<OptionsController>();
+            gm.ingameOptionsController = menus.AddComponent<IngameOptionsController>();
+            gm.gameOverController = menus.AddComponent<GameOverController>();
+            gm.victoryController = menus.AddComponent<VictoryController>();
+            gm.inventoryController = menus.AddComponent<InventoryController>();
+            gm.noteController = menus.AddComponent<NoteController>();
+            gm.lockController = menus.AddComponent<LockController>();
             more?.Invoke();
         });
         return gm;
@@ -161,5 +171,193 @@ public class InventoryTests : HostTest, IDisposable
         Host.Run(0.9f);
         Assert.False(map.activeSelf);
         Assert.False(gm.mapController.IsMapEnabled());
+    }
+
+    static Door NewDoor(string name, params int[] reqs)
+    {
+        var door = new GameObject(name).AddComponent<Door>();
+        door.photonView = door.gameObject.AddComponent<PhotonView>();
+        door.unlockReqs = reqs;
+        return door;
+    }
+
+    [Fact]
+    public void DoorOpensWhenEveryRequiredItemIsUsedOrItsLockIsPicked()
+    {
+        Door keys = null, pickable = null, bolted = null, open = null;
+        Level(() =>
+        {
+            keys = NewDoor("Keys", 13, 14);
+            pickable = NewDoor("Pickable", 13);
+            pickable.lockPickable = true;
+            bolted = NewDoor("Bolted", 13);
+            open = NewDoor("Open");
+        });
+        Assert.False(keys.TryUnlock(true));
+        Assert.True(keys.TryItem(13));
+        Assert.False(keys.TryItem(13));
+        Assert.False(keys.TryItem(5));
+        Assert.False(keys.TryUnlock());
+        Assert.True(keys.TryItem(14));
+        Assert.False(bolted.TryUnlock(true));
+        Assert.True(pickable.TryUnlock(true));
+        Assert.True(open.TryUnlock());
+        Host.Step();
+        Assert.True(keys == null && pickable == null && open == null);
+        Assert.True(bolted != null);
+    }
+
+    [Fact]
+    public void OpeningADoorSetsTheObjectiveAndShowsAndRemovesObjects()
+    {
+        Door door = null;
+        GameObject hidden = null, rubble = null;
+        var gm = Level(() =>
+        {
+            door = NewDoor("Door");
+            door.objectiveOnUnlock = "Reach the roof";
+            hidden = new GameObject("Stairs");
+            hidden.SetActive(false);
+            rubble = new GameObject("Rubble", typeof(PhotonView));
+            door.activateOnSuccess = new[] { hidden };
+            door.destroyOnUnlock = new[] { rubble };
+        });
+        Assert.True(door.TryUnlock());
+        Host.Step();
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Reach the roof</color>", gm.objectiveText.text);
+        Assert.True(hidden.activeSelf);
+        Assert.True(rubble == null && door == null);
+    }
+
+    static Transform Child(Transform parent, string name, params Type[] types)
+    {
+        var t = new GameObject(name, types).transform;
+        t.SetParent(parent, false);
+        return t;
+    }
+
+    static T[] Ui<T>(Transform parent, params string[] names) where T : Component
+    {
+        return Array.ConvertAll(names, n => Child(parent, n, typeof(T)).GetComponent<T>());
+    }
+
+    // The player as GameManager.InitializeGame spawns ("Mason2": what Player.Awake caches, the hint, eight empty slots) and links it.
+    static Player Spawn(GameManager gm)
+    {
+        Host.Prefab("Mason2", go =>
+        {
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<Animator>();
+            go.AddComponent<LineRenderer>();
+            var p = go.AddComponent<Player>();
+            p.photonView = go.AddComponent<PhotonView>();
+            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem(0, 0);
+            var t = go.transform;
+            Child(t, "PlayerSprite", typeof(SpriteRenderer));
+            foreach (string n in new[] { "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Child(t, n);
+            Child(t, "Melee", typeof(TrailRenderer));
+            Child(Child(t, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
+            var hint = Child(t, "Hint");
+            Ui<SpriteRenderer>(hint, "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR");
+            Child(hint, "HintText", typeof(TextMesh));
+        });
+        var me = PhotonNetwork.Instantiate("Mason2", Vector3.zero, Quaternion.identity, 0).GetComponent<Player>();
+        me.player.mainPlayer = true;
+        gm.curPlayer = me;
+        me.victoryController = gm.victoryController;
+        foreach (MonoBehaviour c in new MonoBehaviour[] { gm.inventoryController, gm.noteController, gm.lockController })
+        {
+            if (!c) continue;
+            Set(c, "curPlayer", me.player);
+            Set(c, "curPlayerScript", me);
+        }
+        gm.inspectionController.curPlayer = me;
+        gm.inspectionController.SetPlayerObjects();
+        return me;
+    }
+
+    [Fact]
+    public void InterestShowsItsTextAndSetsTheObjective()
+    {
+        Interest poster = null;
+        var gm = Level(() =>
+        {
+            poster = new GameObject("Poster").AddComponent<Interest>();
+            poster.interestText = "A <color=yellow>map</color> of the ward.";
+            poster.displayTime = 2f;
+            poster.objectiveOnEntry = "Find the ward";
+        });
+        Spawn(gm);
+        gm.inspectionController.Enable(poster);
+        Assert.Equal("A map of the ward.", Get<Text>(gm.inspectionController, "inspectionText").text);
+        Assert.True(Get<GameObject>(gm.inspectionController, "inspectionView").activeSelf);
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Find the ward</color>", gm.objectiveText.text);
+        Host.Run(2.1f);
+        Assert.False(gm.inspectionController.inUse);
+    }
+
+    [Fact]
+    public void NoteReaderTurnsPagesAndClosesFromTheLastOne()
+    {
+        GameObject view = null;
+        Text[] texts = null;
+        Button[] buttons = null;
+        var gm = Level(() =>
+        {
+            view = new GameObject("NoteView");
+            texts = Ui<Text>(view.transform, "Note Content", "Previous Page Text", "Next Page Text");
+            buttons = Ui<Button>(view.transform, "Previous Page", "Next Page", "Exit Note");
+            new GameObject("Notes").AddComponent<NoteController>();
+        });
+        var me = Spawn(gm);
+        Assert.False(view.activeSelf);
+        gm.EnterNoteView(new[] { "Day 1", "Day 2" });
+        Assert.True(view.activeSelf && me.player.blockPlayerAction);
+        Assert.Equal("Day 1", texts[0].text);
+        Assert.Equal("Next", texts[2].text);
+        buttons[1].onClick.Invoke();
+        Assert.Equal("Day 2", texts[0].text);
+        Assert.Equal("Exit", texts[2].text);
+        buttons[0].onClick.Invoke();
+        buttons[0].onClick.Invoke();
+        Assert.Equal("Day 1", texts[0].text);
+        buttons[1].onClick.Invoke();
+        buttons[1].onClick.Invoke();
+        Assert.False(view.activeSelf || gm.noteController.inUse || me.player.blockPlayerAction);
+    }
+
+    // The keypad UI, one lock with keycode 2581 and its rewards.
+    static Lock Keypad(out GameObject view, out Button[] keys, out Text header)
+    {
+        view = new GameObject("LockView");
+        keys = Ui<Button>(view.transform, "1 Digit", "2 Digit", "3 Digit", "4 Digit", "5 Digit", "6 Digit", "7 Digit", "8 Digit", "9 Digit", "Backspace", "Exit Lock");
+        header = Ui<Text>(view.transform, "Lock Header")[0];
+        new GameObject("Keypad", typeof(AudioSource)).AddComponent<LockController>();
+        var padlock = new GameObject("Padlock").AddComponent<Lock>();
+        padlock.photonView = padlock.gameObject.AddComponent<PhotonView>();
+        padlock.keycode = "2581";
+        return padlock;
+    }
+
+    [Fact]
+    public void KeypadOpensHeldByThePlayerAndClosesReleased()
+    {
+        GameObject view = null;
+        Button[] keys = null;
+        Text header = null;
+        Lock padlock = null;
+        var gm = Level(() => padlock = Keypad(out view, out keys, out header));
+        var me = Spawn(gm);
+        Assert.False(view.activeSelf);
+        gm.EnterLockView(padlock);
+        Assert.True(view.activeSelf && gm.lockController.inUse && me.player.blockPlayerAction);
+        Assert.True(padlock.underContention && padlock.underContentionOwner == PhotonNetwork.player.ID);
+        Assert.False(keys[0].interactable);
+        Host.Run(0.15f);
+        Assert.True(keys[0].interactable);
+        Assert.Same(keys[0].gameObject, EventSystem.current.currentSelectedGameObject);
+        keys[10].onClick.Invoke();
+        Assert.False(view.activeSelf || padlock.underContention || me.player.blockPlayerAction);
     }
 }
