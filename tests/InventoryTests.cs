@@ -360,4 +360,53 @@ public class InventoryTests : HostTest, IDisposable
         keys[10].onClick.Invoke();
         Assert.False(view.activeSelf || padlock.underContention || me.player.blockPlayerAction);
     }
+
+    [Fact]
+    public void RightCodeUnlocksTheLockAndHandsOutItsRewards()
+    {
+        GameObject view = null, hatch = null, bars = null;
+        Button[] keys = null;
+        Text header = null;
+        Lock padlock = null;
+        MagazinePrefab();
+        var gm = Level(() =>
+        {
+            padlock = Keypad(out view, out keys, out header);
+            padlock.transform.position = new Vector3(3f, 1f, 0f);
+            padlock.objectiveOnUnlock = "Open the hatch";
+            padlock.itemsOnSuccess = new[] { new InventoryItem(2, 12) };
+            hatch = new GameObject("Hatch");
+            hatch.SetActive(false);
+            bars = new GameObject("Bars", typeof(PhotonView));
+            padlock.activateOnSuccess = new[] { hatch };
+            padlock.destroyOnSuccess = new[] { bars };
+        });
+        Spawn(gm);
+        gm.EnterLockView(padlock);
+        Host.Run(0.15f);
+        keys[8].onClick.Invoke();
+        Assert.Equal("9", header.text);
+        Host.Press(KeyCode.Backspace);
+        Host.Step();
+        Host.Release(KeyCode.Backspace);
+        Assert.Equal("", header.text);
+        keys[1].onClick.Invoke();
+        keys[4].onClick.Invoke();
+        keys[7].onClick.Invoke();
+        Assert.Equal("258", header.text);
+        Assert.False(padlock.alreadyUnlocked);
+        Host.Press(KeyCode.Alpha1);
+        Host.Step();
+        Assert.True(padlock.alreadyUnlocked);
+        Assert.Equal("Unlock", padlock.tag);
+        Assert.False(view.activeSelf);
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Open the hatch</color>", gm.objectiveText.text);
+        Assert.Equal("You released the lock.", Get<Text>(gm.inspectionController, "inspectionText").text);
+        var reward = Object.FindObjectOfType<Item>();
+        Assert.Equal(12, reward.item.count);
+        Assert.Equal(new Vector3(3f, 1f, 0f), reward.transform.position);
+        Assert.True(hatch.activeSelf);
+        Host.Step();
+        Assert.True(bars == null);
+    }
 }
