@@ -25,15 +25,18 @@ public abstract class HostTest : IDisposable
     }
 
     /// <summary>Sets an inspector field, private ones included, as a scene file does.</summary>
-    protected static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
-
-    protected static T Get<T>(object target, string field) { return (T)Field(target, field).GetValue(target); }
-
-    static FieldInfo Field(object target, string field)
+    protected static void Set(object target, string field, object value)
     {
         FieldInfo f = null;
         for (Type t = target.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        return f;
+        f.SetValue(target, value);
+    }
+
+    protected static T Get<T>(object target, string field)
+    {
+        FieldInfo f = null;
+        for (Type t = target.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        return (T)f.GetValue(target);
     }
 
     /// <summary>Calls a message the engine itself sends (a renderer's or the event system's), private ones included.</summary>

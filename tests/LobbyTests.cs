@@ -202,4 +202,93 @@ public class LobbyTests : HostTest
         Assert.Equal("<color=yellow>Server Selected:</color> Beta", Find<Text>("Server To Join Name").text);
         Assert.Null(GameObject.Find("Games Not Found Text"));
     }
+
+    [Fact]
+    public void HostingMakesTheNamedPrivateRoomAndMasksFoulNames()
+    {
+        AddLobby();
+        Host.Start("GameSetup");
+        Click("Create Server");
+        Assert.StartsWith("<color=red>Wait to connect to the service before making a server.</color>", Log);
+        Host.Run(0.1f);
+        Type("Server Name", "crap place");
+        Assert.StartsWith("<color=yellow>You cannot use foul language in a server name.</color>", Log);
+        Assert.EndsWith(" Server", Find<InputField>("Server Name").text);
+        Type("Server Name", "Night Shift");
+        Click("Create Private");
+        Assert.Equal("Creating game 'Night Shift'...", Find<Text>("Load Text").text);
+        Host.Run(0.1f);
+        Room room = PhotonNetwork.room;
+        Assert.Equal("Night Shift", room.name);
+        Assert.False(room.visible);
+        Assert.Equal(4, room.maxPlayers);
+        Assert.Equal(0, room.customProperties["dif"]);
+        Assert.StartsWith("<color=green>Successfully joined game: Night Shift.</color>", Log);
+        Assert.True(Find<PhotonVoiceRecorder>("PhotonVoicePrefab(Clone)").Transmit);
+        Assert.NotNull(GameObject.Find("Start Game"));
+    }
+
+    [Fact]
+    public void JoiningTheSelectedRoomEntersItsRoomView()
+    {
+        AddRoom("Alpha", 0, 0, "Ann");
+        Lobby();
+        Click("Join Server");
+        Assert.StartsWith("<color=red>You must select a valid room in the browser before trying to join.</color>", Log);
+        Find<Table>("ListView2").SetSelected(0, 0, true);
+        Click("Join Server");
+        Assert.Equal("Attempting to join game...", Find<Text>("Load Text").text);
+        Host.Run(0.1f);
+        Assert.Equal("Alpha", PhotonNetwork.room.name);
+        Assert.Null(GameObject.Find("Load Screen"));
+        Assert.StartsWith("<color=green>Successfully joined game: Alpha.</color>", Log);
+        Assert.True(Find<PhotonView>("PhotonVoicePrefab(Clone)").isMine);
+        Assert.NotNull(GameObject.Find("Leave Game"));
+        Assert.Null(GameObject.Find("Create Server"));
+    }
+
+    [Fact]
+    public void JoinByNameNeedsAnExistingRoomAndAutoJoinPicksAListedOne()
+    {
+        AddRoom("Alpha", 0, 0, "Ann");
+        Lobby();
+        Click("Join By Server Name");
+        Assert.StartsWith("<color=red>Enter a valid server name to join.</color>", Log);
+        Type("Join Server Name", "Nowhere");
+        Click("Join By Server Name");
+        Host.Run(0.1f);
+        Assert.StartsWith("<color=red>Failed to join game.</color>", Log);
+        Assert.Null(GameObject.Find("Load Screen"));
+        Assert.NotNull(GameObject.Find("Create Server"));
+        Click("Auto Join");
+        Assert.Equal("Finding a game...", Find<Text>("Load Text").text);
+        Host.Run(0.1f);
+        Assert.Equal("Alpha", PhotonNetwork.room.name);
+    }
+
+    [Fact]
+    public void RosterShowsHostNamesAndCharactersAsPlayersComeAndGo()
+    {
+        PlayerPrefs.SetInt("defaultCharacter.txt", 2);
+        AddRoom("Alpha", 0, 0, "Ann").m_Players[0].customProperties["chr"] = 2;
+        Lobby();
+        PhotonNetwork.player.name = "Me";
+        PhotonNetwork.JoinRoom("Alpha");
+        Host.Run(0.1f);
+        Assert.Equal(new[] { "1", "2", "<color=white>Ann</color>", "<color=green>Ethan</color>" }, Row("playerListview2", 0).elements.ConvertAll(e => e.value));
+        Assert.Equal("<color=yellow>Me</color>", Row("playerListview2", 1).elements[2].value);
+        Assert.Equal(0, PhotonNetwork.player.customProperties["chr"]);
+        Assert.False(Find<Button>("Start Game").interactable);
+        PhotonPlayer bob = PhotonServer.AddPlayer("Bob");
+        Host.Step();
+        Host.Step();
+        Assert.StartsWith("<color=yellow>Player Bob has joined!</color>", Log);
+        Assert.Equal("<color=white>Bob</color>", Row("playerListview2", 2).elements[2].value);
+        PhotonServer.RemovePlayer(PhotonNetwork.playerList[0]);
+        Host.Step();
+        Host.Step();
+        Assert.StartsWith("<color=yellow>Player Ann has left.</color>", Log);
+        Assert.Equal("1", Row("playerListview2", 0).elements[0].value);
+        Assert.True(Find<Button>("Start Game").interactable);
+    }
 }
