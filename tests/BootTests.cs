@@ -1,4 +1,9 @@
+using ExitGames.Client.Photon;
+using ProgressBar;
+using Rewired.UI.ControlMapper;
+using TypeWriter;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -64,5 +69,267 @@ public class BootTests : HostTest
         Assert.InRange(icon.color.a, 0.05f, 0.4f);
         Host.Run(1f);
         Assert.InRange(icon.color.a, -0.05f, 0.02f);
+    }
+
+    GameManager gm;
+    Fader fader;
+    GraphicRaycaster ray;
+    MainMenu menu;
+    GameObject fadeout, errorLog, startGame;
+    Text title, text, logText;
+
+    // What every menu scene holds: "GameScripts" (GameManager and its PhotonView), an EventSystem, a canvas raycaster and the Fader's overlay.
+    void Basics()
+    {
+        gm = new GameObject("GameScripts").AddComponent<GameManager>();
+        gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+        gm.clickSFX = new AudioClip();
+        new GameObject("EventSystem", typeof(EventSystem));
+        ray = new GameObject("Canvas").AddComponent<GraphicRaycaster>();
+        fader = new GameObject("Fader", typeof(Image)).AddComponent<Fader>();
+    }
+
+    void Title()
+    {
+        Basics();
+        menu = new GameObject("Menu").AddComponent<MainMenu>();
+        new GameObject("Begin Game").AddComponent<Button>().onClick.AddListener(menu.ExitTitleScreen);
+        new GameObject("Bell Audio", typeof(AudioSource));
+    }
+
+    void Menu()
+    {
+        Basics();
+        menu = new GameObject("Menu").AddComponent<MainMenu>();
+        fadeout = new GameObject("Error Fadeout");
+        errorLog = new GameObject("Error Log");
+        startGame = new GameObject("Start Game");
+        title = Txt("Error Title");
+        text = Txt("Error Text");
+        logText = Txt("Error Log Actual Text");
+        new GameObject("Error OK").AddComponent<Button>().onClick.AddListener(menu.CloseErrorDialog);
+        menu.scrollButtonObj = new GameObject("Scroll Up", typeof(Image));
+        menu.scrollButton2Obj = new GameObject("Scroll Down", typeof(Image));
+        menu.scrollButtonTextObj = Txt("Scroll Text").gameObject;
+    }
+
+    // A level as GameManager.Start looks it up; registered at no game build index, so the game itself is not set up.
+    void Level()
+    {
+        Basics();
+        Txt("Map Location");
+        Txt("PlayerObjectiveText");
+        foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
+        new GameObject("BlockadeBar");
+        new GameObject("ProgressBarLabelInside", typeof(Image), typeof(ProgressBarBehaviour));
+        new GameObject("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
+        new GameObject("Nav", typeof(PolyNav2D));
+    }
+
+    static Text Txt(string name) { return new GameObject(name).AddComponent<Text>(); }
+
+    static GameObject Keep(string name)
+    {
+        var go = new GameObject(name);
+        Object.DontDestroyOnLoad(go);
+        return go;
+    }
+
+    static AudioSource Music()
+    {
+        var music = new GameObject("Music").AddComponent<AudioSource>();
+        music.tag = "Audio";
+        return music;
+    }
+
+    static SplashFader.SplashScreen Slide(float timer, params GameObject[] elements) { return new SplashFader.SplashScreen { timer = timer, elements = elements }; }
+
+    static void Tap(string action)
+    {
+        RewiredInput.Press(action);
+        Host.Step();
+        RewiredInput.Release(action);
+    }
+
+    static void Tap(KeyCode key)
+    {
+        Host.Press(key);
+        Host.Step();
+        Host.Release(key);
+    }
+
+    static string Scene() { return SceneManager.GetActiveScene().name; }
+
+    [Fact]
+    public void SplashShowsEachScreenInTurnThenLoadsMainMenu()
+    {
+        SplashFader splash = null;
+        GameObject logo = null, studio = null;
+        Host.AddScene("MainMenu", null);
+        Load("Splash", () =>
+        {
+            splash = new GameObject("Overlay", typeof(Image), typeof(AudioSource)).AddComponent<SplashFader>();
+            splash.GetComponent<AudioSource>().clip = new AudioClip();
+            splash.fadeSpeed = 2f;
+            logo = new GameObject("Logo");
+            studio = new GameObject("Studio");
+            splash.splashScreens = new[] { Slide(1f, logo), Slide(1f, studio) };
+        });
+        var overlay = splash.GetComponent<Image>();
+        Assert.Equal(1f, overlay.color.a);
+        Assert.False(studio.activeSelf);
+        Host.Run(1f);
+        Assert.True(overlay.color.a <= 0f);
+        Host.Run(1.5f);
+        Assert.False(logo.activeSelf);
+        Assert.True(studio.activeSelf);
+        Assert.True(splash.GetComponent<AudioSource>().isPlaying);
+        Tap(KeyCode.Space);
+        Host.Run(0.5f);
+        Assert.True(overlay.color.a <= 0.01f);
+        Tap(KeyCode.Space);
+        Host.Run(0.6f);
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void StoryFirstVisitFinishesTheTextThenFadesToMainMenuOnPresses()
+    {
+        SplashFader story = null;
+        Text line = null;
+        Host.AddScene("MainMenu", null);
+        Load("Story", () =>
+        {
+            story = new GameObject("Overlay", typeof(Image)).AddComponent<SplashFader>();
+            story.fadeSpeed = 2f;
+            story.sceneToLoad = "Credits";
+            line = new GameObject("Line", typeof(Text), typeof(Typewriter)).GetComponent<Text>();
+            line.text = new string('a', 600);
+            story.splashScreens = new[] { Slide(1f, line.gameObject) };
+        });
+        Assert.Equal(1, PlayerPrefs.GetInt("story.txt"));
+        Host.Run(5f);
+        Assert.Equal("Story", Scene());
+        Assert.InRange(line.text.Length, 1, 599);
+        Tap(KeyCode.Space);
+        Assert.Equal(600, line.text.Length);
+        Tap(KeyCode.Space);
+        Host.Run(1f);
+        Assert.Equal("Story", Scene());
+        Tap(KeyCode.Space);
+        Host.Run(0.6f);
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void TitleScreenAppliesTheSavedSettings()
+    {
+        PlayerPrefs.SetInt("quality.txt", 1);
+        PlayerPrefs.SetInt("vsync.txt", 0);
+        PlayerPrefs.SetFloat("globalAudio.txt", 0.9f);
+        PlayerPrefs.SetInt("defaultRegion.txt", 1);
+        Load("TitleScreen", Title);
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.Equal(0.3f, AudioListener.volume, 3);
+        Assert.Equal("Begin Game", EventSystem.current.currentSelectedGameObject.name);
+        Assert.Equal("DontDestroyOnLoad", GameObject.Find("Bell Audio").scene.name);
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Assert.Equal(CloudRegionCode.asia, PhotonNetwork.networkingPeer.CloudRegion);
+    }
+
+    [Fact]
+    public void TitleScreenSavesDefaultsForMissingOrBadSettings()
+    {
+        PlayerPrefs.SetInt("quality.txt", 5);
+        QualitySettings.SetQualityLevel(0);
+        QualitySettings.vSyncCount = 0;
+        Load("TitleScreen", Title);
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.Equal(2, PlayerPrefs.GetInt("quality.txt"));
+        Assert.Equal(1, QualitySettings.vSyncCount);
+        Assert.Equal(1, PlayerPrefs.GetInt("vsync.txt"));
+        Assert.Equal(0.167f, AudioListener.volume, 3);
+        Assert.Equal(0.5f, PlayerPrefs.GetFloat("globalAudio.txt"));
+    }
+
+    [Fact]
+    public void LeavingTheTitleFlashesWhiteAndOpensTheStoryOnTheFirstVisit()
+    {
+        WhiteOut flash = null;
+        Host.AddScene("Story", null);
+        Load("TitleScreen", () =>
+        {
+            Title();
+            flash = new GameObject("White").AddComponent<WhiteOut>();
+            flash.image = flash.gameObject.AddComponent<Image>();
+        });
+        GameObject.Find("Begin Game").GetComponent<Button>().onClick.Invoke();
+        Assert.True(flash.fadeIn);
+        Host.Run(0.5f);
+        Assert.Equal("Story", Scene());
+        Assert.NotNull(GameObject.Find("Bell Audio"));
+    }
+
+    [Fact]
+    public void LeavingTheTitleAfterTheStoryOpensMainMenu()
+    {
+        PlayerPrefs.SetInt("story.txt", 1);
+        Host.AddScene("MainMenu", null);
+        Load("TitleScreen", Title);
+        menu.ExitTitleScreen();
+        Host.Run(0.5f);
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void EscapeOnTheTitleFadesToBlackAtTheFaderSpeedThenQuits()
+    {
+        Load("TitleScreen", Title);
+        fader.fadeOutSpeed = 1f;
+        Host.Run(0.5f);
+        Assert.False(fader.GetComponent<Image>().enabled);
+        Tap("Escape");
+        Assert.False(EventSystem.current.sendNavigationEvents);
+        Assert.False(ray.enabled);
+        Host.Run(0.1f);
+        Assert.False(Host.QuitRequested);
+        Host.Run(0.1f);
+        Assert.True(Host.QuitRequested);
+    }
+
+    [Fact]
+    public void MenuDropsLeftoverVoiceAndNetworkAndPlaysItsMusic()
+    {
+        PhotonVoiceRecorder mic = null;
+        AudioSource music = null;
+        PhotonNetwork.offlineMode = true;
+        Load("TitleScreen", () =>
+        {
+            Title();
+            mic = new GameObject("Voice", typeof(PhotonView), typeof(PhotonVoiceSpeaker)).AddComponent<PhotonVoiceRecorder>();
+            mic.Transmit = true;
+            music = Music();
+        });
+        Assert.True(mic.gameObject == null);
+        Assert.False(mic.Transmit || mic.enabled);
+        Assert.False(PhotonNetwork.connected);
+        Assert.True(music.isPlaying);
+        Assert.Equal("DontDestroyOnLoad", music.gameObject.scene.name);
+    }
+
+    [Fact]
+    public void MenuMusicStopsWhenAmbientIsOffAndIsLeftAloneWhenThereAreTwo()
+    {
+        AudioSource music = null, second = null;
+        PlayerPrefs.SetInt("ambientAudio.txt", 0);
+        Host.AddScene("MainMenu", () => { Menu(); second = Music(); });
+        Load("TitleScreen", () => { Title(); music = Music(); music.Play(); });
+        Assert.False(music.isPlaying);
+        PlayerPrefs.SetInt("ambientAudio.txt", 1);
+        SceneManager.LoadScene("MainMenu");
+        Host.Step();
+        Assert.False(music.isPlaying || second.isPlaying);
+        Assert.NotEqual("DontDestroyOnLoad", second.gameObject.scene.name);
     }
 }
