@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-/// <summary>Boot — title screen, scene changes and start-up visuals (BOOT-*).</summary>
+/// <summary>Boot — splash and story slides, title screen, main menu, scene changes and start-up visuals (BOOT-*).</summary>
 public class BootTests : HostTest
 {
     [Fact]
@@ -76,7 +76,7 @@ public class BootTests : HostTest
     GraphicRaycaster ray;
     MainMenu menu;
     GameObject fadeout, errorLog, startGame;
-    Text title, text, logText;
+    Text title, text, logText, caption;
 
     // What every menu scene holds: "GameScripts" (GameManager and its PhotonView), an EventSystem, a canvas raycaster and the Fader's overlay.
     void Basics()
@@ -113,10 +113,12 @@ public class BootTests : HostTest
         menu.scrollButtonTextObj = Txt("Scroll Text").gameObject;
     }
 
-    // A level as GameManager.Start looks it up; registered at no game build index, so the game itself is not set up.
+    // A level as GameManager.Start and the Fader look it up; registered at no game build index, so the game itself is not set up.
     void Level()
     {
         Basics();
+        caption = Txt("Load Text");
+        new GameObject("Load Spinner");
         Txt("Map Location");
         Txt("PlayerObjectiveText");
         foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
@@ -331,5 +333,186 @@ public class BootTests : HostTest
         Host.Step();
         Assert.False(music.isPlaying || second.isPlaying);
         Assert.NotEqual("DontDestroyOnLoad", second.gameObject.scene.name);
+    }
+
+    [Fact]
+    public void MainMenuShowsAStoredKickNoticeOnceAndOkClosesIt()
+    {
+        PlayerPrefs.SetInt("errorType.txt", 0);
+        PlayerPrefs.SetString("errorTitle.txt", "Kicked");
+        PlayerPrefs.SetString("errorText.txt", "The host removed you.");
+        Load("MainMenu", Menu);
+        Assert.True(fadeout.activeSelf);
+        Assert.Equal("Error OK", EventSystem.current.currentSelectedGameObject.name);
+        Assert.Equal("Kicked", title.text);
+        Assert.Equal("The host removed you.", text.text);
+        Assert.False(errorLog.activeSelf);
+        Assert.False(menu.scrollButtonObj.GetComponent<Image>().enabled);
+        Assert.False(PlayerPrefs.HasKey("errorType.txt") || PlayerPrefs.HasKey("errorTitle.txt") || PlayerPrefs.HasKey("errorText.txt"));
+        GameObject.Find("Error OK").GetComponent<Button>().onClick.Invoke();
+        Assert.False(fadeout.activeSelf);
+        Assert.Same(startGame, EventSystem.current.currentSelectedGameObject);
+    }
+
+    [Fact]
+    public void LongNoticeGoesToTheScrollingLog()
+    {
+        PlayerPrefs.SetInt("errorType.txt", 1);
+        PlayerPrefs.SetString("errorTitle.txt", "Disconnected");
+        PlayerPrefs.SetString("errorText.txt", "Cause: timeout");
+        Load("MainMenu", Menu);
+        Assert.Equal("Cause: timeout", logText.text);
+        Assert.False(text.gameObject.activeSelf);
+        Assert.True(errorLog.activeSelf);
+    }
+
+    [Fact]
+    public void FirstVisitToMainMenuWelcomesOnceThenSelectsStartGame()
+    {
+        Load("MainMenu", Menu);
+        Assert.Equal(1, PlayerPrefs.GetInt("welcomeMessage.txt"));
+        Assert.True(fadeout.activeSelf);
+        Assert.StartsWith("Welcome to ", title.text);
+        Assert.Contains("Game: v1.0 - Multiplayer: v1.0PC - 1/17/2017", logText.text);
+        Assert.False(text.gameObject.activeSelf);
+        SceneManager.LoadScene("MainMenu");
+        Host.Step();
+        Assert.False(fadeout.activeSelf);
+        Assert.Same(startGame, EventSystem.current.currentSelectedGameObject);
+    }
+
+    [Fact]
+    public void EscapeClosesTheMenuDialogThenGoesBackToTheTitle()
+    {
+        Host.AddScene("TitleScreen", null);
+        Load("MainMenu", Menu);
+        Tap("Escape");
+        Assert.False(fadeout.activeSelf);
+        Assert.Same(startGame, EventSystem.current.currentSelectedGameObject);
+        Host.Run(0.5f);
+        Assert.Equal("MainMenu", Scene());
+        Tap("Cancel");
+        Assert.Equal(new[] { gm.clickSFX }, gm.GetComponent<AudioSource>().oneShots);
+        Host.Run(0.5f);
+        Assert.Equal("TitleScreen", Scene());
+    }
+
+    [Fact]
+    public void MenuToALevelDropsMenuAudioAndFadesOutBeforeLoading()
+    {
+        GameObject background = null, bell = null;
+        Host.AddScene("Lab", null);
+        Load("SinglePlayer", () =>
+        {
+            Basics();
+            background = Keep("BackgroundAudio");
+            bell = Keep("Bell Audio");
+        });
+        Host.Run(0.5f);
+        gm.LoadLevel("Lab");
+        Host.Step();
+        Assert.True(background == null);
+        Assert.False(EventSystem.current.sendNavigationEvents);
+        Assert.False(ray.enabled);
+        Host.Run(0.1f);
+        Assert.InRange(fader.GetComponent<Image>().color.a, 0.6f, 0.8f);
+        Assert.Equal("SinglePlayer", Scene());
+        Host.Run(0.2f);
+        Assert.Equal("Lab", Scene());
+        Assert.True(bell == null);
+    }
+
+    [Fact]
+    public void LeavingALevelForMainMenuClearsTheLoadoutAndErasesTheTilesOnce()
+    {
+        Host.AddScene("MainMenu", null);
+        PhotonNetwork.offlineMode = true;
+        Load("Lab", Level);
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "ew", "Knife" }, { "ea", "Bullets" }, { "eh", "Aid" }, { "chr", 2 } });
+        gm.LoadLevel("MainMenu");
+        Assert.Equal(new object[] { "chr" }, PhotonNetwork.player.customProperties.Keys);
+        Host.Run(0.5f);
+        Assert.Equal("MainMenu", Scene());
+        Assert.Equal(1, SpriteTile.Tile.s_Erasures);
+    }
+
+    [Fact]
+    public void LevelCaptionStaysUntilTheManagerIsSetUpThenTheOverlayFadesOut()
+    {
+        PhotonNetwork.offlineMode = true;
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "Level", "Lab" }, { "dif", 1 } });
+        Load("Lab", Level);
+        GameObject spinner = GameObject.Find("Load Spinner");
+        Assert.Equal("Loading <color=yellow>Lab</color>\non <color=yellow>Hard</color>", caption.text);
+        Host.Run(2f);
+        Assert.True(caption.gameObject.activeSelf && spinner.activeSelf);
+        Assert.Equal(1f, fader.GetComponent<Image>().color.a);
+        gm.firstTimeSetupDone = true; // as GameManager.InitializeGame ends (a game scene's own tests)
+        Host.Run(1.05f);
+        Assert.False(caption.gameObject.activeSelf || spinner.activeSelf);
+        Host.Run(0.3f);
+        Assert.False(fader.GetComponent<Image>().enabled);
+    }
+
+    [Fact]
+    public void EscapeLeavesSimpleScenesDirectly()
+    {
+        Host.AddScene("StoryEnd", () => { Basics(); new GameObject("Esc", typeof(EscapePressed)); });
+        Host.AddScene("StoryMenu", () =>
+        {
+            Basics();
+            new GameObject("Esc", typeof(EscapePressed));
+            var slides = new GameObject("Overlay", typeof(Image)).AddComponent<SplashFader>();
+            slides.splashScreens = new[] { Slide(10f) };
+            slides.sceneToLoad = "Credits";
+        });
+        Host.AddScene("Credits", () => { Basics(); new GameObject("Esc", typeof(EscapePressed)); });
+        Host.AddScene("MainMenu", null);
+        Host.Start("StoryEnd");
+        foreach (string next in new[] { "StoryMenu", "Credits", "MainMenu" })
+        {
+            var clicks = gm.GetComponent<AudioSource>().oneShots;
+            Tap("Escape");
+            Host.Step();
+            Assert.Equal(next, Scene());
+            Assert.Single(clicks);
+        }
+    }
+
+    [Fact]
+    public void ControllerRemapSceneHidesTheOldControlsAndOpensTheMapper()
+    {
+        ControlMapper mapper = null;
+        GameObject[] old = null;
+        Load("ControllerRemap", () =>
+        {
+            new GameObject("Remap", typeof(ControllerRemapMenu));
+            mapper = new GameObject("ControlMapper").AddComponent<ControlMapper>();
+            old = new[] { new GameObject("Back to Main"), new GameObject("ControllerDiagramXB1"), new GameObject("B Button") };
+        });
+        Assert.True(mapper.isOpen);
+        Assert.All(old, o => Assert.False(o.activeSelf));
+    }
+
+    [Fact]
+    public void FaderHoldsAHandedLoadUntilItsFadeEnds()
+    {
+        Host.AddScene("Credits", null);
+        Load("Options", Basics);
+        var pad = RewiredInput.ConnectJoystick();
+        gm.VibrateController(5f, 1f, 1f);
+        Host.Run(0.35f);
+        var overlay = fader.GetComponent<Image>();
+        float alpha = overlay.color.a;
+        var load = SceneManager.LoadSceneAsync("Credits");
+        load.allowSceneActivation = false;
+        fader.LoadAsync(load);
+        Host.Step();
+        Assert.True(overlay.color.a > alpha);
+        Assert.Equal("Options", Scene());
+        Host.Run(0.3f);
+        Assert.True(load.isDone);
+        Assert.Equal("Credits", Scene());
+        Assert.Equal(0f, RewiredInput.Vibration(pad, 0));
     }
 }
