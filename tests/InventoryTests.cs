@@ -1,0 +1,412 @@
+using System;
+using ProgressBar;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>INV — inventory and world objects.</summary>
+public class InventoryTests : HostTest, IDisposable
+{
+    // A test fails too when a game script threw inside the frame loop.
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Assert.Empty(Host.Exceptions);
+    }
+
+    // An offline level as GameManager.Start finds it, with the message box, the menus closed (those more adds register in their stead), and what more adds.
+    static GameManager Level(Action more = null)
+    {
+        PhotonNetwork.offlineMode = true;
+        PhotonNetwork.CreateRoom("Offline");
+        GameManager gm = null;
+        Load("Enkindle", () =>
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("Main Camera").AddComponent<Camera>();
+            gm = new GameObject("GameScripts").AddComponent<GameManager>();
+            gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+            foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "InspectionText" }) new GameObject(n).AddComponent<Text>();
+            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text)).AddComponent<UITextFader>();
+            new GameObject("BlockadeBar");
+            new GameObject("ProgressBarLabelInside", typeof(Image)).AddComponent<ProgressBarBehaviour>();
+            new GameObject("Nav").AddComponent<PolyNav2D>();
+            new GameObject("Sound - Monster Music", typeof(AudioSource)).AddComponent<MonsterMusic>();
+            new GameObject("InspectionView").AddComponent<Image>();
+            new GameObject("Inspection").AddComponent<InspectionController>();
+            var menus = new GameObject("Menus");
+            menus.SetActive(false);
+            gm.controlsController = menus.AddComponent<ControlsController>();
+            gm.optionsController = menus.AddComponent<OptionsController>();
+            gm.ingameOptionsController = menus.AddComponent<IngameOptionsController>();
+            gm.gameOverController = menus.AddComponent<GameOverController>();
+            gm.victoryController = menus.AddComponent<VictoryController>();
+            gm.inventoryController = menus.AddComponent<InventoryController>();
+            gm.noteController = menus.AddComponent<NoteController>();
+            gm.lockController = menus.AddComponent<LockController>();
+            more?.Invoke();
+        });
+        return gm;
+    }
+
+    [Fact]
+    public void WallShopLabelsItsItemAndPriceAndEachSaleRaisesIt()
+    {
+        Interest shop = null;
+        Level(() =>
+        {
+            shop = new GameObject("Shop").AddComponent<Interest>();
+            shop.purchasable = true;
+            shop.itemToPurchase = 2;
+            shop.itemToPurchaseCount = 30;
+            shop.itemToPurchaseCost = 55;
+        });
+        Assert.Equal("Handgun Bullets (x30)", shop.displayOnPlayerText);
+        Assert.Equal("<color=yellow>Handgun Bullets (x30)<BR>Price:</color> 55", shop.interestText);
+        shop.AddToCost();
+        Assert.Equal("<color=yellow>Handgun Bullets (x30)<BR>Price:</color> 60", shop.interestText);
+    }
+
+    [Fact]
+    public void RaisingAShopPriceRebuildsItsLabelButLeavesPlainInterestsAlone()
+    {
+        Interest shop = null, sign = null;
+        Level(() =>
+        {
+            shop = new GameObject("Shop").AddComponent<Interest>();
+            shop.purchasable = true;
+            shop.itemToPurchase = 3;
+            sign = new GameObject("Sign").AddComponent<Interest>();
+            sign.interestText = "Keep out";
+        });
+        shop.IncreaseCost(25);
+        Assert.Equal("<color=yellow>Aid Spray<BR>Price:</color> 75", shop.interestText);
+        sign.IncreaseCost(25);
+        Assert.Equal(50, sign.itemToPurchaseCost);
+        Assert.Equal("Keep out", sign.interestText);
+    }
+
+    static void MagazinePrefab()
+    {
+        Host.Prefab("Magazine", go =>
+        {
+            var item = go.AddComponent<Item>();
+            item.photonView = go.AddComponent<PhotonView>();
+            item.startupItemType = 2;
+            item.startupItemAmount = 10;
+            item.minPlayers = 0;
+        });
+    }
+
+    [Fact]
+    public void DroppedPickupCarriesItsCountAndGoesOnceTaken()
+    {
+        MagazinePrefab();
+        var gm = Level();
+        var item = gm.InstantiateScenePrefab("Magazine", Vector3.zero, 25).GetComponent<Item>();
+        Assert.Equal(2, item.item.name);
+        Assert.Equal(25, item.item.count);
+        Assert.Equal(1, item.minPlayers);
+        item.SetContention(true, 1);
+        Assert.True(item.underContention && item.underContentionOwner == 1);
+        item.NotifyDestroyMe();
+        Host.Step();
+        Assert.True(item == null);
+    }
+
+    [Fact]
+    public void SettingAPickupsCountChangesWhatItGives()
+    {
+        MagazinePrefab();
+        var gm = Level();
+        var item = gm.InstantiateScenePrefab("Magazine", Vector3.zero, 25).GetComponent<Item>();
+        item.SetCount(4, true);
+        Assert.Equal(4, item.item.count);
+    }
+
+    [Fact]
+    public void MessageBoxShowsPlainTextWhileFadingInThenColouredAndHidesAfterItsTime()
+    {
+        var gm = Level();
+        var view = Get<GameObject>(gm.inspectionController, "inspectionView");
+        var text = Get<Text>(gm.inspectionController, "inspectionText");
+        gm.photonView.RPC("InspectMsg", PhotonTargets.All, "It's <color=yellow>locked</color>.<BR>Find a key.");
+        Assert.True(view.activeSelf && gm.inspectionController.inUse);
+        Assert.Equal("It's locked.\nFind a key.", text.text);
+        Host.Run(1.1f);
+        Assert.Equal("It's <color=#feffc7>locked</color>.\nFind a key.", text.text);
+        Host.Run(3f);
+        Assert.False(gm.inspectionController.inUse);
+        Assert.False(view.activeSelf);
+        gm.inspectionController.Enable("Stay", 0f);
+        Host.Run(5f);
+        Assert.True(view.activeSelf);
+    }
+
+    [Fact]
+    public void MapFadesInAndOutAndRefusesWhileFading()
+    {
+        Image fader = null;
+        GameObject map = null;
+        var gm = Level(() =>
+        {
+            fader = new GameObject("Map Fader").AddComponent<Image>();
+            fader.color = Color.clear;
+            map = new GameObject("Map").AddComponent<TORVATRA.DMMap>().gameObject;
+            new GameObject("Map Control").AddComponent<MapController>();
+        });
+        Assert.False(map.activeSelf);
+        gm.mapController.EnableMap();
+        Host.Step();
+        Assert.True(gm.mapController.IsMapEnabled());
+        gm.mapController.DisableMap();
+        Host.Run(0.45f);
+        Assert.True(map.activeSelf);
+        Host.Run(0.45f);
+        Assert.True(fader.color.a <= 0f);
+        gm.mapController.DisableMap();
+        Host.Run(0.9f);
+        Assert.False(map.activeSelf);
+        Assert.False(gm.mapController.IsMapEnabled());
+    }
+
+    static Door NewDoor(string name, params int[] reqs)
+    {
+        var door = new GameObject(name).AddComponent<Door>();
+        door.photonView = door.gameObject.AddComponent<PhotonView>();
+        door.unlockReqs = reqs;
+        return door;
+    }
+
+    [Fact]
+    public void DoorOpensWhenEveryRequiredItemIsUsedOrItsLockIsPicked()
+    {
+        Door keys = null, pickable = null, bolted = null, open = null;
+        Level(() =>
+        {
+            keys = NewDoor("Keys", 13, 14);
+            pickable = NewDoor("Pickable", 13);
+            pickable.lockPickable = true;
+            bolted = NewDoor("Bolted", 13);
+            open = NewDoor("Open");
+        });
+        Assert.False(keys.TryUnlock(true));
+        Assert.True(keys.TryItem(13));
+        Assert.False(keys.TryItem(13));
+        Assert.False(keys.TryItem(5));
+        Assert.False(keys.TryUnlock());
+        Assert.True(keys.TryItem(14));
+        Assert.False(bolted.TryUnlock(true));
+        Assert.True(pickable.TryUnlock(true));
+        Assert.True(open.TryUnlock());
+        Host.Step();
+        Assert.True(keys == null && pickable == null && open == null);
+        Assert.True(bolted != null);
+    }
+
+    [Fact]
+    public void OpeningADoorSetsTheObjectiveAndShowsAndRemovesObjects()
+    {
+        Door door = null;
+        GameObject hidden = null, rubble = null;
+        var gm = Level(() =>
+        {
+            door = NewDoor("Door");
+            door.objectiveOnUnlock = "Reach the roof";
+            hidden = new GameObject("Stairs");
+            hidden.SetActive(false);
+            rubble = new GameObject("Rubble", typeof(PhotonView));
+            door.activateOnSuccess = new[] { hidden };
+            door.destroyOnUnlock = new[] { rubble };
+        });
+        Assert.True(door.TryUnlock());
+        Host.Step();
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Reach the roof</color>", gm.objectiveText.text);
+        Assert.True(hidden.activeSelf);
+        Assert.True(rubble == null && door == null);
+    }
+
+    static Transform Child(Transform parent, string name, params Type[] types)
+    {
+        var t = new GameObject(name, types).transform;
+        t.SetParent(parent, false);
+        return t;
+    }
+
+    static T[] Ui<T>(Transform parent, params string[] names) where T : Component
+    {
+        return Array.ConvertAll(names, n => Child(parent, n, typeof(T)).GetComponent<T>());
+    }
+
+    // The player as GameManager.InitializeGame spawns ("Mason2": what Player.Awake caches, the hint, eight empty slots) and links it.
+    static Player Spawn(GameManager gm)
+    {
+        Host.Prefab("Mason2", go =>
+        {
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<Animator>();
+            go.AddComponent<LineRenderer>();
+            var p = go.AddComponent<Player>();
+            p.photonView = go.AddComponent<PhotonView>();
+            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem(0, 0);
+            var t = go.transform;
+            Child(t, "PlayerSprite", typeof(SpriteRenderer));
+            foreach (string n in new[] { "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Child(t, n);
+            Child(t, "Melee", typeof(TrailRenderer));
+            Child(Child(t, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
+            var hint = Child(t, "Hint");
+            Ui<SpriteRenderer>(hint, "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR");
+            Child(hint, "HintText", typeof(TextMesh));
+        });
+        var me = PhotonNetwork.Instantiate("Mason2", Vector3.zero, Quaternion.identity, 0).GetComponent<Player>();
+        me.player.mainPlayer = true;
+        gm.curPlayer = me;
+        me.victoryController = gm.victoryController;
+        foreach (MonoBehaviour c in new MonoBehaviour[] { gm.inventoryController, gm.noteController, gm.lockController })
+        {
+            if (!c) continue;
+            Set(c, "curPlayer", me.player);
+            Set(c, "curPlayerScript", me);
+        }
+        gm.inspectionController.curPlayer = me;
+        gm.inspectionController.SetPlayerObjects();
+        return me;
+    }
+
+    [Fact]
+    public void InterestShowsItsTextAndSetsTheObjective()
+    {
+        Interest poster = null;
+        var gm = Level(() =>
+        {
+            poster = new GameObject("Poster").AddComponent<Interest>();
+            poster.interestText = "A <color=yellow>map</color> of the ward.";
+            poster.displayTime = 2f;
+            poster.objectiveOnEntry = "Find the ward";
+        });
+        Spawn(gm);
+        gm.inspectionController.Enable(poster);
+        Assert.Equal("A map of the ward.", Get<Text>(gm.inspectionController, "inspectionText").text);
+        Assert.True(Get<GameObject>(gm.inspectionController, "inspectionView").activeSelf);
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Find the ward</color>", gm.objectiveText.text);
+        Host.Run(2.1f);
+        Assert.False(gm.inspectionController.inUse);
+    }
+
+    [Fact]
+    public void NoteReaderTurnsPagesAndClosesFromTheLastOne()
+    {
+        GameObject view = null;
+        Text[] texts = null;
+        Button[] buttons = null;
+        var gm = Level(() =>
+        {
+            view = new GameObject("NoteView");
+            texts = Ui<Text>(view.transform, "Note Content", "Previous Page Text", "Next Page Text");
+            buttons = Ui<Button>(view.transform, "Previous Page", "Next Page", "Exit Note");
+            new GameObject("Notes").AddComponent<NoteController>();
+        });
+        var me = Spawn(gm);
+        Assert.False(view.activeSelf);
+        gm.EnterNoteView(new[] { "Day 1", "Day 2" });
+        Assert.True(view.activeSelf && me.player.blockPlayerAction);
+        Assert.Equal("Day 1", texts[0].text);
+        Assert.Equal("Next", texts[2].text);
+        buttons[1].onClick.Invoke();
+        Assert.Equal("Day 2", texts[0].text);
+        Assert.Equal("Exit", texts[2].text);
+        buttons[0].onClick.Invoke();
+        buttons[0].onClick.Invoke();
+        Assert.Equal("Day 1", texts[0].text);
+        buttons[1].onClick.Invoke();
+        buttons[1].onClick.Invoke();
+        Assert.False(view.activeSelf || gm.noteController.inUse || me.player.blockPlayerAction);
+    }
+
+    // The keypad UI, one lock with keycode 2581 and its rewards.
+    static Lock Keypad(out GameObject view, out Button[] keys, out Text header)
+    {
+        view = new GameObject("LockView");
+        keys = Ui<Button>(view.transform, "1 Digit", "2 Digit", "3 Digit", "4 Digit", "5 Digit", "6 Digit", "7 Digit", "8 Digit", "9 Digit", "Backspace", "Exit Lock");
+        header = Ui<Text>(view.transform, "Lock Header")[0];
+        new GameObject("Keypad", typeof(AudioSource)).AddComponent<LockController>();
+        var padlock = new GameObject("Padlock").AddComponent<Lock>();
+        padlock.photonView = padlock.gameObject.AddComponent<PhotonView>();
+        padlock.keycode = "2581";
+        return padlock;
+    }
+
+    [Fact]
+    public void KeypadOpensHeldByThePlayerAndClosesReleased()
+    {
+        GameObject view = null;
+        Button[] keys = null;
+        Text header = null;
+        Lock padlock = null;
+        var gm = Level(() => padlock = Keypad(out view, out keys, out header));
+        var me = Spawn(gm);
+        Assert.False(view.activeSelf);
+        gm.EnterLockView(padlock);
+        Assert.True(view.activeSelf && gm.lockController.inUse && me.player.blockPlayerAction);
+        Assert.True(padlock.underContention && padlock.underContentionOwner == PhotonNetwork.player.ID);
+        Assert.False(keys[0].interactable);
+        Host.Run(0.15f);
+        Assert.True(keys[0].interactable);
+        Assert.Same(keys[0].gameObject, EventSystem.current.currentSelectedGameObject);
+        keys[10].onClick.Invoke();
+        Assert.False(view.activeSelf || padlock.underContention || me.player.blockPlayerAction);
+    }
+
+    [Fact]
+    public void RightCodeUnlocksTheLockAndHandsOutItsRewards()
+    {
+        GameObject view = null, hatch = null, bars = null;
+        Button[] keys = null;
+        Text header = null;
+        Lock padlock = null;
+        MagazinePrefab();
+        var gm = Level(() =>
+        {
+            padlock = Keypad(out view, out keys, out header);
+            padlock.transform.position = new Vector3(3f, 1f, 0f);
+            padlock.objectiveOnUnlock = "Open the hatch";
+            padlock.itemsOnSuccess = new[] { new InventoryItem(2, 12) };
+            hatch = new GameObject("Hatch");
+            hatch.SetActive(false);
+            bars = new GameObject("Bars", typeof(PhotonView));
+            padlock.activateOnSuccess = new[] { hatch };
+            padlock.destroyOnSuccess = new[] { bars };
+        });
+        Spawn(gm);
+        gm.EnterLockView(padlock);
+        Host.Run(0.15f);
+        keys[8].onClick.Invoke();
+        Assert.Equal("9", header.text);
+        Host.Press(KeyCode.Backspace);
+        Host.Step();
+        Host.Release(KeyCode.Backspace);
+        Assert.Equal("", header.text);
+        keys[1].onClick.Invoke();
+        keys[4].onClick.Invoke();
+        keys[7].onClick.Invoke();
+        Assert.Equal("258", header.text);
+        Assert.False(padlock.alreadyUnlocked);
+        Host.Press(KeyCode.Alpha1);
+        Host.Step();
+        Assert.True(padlock.alreadyUnlocked);
+        Assert.Equal("Unlock", padlock.tag);
+        Assert.False(view.activeSelf);
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Open the hatch</color>", gm.objectiveText.text);
+        Assert.Equal("You released the lock.", Get<Text>(gm.inspectionController, "inspectionText").text);
+        var reward = Object.FindObjectOfType<Item>();
+        Assert.Equal(12, reward.item.count);
+        Assert.Equal(new Vector3(3f, 1f, 0f), reward.transform.position);
+        Assert.True(hatch.activeSelf);
+        Host.Step();
+        Assert.True(bars == null);
+    }
+}
