@@ -142,7 +142,7 @@ public class WidgetTests : HostTest
         Load("Stats", () =>
         {
             Menu();
-            list = Listing("Server List", 3, d => picked.Add(d.uid)).gameObject.AddComponent<TableNavigate>();
+            list = Listing("Server List", 4, d => picked.Add(d.uid)).gameObject.AddComponent<TableNavigate>();
             list.selectOnInitial = false;
             list.onUp = top = new GameObject("Refresh");
             list.onDown = bottom = new GameObject("Back");
@@ -161,10 +161,10 @@ public class WidgetTests : HostTest
         Assert.False(list.hasFocus);
         Enter();
         RewiredInput.Press("NavDown");
-        Host.Run(0.5f);
+        Host.Run(0.6f);
         RewiredInput.Release("NavDown");
         Host.Run(0.1f);
-        Assert.Equal("2", table.selectedDatum.uid);
+        Assert.Equal("3", table.selectedDatum.uid);
         Tap("NavDown");
         Assert.Same(bottom, EventSystem.current.currentSelectedGameObject);
         Enter();
@@ -172,7 +172,7 @@ public class WidgetTests : HostTest
         Assert.Same(side, EventSystem.current.currentSelectedGameObject);
         Enter();
         Tap("NavOK");
-        Assert.Equal(new[] { "2" }, picked);
+        Assert.Equal(new[] { "3" }, picked);
         Assert.Same(play, EventSystem.current.currentSelectedGameObject);
     }
 
