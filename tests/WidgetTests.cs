@@ -50,7 +50,9 @@ public class WidgetTests : HostTest
     public void ThemeRecoloursControlsAndSetsTheFont()
     {
         var mom = new Font { material = new Material(null) };
+        var tick = new Sprite();
         Host.AddResource("UI/Mom", mom);
+        Host.AddResource("UI/rb1", tick);
         Button ready = null, kick = null;
         Dropdown level = null;
         Text option = null;
@@ -76,6 +78,7 @@ public class WidgetTests : HostTest
             option = new GameObject("Item Label").AddComponent<Text>();
             option.fontSize = 24;
             option.transform.SetParent(level.template);
+            new GameObject("Item Checkmark", typeof(Image)).transform.SetParent(level.template);
             level.template.gameObject.SetActive(false);
             volume = new GameObject("Volume").AddComponent<Slider>();
             var area = new GameObject("Fill Area").transform;
@@ -93,6 +96,7 @@ public class WidgetTests : HostTest
         Assert.Equal(theme, level.template.GetComponent<Image>().color);
         Assert.Equal(theme, volume.transform.Find("Fill Area/Fill").GetComponent<Image>().color);
         Assert.Same(mom, option.font);
+        Assert.Same(tick, level.template.Find("Item Checkmark").GetComponent<Image>().sprite);
         Assert.Equal(20, option.fontSize);
         Assert.Equal(12, kick.GetComponentInChildren<Text>().fontSize);
         Assert.Same(mom.material, title.GetComponent<MeshRenderer>().material);

@@ -117,7 +117,7 @@ public class UIStyleStandard : MonoBehaviour {
 					}
 				}
 
-				Image[] i = d.template.GetComponentsInChildren<Image> ();
+				Image[] i = d.template.GetComponentsInChildren<Image> (true);
 				if (i != null) {
 					foreach (Image ii in i) {
 						if (ii.gameObject.name.Contains ("Checkmark")) {
