@@ -87,6 +87,13 @@ public class LobbyTests : HostTest
         (go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddListener(action);
     }
 
+    // A choice button inside a menu panel.
+    static void Choice(string panel, string name, UnityEngine.Events.UnityAction pick)
+    {
+        new GameObject(name).transform.SetParent(GameObject.Find(panel).transform);
+        Wire(name, pick);
+    }
+
     static void Click(string name) { Find<Button>(name).onClick.Invoke(); }
 
     static void Type(string field, string text)
@@ -290,5 +297,112 @@ public class LobbyTests : HostTest
         Assert.StartsWith("<color=yellow>Player Ann has left.</color>", Log);
         Assert.Equal("1", Row("playerListview2", 0).elements[0].value);
         Assert.True(Find<Button>("Start Game").interactable);
+    }
+
+    [Fact]
+    public void HostPicksScenarioDifficultyAndCharacterAndSeesDuplicateCharacters()
+    {
+        var axe = new Sprite();
+        Hosting(nm =>
+        {
+            Find<GameManager>("GameScripts").axeSprite = axe;
+            Choice("Scenario Choices", "Chasmal", () => { nm.InitiateScenarioChange(2); nm.CloseScenarioMenu(); });
+            Choice("Difficulty Choices", "Hard", () => { nm.InitiateDifficultyChange(1); nm.CloseDifficultyMenu(); });
+            Choice("Character Choices", "Quies", () => { nm.InitiatePlayerChange(3); nm.CloseCharacterMenu(); });
+            Wire("Character Choice", nm.OpenCharacterMenu);
+        });
+        Click("Scenario Choice");
+        Click("Chasmal");
+        Assert.Null(GameObject.Find("Scenario Choices"));
+        Assert.Same(GameObject.Find("Scenario Choice"), EventSystem.current.currentSelectedGameObject);
+        Assert.Equal(2, PhotonNetwork.room.customProperties["lscn"]);
+        Assert.Equal("<color=yellow>Scenario:</color> Chasmal", Find<Text>("Scenario Name").text);
+        Click("Scenario Choice");
+        Assert.Same(GameObject.Find("Chasmal"), EventSystem.current.currentSelectedGameObject);
+        Click("Difficulty Choice");
+        Click("Hard");
+        Assert.Equal(1, PhotonNetwork.room.customProperties["dif"]);
+        Assert.Equal("<color=yellow>Difficulty:</color> Hard", Find<Text>("Difficulty Name").text);
+        Click("Character Choice");
+        Click("Quies");
+        Assert.Equal(3, PhotonNetwork.player.customProperties["lchr"]);
+        Assert.Equal("<color=yellow>Character:</color> Quies", Find<Text>("Character Name").text);
+        Assert.Equal("<color=green>Quies</color>", Row("playerListview2", 0).elements[3].value);
+        Assert.Same(axe, Find<Image>("Item1Image").sprite);
+        PhotonPlayer ann = PhotonServer.AddPlayer("Ann");
+        Host.Run(0.05f);
+        ann.SetCustomProperties(new Hashtable { { "chr", 3 } });
+        Host.Step();
+        Assert.Equal("<color=red>Two or more players selected same character</color>", Find<Text>("DuplicateCharWarning").text);
+    }
+
+    [Fact]
+    public void PrivateToggleHidesTheRoomAndOtherClientsFollowTheHost()
+    {
+        Hosting();
+        Find<Toggle>("VisibleToggle").isOn = true;
+        Assert.False(PhotonNetwork.room.visible);
+        Assert.Equal(1, PhotonNetwork.room.customProperties["prv"]);
+        PhotonPlayer ann = PhotonServer.AddPlayer("Ann");
+        Host.Run(0.05f);
+        PhotonServer.SetMasterClient(ann);
+        Host.Run(0.05f);
+        PhotonNetwork.room.SetCustomProperties(new Hashtable { { "prv", 0 }, { "scn", 4 } });
+        Assert.False(Find<Toggle>("VisibleToggle").isOn);
+        Assert.False(PhotonNetwork.room.visible);
+        Assert.Equal("<color=yellow>Scenario:</color> Enkindle", Find<Text>("Scenario Name").text);
+    }
+
+    [Fact]
+    public void HostStartsTheMatchOnlyWithTwoPlayersOfDifferentCharacters()
+    {
+        Host.AddScene("Tutorial", null);
+        Hosting();
+        Click("Start Game");
+        Assert.StartsWith("<color=yellow>Two or more players are required to start.</color>", Log);
+        PhotonPlayer ann = PhotonServer.AddPlayer("Ann");
+        Host.Run(0.05f);
+        ann.SetCustomProperties(new Hashtable { { "chr", 0 } });
+        Click("Start Game");
+        Assert.StartsWith("<color=yellow>All players must select a unique character!</color>", Log);
+        ann.SetCustomProperties(new Hashtable { { "chr", 1 } });
+        Click("Start Game");
+        Room room = PhotonNetwork.room;
+        Assert.False(room.open || room.visible);
+        Assert.Equal("tutorial", room.customProperties["TileLevel"]);
+        Assert.Equal(1, room.customProperties[ann.ID + "SP"]);
+        Text load = Find<Text>("Load Text");
+        Assert.Equal("Starting...", load.text);
+        Host.Run(1.5f);
+        Assert.Equal("Loading <color=yellow>Tutorial</color>\non <color=yellow>Normal</color>", load.text);
+        Assert.False(PhotonNetwork.isMessageQueueRunning);
+        Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void CancelClosesTheOpenMenuThenLeavesTheRoomThenTheLobby()
+    {
+        Host.AddScene("MainMenu", null);
+        Hosting();
+        Click("Scenario Choice");
+        Press("Cancel");
+        Assert.Null(GameObject.Find("Scenario Choices"));
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("Chat Input"));
+        Press("Cancel");
+        Assert.True(PhotonNetwork.inRoom);
+        EventSystem.current.SetSelectedGameObject(null);
+        Press("Quit");
+        Assert.StartsWith("<color=yellow>You have left the game.</color>", Log);
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.NotNull(GameObject.Find("ConnectingFader"));
+        Assert.NotNull(GameObject.Find("Create Server"));
+        Assert.Null(GameObject.Find("PhotonVoicePrefab(Clone)"));
+        Host.Run(0.1f);
+        Assert.True(PhotonNetwork.insideLobby);
+        Press("Cancel");
+        Host.Run(1f);
+        Assert.False(PhotonNetwork.connected);
+        Assert.False(PlayerPrefs.HasKey("errorType.txt"));
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
 }
