@@ -405,4 +405,152 @@ public class LobbyTests : HostTest
         Assert.False(PlayerPrefs.HasKey("errorType.txt"));
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void BackFromAMatchTheHostReopensTheRoomAndVoiceRestartsOnceAllAreBack()
+    {
+        foreach (string n in new[] { "Splash", "TitleScreen", "MainMenu" }) Host.AddScene(n, null);
+        AddLobby();
+        Host.Start("MainMenu");
+        PhotonNetwork.ConnectToBestCloudServer("1.0PC");
+        Host.Run(0.1f);
+        PhotonNetwork.CreateRoom("Night", new RoomOptions { maxPlayers = 4, isVisible = false, customRoomProperties = new Hashtable { { "prv", 1 }, { "lscn", 2 }, { "ldif", 1 }, { "rst", 1 } } }, null);
+        Host.Run(0.1f);
+        PhotonPlayer ann = PhotonServer.AddPlayer("Ann");
+        Host.Run(0.1f);
+        PhotonNetwork.room.open = false;
+        SceneManager.LoadScene("GameSetup");
+        Host.Step();
+        Room room = PhotonNetwork.room;
+        Assert.True(room.open);
+        Assert.False(room.visible);
+        Assert.True(Find<Toggle>("VisibleToggle").isOn);
+        Assert.Equal(new object[] { 2, 1, 0 }, new[] { room.customProperties["scn"], room.customProperties["dif"], room.customProperties["rst"] });
+        Assert.Equal(0, PhotonNetwork.player.customProperties["kills"]);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["lobby"]);
+        ann.SetCustomProperties(new Hashtable { { "lobby", 1 } });
+        Host.Step();
+        Assert.Equal(0, PhotonNetwork.player.customProperties["lobby"]);
+        Assert.Null(GameObject.Find("PhotonVoicePrefab(Clone)"));
+        Host.Run(1.6f);
+        Assert.True(Find<PhotonVoiceRecorder>("PhotonVoicePrefab(Clone)").Transmit);
+    }
+
+    [Fact]
+    public void HostCanKickOnlyAnotherSelectedPlayer()
+    {
+        Hosting();
+        PhotonPlayer ann = PhotonServer.AddPlayer("Ann");
+        Host.Run(0.05f);
+        Voice(ann);
+        Host.Step();
+        var roster = Find<Table>("PlayerListview2");
+        roster.SetSelected(0, 0, true);
+        Assert.False(Find<Button>("Kick Player").interactable);
+        roster.SetSelected(1, 0, true);
+        Assert.True(Find<Button>("Kick Player").interactable);
+        Click("Kick Player");
+        Assert.False(Find<Button>("Kick Player").interactable);
+        Assert.False(Find<Button>("Mute Player").interactable);
+        Assert.Same(GameObject.Find("Leave Game"), EventSystem.current.currentSelectedGameObject);
+    }
+
+    [Fact]
+    public void KickedPlayerLeavesWithANoticeForTheMainMenu()
+    {
+        Host.AddScene("MainMenu", null);
+        AddRoom("Alpha", 0, 0, "Ann");
+        NetworkManager nm = Lobby();
+        PhotonNetwork.JoinRoom("Alpha");
+        Host.Run(0.1f);
+        nm.photonView.RPC("KickMe", PhotonNetwork.player);
+        Host.Run(1f);
+        Assert.Equal("Kicked from Game", PlayerPrefs.GetString("errorTitle.txt"));
+        Assert.Equal("You have been kicked from the game by the server administrator.", PlayerPrefs.GetString("errorText.txt"));
+        Assert.False(PhotonNetwork.connected);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void RosterShowsVoiceStateAndMuteTogglesOwnMicAndOthersVolume()
+    {
+        PlayerPrefs.SetFloat("voiceAudio.txt", 0.5f);
+        Hosting();
+        PhotonPlayer ann = PhotonServer.AddPlayer("Ann");
+        Host.Run(0.05f);
+        AudioSource annVoice = Voice(ann).GetComponent<AudioSource>();
+        Host.Step();
+        Assert.Equal("3", Row("playerListview2", 0).elements[1].value);
+        Assert.Equal("2", Row("playerListview2", 1).elements[1].value);
+        var roster = Find<Table>("PlayerListview2");
+        roster.SetSelected(0, 0, true);
+        Assert.Equal("Mute", Find<Text>("Mute Player").text);
+        Click("Mute Player");
+        Assert.Equal("Unmute", Find<Text>("Mute Player").text);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["mtr"]);
+        Host.Step();
+        Assert.Equal("4", Row("playerListview2", 0).elements[1].value);
+        roster.SetSelected(1, 0, true);
+        Click("Mute Player");
+        Assert.Equal(0f, annVoice.volume);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["spk" + ann.ID]);
+        Click("Mute Player");
+        Assert.Equal(0.5f, annVoice.volume);
+        PhotonServer.SetMasterClient(ann);
+        Host.Run(1.6f);
+        Assert.False(Array.Find(UnityEngine.Object.FindObjectsOfType<PhotonVoiceRecorder>(), r => r.photonView.isMine).Transmit);
+    }
+
+    [Fact]
+    public void LobbyChatPostsFilteredLinesAndRefusesLongOrRichText()
+    {
+        Hosting();
+        Type("Chat Input", "well damn");
+        Assert.StartsWith("<color=white>well ****</color> <color=green>:(Me)</color>\n", Log);
+        Assert.Equal("", Find<InputField>("Chat Input").text);
+        Type("Chat Input", new string('a', 201));
+        Assert.StartsWith("<color=red>Error:</color> Message entered is too long. Max is 200 characters!\n", Log);
+        Type("Chat Input", "<color=red>hi</color>");
+        Assert.StartsWith("<color=red>Error:</color> Rich text is unsupported in messages!\n<color=red>Error:</color> Message", Log);
+    }
+
+    [Fact]
+    public void LoadoutCountsOwnedItemsAndEquipsOnlyThose()
+    {
+        Steamworks.SteamInventory.Add(new Steamworks.SteamItemDef_t(100), 1);
+        Steamworks.SteamInventory.Add(new Steamworks.SteamItemDef_t(100), 1);
+        var icon = new Sprite();
+        Hosting(nm =>
+        {
+            Find<GameManager>("GameScripts").handgunSprite = icon;
+            Wire("WeaponChoice", nm.OpenWeaponChoice);
+            Wire("Handgun", () => nm.SetEquipWeapon("Handgun"));
+            Wire("Magnum", () => nm.SetEquipWeapon("Magnum"));
+        });
+        Assert.Equal("<color=yellow>x2</color>", Find<Text>("Handgun").text);
+        Click("WeaponChoice");
+        Assert.NotNull(GameObject.Find("Consumable Weapon"));
+        Click("Magnum");
+        Assert.Null(PhotonNetwork.player.customProperties["ew"]);
+        Assert.Null(GameObject.Find("Consumable Weapon"));
+        Click("WeaponChoice");
+        Click("Handgun");
+        Assert.Equal("Handgun", PhotonNetwork.player.customProperties["ew"]);
+        Assert.Same(icon, Find<Image>("Item2Image").sprite);
+    }
+
+    [Fact]
+    public void SavedMuteSilencesAVoiceAndOthersPlayAtTheSavedLevel()
+    {
+        PlayerPrefs.SetFloat("voiceAudio.txt", 0.4f);
+        Hosting();
+        PhotonPlayer ann = PhotonServer.AddPlayer("Ann"), bob = PhotonServer.AddPlayer("Bob");
+        Host.Run(0.05f);
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "spk" + ann.ID, 1 } });
+        AudioSource annVoice = Voice(ann).GetComponent<AudioSource>(), bobVoice = Voice(bob).GetComponent<AudioSource>();
+        Host.Step();
+        Assert.True(annVoice.ignoreListenerVolume);
+        Assert.Equal(0f, annVoice.volume);
+        Assert.Equal(0.4f, bobVoice.volume);
+    }
 }
