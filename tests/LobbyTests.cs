@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ExitGames.Client.Photon;
 using LORMETRO.Widgets.Table;
 using UnityEngine;
@@ -23,12 +24,10 @@ public class LobbyTests : HostTest
     // The row of a table the lobby keeps (hidden tables are not found by name): "playerListview2" or "ListView2".
     static Datum Row(string table, int i) { return Get<Table>(Nm, table).data[i]; }
 
-    // The "GameScripts" object with the GameManager, as every scene holds it, with the event system and the fader.
+    // The "GameScripts" object with the GameManager, as every scene holds it, and the event system.
     static GameManager Scripts()
     {
         new GameObject("EventSystem", typeof(EventSystem));
-        new GameObject("Fader", typeof(Image), typeof(Fader));
-        new GameObject("SteamInventoryService", typeof(SteamInventoryService));
         var gm = new GameObject("GameScripts").AddComponent<GameManager>();
         gm.photonView = gm.gameObject.AddComponent<PhotonView>();
         return gm;
@@ -49,6 +48,8 @@ public class LobbyTests : HostTest
         Host.AddScene("GameSetup", () =>
         {
             Scripts();
+            new GameObject("Fader", typeof(Image), typeof(Fader));
+            new GameObject("SteamInventoryService", typeof(SteamInventoryService));
             foreach (string n in Plain.Split('|')) new GameObject(n);
             foreach (string n in Texts.Split('|')) new GameObject(n, typeof(Text));
             for (int i = 1; i <= 4; i++) new GameObject("Item" + i + "Image", typeof(Image));
@@ -123,6 +124,34 @@ public class LobbyTests : HostTest
         go.GetComponent<PhotonView>().ownerId = owner.ID;
         go.GetComponent<PhotonView>().m_Instantiated = true;
         return go;
+    }
+
+    // A level's chat box with the log and the chat field; the GameManager's own level set-up (GM-3) is left out.
+    static ChatboxController Chatbox()
+    {
+        ChatboxController chat = null;
+        Load("Lab", () =>
+        {
+            Scripts().enabled = false;
+            var log = new GameObject("Event Log");
+            new GameObject("Event List Text", typeof(Text)).transform.SetParent(log.transform);
+            new GameObject("Scrollbar Vertical", typeof(Scrollbar)).transform.SetParent(log.transform);
+            new GameObject("Chat Input", typeof(InputField));
+            chat = new GameObject("Chatbox").AddComponent<ChatboxController>();
+            chat.photonView = chat.gameObject.AddComponent<PhotonView>();
+        });
+        return chat;
+    }
+
+    // The local player ("Me") joins another client's room.
+    static void Online()
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1.0PC");
+        Host.Run(0.1f);
+        PhotonServer.AddRoom("Room", null, "Ann");
+        PhotonNetwork.player.name = "Me";
+        PhotonNetwork.JoinRoom("Room");
+        Host.Run(0.1f);
     }
 
     // The local player ("Me") hosts a room in the lobby.
@@ -552,5 +581,56 @@ public class LobbyTests : HostTest
         Assert.True(annVoice.ignoreListenerVolume);
         Assert.Equal(0f, annVoice.volume);
         Assert.Equal(0.4f, bobVoice.volume);
+    }
+
+    [Fact]
+    public void ChatBoxShowsOnlyOnlineAndTracksTyping()
+    {
+        ChatboxController chat = Chatbox();
+        Assert.Same(chat, Find<GameManager>("GameScripts").chatBoxController);
+        Assert.Null(GameObject.Find("Event Log"));
+        Assert.Null(GameObject.Find("Chat Input"));
+        Online();
+        chat.SetVisibility(true);
+        Assert.NotNull(GameObject.Find("Event Log"));
+        EventSystem.current.SetSelectedGameObject(chat.chatInput);
+        Host.Step();
+        Assert.True(chat.inUse);
+        chat.SetVisibility(false);
+        Assert.Null(GameObject.Find("Chat Input"));
+    }
+
+    [Fact]
+    public void InGameChatPostsTypedLinesAndRefusesLongOrRichText()
+    {
+        Online();
+        Chatbox();
+        Text log = Find<Text>("Event List Text");
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("Chat Input"));
+        Type("Chat Input", "run, damn it");
+        Assert.Equal("<color=white>run, **** it</color> <color=green>:(Me)</color>\n", log.text);
+        Assert.Equal("", Find<InputField>("Chat Input").text);
+        Assert.Null(EventSystem.current.currentSelectedGameObject);
+        Type("Chat Input", " ");
+        Type("Chat Input", new string('a', 201));
+        Type("Chat Input", "<color=red>x</color>");
+        Assert.StartsWith("<color=red>Error:</color> Rich text is unsupported in messages!\n<color=red>Error:</color> Message entered is too long. Max is 200 characters!\n<color=white>run", log.text);
+    }
+
+    [Fact]
+    public void EventLogPrependsLinesAndDropsTheOldestPastTheLimit()
+    {
+        Online();
+        ChatboxController chat = Chatbox();
+        Text log = Find<Text>("Event List Text");
+        Find<Scrollbar>("Scrollbar Vertical").value = 0f;
+        string line = "<color=white>" + new string('x', 87) + "</color>\n";
+        for (int i = 0; i < 19; i++) chat.PostEventLogNetwork(line.TrimEnd('\n'));
+        Assert.Equal(1f, Find<Scrollbar>("Scrollbar Vertical").value);
+        chat.PostEventLog("new");
+        Assert.Equal("new\n" + string.Concat(Enumerable.Repeat(line, 10)), log.text);
+        log.text = new string('y', 2100);
+        chat.PostEventLog("b");
+        Assert.Equal("b\n" + new string('y', 1024), log.text);
     }
 }
