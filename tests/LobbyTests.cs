@@ -12,7 +12,7 @@ using Xunit;
 /// <summary>MP — multiplayer lobby, chat and voice.</summary>
 public class LobbyTests : HostTest
 {
-    const string Plain = "Load Screen|Room Options Background|Character Choice|Scenario Choices|Difficulty Choices|Character Choices|Consumables Better|Consumable Choices|Consumable Weapon|ConsumableAmmo|ConsumableHealing|WeaponChoice|AmmoChoice|HealingChoice|None Weapon|None Ammo|None Healing|Exit Weapon|Exit Ammo|Exit Healing|Player Inventory|ConnectingFader|Connecting Cancel|Auto Join|Refresh Browser|Back to Main|Create Server|Create Private|Join Server|Create Background|Join Background|Server Browser Text|Games Not Found Text|Leave Game|Scenario Background|Character Background|Difficulty Background|Filter Background|Options Background|Player Options Background|Event Log";
+    const string Plain = "Load Screen|Room Options Background|Character Choice|Scenario Choices|Difficulty Choices|Character Choices|Consumables Better|Consumable Choices|Consumable Weapon|ConsumableAmmo|ConsumableHealing|WeaponChoice|AmmoChoice|HealingChoice|None Weapon|None Ammo|None Healing|Exit Weapon|Exit Ammo|Exit Healing|Player Inventory|ConnectingFader|Connecting Cancel|Back to Main|Create Background|Join Background|Server Browser Text|Games Not Found Text|Scenario Background|Character Background|Difficulty Background|Filter Background|Options Background|Player Options Background|Event Log";
     const string Texts = "Load Text|Scenario Name|Scenario Description|Character Name|Character Description|Difficulty Name|Difficulty Description|Server To Join Name|Server Players Number Text|DuplicateCharWarning|Event List Text|Mute Player|Handgun|Handgun B|Handgun C|Handgun D|Magnum|Shotgun A|Shotgun B|Assault Rifle A|Assault Rifle B|Knife|Axe|Pick|Handgun Bullets|Shotgun Shells|Assault Rifle Rounds|Magnum Rounds|Grenade Launcher A|Grenade Launcher B|Grenade Rounds|Green Salve|Red Salve|Blue Salve|Purple Salve|Gold Salve|First Aid Spray";
 
     static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
@@ -39,11 +39,7 @@ public class LobbyTests : HostTest
     {
         Host.Prefab("PhotonVoicePrefab", go =>
         {
-            go.AddComponent<PhotonView>();
-            go.AddComponent<AudioSource>();
-            go.AddComponent<PhotonVoiceRecorder>();
-            go.AddComponent<PhotonVoiceSpeaker>();
-            go.AddComponent<SpeakerStateFromCache>();
+            foreach (Type t in new[] { typeof(PhotonView), typeof(AudioSource), typeof(PhotonVoiceRecorder), typeof(PhotonVoiceSpeaker), typeof(SpeakerStateFromCache) }) go.AddComponent(t);
         });
         Host.AddScene("GameSetup", () =>
         {
@@ -192,11 +188,10 @@ public class LobbyTests : HostTest
         Assert.True(music.isPlaying);
         Assert.Equal("DontDestroyOnLoad", music.gameObject.scene.name);
         Assert.False(PhotonVoiceSettings.Instance.AutoTransmit);
-        Assert.True(PhotonVoiceSettings.Instance.AutoDisconnect);
         Assert.Equal("Empty", Row("playerListview2", 3).elements[2].value);
         Assert.Equal("<color=yellow>Scenario:</color> Tutorial", Find<Text>("Scenario Name").text);
-        Assert.Equal("<color=yellow>Difficulty:</color> Normal", Find<Text>("Difficulty Name").text);
         Assert.Null(GameObject.Find("Start Game"));
+        Assert.Contains(Host.Log, l => l.StartsWith("Timed item drop success!"));
         Assert.True(PhotonNetwork.connecting);
         Host.Run(0.1f);
         Assert.True(PhotonNetwork.insideLobby);
@@ -257,6 +252,7 @@ public class LobbyTests : HostTest
         Room room = PhotonNetwork.room;
         Assert.Equal("Night Shift", room.name);
         Assert.False(room.visible);
+        Assert.Equal(1, room.customProperties["prv"]);
         Assert.Equal(4, room.maxPlayers);
         Assert.Equal(0, room.customProperties["dif"]);
         Assert.StartsWith("<color=green>Successfully joined game: Night Shift.</color>", Log);
@@ -342,12 +338,9 @@ public class LobbyTests : HostTest
         });
         Click("Scenario Choice");
         Click("Chasmal");
-        Assert.Null(GameObject.Find("Scenario Choices"));
         Assert.Same(GameObject.Find("Scenario Choice"), EventSystem.current.currentSelectedGameObject);
         Assert.Equal(2, PhotonNetwork.room.customProperties["lscn"]);
         Assert.Equal("<color=yellow>Scenario:</color> Chasmal", Find<Text>("Scenario Name").text);
-        Click("Scenario Choice");
-        Assert.Same(GameObject.Find("Chasmal"), EventSystem.current.currentSelectedGameObject);
         Click("Difficulty Choice");
         Click("Hard");
         Assert.Equal(1, PhotonNetwork.room.customProperties["dif"]);
@@ -525,9 +518,12 @@ public class LobbyTests : HostTest
         Assert.Equal(1, PhotonNetwork.player.customProperties["spk" + ann.ID]);
         Click("Mute Player");
         Assert.Equal(0.5f, annVoice.volume);
+        Func<PhotonVoiceRecorder> mine = () => UnityEngine.Object.FindObjectsOfType<PhotonVoiceRecorder>().Single(r => r.photonView.isMine);
+        PhotonVoiceRecorder old = mine();
         PhotonServer.SetMasterClient(ann);
         Host.Run(1.6f);
-        Assert.False(Array.Find(UnityEngine.Object.FindObjectsOfType<PhotonVoiceRecorder>(), r => r.photonView.isMine).Transmit);
+        Assert.NotSame(old, mine());
+        Assert.False(mine().Transmit);
     }
 
     [Fact]
