@@ -280,10 +280,14 @@ public class LobbyTests : HostTest
     }
 
     [Fact]
-    public void JoinByNameNeedsAnExistingRoomAndAutoJoinPicksAListedOne()
+    public void CreateOrJoinByNameFailsBackToTheBrowserAndAutoJoinPicksAListedOne()
     {
         AddRoom("Alpha", 0, 0, "Ann");
         Lobby();
+        Type("Server Name", "Alpha");
+        Click("Create Server");
+        Host.Run(0.1f);
+        Assert.StartsWith("<color=red>Failed to create game.</color>", Log);
         Click("Join By Server Name");
         Assert.StartsWith("<color=red>Enter a valid server name to join.</color>", Log);
         Type("Join Server Name", "Nowhere");
