@@ -146,18 +146,21 @@ public class InventoryTests : HostTest, IDisposable
         Assert.True(view.activeSelf);
     }
 
+    static Image Map()
+    {
+        var fader = new GameObject("Map Fader").AddComponent<Image>();
+        fader.color = Color.clear;
+        new GameObject("Map").AddComponent<TORVATRA.DMMap>();
+        new GameObject("Map Control").AddComponent<MapController>();
+        return fader;
+    }
+
     [Fact]
     public void MapFadesInAndOutAndRefusesWhileFading()
     {
         Image fader = null;
-        GameObject map = null;
-        var gm = Level(() =>
-        {
-            fader = new GameObject("Map Fader").AddComponent<Image>();
-            fader.color = Color.clear;
-            map = new GameObject("Map").AddComponent<TORVATRA.DMMap>().gameObject;
-            new GameObject("Map Control").AddComponent<MapController>();
-        });
+        var gm = Level(() => fader = Map());
+        var map = TORVATRA.DMMap.instance.gameObject;
         Assert.False(map.activeSelf);
         gm.mapController.EnableMap();
         Host.Step();
@@ -408,5 +411,143 @@ public class InventoryTests : HostTest, IDisposable
         Assert.True(hatch.activeSelf);
         Host.Step();
         Assert.True(bars == null);
+    }
+
+    // The inventory screen as InventoryController.Awake finds it, its clips set.
+    static InventoryController Bag(out GameObject view)
+    {
+        view = new GameObject("InventoryView");
+        var t = view.transform;
+        for (int i = 1; i <= 8; i++)
+        {
+            Child(t, "Slot" + i + "Button", typeof(Image), typeof(Button));
+            Ui<Image>(t, "Slot" + i, "Slot" + i + "Crosshair", "Slot" + i + "Image");
+            Ui<Text>(t, "Slot" + i + "Name", "Slot" + i + "Count");
+        }
+        Ui<Button>(t, "Exit", "Equip Weapon", "Use", "Discard", "Combine");
+        Ui<Image>(t, "VitalSigns", "CharLogo", "CharLogoBig", "EquipImage", "Selected Image");
+        Ui<Text>(t, "PlayerNameText", "HealthText", "EquipText", "Selected Description");
+        var choice = Child(t, "Choice Background");
+        Ui<Button>(choice, "Yes Choice", "No Choice");
+        Ui<Text>(choice, "Choice Text");
+        var bag = new GameObject("Inventory").AddComponent<InventoryController>();
+        bag.audioSource = bag.gameObject.AddComponent<AudioSource>();
+        bag.selectItem = new AudioClip();
+        bag.fail = new AudioClip();
+        bag.equipItem = new AudioClip();
+        return bag;
+    }
+
+    static Player Carrying(GameManager gm, params int[] nameCount)
+    {
+        var me = Spawn(gm);
+        for (int i = 0; i < nameCount.Length; i += 2) me.player.inventory.items[i / 2] = new InventoryItem(nameCount[i], nameCount[i + 1]);
+        return me;
+    }
+
+    static Button Find(string name) { return GameObject.Find(name).GetComponent<Button>(); }
+
+    static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
+
+    [Fact]
+    public void InventoryOpensOnTheFirstSlotAndClosesBackToPlay()
+    {
+        GameObject view = null;
+        var gm = Level(() =>
+        {
+            Map();
+            Bag(out view);
+        });
+        var me = Carrying(gm, 1, 15);
+        gm.firstTimeSetupDone = true;
+        Assert.False(view.activeSelf);
+        RewiredInput.Press("Inventory");
+        Host.Step();
+        RewiredInput.Release("Inventory");
+        Assert.True(view.activeSelf && gm.inventoryController.inUse && me.player.blockPlayerAction);
+        Assert.Equal("Slot1Button", EventSystem.current.currentSelectedGameObject.name);
+        Assert.Equal("Fine", Text("HealthText"));
+        Find("Exit").onClick.Invoke();
+        Assert.False(view.activeSelf || gm.inventoryController.inUse || me.player.blockPlayerAction);
+        Assert.Equal(0.5f, me.useCooldown);
+    }
+
+    // The inventory open for a player carrying the given (item, count) pairs from the first slot on.
+    static Player Opened(params int[] nameCount)
+    {
+        var gm = Level(() =>
+        {
+            Map();
+            Bag(out _);
+        });
+        var me = Carrying(gm, nameCount);
+        gm.inventoryController.Enable();
+        return me;
+    }
+
+    static string Shown(Player me) { return Get<Text>(me.gameManager.inspectionController, "inspectionText").text; }
+
+    static object Prop(string key) { return PhotonNetwork.player.customProperties[key]; }
+
+    [Fact]
+    public void InventoryShowsConditionEquippedWeaponCountsAndOnlyUsableSlots()
+    {
+        var gm = Level(() => Bag(out _));
+        var me = Carrying(gm, 1, 12, 13, 1);
+        me.player.health = 40;
+        me.player.inventory.equippedItem = 0;
+        gm.inventoryController.Enable();
+        Assert.Equal("Mason", Text("PlayerNameText"));
+        Assert.Equal("Caution", Text("HealthText"));
+        Assert.Equal("E", Text("Slot1Name"));
+        Assert.Equal("12", Text("Slot1Count"));
+        Assert.Equal("", Text("Slot2Count"));
+        Assert.True(Find("Slot4Button").enabled);
+        Assert.False(Find("Slot5Button").enabled);
+        me.player.poisoned = true;
+        gm.inventoryController.SyncInventoryView();
+        Assert.Equal("Poison", Text("HealthText"));
+    }
+
+    [Fact]
+    public void SelectingASlotOffersWhatSuitsItsItem()
+    {
+        var me = Opened(1, 15, 3, 1, 2, 30);
+        Find("Slot1Button").onClick.Invoke();
+        Assert.Equal(0, me.player.inventory.selectedItem);
+        Assert.True(Find("Equip Weapon").interactable && Find("Combine").interactable);
+        Assert.False(Find("Use").interactable);
+        Assert.Equal("Equip Weapon", EventSystem.current.currentSelectedGameObject.name);
+        Find("Slot2Button").onClick.Invoke();
+        Assert.True(Find("Use").interactable && Find("Discard").interactable);
+        Assert.False(Find("Equip Weapon").interactable || Find("Combine").interactable);
+        Assert.Equal("Use", EventSystem.current.currentSelectedGameObject.name);
+        Find("Slot3Button").onClick.Invoke();
+        Assert.Equal("Combine", EventSystem.current.currentSelectedGameObject.name);
+        Assert.Equal(me.gameManager.NameToDescription(2), Text("Selected Description"));
+        Find("Slot4Button").onClick.Invoke();
+        Assert.Equal(-1, me.player.inventory.selectedItem);
+    }
+
+    [Fact]
+    public void EquipTogglesAWeaponAndRefusesOtherItems()
+    {
+        var me = Opened(1, 15, 13, 1);
+        var bag = me.gameManager.inventoryController;
+        EventSystem.current.SetSelectedGameObject(Find("Slot1Button").gameObject);
+        RewiredInput.Press("InvUseEquip");
+        Host.Step();
+        RewiredInput.Release("InvUseEquip");
+        Assert.Equal(0, me.player.inventory.equippedItem);
+        Assert.Equal("E", Text("Slot1Name"));
+        Assert.Contains(bag.equipItem, bag.audioSource.oneShots);
+        Find("Slot1Button").onClick.Invoke();
+        Find("Equip Weapon").onClick.Invoke();
+        Assert.Equal(-1, me.player.inventory.equippedItem);
+        Find("Slot2Button").onClick.Invoke();
+        Find("Equip Weapon").onClick.Invoke();
+        Assert.Equal(-1, me.player.inventory.equippedItem);
+        Assert.Equal("You cannot equip the Silver Key as a weapon.", Shown(me));
+        Assert.Equal(bag.fail, bag.audioSource.oneShots[^1]);
     }
 }
