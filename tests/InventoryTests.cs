@@ -89,17 +89,17 @@ public class InventoryTests : HostTest, IDisposable
         Assert.Equal("Keep out", sign.interestText);
     }
 
-    static void MagazinePrefab()
+    static Item NewItem(GameObject go, int type, int count)
     {
-        Host.Prefab("Magazine", go =>
-        {
-            var item = go.AddComponent<Item>();
-            item.photonView = go.AddComponent<PhotonView>();
-            item.startupItemType = 2;
-            item.startupItemAmount = 10;
-            item.minPlayers = 0;
-        });
+        var item = go.AddComponent<Item>();
+        item.photonView = go.AddComponent<PhotonView>();
+        item.startupItemType = type;
+        item.startupItemAmount = count;
+        go.tag = "Item";
+        return item;
     }
+
+    static void MagazinePrefab() { Host.Prefab("Magazine", go => NewItem(go, 2, 10).minPlayers = 0); }
 
     [Fact]
     public void DroppedPickupCarriesItsCountAndGoesOnceTaken()
@@ -249,7 +249,7 @@ public class InventoryTests : HostTest, IDisposable
     {
         Host.Prefab("Mason2", go =>
         {
-            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
             go.AddComponent<Rigidbody2D>();
             go.AddComponent<Animator>();
             go.AddComponent<LineRenderer>();
@@ -549,5 +549,114 @@ public class InventoryTests : HostTest, IDisposable
         Assert.Equal(-1, me.player.inventory.equippedItem);
         Assert.Equal("You cannot equip the Silver Key as a weapon.", Shown(me));
         Assert.Equal(bag.fail, bag.audioSource.oneShots[^1]);
+    }
+
+    [Fact]
+    public void DroppingAnItemLeavesItAtThePlayersFeetButNotAnEquippedOne()
+    {
+        Host.Prefab("Silver Key", go => NewItem(go, 13, 1));
+        var me = Opened(13, 1, 1, 15);
+        var bag = me.gameManager.inventoryController;
+        bag.dropSFX = new AudioClip();
+        me.player.inventory.equippedItem = 1;
+        me.transform.position = new Vector3(2f, 3f, 0f);
+        Find("Slot1Button").onClick.Invoke();
+        Find("Discard").onClick.Invoke();
+        Assert.Equal("You dropped the Silver Key on the ground.", Shown(me));
+        var key = Object.FindObjectOfType<Item>();
+        Assert.Equal(13, key.item.name);
+        Assert.Equal(new Vector3(2f, 3f, 0f), key.transform.position);
+        Assert.Equal(1, me.player.inventory.items[0].name);
+        Assert.Equal(0, me.player.inventory.equippedItem);
+        Assert.Equal(0, Prop("Slot1Name"));
+        Assert.Equal(bag.dropSFX, bag.audioSource.oneShots[^1]);
+        Find("Slot1Button").onClick.Invoke();
+        Find("Discard").onClick.Invoke();
+        Assert.Equal("You cannot drop the Handgun because it is currently equipped.", Shown(me));
+        Assert.Equal(1, me.player.inventory.items[0].name);
+    }
+
+    [Fact]
+    public void UsingTheRightItemOnTheDoorAheadOpensItAndUsesItUp()
+    {
+        var me = Opened(24, 1, 13, 1);
+        var door = NewDoor("Gate", 13);
+        door.tag = "Door";
+        door.gameObject.layer = LayerMask.NameToLayer("Door");
+        door.transform.position = new Vector3(0.2f, 0f, 0f);
+        door.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.1f, 1f);
+        Host.Step();
+        Find("Slot1Button").onClick.Invoke();
+        Find("Use").onClick.Invoke();
+        Assert.Equal("You can't use the Floppy to overcome this obstacle.", Shown(me));
+        Find("Slot2Button").onClick.Invoke();
+        Find("Use").onClick.Invoke();
+        Assert.Equal("You used the Silver Key.", Shown(me));
+        Assert.Equal(0, me.player.inventory.items[1].name);
+        Assert.Equal(0, Prop("Slot1Name"));
+        Assert.False(me.gameManager.inventoryController.inUse);
+        Host.Step();
+        Assert.True(door == null);
+        me.gameManager.inventoryController.Enable();
+        Find("Slot1Button").onClick.Invoke();
+        Find("Use").onClick.Invoke();
+        Assert.Equal("There's nothing in front of you to use the Floppy.", Shown(me));
+    }
+
+    [Fact]
+    public void HealingItemsHealOrCureAndAreRefusedWhenNotNeeded()
+    {
+        var me = Opened(3, 1, 4, 1, 6, 1);
+        me.player.health = 30;
+        me.player.poisoned = true;
+        Find("Slot1Button").onClick.Invoke();
+        Find("Use").onClick.Invoke();
+        Assert.Equal(100, me.player.health);
+        Assert.Equal("You've regained all health by using the Aid Spray.", Shown(me));
+        Assert.Equal(4, me.player.inventory.items[0].name);
+        Find("Slot1Button").onClick.Invoke();
+        Find("Use").onClick.Invoke();
+        Assert.Equal("You're in perfect health.\nThere is no reason to use the Green Salve.", Shown(me));
+        Assert.Equal(4, me.player.inventory.items[0].name);
+        Find("Slot2Button").onClick.Invoke();
+        Find("Use").onClick.Invoke();
+        Assert.Equal("You've cured your poison by using the Blue Salve.", Shown(me));
+        Assert.False(me.player.poisoned);
+        Assert.Equal(0, Prop("Poison"));
+        Assert.Equal(0, me.player.inventory.items[1].name);
+    }
+
+    [Fact]
+    public void PickupPromptAddsTheItemOnYesAndLeavesItOnNo()
+    {
+        Item key = null, disk = null;
+        var gm = Level(() =>
+        {
+            Map();
+            Bag(out _).pickupSFX = new AudioClip();
+            key = NewItem(new GameObject("Key"), 13, 1);
+            key.objectiveOnPickup = "Try the gate";
+            disk = NewItem(new GameObject("Disk"), 24, 1);
+        });
+        var me = Spawn(gm);
+        var bag = gm.inventoryController;
+        gm.AllowItemPickup(key.photonView.viewID);
+        Assert.Equal("Will you pick up the <color=yellow>Silver Key</color>?", Text("Choice Text"));
+        Assert.True(key.underContention && bag.inUse);
+        Assert.Equal(bag.pickupSFX, bag.audioSource.oneShots[^1]);
+        Assert.False(Find("Yes Choice").interactable);
+        Host.Run(0.15f);
+        Assert.Equal("Yes Choice", EventSystem.current.currentSelectedGameObject.name);
+        Find("Yes Choice").onClick.Invoke();
+        Assert.Equal("You picked up the Silver Key.", Shown(me));
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Try the gate</color>", gm.objectiveText.text);
+        Assert.Equal(13, me.player.inventory.items[0].name);
+        Assert.False(bag.inUse);
+        gm.AllowItemPickup(disk.photonView.viewID);
+        Find("No Choice").onClick.Invoke();
+        Assert.False(disk.underContention || bag.inUse);
+        Assert.Equal(0, me.player.inventory.items[1].name);
+        Host.Step();
+        Assert.True(key == null && disk != null);
     }
 }
