@@ -659,4 +659,102 @@ public class InventoryTests : HostTest, IDisposable
         Host.Step();
         Assert.True(key == null && disk != null);
     }
+
+    static void Combine(int first, int second)
+    {
+        Find("Slot" + first + "Button").onClick.Invoke();
+        Find("Combine").onClick.Invoke();
+        Find("Slot" + second + "Button").onClick.Invoke();
+    }
+
+    [Fact]
+    public void CombiningMarksWhatFitsAndRefusesWhatDoesNot()
+    {
+        var me = Opened(1, 5, 2, 30, 13, 1, 9, 10);
+        var bag = me.gameManager.inventoryController;
+        Find("Slot1Button").onClick.Invoke();
+        Find("Combine").onClick.Invoke();
+        Assert.Equal(1, bag.mode);
+        Assert.Equal((Color)new Color32(60, 100, 60, 255), Find("Slot2Button").colors.highlightedColor);
+        Assert.Equal((Color)new Color32(100, 30, 30, 255), Find("Slot4Button").colors.highlightedColor);
+        Find("Slot4Button").onClick.Invoke();
+        Assert.Equal(0, bag.mode);
+        Assert.Equal("Handgun and Shotgun Shells\ncannot be combined.", Shown(me));
+        Assert.Equal(bag.fail, bag.audioSource.oneShots[^1]);
+        Find("Slot3Button").onClick.Invoke();
+        Find("Combine").onClick.Invoke();
+        Assert.Equal(0, bag.mode);
+        Assert.Equal("Silver Key cannot be combined with anything.", Shown(me));
+    }
+
+    [Fact]
+    public void LoadingAWeaponFillsItsClipFromThePackButNotWhenFull()
+    {
+        var me = Opened(1, 5, 2, 30, 28, 0, 2, 4);
+        var bag = me.gameManager.inventoryController;
+        bag.reloadHandgunSFX = new AudioClip();
+        Combine(1, 2);
+        Assert.Equal(15, me.player.inventory.items[0].count);
+        Assert.Equal(20, me.player.inventory.items[1].count);
+        Assert.Equal(15, Prop("Slot0Count"));
+        Assert.Equal(20, Prop("Slot1Count"));
+        Assert.Contains(bag.reloadHandgunSFX, bag.audioSource.oneShots);
+        Combine(2, 1);
+        Assert.Equal(20, me.player.inventory.items[1].count);
+        Assert.Equal(bag.fail, bag.audioSource.oneShots[^1]);
+        Combine(4, 3);
+        Assert.Equal(4, me.player.inventory.items[2].count);
+        Assert.Equal(0, me.player.inventory.items[3].name);
+        Assert.Equal(0, Prop("Slot3Name"));
+    }
+
+    [Fact]
+    public void MergingAmmoFillsTheFirstPackUpToItsCap()
+    {
+        var me = Opened(2, 30, 2, 30, 2, 50);
+        var bag = me.gameManager.inventoryController;
+        Combine(1, 2);
+        Assert.Equal(50, me.player.inventory.items[0].count);
+        Assert.Equal(10, me.player.inventory.items[1].count);
+        Assert.Equal(50, Prop("Slot0Count"));
+        Assert.Equal(10, Prop("Slot1Count"));
+        Assert.DoesNotContain(bag.fail, bag.audioSource.oneShots);
+        Combine(2, 3);
+        Assert.Equal(10, me.player.inventory.items[1].count);
+        Assert.Equal(bag.fail, bag.audioSource.oneShots[^1]);
+    }
+
+    [Fact]
+    public void SalvesMixIntoStrongerOnesExceptForQuies()
+    {
+        var me = Opened(4, 1, 5, 1, 6, 1, 4, 1, 5, 1);
+        me.player.inventory.inventorySize = 6;
+        Combine(1, 2);
+        Assert.Equal("Green Salve and Red Salve were\ncombined into a Purple Salve.", Shown(me));
+        Assert.Equal(7, me.player.inventory.items[0].name);
+        Assert.Equal(7, Prop("Slot0Name"));
+        Assert.Equal(6, me.player.inventory.items[1].name);
+        Combine(1, 2);
+        Assert.Equal(10, me.player.inventory.items[0].name);
+        Assert.Equal(4, me.player.inventory.items[1].name);
+        me.player.character = 3;
+        Combine(2, 3);
+        Assert.Equal("Quies cannot combine healing items.", Shown(me));
+        Assert.Equal(4, me.player.inventory.items[1].name);
+    }
+
+    [Fact]
+    public void CompactingMovesItemsForwardAndKeepsTheEquippedOne()
+    {
+        var gm = Level(() => Bag(out _));
+        var me = Carrying(gm, 13, 1, 0, 0, 1, 15);
+        me.player.inventory.equippedItem = 2;
+        gm.inventoryController.RemoveInventorySpace();
+        Assert.Equal(1, me.player.inventory.items[1].name);
+        Assert.Equal(0, me.player.inventory.items[2].name);
+        Assert.Equal(1, me.player.inventory.equippedItem);
+        Assert.Equal(1, Prop("Slot1Name"));
+        Assert.Equal(15, Prop("Slot1Count"));
+        Assert.Equal(0, Prop("Slot2Name"));
+    }
 }

@@ -1196,7 +1196,7 @@ public class InventoryController : MonoBehaviour{
 		
 		audioSource.PlayOneShot(reloadHandgunSFX);
 
-		ResetInventory(true);
+		ResetInventory(false);
 		return true;
 	}
 	
