@@ -118,6 +118,27 @@ public class InventoryTests : HostTest, IDisposable
     }
 
     [Fact]
+    public void OnlineATakenPickupEmptiesAtOnceAndOnlyTheMasterRemovesIt()
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonServer.AddRoom("Room", null, "Host");
+        PhotonNetwork.JoinRoom("Room");
+        Host.Run(0.1f);
+        Item key = null;
+        Load("Enkindle", () => key = NewItem(new GameObject("Key"), 13, 1));
+        key.NotifyDestroyMe();
+        Host.Step();
+        Assert.True(key != null);
+        Assert.Equal(0, key.item.name);
+        PhotonServer.SetMasterClient(PhotonNetwork.player);
+        Host.Run(0.1f);
+        key.NotifyDestroyMe();
+        Host.Step();
+        Assert.True(key == null);
+    }
+
+    [Fact]
     public void SettingAPickupsCountChangesWhatItGives()
     {
         MagazinePrefab();
