@@ -153,12 +153,11 @@ public class InventoryTests : HostTest, IDisposable
     {
         var gm = Level();
         var view = Get<GameObject>(gm.inspectionController, "inspectionView");
-        var text = Get<Text>(gm.inspectionController, "inspectionText");
         gm.photonView.RPC("InspectMsg", PhotonTargets.All, "It's <color=yellow>locked</color>.<BR>Find a key.");
         Assert.True(view.activeSelf && gm.inspectionController.inUse);
-        Assert.Equal("It's locked.\nFind a key.", text.text);
+        Assert.Equal("It's locked.\nFind a key.", Shown());
         Host.Run(1.1f);
-        Assert.Equal("It's <color=#feffc7>locked</color>.\nFind a key.", text.text);
+        Assert.Equal("It's <color=#feffc7>locked</color>.\nFind a key.", Shown());
         Host.Run(3f);
         Assert.False(gm.inspectionController.inUse);
         Assert.False(view.activeSelf);
@@ -166,6 +165,10 @@ public class InventoryTests : HostTest, IDisposable
         Host.Run(5f);
         Assert.True(view.activeSelf);
     }
+
+    static string Shown() { return Get<Text>(Object.FindObjectOfType<GameManager>().inspectionController, "inspectionText").text; }
+
+    static string Objective(string text) { return "<color=white>Current Objective:</color> <color=silver>" + text + "</color>"; }
 
     static Image Map()
     {
@@ -248,7 +251,7 @@ public class InventoryTests : HostTest, IDisposable
         });
         Assert.True(door.TryUnlock());
         Host.Step();
-        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Reach the roof</color>", gm.objectiveText.text);
+        Assert.Equal(Objective("Reach the roof"), gm.objectiveText.text);
         Assert.True(hidden.activeSelf);
         Assert.True(rubble == null && door == null);
     }
@@ -314,9 +317,9 @@ public class InventoryTests : HostTest, IDisposable
         });
         Spawn(gm);
         gm.inspectionController.Enable(poster);
-        Assert.Equal("A map of the ward.", Get<Text>(gm.inspectionController, "inspectionText").text);
+        Assert.Equal("A map of the ward.", Shown());
         Assert.True(Get<GameObject>(gm.inspectionController, "inspectionView").activeSelf);
-        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Find the ward</color>", gm.objectiveText.text);
+        Assert.Equal(Objective("Find the ward"), gm.objectiveText.text);
         Host.Run(2.1f);
         Assert.False(gm.inspectionController.inUse);
     }
@@ -424,8 +427,8 @@ public class InventoryTests : HostTest, IDisposable
         Assert.True(padlock.alreadyUnlocked);
         Assert.Equal("Unlock", padlock.tag);
         Assert.False(view.activeSelf);
-        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Open the hatch</color>", gm.objectiveText.text);
-        Assert.Equal("You released the lock.", Get<Text>(gm.inspectionController, "inspectionText").text);
+        Assert.Equal(Objective("Open the hatch"), gm.objectiveText.text);
+        Assert.Equal("You released the lock.", Shown());
         var reward = Object.FindObjectOfType<Item>();
         Assert.Equal(12, reward.item.count);
         Assert.Equal(new Vector3(3f, 1f, 0f), reward.transform.position);
@@ -506,7 +509,6 @@ public class InventoryTests : HostTest, IDisposable
         return me;
     }
 
-    static string Shown(Player me) { return Get<Text>(me.gameManager.inspectionController, "inspectionText").text; }
 
     static object Prop(string key) { return PhotonNetwork.player.customProperties[key]; }
 
@@ -568,7 +570,7 @@ public class InventoryTests : HostTest, IDisposable
         Find("Slot2Button").onClick.Invoke();
         Find("Equip Weapon").onClick.Invoke();
         Assert.Equal(-1, me.player.inventory.equippedItem);
-        Assert.Equal("You cannot equip the Silver Key as a weapon.", Shown(me));
+        Assert.Equal("You cannot equip the Silver Key as a weapon.", Shown());
         Assert.Equal(bag.fail, bag.audioSource.oneShots[^1]);
     }
 
@@ -583,7 +585,7 @@ public class InventoryTests : HostTest, IDisposable
         me.transform.position = new Vector3(2f, 3f, 0f);
         Find("Slot1Button").onClick.Invoke();
         Find("Discard").onClick.Invoke();
-        Assert.Equal("You dropped the Silver Key on the ground.", Shown(me));
+        Assert.Equal("You dropped the Silver Key on the ground.", Shown());
         var key = Object.FindObjectOfType<Item>();
         Assert.Equal(13, key.item.name);
         Assert.Equal(new Vector3(2f, 3f, 0f), key.transform.position);
@@ -593,7 +595,7 @@ public class InventoryTests : HostTest, IDisposable
         Assert.Equal(bag.dropSFX, bag.audioSource.oneShots[^1]);
         Find("Slot1Button").onClick.Invoke();
         Find("Discard").onClick.Invoke();
-        Assert.Equal("You cannot drop the Handgun because it is currently equipped.", Shown(me));
+        Assert.Equal("You cannot drop the Handgun because it is currently equipped.", Shown());
         Assert.Equal(1, me.player.inventory.items[0].name);
     }
 
@@ -609,10 +611,10 @@ public class InventoryTests : HostTest, IDisposable
         Host.Step();
         Find("Slot1Button").onClick.Invoke();
         Find("Use").onClick.Invoke();
-        Assert.Equal("You can't use the Floppy to overcome this obstacle.", Shown(me));
+        Assert.Equal("You can't use the Floppy to overcome this obstacle.", Shown());
         Find("Slot2Button").onClick.Invoke();
         Find("Use").onClick.Invoke();
-        Assert.Equal("You used the Silver Key.", Shown(me));
+        Assert.Equal("You used the Silver Key.", Shown());
         Assert.Equal(0, me.player.inventory.items[1].name);
         Assert.Equal(0, Prop("Slot1Name"));
         Assert.False(me.gameManager.inventoryController.inUse);
@@ -621,7 +623,7 @@ public class InventoryTests : HostTest, IDisposable
         me.gameManager.inventoryController.Enable();
         Find("Slot1Button").onClick.Invoke();
         Find("Use").onClick.Invoke();
-        Assert.Equal("There's nothing in front of you to use the Floppy.", Shown(me));
+        Assert.Equal("There's nothing in front of you to use the Floppy.", Shown());
     }
 
     [Fact]
@@ -633,15 +635,15 @@ public class InventoryTests : HostTest, IDisposable
         Find("Slot1Button").onClick.Invoke();
         Find("Use").onClick.Invoke();
         Assert.Equal(100, me.player.health);
-        Assert.Equal("You've regained all health by using the Aid Spray.", Shown(me));
+        Assert.Equal("You've regained all health by using the Aid Spray.", Shown());
         Assert.Equal(4, me.player.inventory.items[0].name);
         Find("Slot1Button").onClick.Invoke();
         Find("Use").onClick.Invoke();
-        Assert.Equal("You're in perfect health.\nThere is no reason to use the Green Salve.", Shown(me));
+        Assert.Equal("You're in perfect health.\nThere is no reason to use the Green Salve.", Shown());
         Assert.Equal(4, me.player.inventory.items[0].name);
         Find("Slot2Button").onClick.Invoke();
         Find("Use").onClick.Invoke();
-        Assert.Equal("You've cured your poison by using the Blue Salve.", Shown(me));
+        Assert.Equal("You've cured your poison by using the Blue Salve.", Shown());
         Assert.False(me.player.poisoned);
         Assert.Equal(0, Prop("Poison"));
         Assert.Equal(0, me.player.inventory.items[1].name);
@@ -661,7 +663,7 @@ public class InventoryTests : HostTest, IDisposable
         });
         var me = Spawn(gm);
         var bag = gm.inventoryController;
-        gm.AllowItemPickup(key.photonView.viewID);
+        gm.photonView.RPC("CanIPickUp", PhotonTargets.MasterClient, key.photonView.viewID);
         Assert.Equal("Will you pick up the <color=yellow>Silver Key</color>?", Text("Choice Text"));
         Assert.True(key.underContention && bag.inUse);
         Assert.Equal(bag.pickupSFX, bag.audioSource.oneShots[^1]);
@@ -669,11 +671,11 @@ public class InventoryTests : HostTest, IDisposable
         Host.Run(0.15f);
         Assert.Equal("Yes Choice", EventSystem.current.currentSelectedGameObject.name);
         Find("Yes Choice").onClick.Invoke();
-        Assert.Equal("You picked up the Silver Key.", Shown(me));
-        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Try the gate</color>", gm.objectiveText.text);
+        Assert.Equal("You picked up the Silver Key.", Shown());
+        Assert.Equal(Objective("Try the gate"), gm.objectiveText.text);
         Assert.Equal(13, me.player.inventory.items[0].name);
         Assert.False(bag.inUse);
-        gm.AllowItemPickup(disk.photonView.viewID);
+        gm.photonView.RPC("CanIPickUp", PhotonTargets.MasterClient, disk.photonView.viewID);
         Find("No Choice").onClick.Invoke();
         Assert.False(disk.underContention || bag.inUse);
         Assert.Equal(0, me.player.inventory.items[1].name);
@@ -700,12 +702,12 @@ public class InventoryTests : HostTest, IDisposable
         Assert.Equal((Color)new Color32(100, 30, 30, 255), Find("Slot4Button").colors.highlightedColor);
         Find("Slot4Button").onClick.Invoke();
         Assert.Equal(0, bag.mode);
-        Assert.Equal("Handgun and Shotgun Shells\ncannot be combined.", Shown(me));
+        Assert.Equal("Handgun and Shotgun Shells\ncannot be combined.", Shown());
         Assert.Equal(bag.fail, bag.audioSource.oneShots[^1]);
         Find("Slot3Button").onClick.Invoke();
         Find("Combine").onClick.Invoke();
         Assert.Equal(0, bag.mode);
-        Assert.Equal("Silver Key cannot be combined with anything.", Shown(me));
+        Assert.Equal("Silver Key cannot be combined with anything.", Shown());
     }
 
     [Fact]
@@ -751,7 +753,7 @@ public class InventoryTests : HostTest, IDisposable
         var me = Opened(4, 1, 5, 1, 6, 1, 4, 1, 5, 1);
         me.player.inventory.inventorySize = 6;
         Combine(1, 2);
-        Assert.Equal("Green Salve and Red Salve were\ncombined into a Purple Salve.", Shown(me));
+        Assert.Equal("Green Salve and Red Salve were\ncombined into a Purple Salve.", Shown());
         Assert.Equal(7, me.player.inventory.items[0].name);
         Assert.Equal(7, Prop("Slot0Name"));
         Assert.Equal(6, me.player.inventory.items[1].name);
@@ -760,7 +762,7 @@ public class InventoryTests : HostTest, IDisposable
         Assert.Equal(4, me.player.inventory.items[1].name);
         me.player.character = 3;
         Combine(2, 3);
-        Assert.Equal("Quies cannot combine healing items.", Shown(me));
+        Assert.Equal("Quies cannot combine healing items.", Shown());
         Assert.Equal(4, me.player.inventory.items[1].name);
     }
 
