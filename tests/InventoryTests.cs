@@ -152,18 +152,17 @@ public class InventoryTests : HostTest, IDisposable
     public void MessageBoxShowsPlainTextWhileFadingInThenColouredAndHidesAfterItsTime()
     {
         var gm = Level();
-        var view = Get<GameObject>(gm.inspectionController, "inspectionView");
         gm.photonView.RPC("InspectMsg", PhotonTargets.All, "It's <color=yellow>locked</color>.<BR>Find a key.");
-        Assert.True(view.activeSelf && gm.inspectionController.inUse);
+        Assert.True(Showing("InspectionView") && gm.inspectionController.inUse);
         Assert.Equal("It's locked.\nFind a key.", Shown());
         Host.Run(1.1f);
         Assert.Equal("It's <color=#feffc7>locked</color>.\nFind a key.", Shown());
         Host.Run(3f);
         Assert.False(gm.inspectionController.inUse);
-        Assert.False(view.activeSelf);
+        Assert.False(Showing("InspectionView"));
         gm.inspectionController.Enable("Stay", 0f);
         Host.Run(5f);
-        Assert.True(view.activeSelf);
+        Assert.True(Showing("InspectionView"));
     }
 
     static string Shown() { return Get<Text>(Object.FindObjectOfType<GameManager>().inspectionController, "inspectionText").text; }
@@ -263,10 +262,16 @@ public class InventoryTests : HostTest, IDisposable
         return t;
     }
 
-    static T[] Ui<T>(Transform parent, params string[] names) where T : Component
+    static void Ui<T>(Transform parent, params string[] names) where T : Component
     {
-        return Array.ConvertAll(names, n => Child(parent, n, typeof(T)).GetComponent<T>());
+        foreach (string n in names) Child(parent, n, typeof(T));
     }
+
+    static bool Showing(string name) { return GameObject.Find(name) != null; }
+
+    static Button Find(string name) { return GameObject.Find(name).GetComponent<Button>(); }
+
+    static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 
     // The player as GameManager.InitializeGame spawns ("Mason2": what Player.Awake caches, the hint, eight empty slots) and links it.
     static Player Spawn(GameManager gm)
@@ -327,39 +332,36 @@ public class InventoryTests : HostTest, IDisposable
     [Fact]
     public void NoteReaderTurnsPagesAndClosesFromTheLastOne()
     {
-        GameObject view = null;
-        Text[] texts = null;
-        Button[] buttons = null;
         var gm = Level(() =>
         {
-            view = new GameObject("NoteView");
-            texts = Ui<Text>(view.transform, "Note Content", "Previous Page Text", "Next Page Text");
-            buttons = Ui<Button>(view.transform, "Previous Page", "Next Page", "Exit Note");
+            var view = new GameObject("NoteView").transform;
+            Ui<Text>(view, "Note Content", "Previous Page Text", "Next Page Text");
+            Ui<Button>(view, "Previous Page", "Next Page", "Exit Note");
             new GameObject("Notes").AddComponent<NoteController>();
         });
         var me = Spawn(gm);
-        Assert.False(view.activeSelf);
+        Assert.False(Showing("NoteView"));
         gm.EnterNoteView(new[] { "Day 1", "Day 2" });
-        Assert.True(view.activeSelf && me.player.blockPlayerAction);
-        Assert.Equal("Day 1", texts[0].text);
-        Assert.Equal("Next", texts[2].text);
-        buttons[1].onClick.Invoke();
-        Assert.Equal("Day 2", texts[0].text);
-        Assert.Equal("Exit", texts[2].text);
-        buttons[0].onClick.Invoke();
-        buttons[0].onClick.Invoke();
-        Assert.Equal("Day 1", texts[0].text);
-        buttons[1].onClick.Invoke();
-        buttons[1].onClick.Invoke();
-        Assert.False(view.activeSelf || gm.noteController.inUse || me.player.blockPlayerAction);
+        Assert.True(Showing("NoteView") && me.player.blockPlayerAction);
+        Assert.Equal("Day 1", Text("Note Content"));
+        Assert.Equal("Next", Text("Next Page Text"));
+        Find("Next Page").onClick.Invoke();
+        Assert.Equal("Day 2", Text("Note Content"));
+        Assert.Equal("Exit", Text("Next Page Text"));
+        Find("Previous Page").onClick.Invoke();
+        Find("Previous Page").onClick.Invoke();
+        Assert.Equal("Day 1", Text("Note Content"));
+        Find("Next Page").onClick.Invoke();
+        Find("Next Page").onClick.Invoke();
+        Assert.False(Showing("NoteView") || gm.noteController.inUse || me.player.blockPlayerAction);
     }
 
     // The keypad UI, one lock with keycode 2581 and its rewards.
-    static Lock Keypad(out GameObject view, out Button[] keys, out Text header)
+    static Lock Keypad()
     {
-        view = new GameObject("LockView");
-        keys = Ui<Button>(view.transform, "1 Digit", "2 Digit", "3 Digit", "4 Digit", "5 Digit", "6 Digit", "7 Digit", "8 Digit", "9 Digit", "Backspace", "Exit Lock");
-        header = Ui<Text>(view.transform, "Lock Header")[0];
+        var view = new GameObject("LockView").transform;
+        Ui<Button>(view, "1 Digit", "2 Digit", "3 Digit", "4 Digit", "5 Digit", "6 Digit", "7 Digit", "8 Digit", "9 Digit", "Backspace", "Exit Lock");
+        Ui<Text>(view, "Lock Header");
         new GameObject("Keypad", typeof(AudioSource)).AddComponent<LockController>();
         var padlock = new GameObject("Padlock").AddComponent<Lock>();
         padlock.photonView = padlock.gameObject.AddComponent<PhotonView>();
@@ -370,35 +372,30 @@ public class InventoryTests : HostTest, IDisposable
     [Fact]
     public void KeypadOpensHeldByThePlayerAndClosesReleased()
     {
-        GameObject view = null;
-        Button[] keys = null;
-        Text header = null;
         Lock padlock = null;
-        var gm = Level(() => padlock = Keypad(out view, out keys, out header));
+        var gm = Level(() => padlock = Keypad());
         var me = Spawn(gm);
-        Assert.False(view.activeSelf);
+        Assert.False(Showing("LockView"));
         gm.EnterLockView(padlock);
-        Assert.True(view.activeSelf && gm.lockController.inUse && me.player.blockPlayerAction);
+        Assert.True(Showing("LockView") && gm.lockController.inUse && me.player.blockPlayerAction);
         Assert.True(padlock.underContention && padlock.underContentionOwner == PhotonNetwork.player.ID);
-        Assert.False(keys[0].interactable);
+        Assert.False(Find("1 Digit").interactable);
         Host.Run(0.15f);
-        Assert.True(keys[0].interactable);
-        Assert.Same(keys[0].gameObject, EventSystem.current.currentSelectedGameObject);
-        keys[10].onClick.Invoke();
-        Assert.False(view.activeSelf || padlock.underContention || me.player.blockPlayerAction);
+        Assert.True(Find("1 Digit").interactable);
+        Assert.Equal("1 Digit", EventSystem.current.currentSelectedGameObject.name);
+        Find("Exit Lock").onClick.Invoke();
+        Assert.False(Showing("LockView") || padlock.underContention || me.player.blockPlayerAction);
     }
 
     [Fact]
     public void RightCodeUnlocksTheLockAndHandsOutItsRewards()
     {
-        GameObject view = null, hatch = null, bars = null;
-        Button[] keys = null;
-        Text header = null;
+        GameObject hatch = null, bars = null;
         Lock padlock = null;
         MagazinePrefab();
         var gm = Level(() =>
         {
-            padlock = Keypad(out view, out keys, out header);
+            padlock = Keypad();
             padlock.transform.position = new Vector3(3f, 1f, 0f);
             padlock.objectiveOnUnlock = "Open the hatch";
             padlock.itemsOnSuccess = new[] { new InventoryItem(2, 12) };
@@ -411,22 +408,22 @@ public class InventoryTests : HostTest, IDisposable
         Spawn(gm);
         gm.EnterLockView(padlock);
         Host.Run(0.15f);
-        keys[8].onClick.Invoke();
-        Assert.Equal("9", header.text);
+        Find("9 Digit").onClick.Invoke();
+        Assert.Equal("9", Text("Lock Header"));
         Host.Press(KeyCode.Backspace);
         Host.Step();
         Host.Release(KeyCode.Backspace);
-        Assert.Equal("", header.text);
-        keys[1].onClick.Invoke();
-        keys[4].onClick.Invoke();
-        keys[7].onClick.Invoke();
-        Assert.Equal("258", header.text);
+        Assert.Equal("", Text("Lock Header"));
+        Find("2 Digit").onClick.Invoke();
+        Find("5 Digit").onClick.Invoke();
+        Find("8 Digit").onClick.Invoke();
+        Assert.Equal("258", Text("Lock Header"));
         Assert.False(padlock.alreadyUnlocked);
         Host.Press(KeyCode.Alpha1);
         Host.Step();
         Assert.True(padlock.alreadyUnlocked);
         Assert.Equal("Unlock", padlock.tag);
-        Assert.False(view.activeSelf);
+        Assert.False(Showing("LockView"));
         Assert.Equal(Objective("Open the hatch"), gm.objectiveText.text);
         Assert.Equal("You released the lock.", Shown());
         var reward = Object.FindObjectOfType<Item>();
@@ -438,10 +435,9 @@ public class InventoryTests : HostTest, IDisposable
     }
 
     // The inventory screen as InventoryController.Awake finds it, its clips set.
-    static InventoryController Bag(out GameObject view)
+    static InventoryController Bag()
     {
-        view = new GameObject("InventoryView");
-        var t = view.transform;
+        var t = new GameObject("InventoryView").transform;
         for (int i = 1; i <= 8; i++)
         {
             Child(t, "Slot" + i + "Button", typeof(Image), typeof(Button));
@@ -469,30 +465,25 @@ public class InventoryTests : HostTest, IDisposable
         return me;
     }
 
-    static Button Find(string name) { return GameObject.Find(name).GetComponent<Button>(); }
-
-    static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
-
     [Fact]
     public void InventoryOpensOnTheFirstSlotAndClosesBackToPlay()
     {
-        GameObject view = null;
         var gm = Level(() =>
         {
             Map();
-            Bag(out view);
+            Bag();
         });
         var me = Carrying(gm, 1, 15);
         gm.firstTimeSetupDone = true;
-        Assert.False(view.activeSelf);
+        Assert.False(Showing("InventoryView"));
         RewiredInput.Press("Inventory");
         Host.Step();
         RewiredInput.Release("Inventory");
-        Assert.True(view.activeSelf && gm.inventoryController.inUse && me.player.blockPlayerAction);
+        Assert.True(Showing("InventoryView") && gm.inventoryController.inUse && me.player.blockPlayerAction);
         Assert.Equal("Slot1Button", EventSystem.current.currentSelectedGameObject.name);
         Assert.Equal("Fine", Text("HealthText"));
         Find("Exit").onClick.Invoke();
-        Assert.False(view.activeSelf || gm.inventoryController.inUse || me.player.blockPlayerAction);
+        Assert.False(Showing("InventoryView") || gm.inventoryController.inUse || me.player.blockPlayerAction);
         Assert.Equal(0.5f, me.useCooldown);
     }
 
@@ -502,7 +493,7 @@ public class InventoryTests : HostTest, IDisposable
         var gm = Level(() =>
         {
             Map();
-            Bag(out _);
+            Bag();
         });
         var me = Carrying(gm, nameCount);
         gm.inventoryController.Enable();
@@ -515,7 +506,7 @@ public class InventoryTests : HostTest, IDisposable
     [Fact]
     public void InventoryShowsConditionEquippedWeaponCountsAndOnlyUsableSlots()
     {
-        var gm = Level(() => Bag(out _));
+        var gm = Level(() => Bag());
         var me = Carrying(gm, 1, 12, 13, 1);
         me.player.health = 40;
         me.player.inventory.equippedItem = 0;
@@ -656,7 +647,7 @@ public class InventoryTests : HostTest, IDisposable
         var gm = Level(() =>
         {
             Map();
-            Bag(out _).pickupSFX = new AudioClip();
+            Bag().pickupSFX = new AudioClip();
             key = NewItem(new GameObject("Key"), 13, 1);
             key.objectiveOnPickup = "Try the gate";
             disk = NewItem(new GameObject("Disk"), 24, 1);
@@ -769,7 +760,7 @@ public class InventoryTests : HostTest, IDisposable
     [Fact]
     public void CompactingMovesItemsForwardAndKeepsTheEquippedOne()
     {
-        var gm = Level(() => Bag(out _));
+        var gm = Level(() => Bag());
         var me = Carrying(gm, 13, 1, 0, 0, 1, 15);
         me.player.inventory.equippedItem = 2;
         gm.inventoryController.RemoveInventorySpace();
