@@ -544,6 +544,19 @@ public class InventoryTests : HostTest, IDisposable
     }
 
     [Fact]
+    public void OptionsWithNothingSelectedOnlyPlayTheFailClip()
+    {
+        var me = Opened(1, 15);
+        var bag = me.gameManager.inventoryController;
+        foreach (string b in new[] { "Equip Weapon", "Use", "Discard", "Combine" }) Find(b).onClick.Invoke();
+        Assert.Equal(4, bag.audioSource.oneShots.FindAll(c => c == bag.fail).Count);
+        Assert.Equal(-1, me.player.inventory.equippedItem);
+        Assert.Equal(1, me.player.inventory.items[0].name);
+        Assert.Equal(0, bag.mode);
+        Assert.True(bag.inUse);
+    }
+
+    [Fact]
     public void EquipTogglesAWeaponAndRefusesOtherItems()
     {
         var me = Opened(1, 15, 13, 1);
