@@ -1,0 +1,589 @@
+using System;
+using ProgressBar;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>EN — enemies and hazards.</summary>
+public class EnemyTests : HostTest, IDisposable
+{
+    // A test fails too when a game script threw inside the frame loop.
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Assert.Empty(Host.Exceptions);
+    }
+
+    // An offline level as GameManager.Start finds it, playing as InitializeGame leaves it, with what more adds.
+    static GameManager Level(string scene, Action<GameManager> more = null)
+    {
+        PhotonNetwork.offlineMode = true;
+        PhotonNetwork.CreateRoom("Offline");
+        GameManager gm = null;
+        Load(scene, () =>
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("Main Camera").AddComponent<Camera>();
+            gm = new GameObject("GameScripts").AddComponent<GameManager>();
+            gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+            foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "PlayerHordeText", "PlayerToxicText", "PlayerLocationText" }) new GameObject(n).AddComponent<Text>();
+            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text)).AddComponent<UITextFader>();
+            new GameObject("BlockadeBar");
+            new GameObject("ProgressBarLabelInside", typeof(Image)).AddComponent<ProgressBarBehaviour>();
+            new GameObject("Nav").AddComponent<PolyNav2D>();
+            new GameObject("Sound - Monster Music", typeof(AudioSource)).AddComponent<MonsterMusic>().music = new[] { new AudioClip() };
+            new GameObject("Sound - Ambient Rain", typeof(AudioSource)).AddComponent<AmbientRain>().onslaughtMusic = new[] { new AudioClip() };
+            var menus = new GameObject("Menus");
+            menus.SetActive(false);
+            gm.victoryController = menus.AddComponent<VictoryController>();
+            gm.inventoryController = menus.AddComponent<InventoryController>();
+            gm.firstTimeSetupDone = true;
+            more?.Invoke(gm);
+        });
+        return gm;
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // The local player as InitializeGame spawns and wires it: the children Player.Awake caches, eight empty slots, the swing collider tagged "Melee".
+    static Player Me(GameManager gm, float x, float y = 0f)
+    {
+        Host.Prefab("Mason", go =>
+        {
+            go.tag = "Player";
+            go.layer = LayerMask.NameToLayer("Players");
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<LineRenderer>();
+            var p = go.AddComponent<Player>();
+            p.photonView = go.AddComponent<PhotonView>();
+            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem(0, 0);
+            Child(go, "PlayerSprite", typeof(SpriteRenderer));
+            foreach (string n in new[] { "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim", "Hint" }) Child(go, n);
+            var swing = Child(go, "Melee", typeof(TrailRenderer)).AddComponent<CircleCollider2D>();
+            swing.radius = 0.1f;
+            swing.isTrigger = true;
+            swing.transform.localPosition = new Vector3(0.2f, 0f, 0f);
+            Child(Child(go, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
+        });
+        var me = PhotonNetwork.Instantiate("Mason", new Vector3(x, y, 0f), Quaternion.identity, 0).GetComponent<Player>();
+        me.player.mainPlayer = true;
+        me.melee.tag = "Melee";
+        me.victoryController = gm.victoryController;
+        me.inventoryController = gm.inventoryController;
+        gm.curPlayer = me;
+        return me;
+    }
+
+    // An enemy prefab: a "Zombie" body on the Enemies layer with its view in the photonView field.
+    static void ZombiePrefab(string name = "Zombie", Action<Zombie> setup = null)
+    {
+        Host.Prefab(name, go =>
+        {
+            go.tag = "Zombie";
+            go.layer = LayerMask.NameToLayer("Enemies");
+            go.AddComponent<CircleCollider2D>().radius = 0.1f;
+            go.AddComponent<Rigidbody2D>();
+            var z = go.AddComponent<Zombie>();
+            z.photonView = go.AddComponent<PhotonView>();
+            setup?.Invoke(z);
+        });
+    }
+
+    static Zombie Spawn(GameManager gm, float x, float y = 0f, int level = -1)
+    {
+        return gm.InstantiateScenePrefab("Zombie", new Vector3(x, y, 0f), level).GetComponent<Zombie>();
+    }
+
+    // Effect prefabs the game instantiates by name.
+    static void Effects(params string[] names)
+    {
+        foreach (string n in names) Host.Prefab(n, go => go.AddComponent<PhotonView>());
+    }
+
+    static GameObject Body(string name, string tag, float x, float size = 0.2f)
+    {
+        var go = new GameObject(name, typeof(Rigidbody2D), typeof(PhotonView));
+        go.tag = tag;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(size, size);
+        go.transform.position = new Vector3(x, 0f, 0f);
+        return go;
+    }
+
+    static GameObject Wall(float x, float y, float w, float h)
+    {
+        var wall = new GameObject("Wall") { tag = "Wall", layer = LayerMask.NameToLayer("Wall") };
+        wall.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
+        wall.transform.position = new Vector3(x, y, 0f);
+        return wall;
+    }
+
+    static MonsterSpawn Spawner(Action<MonsterSpawn> setup)
+    {
+        var s = new GameObject("Spawner").AddComponent<MonsterSpawn>();
+        s.photonView = s.gameObject.AddComponent<PhotonView>();
+        s.destroyOnSuccess = new GameObject[0];
+        setup(s);
+        return s;
+    }
+
+    static string Hud(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
+
+    [Fact]
+    public void EnemyLevelRaisesHealthAndStartSetsTheZombieUp()
+    {
+        var gm = Level("Outbreak");
+        ZombiePrefab();
+        Zombie strong = Spawn(gm, 0f, 0f, 7), plain = Spawn(gm, 3f);
+        Host.Step();
+        Assert.Equal(713, strong.enemy.health);
+        Assert.Equal(500, plain.enemy.health);
+        Assert.Equal(3, strong.GetComponents<AudioSource>().Length);
+        Assert.Equal(0.45f, strong.maxSpeed);
+    }
+
+    [Fact]
+    public void ZombiesStandStillOnceTheGameIsWon()
+    {
+        var gm = Level("Outbreak");
+        var me = Me(gm, 1f);
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        gm.victoryController.state = VictoryController.EndState.VICTORY;
+        Host.Run(1f);
+        Assert.Null(z.targetPlayer);
+        Assert.Equal(0f, z.transform.position.x);
+        Assert.Equal(100, me.player.health);
+    }
+
+    [Fact]
+    public void ZombieSeesThePlayerAndWalksStraightAtThem()
+    {
+        var gm = Level("Outbreak");
+        var me = Me(gm, 1f);
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        Host.Run(0.5f);
+        Assert.Same(me.gameObject, z.targetPlayer);
+        Assert.True(z.blindSeek);
+        Assert.InRange(z.transform.position.x, 0.1f, 0.8f);
+    }
+
+    [Fact]
+    public void ZombieRoutesAroundAWallToThePlayer()
+    {
+        var gm = Level("Outbreak", g => Wall(0.5f, 0f, 0.1f, 1f));
+        Me(gm, 1f);
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        Host.Step();
+        var path = Get<Vector2[]>(z, "waypoints");
+        Assert.False(z.blindSeek);
+        Assert.True(Mathf.Abs(path[0].y) > 0.5f);
+        Assert.True(new Vector2(1f, 0f) == path[path.Length - 1]);
+    }
+
+    // The local player stands just in front of a zombie that attacks as arm sets.
+    static (Zombie z, Player me) Attacked(Action<Zombie> arm)
+    {
+        var gm = Level("Outbreak");
+        Effects("BloodStrike", "BloodStainSmall", "ToxicAttack");
+        var me = Me(gm, 0.25f);
+        ZombiePrefab("Zombie", arm);
+        var z = Spawn(gm, 0f);
+        Host.Run(0.5f);
+        return (z, me);
+    }
+
+    [Fact]
+    public void GrabHoldsAndBitesThePlayer()
+    {
+        var (z, me) = Attacked(z => z.attackGrab = true);
+        Assert.Equal(77, me.player.health);
+        Assert.InRange(me.player.holdTime, 1f, 2f);
+        Assert.InRange(me.player.invulnTime, 2f, 3f);
+        Assert.Same(z, me.player.holdZombie);
+        Assert.Equal("<color=red>Grabbed!</color>", me.transform.Find("LoadingIndicator").Find("SpinnerText").GetComponent<TextMesh>().text);
+        Assert.InRange(z.enemy.holdingTime, 3f, 4f);
+        Assert.NotNull(GameObject.Find("BloodStrike(Clone)"));
+    }
+
+    [Fact]
+    public void StrikeHurtsAndKnocksThePlayerBack()
+    {
+        var (z, me) = Attacked(z => { z.attackGrab = false; z.attackStrike = true; });
+        Assert.Equal(77, me.player.health);
+        Assert.Equal(0f, me.player.holdTime);
+        Assert.InRange(me.player.invulnTime, 2f, 3f);
+        Assert.InRange(z.enemy.holdingTime, 0.5f, 1.5f);
+        Assert.True(me.transform.position.x > 0.5f);
+    }
+
+    [Fact]
+    public void VomitLeavesAToxicPuddleWithoutABite()
+    {
+        var (z, me) = Attacked(z => { z.attackGrab = false; z.attackCloud = true; });
+        Assert.Equal(100, me.player.health);
+        Assert.InRange(z.enemy.holdingTime, 1f, 2f);
+        Assert.NotNull(GameObject.Find("ToxicAttack(Clone)"));
+    }
+
+    [Fact]
+    public void BareHandedSwingHurtsStaggersAndBloodiesTheZombie()
+    {
+        var gm = Level("Outbreak");
+        Effects("BloodStrike", "BloodCritical", "BloodStainSmall");
+        var me = Me(gm, 0f);
+        ZombiePrefab("Zombie", z => z.startupSpeed = 0);
+        var z = Spawn(gm, 0.28f);
+        RewiredInput.Press("Aim");
+        Host.Run(0.6f);
+        RewiredInput.Press("Attack");
+        Host.Run(0.1f);
+        Assert.Contains(z.enemy.health, new[] { 475, 450 });
+        Assert.InRange(z.enemy.holdingTime, 0.8f, 1f);
+        Assert.NotNull(GameObject.Find("BloodStainSmall(Clone)"));
+    }
+
+    [Fact]
+    public void KillCountsForTheKillerAndPaysInOnslaught()
+    {
+        var gm = Level("Lab");
+        Effects("Zombie Die", "Remains2", "BloodStain4");
+        var me = Me(gm, 5f);
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        Host.Step();
+        z.TakeDamage(400, true, me.gameObject);
+        Host.Step();
+        Assert.Equal(100, z.enemy.health);
+        z.TakeDamage(100, true, me.gameObject);
+        Host.Step();
+        Assert.True(z == null);
+        Assert.Equal(1, me.player.kills);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["kills"]);
+        Assert.Equal(45, PhotonNetwork.player.GetScore());
+    }
+
+    [Fact]
+    public void DeadZombieDropsItsItemsLeavesRemainsAndCountsForTheHorde()
+    {
+        MonsterSpawn horde = null;
+        var gm = Level("Outbreak", g => horde = Spawner(s => s.isHorde = true));
+        Effects("Zombie Die", "Remains2", "BloodStain4", "Green Potion");
+        ZombiePrefab("Zombie", z => z.startupDropItems = new[] { new InventoryItem(Items.GreenHerb, 2) });
+        var zed = Spawn(gm, 0f);
+        Host.Step();
+        zed.TakeDamage(500, false);
+        Host.Step();
+        Assert.Equal(1, horde.deaths);
+        Assert.Equal(new object[] { 2 }, GameObject.Find("Green Potion(Clone)").GetComponent<PhotonView>().instantiationData);
+        foreach (string n in new[] { "Zombie Die", "Remains2", "BloodStain4" }) Assert.NotNull(GameObject.Find(n + "(Clone)"));
+    }
+
+    [Fact]
+    public void HitZombieTurnsOnItsAttackerAndIsPushedBackWhileStaggered()
+    {
+        var gm = Level("Outbreak");
+        var me = Me(gm, 5f);
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        Host.Step();
+        z.SmartDetect(me.gameObject);
+        z.photonView.RPC("SetHoldingTime", PhotonTargets.All, 1f);
+        z.gameObject.SendMessage("JoltBackwards", 400f);
+        Host.Run(0.5f);
+        Assert.Same(me.gameObject, z.targetPlayer);
+        Assert.True(z.enemy.playerDetected);
+        Assert.True(z.transform.position.x < -0.1f);
+    }
+
+    [Fact]
+    public void SpawnerSitsOutEasierGamesAndAddsMonstersForHarderOnes()
+    {
+        MonsterSpawn hard = null, scaled = null;
+        Level("Outbreak", gm =>
+        {
+            gm.gameDifficulty = 2;
+            hard = Spawner(s => s.difficult = 1);
+            scaled = Spawner(s => s.scalePerDifficulty = 2);
+        });
+        Assert.False(hard.gameObject.activeSelf);
+        Assert.Equal(5, scaled.monstersToSpawn);
+        Assert.Equal(20f, Get<float>(scaled, "spawnTimer"));
+    }
+
+    [Fact]
+    public void ActiveSpawnerSendsAMonsterAtThePlayerFromAPointAwayFromThem()
+    {
+        MonsterSpawn spawner = null;
+        var gm = Level("Outbreak", g => spawner = Spawner(s =>
+        {
+            s.activeSpawning = true;
+            s.monsterList = new[] { 0 };
+            s.spawnLocations = new[] { new GameObject("Near"), new GameObject("Far") };
+            s.spawnLocations[1].transform.position = new Vector3(10f, 0f, 0f);
+        }));
+        Effects("GreenStrike");
+        var me = Me(gm, 1f);
+        ZombiePrefab();
+        Host.Run(19.9f);
+        Assert.Null(Object.FindObjectOfType<Zombie>());
+        Host.Run(0.2f);
+        var z = Object.FindObjectOfType<Zombie>();
+        Assert.InRange(z.transform.position.x, 9f, 11f);
+        Assert.Same(me.gameObject, z.targetPlayer);
+        Assert.NotNull(GameObject.Find("GreenStrike(Clone)"));
+    }
+
+    [Fact]
+    public void SpawnerWakesWhenThePlayerWalksIn()
+    {
+        MonsterSpawn spawner = null;
+        Level("Outbreak", g => spawner = Spawner(s =>
+        {
+            s.spawnOnEntry = true;
+            s.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        }));
+        var player = Body("Player", "Player", 5f);
+        Host.Run(0.1f);
+        Assert.False(spawner.activeSpawning);
+        player.transform.position = Vector3.zero;
+        Host.Run(0.1f);
+        Assert.True(spawner.activeSpawning);
+    }
+
+    static MonsterSpawn Onslaught()
+    {
+        MonsterSpawn horde = null;
+        Level("Lab", g => horde = Spawner(s =>
+        {
+            s.isHorde = s.activeSpawning = s.displayOnHud = s.displayWaveOnHud = s.displayMoneyOnHud = true;
+            s.baseEnemiesInWave = 2;
+            s.hudHeader = "Onslaught";
+        }));
+        return horde;
+    }
+
+    [Fact]
+    public void OnslaughtHudShowsWaveEnemiesCreditsAndIntermission()
+    {
+        PhotonNetwork.player.name = "Me";
+        Onslaught();
+        Assert.Equal("Onslaught\n<color=white>Wave: </color>1\n<color=white>Enemies Remaining: </color>N/A\n\n<color=green>Credits</color>\n<color=white>Me:</color> 0"
+            + "\n\n<color=orange>Prepare for the next wave!</color>\n<color=white>Intermission:</color> 60", Hud("PlayerHordeText"));
+    }
+
+    [Fact]
+    public void IntermissionEndsWithTheWaveTitleAndTheSurviveObjective()
+    {
+        var horde = Onslaught();
+        Assert.Equal(0.6f, GameObject.Find("Sound - Ambient Rain").GetComponent<AmbientRain>().musicVolume);
+        Host.Run(60.2f, 0.1f);
+        Assert.Equal("Begin Wave 1!", GameObject.Find("PlayerMiddleAlertText").GetComponent<Text>().text);
+        Assert.Equal("A Trivial Challenge", GameObject.Find("PlayerMiddleAlertTextTiny").GetComponent<Text>().text);
+        Assert.Contains("Survive", Hud("PlayerObjectiveText"));
+        Assert.Contains("Enemies Remaining: </color>2", Hud("PlayerHordeText"));
+    }
+
+    [Fact]
+    public void ClearingAWaveAnnouncesItPaysTheBonusAndClearsTheField()
+    {
+        var horde = Onslaught();
+        ZombiePrefab();
+        var z = Spawn(GameObject.Find("GameScripts").GetComponent<GameManager>(), 5f);
+        Host.Step();
+        horde.deaths = 2;
+        Host.Step();
+        Assert.Equal("Wave 1 Cleared!", GameObject.Find("PlayerMiddleAlertText").GetComponent<Text>().text);
+        Assert.Equal("Prepare for the next wave!\nClear Bonus: 60", GameObject.Find("PlayerMiddleAlertTextTiny").GetComponent<Text>().text);
+        Assert.Contains("Prepare For Next Wave", Hud("PlayerObjectiveText"));
+        Assert.Equal(60, PhotonNetwork.player.GetScore());
+        Assert.True(z == null);
+    }
+
+    [Fact]
+    public void DefeatedHordeSetsTheObjectiveAndOpensTheWay()
+    {
+        MonsterSpawn horde = null;
+        GameObject barrier = null;
+        Level("Outbreak", g =>
+        {
+            barrier = new GameObject("Barrier", typeof(PhotonView));
+            horde = Spawner(s =>
+            {
+                s.isHorde = s.activeSpawning = s.displayOnHud = true;
+                s.maxSpawns = 3;
+                s.objectiveText = "Escape";
+                s.destroyOnSuccess = new[] { barrier };
+            });
+        });
+        Assert.Equal("<color=white>Remaining Enemies: </color>3", Hud("PlayerHordeText"));
+        horde.deaths = 3;
+        Host.Step();
+        Assert.Equal("", Hud("PlayerHordeText"));
+        Assert.Contains("Escape", Hud("PlayerObjectiveText"));
+        Assert.True(barrier == null && horde == null);
+    }
+
+    [Fact]
+    public void VomitPuddleHurtsThePlayerOnceAndFadesAway()
+    {
+        var gm = Level("Outbreak");
+        Effects("BloodStrike", "BloodStainSmall");
+        Host.Prefab("ToxicAttack", go =>
+        {
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<CircleCollider2D>().isTrigger = true;
+            go.AddComponent<ToxicAttack>();
+        });
+        var me = Me(gm, 0f);
+        gm.InstantiatePrefabLocal("ToxicAttack", Vector3.zero, Quaternion.identity);
+        Host.Run(2f);
+        Assert.Equal(86, me.player.health);
+        Assert.NotNull(GameObject.Find("ToxicAttack(Clone)"));
+        Host.Run(1.5f);
+        Assert.Null(GameObject.Find("ToxicAttack(Clone)"));
+        Assert.Equal(86, me.player.health);
+    }
+
+    [Fact]
+    public void GrenadeFliesUntilItHitsAWallAndExplodesWithItsDamage()
+    {
+        Level("Outbreak", g => Wall(1f, 0f, 0.2f, 2f));
+        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
+        Host.Prefab("Grenade Explosion", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<ExplosionRadius>();
+        });
+        var grenade = PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 350, 3f });
+        Host.Run(0.5f);
+        Assert.InRange(grenade.transform.position.x, 0.6f, 0.65f);
+        Assert.Null(Object.FindObjectOfType<ExplosionRadius>());
+        Host.Run(0.4f);
+        Assert.True(grenade == null);
+        var blast = Object.FindObjectOfType<ExplosionRadius>();
+        Assert.InRange(blast.transform.position.x, 0.85f, 0.92f);
+        Assert.Equal(350, blast.inflictEnemyDamage);
+    }
+
+    [Fact]
+    public void BlastHurtsTheZombieOnceTurnsItOnThePlayerAndHurtsThePlayer()
+    {
+        var gm = Level("Outbreak");
+        Effects("BloodStrike", "BloodStainSmall");
+        Host.Prefab("Grenade Explosion", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<ExplosionRadius>().hurtPlayer = true;
+        });
+        var me = Me(gm, 0.3f);
+        ZombiePrefab();
+        var z = Spawn(gm, -0.3f);
+        PhotonNetwork.Instantiate("Grenade Explosion", Vector3.zero, Quaternion.identity, 0, new object[] { 300 });
+        Host.Run(0.2f);
+        Assert.Equal(200, z.enemy.health);
+        Assert.Equal(86, me.player.health);
+        Assert.Same(me.gameObject, z.targetPlayer);
+        Assert.NotNull(GameObject.Find("BloodStrike(Clone)"));
+    }
+
+    [Fact]
+    public void GasThickensAroundThePlayerPoisonsAtFullAndClearsOnLeaving()
+    {
+        var gm = Level("Outbreak", g =>
+        {
+            var gas = new GameObject("Gas", typeof(SpriteRenderer));
+            gas.AddComponent<BoxCollider2D>().isTrigger = true;
+            gas.AddComponent<DeathCloud>().timeTilIncrease = 0.01f;
+        });
+        Effects("PoisonStrike", "BloodStainSmall");
+        var me = Me(gm, 0f);
+        Host.Run(0.1f);
+        Assert.StartsWith("<color=white>CO2 Level:</color> <color=green>", Hud("PlayerToxicText"));
+        Host.Run(2f);
+        Assert.Equal("<color=white>CO2 Level:</color> <color=red>100%</color>", Hud("PlayerToxicText"));
+        Assert.True(me.player.poisoned);
+        me.transform.position = new Vector3(5f, 0f, 0f);
+        Host.Run(0.1f);
+        Assert.Equal("", Hud("PlayerToxicText"));
+    }
+
+    [Fact]
+    public void PowerUpsPayCreditsAndHurtEveryZombieOnTouch()
+    {
+        var gm = Level("Outbreak");
+        Effects("Effect Powerup", "BloodStrike");
+        foreach (string n in new[] { "Powerup Credits", "Powerup Damage" }) Host.Prefab(n, go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<CircleCollider2D>().isTrigger = true;
+            var p = go.AddComponent<PowerUp>();
+            if (n == "Powerup Credits") p.awardCredits = 100; else p.damageEnemies = 200;
+        });
+        var me = Me(gm, 0f);
+        ZombiePrefab();
+        var z = Spawn(gm, 8f);
+        gm.InstantiateScenePrefab("Powerup Credits", new Vector3(3f, 0f, 0f));
+        gm.InstantiateScenePrefab("Powerup Damage", new Vector3(3f, 0f, 0f));
+        Host.Step();
+        me.transform.position = new Vector3(3f, 0f, 0f);
+        Host.Run(0.1f);
+        Assert.Equal(100, PhotonNetwork.player.GetScore());
+        Assert.Equal(300, z.enemy.health);
+        Assert.Null(Object.FindObjectOfType<PowerUp>());
+        Assert.NotNull(GameObject.Find("Effect Powerup(Clone)"));
+    }
+
+    [Fact]
+    public void BarricadeWearsUnderAZombieAndCollapses()
+    {
+        var gm = Level("Outbreak");
+        Effects("Effect Smoke", "Effect Explosion");
+        Host.Prefab("Blocker", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+            go.AddComponent<Blocker>();
+        });
+        gm.InstantiatePrefab("Blocker", Vector3.zero, Quaternion.identity);
+        Body("Zed", "Zombie", 0.3f);
+        Host.Run(2f);
+        var blocker = Object.FindObjectOfType<Blocker>();
+        Assert.Equal(75, blocker.health);
+        Assert.NotNull(GameObject.Find("Effect Smoke(Clone)"));
+        Host.Run(7.5f);
+        Assert.True(blocker == null);
+        Assert.NotNull(GameObject.Find("Effect Explosion(Clone)"));
+    }
+
+    [Fact]
+    public void EnteringAZoneNamesItOnTheHud()
+    {
+        Level("Outbreak", g =>
+        {
+            var zone = new GameObject("East Wing Zone").AddComponent<Location>();
+            zone.locationText = "East Wing";
+            zone.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        });
+        var player = Body("Player", "Player", 5f);
+        Host.Step();
+        Assert.Equal("", Hud("PlayerLocationText"));
+        player.transform.position = Vector3.zero;
+        Host.Run(0.1f);
+        Assert.Equal("East Wing", Hud("PlayerLocationText"));
+        Assert.Equal("East Wing", GameObject.Find("PlayerLocationEnterText").GetComponent<Text>().text);
+    }
+}
