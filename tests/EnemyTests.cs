@@ -17,11 +17,14 @@ public class EnemyTests : HostTest, IDisposable
         Assert.Empty(Host.Exceptions);
     }
 
-    // An offline level as GameManager.Start finds it, playing as InitializeGame leaves it, with what more adds.
+    // A level as GameManager.Start finds it (offline unless already in a room), playing as InitializeGame leaves it, with what more adds.
     static GameManager Level(string scene, Action<GameManager> more = null)
     {
-        PhotonNetwork.offlineMode = true;
-        PhotonNetwork.CreateRoom("Offline");
+        if (!PhotonNetwork.inRoom)
+        {
+            PhotonNetwork.offlineMode = true;
+            PhotonNetwork.CreateRoom("Offline");
+        }
         GameManager gm = null;
         Load(scene, () =>
         {
@@ -175,6 +178,28 @@ public class EnemyTests : HostTest, IDisposable
         Assert.Same(me.gameObject, z.targetPlayer);
         Assert.True(z.blindSeek);
         Assert.InRange(z.transform.position.x, 0.1f, 0.8f);
+    }
+
+    [Fact]
+    public void RemoteZombieGlidesToTheSentPlaceAndSnapsWhenFarOff()
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonServer.AddRoom("Room", null, "Host");
+        PhotonNetwork.JoinRoom("Room");
+        Host.Run(0.1f);
+        ZombiePrefab();
+        Level("Outbreak", g => Object.Instantiate(Resources.Load("Zombie")));
+        var z = Object.FindObjectOfType<Zombie>();
+        void Receive(float x) { Call(z, "OnPhotonSerializeView", new PhotonStream(false, new object[] { new Vector3(x, 0f, 0f), Quaternion.identity }), default(PhotonMessageInfo)); }
+        Receive(1f);
+        Host.Step();
+        Assert.Equal(0.15f, z.transform.position.x, 3);
+        Host.Run(0.2f);
+        Assert.Equal(1f, z.transform.position.x, 3);
+        Receive(4.5f);
+        Host.Step();
+        Assert.Equal(4.5f, z.transform.position.x, 3);
     }
 
     [Fact]
@@ -475,6 +500,17 @@ public class EnemyTests : HostTest, IDisposable
         var blast = Object.FindObjectOfType<ExplosionRadius>();
         Assert.InRange(blast.transform.position.x, 0.85f, 0.92f);
         Assert.Equal(350, blast.inflictEnemyDamage);
+    }
+
+    [Fact]
+    public void GrenadeWhoseFuseEndsAtAWallExplodesOnce()
+    {
+        Level("Outbreak", g => Wall(0f, 0f, 1f, 1f));
+        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
+        Host.Prefab("Grenade Explosion", go => go.AddComponent<PhotonView>().gameObject.AddComponent<ExplosionRadius>());
+        PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 250, 0.01f });
+        Host.Step();
+        Assert.Single(Object.FindObjectsOfType<ExplosionRadius>());
     }
 
     [Fact]

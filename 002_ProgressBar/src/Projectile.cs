@@ -65,6 +65,7 @@ public class Projectile : MonoBehaviour
         if (timeToLive <= 0f)
         {
             Explode(transform.position);
+            return;
         }
 
         // Explode when we collide with a wall - but only when our player's Photon photonView
