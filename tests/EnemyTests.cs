@@ -433,6 +433,7 @@ public class EnemyTests : HostTest, IDisposable
         Assert.Contains("Prepare For Next Wave", Hud("PlayerObjectiveText"));
         Assert.Equal(60, PhotonNetwork.player.GetScore());
         Assert.True(z == null);
+        Assert.Equal(2, horde.deaths);
     }
 
     [Fact]
