@@ -437,6 +437,24 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     [Fact]
+    public void SecondOnslaughtWaveSendsLevelSevenHounds()
+    {
+        var horde = Onslaught();
+        horde.useAutoTierSpawns = true;
+        horde.deaths = 2;
+        Effects("GreenStrike");
+        foreach (string n in new[] { "Zombie Hound Seek", "Zombie Hound Seek Normal", "Zombie Hound Seek Electric" }) ZombiePrefab(n);
+        Me(GameObject.Find("GameScripts").GetComponent<GameManager>(), 5f);
+        Host.Run(61.9f, 0.1f);
+        Assert.Null(Object.FindObjectOfType<Zombie>());
+        Host.Run(0.2f, 0.1f);
+        var hound = Object.FindObjectOfType<Zombie>();
+        Assert.StartsWith("Zombie Hound Seek", hound.name);
+        Assert.Equal(new object[] { 7 }, hound.photonView.instantiationData);
+        Assert.Equal(713, hound.enemy.health);
+    }
+
+    [Fact]
     public void DefeatedHordeSetsTheObjectiveAndOpensTheWay()
     {
         MonsterSpawn horde = null;
