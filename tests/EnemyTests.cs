@@ -545,9 +545,12 @@ public class EnemyTests : HostTest, IDisposable
         });
         var me = Me(gm, 0.3f);
         ZombiePrefab();
-        var z = Spawn(gm, -0.3f);
+        Zombie z = Spawn(gm, -0.3f), late = Spawn(gm, -5f);
         PhotonNetwork.Instantiate("Grenade Explosion", Vector3.zero, Quaternion.identity, 0, new object[] { 300 });
-        Host.Run(0.2f);
+        Host.Run(0.3f);
+        late.transform.position = new Vector3(-0.3f, 0.3f, 0f);
+        Host.Run(0.1f);
+        Assert.Equal(500, late.enemy.health);
         Assert.Equal(200, z.enemy.health);
         Assert.Equal(86, me.player.health);
         Assert.Same(me.gameObject, z.targetPlayer);
@@ -599,6 +602,21 @@ public class EnemyTests : HostTest, IDisposable
         Assert.Equal(300, z.enemy.health);
         Assert.Null(Object.FindObjectOfType<PowerUp>());
         Assert.NotNull(GameObject.Find("Effect Powerup(Clone)"));
+    }
+
+    [Fact]
+    public void UntouchedPowerUpVanishesAfterThirtySeconds()
+    {
+        var gm = Level("Outbreak");
+        Effects("Effect Powerup");
+        Host.Prefab("Powerup Credits", go => go.AddComponent<PhotonView>().gameObject.AddComponent<PowerUp>().awardCredits = 100);
+        gm.InstantiateScenePrefab("Powerup Credits", Vector3.zero);
+        Host.Run(29.9f);
+        Assert.NotNull(Object.FindObjectOfType<PowerUp>());
+        Host.Run(0.2f);
+        Assert.Null(Object.FindObjectOfType<PowerUp>());
+        Assert.NotNull(GameObject.Find("Effect Powerup(Clone)"));
+        Assert.Equal(0, PhotonNetwork.player.GetScore());
     }
 
     [Fact]
