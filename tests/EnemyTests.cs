@@ -49,6 +49,16 @@ public class EnemyTests : HostTest, IDisposable
         return gm;
     }
 
+    // Joins another client's room online, whose first player is the master client.
+    static void JoinOnline(params string[] others)
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonServer.AddRoom("Room", null, others);
+        PhotonNetwork.JoinRoom("Room");
+        Host.Run(0.1f);
+    }
+
     static GameObject Child(GameObject parent, string name, params Type[] components)
     {
         var go = new GameObject(name, components);
@@ -183,11 +193,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void RemoteZombieGlidesToTheSentPlaceAndSnapsWhenFarOff()
     {
-        PhotonNetwork.ConnectToBestCloudServer("1");
-        Host.Run(0.1f);
-        PhotonServer.AddRoom("Room", null, "Host");
-        PhotonNetwork.JoinRoom("Room");
-        Host.Run(0.1f);
+        JoinOnline("Host");
         ZombiePrefab();
         Level("Outbreak", g => Object.Instantiate(Resources.Load("Zombie")));
         var z = Object.FindObjectOfType<Zombie>();
@@ -344,6 +350,16 @@ public class EnemyTests : HostTest, IDisposable
         Assert.False(hard.gameObject.activeSelf);
         Assert.Equal(5, scaled.monstersToSpawn);
         Assert.Equal(20f, Get<float>(scaled, "spawnTimer"));
+    }
+
+    [Fact]
+    public void SpawnerSendsMoreMonstersForEachExtraPlayerOnline()
+    {
+        JoinOnline("Host", "Ann");
+        MonsterSpawn spawner = null;
+        Level("Outbreak", g => spawner = Spawner(s => s.monstersToSpawn = 2));
+        Assert.Equal(4, spawner.monstersToSpawn);
+        Assert.Equal(25f, Get<float>(spawner, "spawnTimer"));
     }
 
     [Fact]
