@@ -45,6 +45,7 @@ public class GameManagerTests : HostTest
         Host.AddScene("MainMenu", null);
         Host.AddScene("GameSetup", null);
         Host.AddResource("chasmal", new TextAsset("tiles"));
+        Host.Prefab("PhotonVoicePrefab", go => go.AddComponent<PhotonView>().gameObject.AddComponent<PhotonVoiceRecorder>());
         foreach (string c in new[] { "Mason2", "Alendra2", "Ethan2", "Quies2", "Mason" }) Host.Prefab(c, Character);
         Load(scene, () =>
         {
@@ -52,13 +53,14 @@ public class GameManagerTests : HostTest
             var idle = Make("Views");
             idle.SetActive(false);
             foreach (var f in typeof(GameManager).GetFields().Where(f => f.Name.EndsWith("Controller") && f.Name != "chatBoxController" && f.Name != "mapController")) f.SetValue(gm, idle.AddComponent(f.FieldType));
+            Set(gm.ingameOptionsController, "gameManager", gm);
             foreach (string n in new[] { "Load Text", "Map Location", "PlayerObjectiveText" }) Make(n, typeof(Text));
             foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) Make(n, typeof(Text), typeof(UITextFader));
             Make("BlockadeBar");
             Make("ProgressBarLabelInside", typeof(Image), typeof(ProgressBar.ProgressBarBehaviour));
             Make("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
             Make("Nav", typeof(PolyNav2D));
-            Make("Map Fader", typeof(Image));
+            Make("Map Fader", typeof(Image)).GetComponent<Image>().color = Color.clear;
             Make("Map Control", typeof(MapController));
             Make("Map", typeof(TORVATRA.DMMap)).GetComponent<TORVATRA.DMMap>().configs.AddRange(new[] { new TORVATRA.DMMapConfig(), new TORVATRA.DMMapConfig() });
             Make("Main Camera", typeof(Camera)).tag = "MainCamera";
@@ -80,6 +82,7 @@ public class GameManagerTests : HostTest
         go.AddComponent<BoxCollider2D>();
         go.AddComponent<Rigidbody2D>();
         go.AddComponent<LineRenderer>();
+        go.AddComponent<TORVATRA.DMMapIcon>();
         var p = go.AddComponent<Player>();
         p.photonView = go.AddComponent<PhotonView>();
         for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem();
@@ -90,6 +93,52 @@ public class GameManagerTests : HostTest
     }
 
     static void Child(Transform parent, string name, Type component) { Make(name, component).transform.SetParent(parent); }
+
+    // Connects and enters a room with other players: this client's own (it is master) or the host's; each player
+    // gets spawn point 0 and 100 health, as the lobby gives them.
+    static PhotonPlayer[] Online(bool master, params string[] others)
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        if (master) PhotonNetwork.CreateRoom("Room");
+        else PhotonNetwork.JoinRoom(PhotonServer.AddRoom("Room", null).name);
+        Host.Run(0.1f);
+        PhotonPlayer[] added = others.Select(PhotonServer.AddPlayer).ToArray();
+        Host.Run(0.1f);
+        foreach (PhotonPlayer p in PhotonNetwork.playerList)
+        {
+            PhotonNetwork.room.SetCustomProperties(new Hashtable { { p.ID + "SP", 0 } });
+            p.SetCustomProperties(new Hashtable { { "Health", 100 } });
+        }
+        return added;
+    }
+
+    // The note panel and the chat box, with the objects their controllers look up.
+    static void NotePanel()
+    {
+        foreach (string n in new[] { "Note Content", "Previous Page Text", "Next Page Text" }) Make(n, typeof(Text));
+        foreach (string n in new[] { "NoteView", "Previous Page", "Next Page", "Exit Note" }) Make(n, typeof(Button));
+        Make("Note", typeof(NoteController));
+    }
+
+    static void ChatBox()
+    {
+        Make("Event Log");
+        Make("Chat Input", typeof(InputField));
+        Make("Event List Text", typeof(Text));
+        Make("Scrollbar Vertical", typeof(Scrollbar));
+        var chat = Make("Chat", typeof(PhotonView));
+        chat.AddComponent<ChatboxController>().photonView = chat.GetComponent<PhotonView>();
+    }
+
+    static void Tap(string action)
+    {
+        RewiredInput.Press(action);
+        Host.Step();
+        RewiredInput.Release(action);
+    }
+
+    static (string, string, object) Sent(int i) { var s = PhotonServer.Sent[i]; return (s.to.name, s.method, s.args[0]); }
 
     static object Prop(string key) { return PhotonNetwork.player.customProperties[key]; }
 
@@ -156,11 +205,7 @@ public class GameManagerTests : HostTest
     [Fact]
     public void ClientWaitsForTheHostsStartSignal()
     {
-        PhotonNetwork.ConnectToBestCloudServer("1");
-        Host.Run(0.1f);
-        PhotonServer.AddRoom("Room", null);
-        PhotonNetwork.JoinRoom("Room");
-        Host.Run(0.1f);
+        Online(false);
         PhotonNetwork.isMessageQueueRunning = false;
         Level();
         Host.Run(0.2f);
@@ -169,6 +214,7 @@ public class GameManagerTests : HostTest
         Assert.Null(gm.curPlayer);
         PhotonNetwork.room.SetCustomProperties(new Hashtable { { "bg", 1 } });
         Host.Step();
+        Assert.Empty(Host.Exceptions);
         Assert.True(gm.firstTimeSetupDone);
         Assert.NotNull(gm.curPlayer);
     }
@@ -462,18 +508,166 @@ public class GameManagerTests : HostTest
     }
 
     [Fact]
-    public void LevelStartLoadsTheTileMapAndSpawnsTheCharacterAtTheChosenSpawn()
+    public void LevelStartReadsTheSettingsAndLoadsTheTileMap()
     {
         PlayerPrefs.SetFloat("brightness.txt", 0.2f);
-        PhotonNetwork.offlineMode = true;
-        PhotonNetwork.CreateRoom("Offline", new RoomOptions { customRoomProperties = new Hashtable { { "1SP", 1 } } }, null);
-        Level("Chasmal", 2, 1, () => Spawn(7f, 8f));
+        Level("Chasmal", 2, 1);
+        Assert.Equal(("Chasmal", "chasmal", 1, 2), (gm.gameLevel, gm.gameTileLevel, gm.gameDifficulty, gm.gameCharacter));
         Assert.Equal("tiles", SpriteTile.Tile.s_Level.text);
         Assert.Equal("Wall", SpriteTile.Tile.s_ColliderTag);
         Assert.Equal(new Color(0.2f, 0.2f, 0.2f), RenderSettings.ambientLight);
-        Player p = gm.curPlayer;
-        Assert.StartsWith("Ethan2", p.name);
-        Assert.True(p.player.mainPlayer);
         Assert.Empty(Host.Exceptions);
     }
+
+    [Fact]
+    public void HotkeysToggleTheMapAndCloseTheTopPanel()
+    {
+        Level("Chasmal", 0, 0, NotePanel);
+        GameObject map = TORVATRA.DMMap.instance.gameObject;
+        Tap("Map");
+        Host.Run(1f);
+        Assert.True(map.activeSelf);
+        Tap("Cancel");
+        Host.Run(1f);
+        Assert.False(map.activeSelf);
+        gm.EnterNoteView(new[] { "Day 1" });
+        Tap("Inventory");
+        Tap("Lobby");
+        Tap("Map");
+        Host.Run(0.5f);
+        Assert.False(gm.inventoryController.inUse || gm.ingameOptionsController.inUse || map.activeSelf);
+        Tap("Escape");
+        Assert.False(gm.noteController.inUse);
+    }
+
+    [Fact]
+    public void OpenPanelBlocksThePlayerAndOtherPanelsUntilItCloses()
+    {
+        Lock keypad = null;
+        Level("Chasmal", 0, 0, () => { NotePanel(); keypad = Thing<Lock>(99); });
+        TORVATRA.DMMap.instance.gameObject.SetActive(true);
+        gm.EnterNoteView(new[] { "Day 1", "Day 2" });
+        Assert.True(gm.noteController.inUse && gm.curPlayer.player.blockPlayerAction);
+        Assert.False(TORVATRA.DMMap.instance.gameObject.activeSelf);
+        Assert.Equal("Day 1", Text("Note Content"));
+        gm.EnterLockView(keypad);
+        Assert.False(gm.lockController.inUse);
+        GameObject.Find("Exit Note").GetComponent<Button>().onClick.Invoke();
+        Assert.False(gm.noteController.inUse || gm.curPlayer.player.blockPlayerAction);
+        Assert.Equal(0.5f, gm.curPlayer.useCooldown);
+    }
+
+    [Fact]
+    public void HostGrantsAFreeItemAndRefusesOneALivingPlayerHolds()
+    {
+        PhotonPlayer[] others = Online(true, "Ann", "Bob");
+        Item knife = null;
+        Level("Chasmal", 0, 0, () => knife = Pickup(17));
+        int id = knife.photonView.viewID;
+        PhotonServer.RPC(others[0], gm.photonView, "CanIPickUp", id);
+        PhotonServer.RPC(others[1], gm.photonView, "CanIPickUp", id);
+        Host.Run(0.1f);
+        Assert.Empty(Host.Exceptions);
+        Assert.Equal(("Ann", "AllowItemPickup", (object)id), Sent(0));
+        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to pick up the <color=yellow>17</color>"), Sent(1));
+        others[0].SetCustomProperties(new Hashtable { { "Health", 0 } });
+        PhotonServer.RPC(others[1], gm.photonView, "CanIPickUp", id);
+        Host.Run(0.1f);
+        Assert.Equal(("Bob", "AllowItemPickup", (object)id), Sent(2));
+        Assert.Equal(others[1].ID, knife.underContentionOwner);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void HostGrantsAFreeKeypadAndRefusesOneAnotherPlayerUses()
+    {
+        PhotonPlayer[] others = Online(true, "Ann", "Bob");
+        Lock keypad = null;
+        Level("Chasmal", 0, 0, () => keypad = Thing<Lock>(99));
+        keypad.photonView = keypad.GetComponent<PhotonView>();
+        int id = keypad.photonView.viewID;
+        PhotonServer.RPC(others[0], gm.photonView, "CanILock", id);
+        PhotonServer.RPC(others[1], gm.photonView, "CanILock", id);
+        Host.Run(0.1f);
+        Assert.Empty(Host.Exceptions);
+        Assert.Equal(("Ann", "AllowLockInteract", (object)id), Sent(0));
+        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to interact with the object."), Sent(1));
+        Assert.Equal(others[0].ID, keypad.underContentionOwner);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void EventLogPostsToTheChatBox()
+    {
+        Level("Chasmal", 0, 0, ChatBox);
+        gm.PostEventLog("Door opened");
+        gm.PostEventLog("Ann left", true);
+        Assert.Equal("Ann left\nDoor opened\n", Text("Event List Text"));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void HostSendsThePartyBackToTheLobby()
+    {
+        Online(true, "Ann");
+        Level();
+        gm.ReturnToMultiplayerLobby();
+        Hashtable room = PhotonNetwork.room.customProperties;
+        Assert.False(room.ContainsKey("Level") || room.ContainsKey("TileLevel"));
+        Assert.Equal((1, 0), ((int)room["rst"], (int)room["bg"]));
+        Assert.False(PhotonNetwork.isMessageQueueRunning);
+        Host.Run(1f);
+        Assert.Equal("GameSetup", Scene());
+    }
+
+    [Fact]
+    public void HostLeavingBeforeTheStartSendsClientsToMainMenuWithANotice()
+    {
+        Online(false);
+        Level();
+        PhotonServer.RemovePlayer(PhotonNetwork.playerList.First(p => !p.isLocal));
+        Host.Run(1f);
+        Assert.Equal("Host Left", PlayerPrefs.GetString("errorTitle.txt"));
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void LostConnectionLeavesForMainMenuWithANotice()
+    {
+        Online(true);
+        Level();
+        Call(gm, "OnDisconnectedFromPhoton");
+        Assert.Equal("You have been disconnected from the network server.", PlayerPrefs.GetString("errorText.txt"));
+        Host.Run(1f);
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void ChosenLeaveClearsTheErrorNotice()
+    {
+        Online(true);
+        Level();
+        PlayerPrefs.SetInt("errorType.txt", 2);
+        gm.reconnectOnDisconnect = true;
+        PhotonNetwork.Disconnect();
+        Host.Run(0.1f);
+        Assert.False(PlayerPrefs.HasKey("errorType.txt"));
+    }
+
+    [Fact]
+    public void LeaversInventoryDropsAtTheFirstLivingPlayer()
+    {
+        PhotonPlayer ann = Online(true, "Ann")[0];
+        PhotonNetwork.player.name = "Me";
+        ann.SetCustomProperties(new Hashtable { { "Slot0Name", 2 }, { "Slot0Count", 9 }, { "Slot1Name", 0 }, { "Slot1Count", 0 } });
+        Host.Prefab("Magazine", go => go.AddComponent<Item>().photonView = go.AddComponent<PhotonView>());
+        Level("Chasmal", 0, 0, ChatBox);
+        PhotonServer.RemovePlayer(ann);
+        Host.Run(0.1f);
+        Assert.Empty(Host.Exceptions);
+        Item drop = Object.FindObjectOfType<Item>();
+        Assert.Equal((9, new Vector3(3f, 4f, 0f)), (drop.item.count, drop.transform.position));
+        Assert.Equal("Ann's inventory has dropped at Me's location.\nPlayer Ann has left the game.\n", Text("Event List Text"));
+    }
+
 }

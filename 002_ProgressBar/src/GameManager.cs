@@ -2681,7 +2681,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (!item.underContention || ((item.underContentionOwner == info.sender.ID) || !doesOwnerPlayerExist || ((int)PhotonView.Find(item.underContentionOwner).owner.customProperties["Health"] <= 0)))
+        if (!item.underContention || ((item.underContentionOwner == info.sender.ID) || !doesOwnerPlayerExist || ((int)PhotonPlayer.Find(item.underContentionOwner).customProperties["Health"] <= 0)))
         {
             item.SetContention(true, info.sender.ID, false);
 
@@ -2764,7 +2764,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (!li.underContention || ((li.underContentionOwner == info.sender.ID) || !doesOwnerPlayerExist || ((int)PhotonView.Find(li.underContentionOwner).owner.customProperties["Health"] <= 0)))
+        if (!li.underContention || ((li.underContentionOwner == info.sender.ID) || !doesOwnerPlayerExist || ((int)PhotonPlayer.Find(li.underContentionOwner).customProperties["Health"] <= 0)))
         {
             li.SetContention(true, info.sender.ID);
 
