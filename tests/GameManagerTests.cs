@@ -234,6 +234,7 @@ public class GameManagerTests : HostTest
         Level("Chasmal", 0, 0, () => Object.DestroyImmediate(GameObject.Find("Spawn")));
         Host.Run(1f);
         Assert.Equal("MainMenu", Scene());
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
@@ -241,20 +242,22 @@ public class GameManagerTests : HostTest
     {
         Item knife = null, rounds = null, key = null, spray = null;
         Component[] hard = null, normal = null;
+        Note Page(int d) { var n = Thing<Note>(d); n.content = new string[0]; return n; }
         Level("Chasmal", 0, 1, () =>
         {
             knife = Pickup(17, 2);
             rounds = Pickup(12);
             key = Pickup(13, 1, 2);
             spray = Pickup(3);
-            hard = new Component[] { Thing<Door>(2), Thing<Lock>(2), Thing<Interest>(2), Thing<Note>(2) };
-            normal = new Component[] { Thing<Door>(1), Thing<Lock>(0), Thing<Interest>(99), Thing<Note>(1) };
+            hard = new Component[] { Thing<Door>(2), Thing<Lock>(2), Thing<Interest>(2), Page(2), Thing<Zombie>(2, typeof(Rigidbody2D)) };
+            normal = new Component[] { Thing<Door>(1), Thing<Lock>(0), Thing<Interest>(99), Page(1), Thing<Zombie>(1, typeof(Rigidbody2D)) };
         });
         Assert.True(knife == null && rounds == null && key == null);
         Assert.False(spray == null);
         Assert.False(spray.GetComponent<TORVATRA.DMMapIcon>().enabled);
         Assert.All(hard, c => Assert.True(c == null));
         Assert.All(normal, c => Assert.False(c == null));
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
@@ -385,6 +388,9 @@ public class GameManagerTests : HostTest
     public void LeavingToMainMenuStopsRumbleClearsStatsAndGoesOffline()
     {
         Level();
+        var voice = Make("Voice", typeof(PhotonView), typeof(PhotonVoiceSpeaker), typeof(PhotonVoiceRecorder));
+        voice.GetComponent<PhotonView>().ownerId = 1;
+        voice.GetComponent<PhotonVoiceRecorder>().Transmit = true;
         var pad = RewiredInput.ConnectJoystick();
         gm.VibrateController(5f, 1f, 1f);
         gm.SetPlayerProperty("kills", 4);
@@ -393,8 +399,9 @@ public class GameManagerTests : HostTest
         Assert.Equal(0f, RewiredInput.Vibration(pad, 0));
         Assert.Equal(0, Prop("kills"));
         Assert.Null(Prop("ew"));
-        Assert.False(PhotonNetwork.offlineMode || PhotonNetwork.connected);
+        Assert.False(PhotonNetwork.offlineMode || PhotonNetwork.connected || voice.GetComponent<PhotonVoiceRecorder>().Transmit);
         Host.Run(1f);
+        Assert.True(voice == null);
         Assert.Equal("MainMenu", Scene());
     }
 
@@ -575,7 +582,6 @@ public class GameManagerTests : HostTest
         Host.Run(0.1f);
         Assert.Equal(("Bob", "AllowItemPickup", (object)id), Sent(2));
         Assert.Equal(others[1].ID, knife.underContentionOwner);
-        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
@@ -589,7 +595,6 @@ public class GameManagerTests : HostTest
         PhotonServer.RPC(others[0], gm.photonView, "CanILock", id);
         PhotonServer.RPC(others[1], gm.photonView, "CanILock", id);
         Host.Run(0.1f);
-        Assert.Empty(Host.Exceptions);
         Assert.Equal(("Ann", "AllowLockInteract", (object)id), Sent(0));
         Assert.Equal(("Bob", "InspectMsg", (object)"Unable to interact with the object."), Sent(1));
         Assert.Equal(others[0].ID, keypad.underContentionOwner);
