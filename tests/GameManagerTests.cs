@@ -220,6 +220,16 @@ public class GameManagerTests : HostTest
     }
 
     [Fact]
+    public void LevelOutsideTheGameBuildSlotsNeverStarts()
+    {
+        Host.AddScene("Credits", null);
+        Level();
+        Host.Run(0.2f);
+        Assert.False(gm.firstTimeSetupDone);
+        Assert.Null(gm.curPlayer);
+    }
+
+    [Fact]
     public void MissingTileMapReturnsToMainMenu()
     {
         Level("Chasmal", 0, 0, () => Host.AddResource("chasmal", null));
@@ -343,6 +353,40 @@ public class GameManagerTests : HostTest
         Assert.Equal("Objective Updated", gm.middleAlert.text.text);
         Assert.Equal("Find the key", Get<UITextFader>(gm, "middleAlertTiny").text.text);
         Assert.Contains(gm.waveStartSFX, gm.GetComponent<AudioSource>().oneShots);
+    }
+
+    [Fact]
+    public void ObjectiveChangesQuietlyWhileAnAlertShowsOrInOnslaught()
+    {
+        Level("Lab");
+        gm.UpdateObjectiveText("Survive");
+        Host.Run(9f);
+        gm.UpdateObjectiveText("Hold out");
+        Assert.EndsWith("Hold out</color>", gm.objectiveText.text);
+        Assert.Equal("Onslaught", gm.middleAlert.text.text);
+        Assert.Empty(gm.GetComponent<AudioSource>().oneShots);
+    }
+
+    [Fact]
+    public void OptionsKeyClosesTheOpenPanelAndTogglesOptions()
+    {
+        Level("Chasmal", 0, 0, NotePanel);
+        Set(gm.optionsController, "optionsView", Make("OptionsView"));
+        gm.EnterNoteView(new[] { "Day 1" });
+        Tap("Options");
+        Assert.False(gm.noteController.inUse);
+        Assert.True(gm.optionsController.inUse && GameObject.Find("OptionsView") != null);
+        Tap("Options");
+        Assert.False(gm.optionsController.inUse);
+    }
+
+    [Fact]
+    public void TutorialSendsNoItemDropHeartbeat()
+    {
+        Level("Tutorial");
+        Host.Run(0.5f);
+        Assert.True(gm.firstTimeSetupDone);
+        Assert.Equal(0, SteamInventory.s_Heartbeats);
     }
 
     [Fact]
