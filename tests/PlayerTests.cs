@@ -49,7 +49,11 @@ public class PlayerTests : HostTest, IDisposable
         for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem();
         var t = go.transform;
         foreach (string n in new[] { "PlayerSprite", "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Make(n, t, typeof(SpriteRenderer));
-        Make("Trail", Make("Melee", t, typeof(CircleCollider2D)).transform, typeof(TrailRenderer));
+        var melee = Make("Melee", t, typeof(CircleCollider2D));
+        melee.transform.localPosition = new Vector3(0.2f, 0f, 0f);
+        melee.GetComponent<CircleCollider2D>().isTrigger = true;
+        melee.GetComponent<CircleCollider2D>().radius = 0.1f;
+        Make("Trail", melee.transform, typeof(TrailRenderer));
         Make("SpinnerText", Make("LoadingIndicator", t).transform, typeof(TextMesh));
         var hint = Make("Hint", t).transform;
         foreach (string n in new[] { "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR" }) Make(n, hint, typeof(SpriteRenderer));
@@ -94,6 +98,8 @@ public class PlayerTests : HostTest, IDisposable
             new GameObject("InspectionView").AddComponent<Image>();
             new GameObject("Inspection").AddComponent<InspectionController>();
             new GameObject("Spawn").tag = "Spawn";
+            new GameObject("Map Fader").AddComponent<Image>().color = Color.clear;
+            new GameObject("Map Control").AddComponent<MapController>();
             var views = new GameObject("Views");
             views.SetActive(false);
             foreach (FieldInfo f in typeof(GameManager).GetFields())
@@ -108,13 +114,14 @@ public class PlayerTests : HostTest, IDisposable
     }
 
     // A zombie at (x, y) facing the player's way, on the "Enemies" layer.
-    static Zombie Foe(float x, float y = 0f, int health = 5000)
+    static Zombie Foe(float x, float y = 0f, int health = 5000, bool still = true)
     {
         var go = new GameObject("Zombie", typeof(BoxCollider2D), typeof(Rigidbody2D));
+        go.GetComponent<Rigidbody2D>().isKinematic = still;
         go.tag = "Zombie";
         go.layer = 10;
         go.transform.position = new Vector3(x, y, 0f);
-        go.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+        go.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
         var z = go.AddComponent<Zombie>();
         z.photonView = go.AddComponent<PhotonView>();
         z.enemy.health = health;
@@ -141,7 +148,7 @@ public class PlayerTests : HostTest, IDisposable
 
     static string Said { get { return GameObject.Find("InspectionText").GetComponent<Text>().text; } }
 
-    string[] Sounds { get { return me.GetComponents<AudioSource>().SelectMany(a => a.oneShots).Select(c => c.name).ToArray(); } }
+    string[] Sounds { get { return me.GetComponents<AudioSource>().SelectMany(a => a.oneShots).Select(c => c?.name).ToArray(); } }
 
     static void Tap(string action)
     {
@@ -228,7 +235,7 @@ public class PlayerTests : HostTest, IDisposable
     public void GrabEndsWithTheIndicatorHiddenAndTheZombieJoltedBack()
     {
         Level();
-        var z = Foe(0.3f);
+        var z = Foe(0.3f, still: false);
         Host.Step();
         me.player.holdTime = 0.5f;
         me.player.holdZombie = z;
@@ -267,5 +274,165 @@ public class PlayerTests : HostTest, IDisposable
         Tap("Attack");
         Host.Run(1f);
         Assert.InRange(me.transform.eulerAngles.z, 175f, 185f);
+    }
+
+    [Fact]
+    public void AimingTurnsToANearbyZombieAndShowsTheLaserUntilReleased()
+    {
+        Level();
+        Foe(0f, 0.8f);
+        RewiredInput.Press("Aim");
+        Host.Step();
+        Assert.Contains("aimHandgunSFX", Sounds);
+        Assert.True(me.aiming);
+        Assert.Equal("playerHandgunSprite", me.transform.Find("PlayerSprite").GetComponent<SpriteRenderer>().sprite.name);
+        Host.Run(0.6f);
+        Assert.InRange(me.transform.eulerAngles.z, 89f, 91f);
+        Assert.True(me.GetComponent<LineRenderer>().enabled);
+        Assert.InRange(me.transform.Find("LaserDot").position.y, 0.55f, 0.65f);
+        RewiredInput.Release("Aim");
+        Host.Step();
+        Assert.False(me.aiming || me.GetComponent<LineRenderer>().enabled || me.transform.Find("LaserDot").gameObject.activeSelf);
+        Assert.Equal(Player.SpriteState.IDLE, me.player.inventory.multiplayerState);
+    }
+
+    [Fact]
+    public void ShotHitsTheZombieInFrontSpendsARoundAndCounts()
+    {
+        Level();
+        UnityEngine.Random.InitState(1);
+        var z = Foe(0.5f);
+        Shoot();
+        Assert.Equal(4875, z.enemy.health);
+        Assert.Equal(me.gameObject, z.targetPlayer);
+        Assert.Equal(8, me.player.inventory.items[0].count);
+        Assert.Equal(8, Prop("Slot0Count"));
+        Assert.Equal(1, Prop("sfire"));
+        Assert.Equal(1, Prop("svalid"));
+        Assert.Contains("pistolFireSFX", Sounds);
+        Assert.Equal(1, Count("BloodStrike"));
+        Assert.Equal(1, Count("BloodStainSmall"));
+        Assert.True(me.transform.Find("MuzzleFlashAnim").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void EachFirearmDealsItsDamageWaitsItsCooldownAndReloadsItsClip()
+    {
+        Level();
+        UnityEngine.Random.InitState(4);
+        int[,] table = { { 1, 100, 550, 15, 2, 2500 }, { 28, 125, 700, 9, 2, 2500 }, { 31, 65, 200, 23, 2, 2500 }, { 32, 175, 1500, 4, 2, 3500 },
+            { 8, 300, 1000, 8, 9, 2500 }, { 34, 270, 1100, 5, 9, 2000 }, { 11, 500, 1300, 6, 12, 3000 }, { 15, 60, 100, 20, 16, 3000 }, { 35, 120, 500, 10, 16, 2500 } };
+        for (int r = 0; r < table.GetLength(0); r++)
+        {
+            var z = Foe(0.5f);
+            Equip(table[r, 0], 1);
+            me.player.inventory.items[1] = new InventoryItem(table[r, 4], 50);
+            Shoot();
+            Assert.Equal(table[r, 1], 5000 - z.enemy.health);
+            Assert.Equal(table[r, 2] / 1000f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+            Object.Destroy(z.gameObject);
+            Host.Run(table[r, 2] / 1000f);
+            Tap("Inventory");
+            Assert.Equal(table[r, 3], me.player.inventory.items[0].count);
+            Assert.Equal(table[r, 5] / 1000f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+            RewiredInput.Release("Aim");
+            Host.Run(table[r, 5] / 1000f);
+        }
+    }
+
+    [Fact]
+    public void MagnumCritsUpToThreeZombiesInLineEachForDoubleDamageAndAWallStopsAShot()
+    {
+        Level();
+        Equip(11, 6);
+        var line = new[] { Foe(0.5f), Foe(1f), Foe(1.5f), Foe(2f) };
+        Shoot();
+        Assert.Equal(new[] { 4500, 4500, 4500, 5000 }, line.Select(z => z.enemy.health));
+        Assert.Equal(3, Count("BloodCritical"));
+        Assert.Contains("criticalSFX", Sounds);
+        foreach (var z in line) Object.Destroy(z.gameObject);
+        var wall = new GameObject("Wall", typeof(BoxCollider2D));
+        wall.tag = "Wall";
+        wall.layer = 11;
+        wall.transform.position = new Vector3(0.5f, 0f, 0f);
+        var behind = Foe(1f);
+        Host.Run(1.3f);
+        Tap("Attack");
+        Assert.Equal(5000, behind.enemy.health);
+        Assert.Contains("fireDingSFX", Sounds);
+        Assert.Equal(2, Prop("sfire"));
+        Assert.Equal(1, Prop("svalid"));
+    }
+
+    [Fact]
+    public void GrenadeLaunchersLobAGrenadeWithTheirDamageAndFuse()
+    {
+        Level();
+        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>());
+        Equip(36, 6);
+        Shoot();
+        var shell = GameObject.Find("Grenade Bullet(Clone)");
+        Assert.Equal(new object[] { new Vector3(1f, 0f, 0f), 250, 3f }, shell.GetComponent<PhotonView>().instantiationData);
+        Assert.Equal(new Vector3(1f / 6f, 0f, 0f), shell.transform.position);
+        Assert.Equal(5, Prop("Slot0Count"));
+        Assert.Contains("grenadeFireSFX", Sounds);
+        Object.Destroy(shell);
+        Equip(37, 3);
+        Host.Run(1f);
+        Tap("Attack");
+        Assert.Equal(new object[] { new Vector3(1f, 0f, 0f), 350, 1.75f }, GameObject.Find("Grenade Bullet(Clone)").GetComponent<PhotonView>().instantiationData);
+        Assert.Null(PhotonNetwork.player.customProperties["sfire"]);
+    }
+
+    [Fact]
+    public void MeleeSwingsHurtAndWearTheWeaponUntilItBreaks()
+    {
+        Level(3);
+        var z = Foe(0.35f);
+        Shoot();
+        Assert.Contains("knifeFireSFX", Sounds);
+        Assert.True(me.transform.Find("Melee").gameObject.activeSelf);
+        Assert.Equal(1.5f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+        Assert.Equal(9, Prop("Slot0Count"));
+        Host.Run(0.5f);
+        Assert.True(z.enemy.health < 5000);
+        Assert.False(me.transform.Find("Melee").gameObject.activeSelf);
+        me.player.inventory.items[0].count = 1;
+        Host.Run(1f);
+        Tap("Attack");
+        Assert.Equal("Your Fire Axe broke!\nYour bare hands will be ineffective as a weapon!", Said);
+        Assert.Contains("brokenWeaponSFX", Sounds);
+        Assert.Equal(0, Prop("Slot0Name"));
+        Assert.Equal(-1, me.player.inventory.equippedItem);
+        Host.Run(1.5f);
+        Tap("Attack");
+        Assert.Contains("handsFireSFX", Sounds);
+        Assert.Equal(1.2f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+    }
+
+    [Fact]
+    public void ReloadTakesFromTheFirstAmmoStackAndClicksWhenThereIsNone()
+    {
+        Level();
+        Equip(28, 0);
+        me.player.inventory.items[1] = new InventoryItem(2, 5);
+        me.player.inventory.items[2] = new InventoryItem(2, 30);
+        Shoot();
+        Assert.Equal(5, me.player.inventory.items[0].count);
+        Assert.Equal(new[] { 2, 30, 0 }, new[] { me.player.inventory.items[1].name, me.player.inventory.items[1].count, me.player.inventory.items[2].name });
+        Assert.Equal(30, Prop("Slot1Count"));
+        Assert.Equal("Reloading...", me.transform.Find("LoadingIndicator/SpinnerText").GetComponent<TextMesh>().text);
+        Assert.Contains("reloadHandgunSFX", Sounds);
+        Host.Run(2.5f);
+        Tap("Inventory");
+        Assert.Equal(9, me.player.inventory.items[0].count);
+        Assert.Equal(26, Prop("Slot1Count"));
+        Host.Run(2.5f);
+        Tap("Inventory");
+        Assert.Equal(26, me.player.inventory.items[1].count);
+        Equip(28, 0);
+        me.player.inventory.items[1] = new InventoryItem();
+        Tap("Attack");
+        Assert.Contains("emptyGunSFX", Sounds);
     }
 }

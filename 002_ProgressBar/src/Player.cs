@@ -1274,8 +1274,6 @@ public class Player : Photon.MonoBehaviour
                         bool critical = false;
                         if (critical = DidCritical (criticalChance)) {
                             Debug.Log ("Critical Hit!");
-                            damage *= 2;
-                            forceMult *= 2;
                         }
 
                         if (!validHitFlagged) {
@@ -1293,9 +1291,9 @@ public class Player : Photon.MonoBehaviour
 
                         Zombie zombie = hitItem.collider.gameObject.GetComponent<Zombie> ();
                         if (zombie != null) {
-                            zombie.ApplyForce (direction * forceMult);
+                            zombie.ApplyForce (direction * forceMult * (critical ? 2 : 1));
                             zombie.SmartDetect (gameObject);
-                            zombie.TakeDamage (damage, !hitIDs.Contains (zombie.photonView.viewID), gameObject);
+                            zombie.TakeDamage (critical ? damage * 2 : damage, !hitIDs.Contains (zombie.photonView.viewID), gameObject);
 
                             if (!hitIDs.Contains (zombie.photonView.viewID)) {
                                 photonView.RPC ("SpawnBloodStrike", PhotonTargets.All, new object[]{ new Vector3 (hitItem.point.x, hitItem.point.y, transform.position.z) });
