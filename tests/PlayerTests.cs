@@ -128,6 +128,29 @@ public class PlayerTests : HostTest, IDisposable
         return z;
     }
 
+    // A trigger box just in front of the player (facing +x) on the given layer, so isInFront finds it.
+    static GameObject Front(string tag, int layer)
+    {
+        var go = new GameObject(tag, typeof(BoxCollider2D));
+        go.tag = tag;
+        go.layer = layer;
+        go.transform.position = new Vector3(0.15f, 0f, 0f);
+        go.GetComponent<BoxCollider2D>().size = new Vector2(0.1f, 0.1f);
+        go.GetComponent<BoxCollider2D>().isTrigger = true;
+        return go;
+    }
+
+    // The end screen VictoryController looks up.
+    static void EndScreen()
+    {
+        var view = Make("VictoryView", null);
+        foreach (string n in new[] { "Victory Image", "A Button", "Y Button", "Left Bumper Button", "Right Bumper Button", "Back Button", "Victory Play Timer" }) Make(n, view.transform, typeof(Image));
+        foreach (string n in new[] { "Main Victory FadeOut", "Victory Options Gradient", "Victory Controls Gradient", "PlayerLocationText", "PlayerToxicText", "PlayerHordeText" }) Make(n, null);
+        foreach (string n in new[] { "Exit Victory", "Score Toggle", "Next Player", "Prev Player", "Continue Next" }) Make(n, null, typeof(Button));
+        Make("Scores ListView2", null, typeof(LORMETRO.Widgets.Table.Table));
+        Make("End", null, typeof(AudioSource)).AddComponent<VictoryController>();
+    }
+
     void Equip(int id, int count, int slot = 0)
     {
         me.player.inventory.items[slot] = new InventoryItem(id, count);
@@ -434,5 +457,185 @@ public class PlayerTests : HostTest, IDisposable
         me.player.inventory.items[1] = new InventoryItem();
         Tap("Attack");
         Assert.Contains("emptyGunSFX", Sounds);
+    }
+
+    [Fact]
+    public void InteractingWithAnItemAsksTheHostOrSaysThereIsNoRoom()
+    {
+        Level();
+        var item = Front("Item", 15).AddComponent<Item>();
+        item.photonView = item.gameObject.AddComponent<PhotonView>();
+        item.UpdateInternalState(new InventoryItem(3, 1));
+        for (int i = 1; i < 4; i++) me.player.inventory.items[i] = new InventoryItem(4, 1);
+        Tap("Interact");
+        Assert.Equal("Not enough inventory space to pick\nup the Aid Spray.", Said);
+        Assert.Contains("failSFX", Sounds);
+        me.player.inventory.items[3] = new InventoryItem();
+        Tap("Interact");
+        Assert.True(item.underContention);
+        Assert.Equal(PhotonNetwork.player.ID, item.underContentionOwner);
+        // The host allowed it: the pickup screen (INV-8), not built in this scene, is the next step.
+        Assert.Contains(Host.Exceptions, e => e.StackTrace.Contains("EnterPickupMode"));
+        Host.Exceptions.Clear();
+    }
+
+    [Fact]
+    public void InteractingWithANoteOpensItsPages()
+    {
+        GameObject view = null;
+        Note note = null;
+        Level(more: () =>
+        {
+            view = new GameObject("NoteView");
+            foreach (string n in new[] { "Note Content", "Previous Page Text", "Next Page Text" }) Make(n, view.transform, typeof(Text));
+            foreach (string n in new[] { "Previous Page", "Next Page", "Exit Note" }) Make(n, view.transform, typeof(Button));
+            new GameObject("Notes").AddComponent<NoteController>();
+            note = Front("Note", 14).AddComponent<Note>();
+            note.content = new[] { "Day 1", "Day 2" };
+        });
+        Tap("Interact");
+        Assert.True(view.activeSelf && note.viewed && me.player.blockPlayerAction);
+        Assert.Equal("Day 1", GameObject.Find("Note Content").GetComponent<Text>().text);
+        Assert.Contains("useSFX", Sounds);
+    }
+
+    [Fact]
+    public void InteractingWithAKeypadOpensItHeldByThePlayer()
+    {
+        GameObject view = null;
+        Lock padlock = null;
+        Level(more: () =>
+        {
+            view = new GameObject("LockView");
+            foreach (string n in new[] { "1 Digit", "2 Digit", "3 Digit", "4 Digit", "5 Digit", "6 Digit", "7 Digit", "8 Digit", "9 Digit", "Backspace", "Exit Lock" }) Make(n, view.transform, typeof(Button));
+            Make("Lock Header", view.transform, typeof(Text));
+            new GameObject("Keypad", typeof(AudioSource)).AddComponent<LockController>();
+            padlock = Front("Lock", 14).AddComponent<Lock>();
+            padlock.photonView = padlock.gameObject.AddComponent<PhotonView>();
+            padlock.keycode = "2581";
+        });
+        Tap("Interact");
+        Assert.True(view.activeSelf && gm.lockController.inUse && me.player.blockPlayerAction);
+        Assert.Equal(PhotonNetwork.player.ID, padlock.underContentionOwner);
+    }
+
+    [Fact]
+    public void InteractingWithAnInterestShowsItsTextOrWinsTheLevel()
+    {
+        Interest sign = null;
+        Level(more: () =>
+        {
+            EndScreen();
+            sign = Front("Interest", 14).AddComponent<Interest>();
+            sign.interestText = "A <color=yellow>map</color> of the ward.";
+            sign.displayTime = 2f;
+        });
+        Tap("Interact");
+        Assert.Equal("A map of the ward.", Said);
+        Assert.True(sign.viewed);
+        Assert.Contains("useSFX", Sounds);
+        sign.victory = true;
+        Host.Run(2.5f);
+        Tap("Interact");
+        Assert.True(gm.victoryController.inUse);
+        Assert.Equal(VictoryController.EndState.VICTORY, gm.victoryController.state);
+    }
+
+    [Fact]
+    public void WallShopSellsForPointsRaisesItsPriceAndRefusesTheShort()
+    {
+        Interest shop = null;
+        Level(scene: "Lab", more: () =>
+        {
+            shop = Front("Interest", 14).AddComponent<Interest>();
+            shop.purchasable = true;
+            shop.itemToPurchase = 2;
+            shop.itemToPurchaseCount = 30;
+            shop.itemToPurchaseCost = 55;
+        });
+        Tap("Interact");
+        Assert.Equal(15, PhotonNetwork.player.GetScore());
+        Assert.Equal(30, Prop("Slot1Count"));
+        Assert.Equal("You've purchased the Handgun Bullets.\nIt has been added to your inventory.", Said);
+        Assert.Equal(60, shop.itemToPurchaseCost);
+        Assert.Contains("purchaseSFX", Sounds);
+        Tap("Interact");
+        Assert.Equal("Not enough points to purchase the Handgun Bullets.", Said);
+        Assert.Equal(30, me.player.inventory.items[1].count);
+    }
+
+    [Fact]
+    public void LockedDoorNamesWhatItNeedsAndAnOpenOneUnlocks()
+    {
+        Level(1);
+        var door = Front("Door", 13).AddComponent<Door>();
+        door.photonView = door.gameObject.AddComponent<PhotonView>();
+        door.unlockReqs = new[] { 13, 14, 15 };
+        door.unlockReqsMet = new bool[3];
+        door.interactText = "<SHOWREQS>";
+        Tap("Interact");
+        Assert.Equal($"It's locked. I'll need the {gm.NameToName(13)}, {gm.NameToName(14)} and {gm.NameToName(15)} to unlock it.", Said);
+        Assert.Contains("failSFX", Sounds);
+        door.lockPickable = true;
+        gm.inventoryController.unlockDoorSFX = new AudioClip { name = "unlockDoorSFX" };
+        Tap("Interact");
+        Assert.Contains("unlockDoorSFX", Sounds);
+        Assert.True(door == null);
+    }
+
+    [Fact]
+    public void BarricadeIsBuiltOnlyAwayFromCreaturesAndThenTimesOut()
+    {
+        Level();
+        Host.Prefab("Blocker", go => go.AddComponent<PhotonView>());
+        var z = Foe(0.2f);
+        Tap("Barricade");
+        Assert.Equal("The creature is too close. I can't build here.", Said);
+        Object.Destroy(z.gameObject);
+        Host.Step();
+        Tap("Barricade");
+        Assert.Equal(1, Count("Blocker"));
+        Assert.Equal(1, Count("Effect Smoke"));
+        Assert.Contains("barricadeSFX", Sounds);
+        Assert.True(gm.blockadeBar.activeSelf);
+        Tap("Barricade");
+        Assert.Equal("I can't build another barricade yet.", Said);
+        Host.Run(15.5f);
+        Assert.InRange(gm.blockadeBarActual.Value, 45f, 55f);
+        Host.Run(16f);
+        Assert.False(gm.blockadeBar.activeSelf);
+    }
+
+    [Fact]
+    public void FlashlightButtonTogglesTheLight()
+    {
+        Level();
+        var light = me.transform.Find("Flashlight").GetComponent<Light>();
+        Tap("Flashlight");
+        Assert.False(me.player.flashlight || light.enabled);
+        Assert.Contains("aimHandgunSFX", Sounds);
+        Tap("Flashlight");
+        Assert.True(me.player.flashlight && light.enabled);
+        me.useCooldown = 1f;
+        Tap("Flashlight");
+        Assert.True(light.enabled);
+    }
+
+    [Fact]
+    public void PoisonStrikesEveryFifteenSecondsButNeverKills()
+    {
+        Level();
+        me.player.poisoned = true;
+        Host.Step();
+        Assert.Equal(215, me.player.health);
+        Assert.Equal(1, Count("PoisonStrike"));
+        Host.Run(14.5f);
+        Assert.Equal(215, Prop("Health"));
+        Host.Run(1f);
+        Assert.Equal(210, Prop("Health"));
+        me.player.health = 5;
+        Host.Run(15f);
+        Assert.Equal(5, me.player.health);
+        Assert.Equal(3, Count("PoisonStrike"));
     }
 }
