@@ -638,4 +638,220 @@ public class PlayerTests : HostTest, IDisposable
         Assert.Equal(5, me.player.health);
         Assert.Equal(3, Count("PoisonStrike"));
     }
+
+    [Fact]
+    public void DamageGrowsWithDifficultyAndDeathEndsTheGame()
+    {
+        Level(dif: 2, more: EndScreen);
+        me.TakeDamage(40);
+        Assert.Equal(91, Prop("Health"));
+        Assert.Contains("hitSFX", Sounds);
+        Assert.Equal(1, Count("BloodStainSmall"));
+        me.TakeDamage(10, true);
+        Assert.Equal(1, Prop("Poison"));
+        Host.Prefab("Pistol", go => go.AddComponent<PhotonView>());
+        me.TakeDamage(500);
+        Assert.Equal(1, Count("Remains1") * Count("BloodStain4"));
+        Assert.Equal(9, GameObject.Find("Pistol(Clone)").GetComponent<PhotonView>().instantiationData[0]);
+        Assert.True(gm.victoryController.inUse);
+        Assert.Equal(VictoryController.EndState.TEAMWIPE, gm.victoryController.state);
+        Host.Step();
+        Assert.True(me == null);
+    }
+
+    [Fact]
+    public void HealingIsBoostedOfflineCutByDifficultyAndCappedAtMax()
+    {
+        Level(dif: 1);
+        me.player.health = 100;
+        Assert.True(me.RestoreHealth(20));
+        Assert.Equal(123, Prop("Health"));
+        Assert.True(me.RestoreHealth(100));
+        Assert.Equal(170, me.player.health);
+        Assert.False(me.RestoreHealth(10));
+        Assert.Contains("failSFX", Sounds);
+    }
+
+    [Fact]
+    public void DroppedInventoryFollowsThePublishedSlots()
+    {
+        Level();
+        Host.Prefab("Magazine", go => go.AddComponent<PhotonView>());
+        me.transform.position = new Vector3(2f, 1f, 0f);
+        me.SetPlayerProperty(new Hashtable { { "Slot0Name", 33 }, { "Slot2Name", 2 }, { "Slot2Count", 25 } });
+        me.DropPlayerInventory();
+        var mag = GameObject.Find("Magazine(Clone)");
+        Assert.Equal(new Vector3(2f, 1f, 0f), mag.transform.position);
+        Assert.Equal(25, mag.GetComponent<PhotonView>().instantiationData[0]);
+        Assert.Equal(0, Prop("Slot2Name"));
+        Assert.Equal(33, Prop("Slot0Name"));
+    }
+
+    [Fact]
+    public void SceneObjectRequestSpawnsTheItemOnTheHost()
+    {
+        Level();
+        Host.Prefab("Magazine", go => go.AddComponent<Item>().photonView = go.AddComponent<PhotonView>());
+        me.photonView.RPC("InstantiateScenePrefab", PhotonTargets.MasterClient, "Magazine", new Vector3(1f, 0f, 0f), 7);
+        var mag = Object.FindObjectOfType<Item>();
+        Assert.Equal(7, mag.item.count);
+        Assert.Equal(new Vector3(1f, 0f, 0f), mag.transform.position);
+    }
+
+    [Fact]
+    public void AddedAmmoTopsUpItsStackAndOtherItemsTakeAFreeSlot()
+    {
+        Level();
+        Host.Prefab("Magazine", go => go.AddComponent<PhotonView>());
+        me.player.inventory.items[1] = new InventoryItem(2, 45);
+        Assert.True(me.AddItemToInventory(new InventoryItem(2, 30)));
+        Assert.Equal(new[] { 50, 2, 25 }, new[] { (int)Prop("Slot1Count"), (int)Prop("Slot2Name"), (int)Prop("Slot2Count") });
+        Assert.True(me.AddItemToInventory(new InventoryItem(11, 6), true));
+        Assert.Equal(3, me.player.inventory.equippedItem);
+        Assert.False(me.AddItemToInventory(new InventoryItem(4, 1)));
+        Assert.False(me.AddItemToInventory(new InventoryItem(0, 1)));
+        Assert.True(me.AddItemToInventory(new InventoryItem(2, 40)));
+        Assert.Equal(50, me.player.inventory.items[2].count);
+        Assert.Equal(15, GameObject.Find("Magazine(Clone)").GetComponent<PhotonView>().instantiationData[0]);
+        var herb = new GameObject("Herb").AddComponent<Item>();
+        herb.UpdateInternalState(new InventoryItem(4, 1));
+        me.player.inventory.items[3] = new InventoryItem();
+        Assert.True(me.AddItemToInventory(herb));
+        Host.Step();
+        Assert.True(herb == null);
+    }
+
+    [Fact]
+    public void HeartbeatSoundsAndDangerMusicRiseWhileACreatureIsNear()
+    {
+        Level();
+        gm.heartbeatSFX = new AudioClip { name = "heartbeat" };
+        gm.monsterMusic.music = new[] { new AudioClip() };
+        var z = Foe(1.5f);
+        Host.Run(2.5f);
+        Assert.InRange(Sounds.Count(n => n == "heartbeat"), 1, 2);
+        Assert.True(Get<bool>(gm.monsterMusic, "musicRising"));
+        Object.Destroy(z.gameObject);
+        Host.Run(2.5f);
+        Assert.False(Get<bool>(gm.monsterMusic, "musicRising"));
+    }
+
+    [Fact]
+    public void CameraZoneHoldsTheCameraUntilThePlayerLeaves()
+    {
+        CameraView zone = null;
+        Level(more: () =>
+        {
+            zone = new GameObject("Zone", typeof(BoxCollider2D)).AddComponent<CameraView>();
+            zone.tag = "Camera";
+            zone.transform.position = new Vector3(0.5f, 0.5f, 0f);
+            zone.GetComponent<BoxCollider2D>().isTrigger = true;
+            zone.distance = 2.5f;
+        });
+        Host.Run(3f);
+        Assert.False(me.player.cameraFollowsPlayer);
+        Assert.Equal(new Vector3(0.5f, 0.5f, 0f), me.player.cameraPos);
+        var cam = GameObject.Find("Main Camera").GetComponent<Camera>();
+        Assert.InRange(cam.transform.position.x, 0.4f, 0.5f);
+        Assert.InRange(cam.orthographicSize, 2.5f, 2.7f);
+        me.transform.position = new Vector3(3f, 0f, 0f);
+        Host.Step();
+        Host.Step();
+        Assert.True(me.player.cameraFollowsPlayer);
+        Assert.Equal(1.5f, me.player.cameraDistance);
+    }
+
+    [Fact]
+    public void WalkInInterestShowsOnEntryAndClosesOnExit()
+    {
+        Interest hall = null;
+        Level(more: () =>
+        {
+            hall = new GameObject("Hall", typeof(BoxCollider2D)).AddComponent<Interest>();
+            hall.tag = "Interest";
+            hall.GetComponent<BoxCollider2D>().isTrigger = true;
+            hall.transform.position = new Vector3(1f, 0f, 0f);
+            hall.onEntry = true;
+            hall.interestText = "The west hall.";
+            hall.displayTime = 9f;
+        });
+        me.transform.position = new Vector3(1f, 0f, 0f);
+        Host.Step();
+        Assert.Equal("The west hall.", Said);
+        Assert.True(hall.viewed && gm.inspectionController.inUse);
+        me.transform.position = new Vector3(3f, 0f, 0f);
+        Host.Step();
+        Assert.False(gm.inspectionController.inUse);
+    }
+
+    [Fact]
+    public void NoticeIconShowsWhatCanBeUsedInFrontInItsColour()
+    {
+        Level();
+        var icon = me.transform.Find("NoticeIcon").GetComponent<SpriteRenderer>();
+        var item = Front("Item", 15).AddComponent<Item>();
+        var mapIcon = item.gameObject.AddComponent<TORVATRA.DMMapIcon>();
+        mapIcon.enabled = false;
+        item.UpdateInternalState(new InventoryItem(2, 10));
+        me.SetAHAIcon();
+        Assert.True(icon.gameObject.activeSelf && mapIcon.enabled);
+        Assert.Equal(new Color(0f, 0.8f, 0.1f), icon.color);
+        item.tag = "Door";
+        me.SetAHAIcon();
+        Assert.Equal(Color.yellow, icon.color);
+        item.tag = "Interest";
+        var shop = item.gameObject.AddComponent<Interest>();
+        shop.purchasable = true;
+        shop.itemToPurchaseCost = 10;
+        me.SetAHAIcon();
+        Assert.Equal(new Color(1f, 0f, 0f), icon.color);
+        Object.DestroyImmediate(item.gameObject);
+        me.SetAHAIcon();
+        Assert.False(icon.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void SoundCallsPlayTheirClips()
+    {
+        Level();
+        string[] clips = { "handsFireSFX", "knifeFireSFX", "handgunFireSFX", "pistolFireSFX", "magnumFireSFX", "shotgunFireSFX", "assaultRifleFireSFX", "reloadHandgunSFX", "reloadHandgunSFX",
+            "reloadMagnumSFX", "reloadShotgunSFX", "reloadAssaultRifleSFX", "hitSFX", "hitSFX", "emptyGunSFX", "aimHandgunSFX", "criticalSFX", null, null, null, "grenadeFireSFX", "reloadGrenadeSFX",
+            "powerupDamageSFX", "powerupSFX", "barricadeSFX", "brokenWeaponSFX", null };
+        for (int id = 0; id < clips.Length; id++)
+        {
+            foreach (var a in me.GetComponents<AudioSource>()) a.oneShots.Clear();
+            me.photonView.RPC("PlaySound", PhotonTargets.All, id);
+            Assert.Equal(clips[id], Sounds.SingleOrDefault());
+        }
+    }
+
+    [Fact]
+    public void VisualCallsSetTheSpriteAndSpawnTheirEffects()
+    {
+        Level();
+        var sprite = me.transform.Find("PlayerSprite").GetComponent<SpriteRenderer>();
+        me.photonView.RPC("SetPlayerSprite", PhotonTargets.All, 0, 11, Player.SpriteState.AIMING);
+        Assert.Equal("playerMagnumSprite", sprite.sprite.name);
+        me.photonView.RPC("SetPlayerSprite", PhotonTargets.All, 0, -1, Player.SpriteState.RUNNING);
+        Assert.True(me.transform.Find("PlayerRunSprite").gameObject.activeSelf && !sprite.gameObject.activeSelf);
+        Assert.Equal(Player.SpriteState.RUNNING, me.player.inventory.multiplayerState);
+        me.photonView.RPC("ToggleBloodSplatter", PhotonTargets.All, Vector3.zero, false, 0, false);
+        me.photonView.RPC("SpawnPoisonStrike", PhotonTargets.All, Vector3.zero);
+        me.photonView.RPC("SpawnBloodCritical", PhotonTargets.All, Vector3.zero);
+        Assert.Equal(3, Count("BloodStrike") + Count("PoisonStrike") + Count("BloodCritical"));
+        me.photonView.RPC("ToggleBulletImpact", PhotonTargets.All, new Vector3(1f, 1f, 0f), true, false);
+        Assert.True(me.transform.Find("Sparks/Glow").GetComponent<Light>().enabled);
+        Assert.Contains("fireDingSFX", Sounds);
+        me.photonView.RPC("ToggleMeleeAnimation", PhotonTargets.All, false);
+        Assert.True(me.transform.Find("Melee").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void KnockbackPushesThePlayerOnTheNextPhysicsStep()
+    {
+        Level();
+        me.ApplyForce(new Vector3(15f, 0f, 0f));
+        Host.Step();
+        Assert.True(me.transform.position.x > 0.05f);
+    }
 }
