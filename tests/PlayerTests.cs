@@ -67,16 +67,26 @@ public class PlayerTests : HostTest, IDisposable
     }
 
     // An offline level where GameManager spawns the character chr (its difficulty dif) and sets it up; more adds to the scene.
-    void Level(int chr = 0, Action more = null, string scene = "Enkindle", int dif = 0, Action menu = null)
+    void Level(int chr = 0, Action more = null, string scene = "Enkindle", int dif = 0, Action menu = null, bool online = false)
     {
+        if (online)
+        {
+            PhotonNetwork.ConnectToBestCloudServer("1");
+            Host.Run(0.1f);
+            PhotonServer.AddRoom("Room", null, "Ann");
+            PhotonNetwork.JoinRoom("Room");
+            Host.Run(0.1f);
+            PhotonNetwork.room.SetCustomProperties(new Hashtable { { "bg", 1 }, { "TileLevel", "t" }, { "0SP", 2 }, { "2SP", 0 } });
+            Host.Prefab("PhotonVoicePrefab", go => go.AddComponent<PhotonView>().gameObject.AddComponent<AudioSource>().gameObject.AddComponent<PhotonVoiceRecorder>());
+        }
         if (menu != null)
         {
             Load("Menu", menu);
             Host.Run(0.2f);
         }
         else Host.AddScene("Menu", null);
-        PhotonNetwork.offlineMode = true;
-        PhotonNetwork.CreateRoom("Offline");
+        PhotonNetwork.offlineMode = !online;
+        if (!online) PhotonNetwork.CreateRoom("Offline");
         PhotonNetwork.player.SetCustomProperties(new Hashtable { { "chr", chr }, { "dif", dif }, { "TileLevel", "t" } });
         Host.AddResource("t", new TextAsset("tiles"));
         Host.AddScene("Setup", null);
@@ -85,7 +95,7 @@ public class PlayerTests : HostTest, IDisposable
         Load(scene, () =>
         {
             new GameObject("EventSystem").AddComponent<EventSystem>();
-            new GameObject("Main Camera").AddComponent<Camera>();
+            new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
             gm = new GameObject("GameScripts").AddComponent<GameManager>();
             gm.photonView = gm.gameObject.AddComponent<PhotonView>();
             foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "InspectionText" }) new GameObject(n).AddComponent<Text>();
@@ -106,6 +116,7 @@ public class PlayerTests : HostTest, IDisposable
             {
                 if (f.Name.EndsWith("Controller") && f.Name != "chatBoxController" && f.Name != "mapController" && f.Name != "inspectionController") f.SetValue(gm, views.AddComponent(f.FieldType));
             }
+            Set(gm.ingameOptionsController, "gameManager", gm);
             more?.Invoke();
         });
         for (int i = 0; i < 10 && !gm.firstTimeSetupDone; i++) Host.Step();
@@ -853,5 +864,30 @@ public class PlayerTests : HostTest, IDisposable
         me.ApplyForce(new Vector3(15f, 0f, 0f));
         Host.Step();
         Assert.True(me.transform.position.x > 0.05f);
+    }
+
+    [Fact]
+    public void RemoteCopyTakesItsTeamColourAnArrowAndFollowsTheOwnersPosition()
+    {
+        Level(online: true);
+        Host.Prefab("Indicator", go => go.AddComponent<SpriteRenderer>().gameObject.AddComponent<OffscreenIndicator>());
+        Assert.Equal(Color.red, me.GetComponent<TORVATRA.DMMapIcon>().tint);
+        var ann = ((GameObject)Object.Instantiate(Resources.Load("Mason2"))).GetComponent<Player>();
+        Host.Step();
+        Assert.Equal(Color.green, ann.GetComponent<TORVATRA.DMMapIcon>().tint);
+        Assert.False(ann.transform.Find("Hint").gameObject.activeSelf);
+        Assert.Equal(ann.gameObject, Object.FindObjectOfType<OffscreenIndicator>().objectToTrack);
+        var info = new PhotonMessageInfo(PhotonNetwork.player);
+        var sent = new PhotonStream(true, null);
+        me.transform.position = new Vector3(1f, 0.5f, 0f);
+        Call(me, "OnPhotonSerializeView", sent, info);
+        Call(ann, "OnPhotonSerializeView", new PhotonStream(false, Get<System.Collections.Generic.List<object>>(sent, "m_Data").ToArray()), info);
+        Host.Run(0.05f);
+        Assert.InRange(ann.transform.position.x, 0.2f, 0.9f);
+        Host.Run(0.1f);
+        Assert.Equal(new Vector3(1f, 0.5f, 0f), ann.transform.position);
+        ann.photonView.RPC("ToggleLasersight", PhotonTargets.All, true, false);
+        Host.Step();
+        Assert.True(ann.GetComponent<LineRenderer>().enabled);
     }
 }
