@@ -773,25 +773,25 @@ public class PlayerTests : HostTest, IDisposable
     }
 
     [Fact]
-    public void WalkInInterestShowsOnEntryAndClosesOnExit()
+    public void WalkInInterestShowsItsTextSetsTheObjectiveAndClosesAsItGoes()
     {
         Interest hall = null;
         Level(more: () =>
         {
-            hall = new GameObject("Hall", typeof(BoxCollider2D)).AddComponent<Interest>();
+            hall = new GameObject("Hall", typeof(BoxCollider2D), typeof(PhotonView)).AddComponent<Interest>();
             hall.tag = "Interest";
             hall.GetComponent<BoxCollider2D>().isTrigger = true;
             hall.transform.position = new Vector3(1f, 0f, 0f);
             hall.onEntry = true;
             hall.interestText = "The west hall.";
             hall.displayTime = 9f;
+            hall.objectiveOnEntry = "Find the exit";
         });
         me.transform.position = new Vector3(1f, 0f, 0f);
         Host.Step();
         Assert.Equal("The west hall.", Said);
-        Assert.True(hall.viewed && gm.inspectionController.inUse);
-        me.transform.position = new Vector3(3f, 0f, 0f);
-        Host.Step();
+        Assert.Equal("<color=white>Current Objective:</color> <color=silver>Find the exit</color>", gm.objectiveText.text);
+        Assert.True(hall == null);
         Assert.False(gm.inspectionController.inUse);
     }
 

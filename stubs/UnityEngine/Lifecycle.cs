@@ -90,6 +90,7 @@ namespace UnityEngine
         static void Deactivate(Component c)
         {
             if (!s_Enabled.Remove(c)) return;
+            if (c is Collider2D col) Physics2D.Leave(col);
             if (c is MonoBehaviour mb)
             {
                 Messages.Call(c, "OnDisable");

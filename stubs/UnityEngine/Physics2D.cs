@@ -242,6 +242,16 @@ namespace UnityEngine
             foreach (var p in now) Send(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
         }
 
+        // A collider disabled, deactivated or destroyed leaves its contacts at once: the exit messages go out while it still exists.
+        internal static void Leave(Collider2D col)
+        {
+            foreach (var p in s_Touching.Where(p => p.Value.a == col || p.Value.b == col).ToList())
+            {
+                s_Touching.Remove(p.Key);
+                Send(p.Value, "Exit");
+            }
+        }
+
         static void Resolve(Rigidbody2D body, List<Entry> all)
         {
             foreach (var a in all)
