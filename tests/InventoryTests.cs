@@ -458,23 +458,32 @@ public class InventoryTests : HostTest, IDisposable
         return bag;
     }
 
-    static Player Carrying(GameManager gm, params int[] nameCount)
-    {
-        var me = Spawn(gm);
-        for (int i = 0; i < nameCount.Length; i += 2) me.player.inventory.items[i / 2] = new InventoryItem(nameCount[i], nameCount[i + 1]);
-        return me;
-    }
-
-    [Fact]
-    public void InventoryOpensOnTheFirstSlotAndClosesBackToPlay()
+    // A level with the inventory screen and a player carrying the given (item, count) pairs from the first slot on.
+    static Player Holding(params int[] nameCount)
     {
         var gm = Level(() =>
         {
             Map();
             Bag();
         });
-        var me = Carrying(gm, 1, 15);
-        gm.firstTimeSetupDone = true;
+        var me = Spawn(gm);
+        for (int i = 0; i < nameCount.Length; i += 2) me.player.inventory.items[i / 2] = new InventoryItem(nameCount[i], nameCount[i + 1]);
+        return me;
+    }
+
+    static Player Opened(params int[] nameCount)
+    {
+        var me = Holding(nameCount);
+        me.gameManager.inventoryController.Enable();
+        return me;
+    }
+
+    [Fact]
+    public void InventoryOpensOnTheFirstSlotAndClosesBackToPlay()
+    {
+        var me = Holding(1, 15);
+        var gm = me.gameManager;
+        gm.firstTimeSetupDone = true; // as InitializeGame ends, so GameManager reads the "Inventory" action
         Assert.False(Showing("InventoryView"));
         RewiredInput.Press("Inventory");
         Host.Step();
@@ -487,30 +496,16 @@ public class InventoryTests : HostTest, IDisposable
         Assert.Equal(0.5f, me.useCooldown);
     }
 
-    // The inventory open for a player carrying the given (item, count) pairs from the first slot on.
-    static Player Opened(params int[] nameCount)
-    {
-        var gm = Level(() =>
-        {
-            Map();
-            Bag();
-        });
-        var me = Carrying(gm, nameCount);
-        gm.inventoryController.Enable();
-        return me;
-    }
-
-
     static object Prop(string key) { return PhotonNetwork.player.customProperties[key]; }
 
     [Fact]
     public void InventoryShowsConditionEquippedWeaponCountsAndOnlyUsableSlots()
     {
-        var gm = Level(() => Bag());
-        var me = Carrying(gm, 1, 12, 13, 1);
+        var me = Holding(1, 12, 13, 1);
+        var bag = me.gameManager.inventoryController;
         me.player.health = 40;
         me.player.inventory.equippedItem = 0;
-        gm.inventoryController.Enable();
+        bag.Enable();
         Assert.Equal("Mason", Text("PlayerNameText"));
         Assert.Equal("Caution", Text("HealthText"));
         Assert.Equal("E", Text("Slot1Name"));
@@ -519,7 +514,7 @@ public class InventoryTests : HostTest, IDisposable
         Assert.True(Find("Slot4Button").enabled);
         Assert.False(Find("Slot5Button").enabled);
         me.player.poisoned = true;
-        gm.inventoryController.SyncInventoryView();
+        bag.SyncInventoryView();
         Assert.Equal("Poison", Text("HealthText"));
     }
 
@@ -773,10 +768,9 @@ public class InventoryTests : HostTest, IDisposable
     [Fact]
     public void CompactingMovesItemsForwardAndKeepsTheEquippedOne()
     {
-        var gm = Level(() => Bag());
-        var me = Carrying(gm, 13, 1, 0, 0, 1, 15);
+        var me = Holding(13, 1, 0, 0, 1, 15);
         me.player.inventory.equippedItem = 2;
-        gm.inventoryController.RemoveInventorySpace();
+        me.gameManager.inventoryController.RemoveInventorySpace();
         Assert.Equal(1, me.player.inventory.items[1].name);
         Assert.Equal(0, me.player.inventory.items[2].name);
         Assert.Equal(1, me.player.inventory.equippedItem);
