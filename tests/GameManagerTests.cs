@@ -45,7 +45,8 @@ public class GameManagerTests : HostTest
         Host.AddScene("MainMenu", null);
         Host.AddScene("GameSetup", null);
         Host.AddResource("chasmal", new TextAsset("tiles"));
-        Host.Prefab("PhotonVoicePrefab", go => go.AddComponent<PhotonView>().gameObject.AddComponent<PhotonVoiceRecorder>());
+        Host.Prefab("PhotonVoicePrefab", go => { go.AddComponent<PhotonView>(); go.AddComponent<PhotonVoiceRecorder>(); });
+        Host.Prefab("Magazine", go => go.AddComponent<Item>().photonView = go.AddComponent<PhotonView>());
         foreach (string c in new[] { "Mason2", "Alendra2", "Ethan2", "Quies2", "Mason" }) Host.Prefab(c, Character);
         Load(scene, () =>
         {
@@ -200,6 +201,7 @@ public class GameManagerTests : HostTest
         Assert.True(PolyNav2D.current.hasLoaded);
         Assert.Same(GameObject.Find("Sound - Monster Music").GetComponent<MonsterMusic>(), gm.monsterMusic);
         Assert.Null(gm.GetSteamStats());
+        Assert.Equal("Medical Lyceum", gm.middleAlert.text.text);
     }
 
     [Fact]
@@ -230,21 +232,24 @@ public class GameManagerTests : HostTest
     }
 
     [Fact]
+    public void LevelStartReadsTheSettingsAndLoadsTheTileMap()
+    {
+        PlayerPrefs.SetFloat("brightness.txt", 0.2f);
+        Level("Chasmal", 2, 1);
+        Assert.Equal(("Chasmal", "chasmal", 1, 2), (gm.gameLevel, gm.gameTileLevel, gm.gameDifficulty, gm.gameCharacter));
+        Assert.Equal("tiles", SpriteTile.Tile.s_Level.text);
+        Assert.Equal("Wall", SpriteTile.Tile.s_ColliderTag);
+        Assert.Equal(new Color(0.2f, 0.2f, 0.2f), RenderSettings.ambientLight);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void MissingTileMapReturnsToMainMenu()
     {
         Level("Chasmal", 0, 0, () => Host.AddResource("chasmal", null));
         Host.Run(1f);
         Assert.Equal("MainMenu", Scene());
         Assert.False(PhotonNetwork.offlineMode);
-    }
-
-    [Fact]
-    public void LevelWithoutSpawnReturnsToMainMenu()
-    {
-        Level("Chasmal", 0, 0, () => Object.DestroyImmediate(GameObject.Find("Spawn")));
-        Host.Run(1f);
-        Assert.Equal("MainMenu", Scene());
-        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
@@ -300,6 +305,15 @@ public class GameManagerTests : HostTest
     }
 
     [Fact]
+    public void LevelWithoutSpawnReturnsToMainMenu()
+    {
+        Level("Chasmal", 0, 0, () => Object.DestroyImmediate(GameObject.Find("Spawn")));
+        Host.Run(1f);
+        Assert.Equal("MainMenu", Scene());
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void CharacterGetsItsHealthStarterItemAndDifficultyBonus()
     {
         Level("Chasmal", 3, 2);
@@ -328,11 +342,98 @@ public class GameManagerTests : HostTest
     }
 
     [Fact]
+    public void HotkeysToggleTheMapAndCloseTheTopPanel()
+    {
+        Level("Chasmal", 0, 0, NotePanel);
+        GameObject map = TORVATRA.DMMap.instance.gameObject;
+        Tap("Map");
+        Host.Run(1f);
+        Assert.True(map.activeSelf);
+        Tap("Cancel");
+        Host.Run(1f);
+        Assert.False(map.activeSelf);
+        gm.EnterNoteView(new[] { "Day 1" });
+        Tap("Inventory");
+        Tap("Lobby");
+        Tap("Map");
+        Host.Run(0.5f);
+        Assert.False(gm.inventoryController.inUse || gm.ingameOptionsController.inUse || map.activeSelf);
+        Tap("Escape");
+        Assert.False(gm.noteController.inUse);
+    }
+
+    [Fact]
+    public void OptionsKeyClosesTheOpenPanelAndTogglesOptions()
+    {
+        Level("Chasmal", 0, 0, NotePanel);
+        Set(gm.optionsController, "optionsView", Make("OptionsView"));
+        gm.EnterNoteView(new[] { "Day 1" });
+        Tap("Options");
+        Assert.False(gm.noteController.inUse);
+        Assert.True(gm.optionsController.inUse && GameObject.Find("OptionsView") != null);
+        Tap("Options");
+        Assert.False(gm.optionsController.inUse);
+    }
+
+    [Fact]
+    public void OpenPanelBlocksThePlayerAndOtherPanelsUntilItCloses()
+    {
+        Lock keypad = null;
+        Level("Chasmal", 0, 0, () => { NotePanel(); keypad = Thing<Lock>(99); });
+        TORVATRA.DMMap.instance.gameObject.SetActive(true);
+        gm.EnterNoteView(new[] { "Day 1", "Day 2" });
+        Assert.True(gm.noteController.inUse && gm.curPlayer.player.blockPlayerAction);
+        Assert.False(TORVATRA.DMMap.instance.gameObject.activeSelf);
+        Assert.Equal("Day 1", Text("Note Content"));
+        gm.EnterLockView(keypad);
+        Assert.False(gm.lockController.inUse);
+        GameObject.Find("Exit Note").GetComponent<Button>().onClick.Invoke();
+        Assert.False(gm.noteController.inUse || gm.curPlayer.player.blockPlayerAction);
+        Assert.Equal(0.5f, gm.curPlayer.useCooldown);
+    }
+
+    [Fact]
+    public void HostGrantsAFreeItemAndRefusesOneALivingPlayerHolds()
+    {
+        PhotonPlayer[] others = Online(true, "Ann", "Bob");
+        Item knife = null;
+        Level("Chasmal", 0, 0, () => knife = Pickup(17));
+        int id = knife.photonView.viewID;
+        PhotonServer.RPC(others[0], gm.photonView, "CanIPickUp", id);
+        PhotonServer.RPC(others[1], gm.photonView, "CanIPickUp", id);
+        Host.Run(0.1f);
+        Assert.Empty(Host.Exceptions);
+        Assert.Equal(("Ann", "AllowItemPickup", (object)id), Sent(0));
+        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to pick up the <color=yellow>17</color>"), Sent(1));
+        others[0].SetCustomProperties(new Hashtable { { "Health", 0 } });
+        PhotonServer.RPC(others[1], gm.photonView, "CanIPickUp", id);
+        Host.Run(0.1f);
+        Assert.Equal(("Bob", "AllowItemPickup", (object)id), Sent(2));
+        Assert.Equal(others[1].ID, knife.underContentionOwner);
+    }
+
+    [Fact]
+    public void HostGrantsAFreeKeypadAndRefusesOneAnotherPlayerUses()
+    {
+        PhotonPlayer[] others = Online(true, "Ann", "Bob");
+        Lock keypad = null;
+        Level("Chasmal", 0, 0, () => keypad = Thing<Lock>(99));
+        keypad.photonView = keypad.GetComponent<PhotonView>();
+        int id = keypad.photonView.viewID;
+        PhotonServer.RPC(others[0], gm.photonView, "CanILock", id);
+        PhotonServer.RPC(others[1], gm.photonView, "CanILock", id);
+        Host.Run(0.1f);
+        Assert.Equal(("Ann", "AllowLockInteract", (object)id), Sent(0));
+        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to interact with the object."), Sent(1));
+        Assert.Equal(others[0].ID, keypad.underContentionOwner);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void SpawnHelpersCloneLocallyOrOverTheNetworkWithCounts()
     {
         Level();
         Host.Prefab("Effect Smoke", null);
-        Host.Prefab("Magazine", go => go.AddComponent<Item>().photonView = go.AddComponent<PhotonView>());
         Host.Prefab("Blocker", go => go.AddComponent<PhotonView>());
         gm.InstantiatePrefabLocal("Effect Smoke", new Vector3(1f, 2f, 0f), Quaternion.identity);
         Assert.Equal(new Vector3(1f, 2f, 0f), GameObject.Find("Effect Smoke(Clone)").transform.position);
@@ -368,25 +469,13 @@ public class GameManagerTests : HostTest
     }
 
     [Fact]
-    public void OptionsKeyClosesTheOpenPanelAndTogglesOptions()
+    public void EventLogPostsToTheChatBox()
     {
-        Level("Chasmal", 0, 0, NotePanel);
-        Set(gm.optionsController, "optionsView", Make("OptionsView"));
-        gm.EnterNoteView(new[] { "Day 1" });
-        Tap("Options");
-        Assert.False(gm.noteController.inUse);
-        Assert.True(gm.optionsController.inUse && GameObject.Find("OptionsView") != null);
-        Tap("Options");
-        Assert.False(gm.optionsController.inUse);
-    }
-
-    [Fact]
-    public void TutorialSendsNoItemDropHeartbeat()
-    {
-        Level("Tutorial");
-        Host.Run(0.5f);
-        Assert.True(gm.firstTimeSetupDone);
-        Assert.Equal(0, SteamInventory.s_Heartbeats);
+        Level("Chasmal", 0, 0, ChatBox);
+        gm.PostEventLog("Door opened");
+        gm.PostEventLog("Ann left", true);
+        Assert.Equal("Ann left\nDoor opened\n", Text("Event List Text"));
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
@@ -450,6 +539,72 @@ public class GameManagerTests : HostTest
     }
 
     [Fact]
+    public void HostSendsThePartyBackToTheLobby()
+    {
+        Online(true, "Ann");
+        Level();
+        Player p = gm.curPlayer;
+        gm.ReturnToMultiplayerLobby();
+        Host.Step();
+        Assert.True(p == null);
+        Hashtable room = PhotonNetwork.room.customProperties;
+        Assert.False(room.ContainsKey("Level") || room.ContainsKey("TileLevel"));
+        Assert.Equal((1, 0), ((int)room["rst"], (int)room["bg"]));
+        Assert.False(PhotonNetwork.isMessageQueueRunning);
+        Host.Run(1f);
+        Assert.Equal("GameSetup", Scene());
+    }
+
+    [Fact]
+    public void HostLeavingBeforeTheStartSendsClientsToMainMenuWithANotice()
+    {
+        Online(false);
+        Level();
+        PhotonServer.RemovePlayer(PhotonNetwork.playerList.First(p => !p.isLocal));
+        Host.Run(1f);
+        Assert.Equal("Host Left", PlayerPrefs.GetString("errorTitle.txt"));
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void LostConnectionLeavesForMainMenuWithANotice()
+    {
+        Online(true);
+        Level();
+        Call(gm, "OnDisconnectedFromPhoton");
+        Assert.Equal("You have been disconnected from the network server.", PlayerPrefs.GetString("errorText.txt"));
+        Host.Run(1f);
+        Assert.Equal("MainMenu", Scene());
+    }
+
+    [Fact]
+    public void ChosenLeaveClearsTheErrorNotice()
+    {
+        Online(true);
+        Level();
+        PlayerPrefs.SetInt("errorType.txt", 2);
+        gm.reconnectOnDisconnect = true;
+        PhotonNetwork.Disconnect();
+        Host.Run(0.1f);
+        Assert.False(PlayerPrefs.HasKey("errorType.txt"));
+    }
+
+    [Fact]
+    public void LeaversInventoryDropsAtTheFirstLivingPlayer()
+    {
+        PhotonPlayer ann = Online(true, "Ann")[0];
+        PhotonNetwork.player.name = "Me";
+        ann.SetCustomProperties(new Hashtable { { "Slot0Name", 2 }, { "Slot0Count", 9 }, { "Slot1Name", 0 }, { "Slot1Count", 0 } });
+        Level("Chasmal", 0, 0, ChatBox);
+        PhotonServer.RemovePlayer(ann);
+        Host.Run(0.1f);
+        Assert.Empty(Host.Exceptions);
+        Item drop = Object.FindObjectOfType<Item>();
+        Assert.Equal((9, new Vector3(3f, 4f, 0f)), (drop.item.count, drop.transform.position));
+        Assert.Equal("Ann's inventory has dropped at Me's location.\nPlayer Ann has left the game.\n", Text("Event List Text"));
+    }
+
+    [Fact]
     public void RumbleRunsForItsTimeOnVibratingPadsOnly()
     {
         Load("MainMenu", Scripts);
@@ -486,6 +641,15 @@ public class GameManagerTests : HostTest
         Host.Run(0.5f);
         Assert.True(before > 0);
         Assert.Equal(before + 30, SteamInventory.s_Heartbeats);
+    }
+
+    [Fact]
+    public void TutorialSendsNoItemDropHeartbeat()
+    {
+        Level("Tutorial");
+        Host.Run(0.5f);
+        Assert.True(gm.firstTimeSetupDone);
+        Assert.Equal(0, SteamInventory.s_Heartbeats);
     }
 
     [Fact]
@@ -557,166 +721,4 @@ public class GameManagerTests : HostTest
         Assert.Equal("Handgun Bullets", gm.SteamInvIDToName(200));
         Assert.True(gm.IsSteamInvItemHealing(301));
     }
-
-    [Fact]
-    public void LevelStartReadsTheSettingsAndLoadsTheTileMap()
-    {
-        PlayerPrefs.SetFloat("brightness.txt", 0.2f);
-        Level("Chasmal", 2, 1);
-        Assert.Equal(("Chasmal", "chasmal", 1, 2), (gm.gameLevel, gm.gameTileLevel, gm.gameDifficulty, gm.gameCharacter));
-        Assert.Equal("tiles", SpriteTile.Tile.s_Level.text);
-        Assert.Equal("Wall", SpriteTile.Tile.s_ColliderTag);
-        Assert.Equal(new Color(0.2f, 0.2f, 0.2f), RenderSettings.ambientLight);
-        Assert.Empty(Host.Exceptions);
-    }
-
-    [Fact]
-    public void HotkeysToggleTheMapAndCloseTheTopPanel()
-    {
-        Level("Chasmal", 0, 0, NotePanel);
-        GameObject map = TORVATRA.DMMap.instance.gameObject;
-        Tap("Map");
-        Host.Run(1f);
-        Assert.True(map.activeSelf);
-        Tap("Cancel");
-        Host.Run(1f);
-        Assert.False(map.activeSelf);
-        gm.EnterNoteView(new[] { "Day 1" });
-        Tap("Inventory");
-        Tap("Lobby");
-        Tap("Map");
-        Host.Run(0.5f);
-        Assert.False(gm.inventoryController.inUse || gm.ingameOptionsController.inUse || map.activeSelf);
-        Tap("Escape");
-        Assert.False(gm.noteController.inUse);
-    }
-
-    [Fact]
-    public void OpenPanelBlocksThePlayerAndOtherPanelsUntilItCloses()
-    {
-        Lock keypad = null;
-        Level("Chasmal", 0, 0, () => { NotePanel(); keypad = Thing<Lock>(99); });
-        TORVATRA.DMMap.instance.gameObject.SetActive(true);
-        gm.EnterNoteView(new[] { "Day 1", "Day 2" });
-        Assert.True(gm.noteController.inUse && gm.curPlayer.player.blockPlayerAction);
-        Assert.False(TORVATRA.DMMap.instance.gameObject.activeSelf);
-        Assert.Equal("Day 1", Text("Note Content"));
-        gm.EnterLockView(keypad);
-        Assert.False(gm.lockController.inUse);
-        GameObject.Find("Exit Note").GetComponent<Button>().onClick.Invoke();
-        Assert.False(gm.noteController.inUse || gm.curPlayer.player.blockPlayerAction);
-        Assert.Equal(0.5f, gm.curPlayer.useCooldown);
-    }
-
-    [Fact]
-    public void HostGrantsAFreeItemAndRefusesOneALivingPlayerHolds()
-    {
-        PhotonPlayer[] others = Online(true, "Ann", "Bob");
-        Item knife = null;
-        Level("Chasmal", 0, 0, () => knife = Pickup(17));
-        int id = knife.photonView.viewID;
-        PhotonServer.RPC(others[0], gm.photonView, "CanIPickUp", id);
-        PhotonServer.RPC(others[1], gm.photonView, "CanIPickUp", id);
-        Host.Run(0.1f);
-        Assert.Empty(Host.Exceptions);
-        Assert.Equal(("Ann", "AllowItemPickup", (object)id), Sent(0));
-        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to pick up the <color=yellow>17</color>"), Sent(1));
-        others[0].SetCustomProperties(new Hashtable { { "Health", 0 } });
-        PhotonServer.RPC(others[1], gm.photonView, "CanIPickUp", id);
-        Host.Run(0.1f);
-        Assert.Equal(("Bob", "AllowItemPickup", (object)id), Sent(2));
-        Assert.Equal(others[1].ID, knife.underContentionOwner);
-    }
-
-    [Fact]
-    public void HostGrantsAFreeKeypadAndRefusesOneAnotherPlayerUses()
-    {
-        PhotonPlayer[] others = Online(true, "Ann", "Bob");
-        Lock keypad = null;
-        Level("Chasmal", 0, 0, () => keypad = Thing<Lock>(99));
-        keypad.photonView = keypad.GetComponent<PhotonView>();
-        int id = keypad.photonView.viewID;
-        PhotonServer.RPC(others[0], gm.photonView, "CanILock", id);
-        PhotonServer.RPC(others[1], gm.photonView, "CanILock", id);
-        Host.Run(0.1f);
-        Assert.Equal(("Ann", "AllowLockInteract", (object)id), Sent(0));
-        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to interact with the object."), Sent(1));
-        Assert.Equal(others[0].ID, keypad.underContentionOwner);
-        Assert.Empty(Host.Exceptions);
-    }
-
-    [Fact]
-    public void EventLogPostsToTheChatBox()
-    {
-        Level("Chasmal", 0, 0, ChatBox);
-        gm.PostEventLog("Door opened");
-        gm.PostEventLog("Ann left", true);
-        Assert.Equal("Ann left\nDoor opened\n", Text("Event List Text"));
-        Assert.Empty(Host.Exceptions);
-    }
-
-    [Fact]
-    public void HostSendsThePartyBackToTheLobby()
-    {
-        Online(true, "Ann");
-        Level();
-        gm.ReturnToMultiplayerLobby();
-        Hashtable room = PhotonNetwork.room.customProperties;
-        Assert.False(room.ContainsKey("Level") || room.ContainsKey("TileLevel"));
-        Assert.Equal((1, 0), ((int)room["rst"], (int)room["bg"]));
-        Assert.False(PhotonNetwork.isMessageQueueRunning);
-        Host.Run(1f);
-        Assert.Equal("GameSetup", Scene());
-    }
-
-    [Fact]
-    public void HostLeavingBeforeTheStartSendsClientsToMainMenuWithANotice()
-    {
-        Online(false);
-        Level();
-        PhotonServer.RemovePlayer(PhotonNetwork.playerList.First(p => !p.isLocal));
-        Host.Run(1f);
-        Assert.Equal("Host Left", PlayerPrefs.GetString("errorTitle.txt"));
-        Assert.Equal("MainMenu", Scene());
-    }
-
-    [Fact]
-    public void LostConnectionLeavesForMainMenuWithANotice()
-    {
-        Online(true);
-        Level();
-        Call(gm, "OnDisconnectedFromPhoton");
-        Assert.Equal("You have been disconnected from the network server.", PlayerPrefs.GetString("errorText.txt"));
-        Host.Run(1f);
-        Assert.Equal("MainMenu", Scene());
-    }
-
-    [Fact]
-    public void ChosenLeaveClearsTheErrorNotice()
-    {
-        Online(true);
-        Level();
-        PlayerPrefs.SetInt("errorType.txt", 2);
-        gm.reconnectOnDisconnect = true;
-        PhotonNetwork.Disconnect();
-        Host.Run(0.1f);
-        Assert.False(PlayerPrefs.HasKey("errorType.txt"));
-    }
-
-    [Fact]
-    public void LeaversInventoryDropsAtTheFirstLivingPlayer()
-    {
-        PhotonPlayer ann = Online(true, "Ann")[0];
-        PhotonNetwork.player.name = "Me";
-        ann.SetCustomProperties(new Hashtable { { "Slot0Name", 2 }, { "Slot0Count", 9 }, { "Slot1Name", 0 }, { "Slot1Count", 0 } });
-        Host.Prefab("Magazine", go => go.AddComponent<Item>().photonView = go.AddComponent<PhotonView>());
-        Level("Chasmal", 0, 0, ChatBox);
-        PhotonServer.RemovePlayer(ann);
-        Host.Run(0.1f);
-        Assert.Empty(Host.Exceptions);
-        Item drop = Object.FindObjectOfType<Item>();
-        Assert.Equal((9, new Vector3(3f, 4f, 0f)), (drop.item.count, drop.transform.position));
-        Assert.Equal("Ann's inventory has dropped at Me's location.\nPlayer Ann has left the game.\n", Text("Event List Text"));
-    }
-
 }
