@@ -890,4 +890,27 @@ public class PlayerTests : HostTest, IDisposable
         Host.Step();
         Assert.True(ann.GetComponent<LineRenderer>().enabled);
     }
+
+    [Fact]
+    public void ALivingTeamMateHoldsWhatTheyUseAndReceivesTheDrop()
+    {
+        Level(online: true);
+        PhotonNetwork.playerList.First(p => p.ID == 1).customProperties["Health"] = 50;
+        var item = Front("Item", 15).AddComponent<Item>();
+        item.UpdateInternalState(new InventoryItem(2, 10));
+        item.SetContention(true, 1);
+        Tap("Interact");
+        Assert.Equal("Ann is interacting with this item already.\nWait until they're finished and try again.", Said);
+        item.tag = "Lock";
+        item.gameObject.AddComponent<Lock>().SetContention(true, 1);
+        me.lockController = gm.lockController;
+        Tap("Interact");
+        Assert.Equal("Ann is interacting with this object already.\nWait until they're finished and try again.", Said);
+        var ann = ((GameObject)Object.Instantiate(Resources.Load("Mason2"), new Vector3(2f, 2f, 0f), Quaternion.identity)).GetComponent<Player>();
+        ann.photonView.ownerId = 1;
+        me.DropPlayerInventory();
+        var sent = PhotonServer.Sent.Single(m => m.method == "InstantiateScenePrefab");
+        Assert.Equal(new object[] { "Pistol", new Vector3(2f, 2f, 0f), 9 }, sent.args);
+        Assert.Equal(0, Prop("Slot0Name"));
+    }
 }

@@ -98,6 +98,8 @@ public class PhotonView : Photon.MonoBehaviour
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
+        Room room = PhotonNetwork.room;
+        if (target == PhotonTargets.MasterClient && PhotonNetwork.inRoom && !PhotonNetwork.isMasterClient) PhotonServer.Sent.Add((room.m_Players.First(p => p.ID == room.m_Master), this, methodName, parameters));
         Send(methodName, target != PhotonTargets.Others && (target != PhotonTargets.MasterClient || PhotonNetwork.isMasterClient), parameters);
     }
 
