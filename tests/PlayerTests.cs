@@ -66,7 +66,8 @@ public class PlayerTests : HostTest, IDisposable
         Make("Glow", sparks.transform, typeof(Light));
     }
 
-    // An offline level where GameManager spawns the character chr (its difficulty dif) and sets it up; more adds to the scene.
+    // A level, offline or in Ann's room, where GameManager spawns character chr on difficulty dif; menu is a scene
+    // loaded before it, more adds to it.
     void Level(int chr = 0, Action more = null, string scene = "Enkindle", int dif = 0, Action menu = null, bool online = false)
     {
         if (online)
@@ -124,8 +125,8 @@ public class PlayerTests : HostTest, IDisposable
         me = gm.curPlayer;
     }
 
-    // A zombie at (x, y) facing the player's way, on the "Enemies" layer.
-    static Zombie Foe(float x, float y = 0f, int health = 5000, bool still = true)
+    // A zombie at (x, y) on the "Enemies" layer with 5000 health; still: kinematic.
+    static Zombie Foe(float x, float y = 0f, bool still = true)
     {
         var go = new GameObject("Zombie", typeof(BoxCollider2D), typeof(Rigidbody2D));
         go.GetComponent<Rigidbody2D>().isKinematic = still;
@@ -135,7 +136,7 @@ public class PlayerTests : HostTest, IDisposable
         go.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
         var z = go.AddComponent<Zombie>();
         z.photonView = go.AddComponent<PhotonView>();
-        z.enemy.health = health;
+        z.enemy.health = 5000;
         return z;
     }
 
@@ -162,10 +163,10 @@ public class PlayerTests : HostTest, IDisposable
         Make("End", null, typeof(AudioSource)).AddComponent<VictoryController>();
     }
 
-    void Equip(int id, int count, int slot = 0)
+    void Equip(int id, int count)
     {
-        me.player.inventory.items[slot] = new InventoryItem(id, count);
-        me.player.inventory.equippedItem = slot;
+        Slots[0] = new InventoryItem(id, count);
+        me.player.inventory.equippedItem = 0;
     }
 
     // Aims (holding "Aim" past its cooldown) and pulls the trigger.
@@ -178,7 +179,18 @@ public class PlayerTests : HostTest, IDisposable
 
     static int Count(string clone) { return GameObject.Live(false).Count(g => g.name == clone + "(Clone)"); }
 
+    GameObject Child(string path) { return me.transform.Find(path).gameObject; }
+
+    InventoryItem[] Slots { get { return me.player.inventory.items; } }
+
+    // The fire cooldown as set on the frame of the shot (one frame has passed since).
+    float Cooldown { get { return Get<float>(me, "fireCooldown") + 1 / 60f; } }
+
     static object Prop(string key) { return PhotonNetwork.player.customProperties[key]; }
+
+    static object[] Props(params string[] keys) { return keys.Select(Prop).ToArray(); }
+
+    string Look { get { return Look; } }
 
     static string Said { get { return GameObject.Find("InspectionText").GetComponent<Text>().text; } }
 
@@ -204,7 +216,7 @@ public class PlayerTests : HostTest, IDisposable
         Assert.Equal(0.4f, sources[2].volume);
         foreach (string n in new[] { "LaserDot", "Melee", "MuzzleFlashAnim", "LoadingIndicator", "NoticeIcon", "PlayerRunSprite", "PlayerWalkSprite" })
         {
-            Assert.False(me.transform.Find(n).gameObject.activeSelf, n);
+            Assert.False(Child(n).activeSelf, n);
         }
         Assert.Equal(0.6f, me.turnSensitivity);
     }
@@ -213,12 +225,7 @@ public class PlayerTests : HostTest, IDisposable
     public void SetUpPlayerPublishesItsSlotsHealthAndPoison()
     {
         Level();
-        Assert.Equal(28, Prop("Slot0Name"));
-        Assert.Equal(9, Prop("Slot0Count"));
-        Assert.Equal(0, Prop("Slot7Name"));
-        Assert.Equal(220, Prop("Health"));
-        Assert.Equal(220, Prop("MaxHealth"));
-        Assert.Equal(0, Prop("Poison"));
+        Assert.Equal(new object[] { 28, 9, 0, 220, 220, 0 }, Props("Slot0Name", "Slot0Count", "Slot7Name", "Health", "MaxHealth", "Poison"));
     }
 
     [Fact]
@@ -228,13 +235,9 @@ public class PlayerTests : HostTest, IDisposable
         PhotonNetwork.player.SetCustomProperties(new Hashtable { { "ew", "Magnum" }, { "ea", "None" } });
         Level(menu: () => new GameObject("SteamInventoryService").AddComponent<SteamInventoryService>());
         Host.Run(0.2f);
-        Assert.Null(Prop("ew"));
-        Assert.Equal("None", Prop("ea"));
+        Assert.Equal(new object[] { null, "None", 11, 6 }, Props("ew", "ea", "Slot1Name", "Slot1Count"));
         Assert.Empty(Steamworks.SteamInventory.s_Items);
-        Assert.Equal(11, me.player.inventory.items[1].name);
-        Assert.Equal(6, me.player.inventory.items[1].count);
         Assert.Equal(1, me.player.inventory.equippedItem);
-        Assert.Equal(11, Prop("Slot1Name"));
     }
 
     [Fact]
@@ -243,8 +246,8 @@ public class PlayerTests : HostTest, IDisposable
         Level();
         Assert.Equal(RigidbodyInterpolation2D.Interpolate, me.GetComponent<Rigidbody2D>().interpolation);
         Assert.Equal(Player.SpriteState.IDLE, me.player.inventory.multiplayerState);
-        Assert.Equal("playerIdleSprite", me.transform.Find("PlayerSprite").GetComponent<SpriteRenderer>().sprite.name);
-        Assert.True(me.transform.Find("PlayerSprite").gameObject.activeSelf);
+        Assert.Equal("playerIdleSprite", Look);
+        Assert.True(Child("PlayerSprite").activeSelf);
     }
 
     [Fact]
@@ -275,9 +278,9 @@ public class PlayerTests : HostTest, IDisposable
         me.player.holdZombie = z;
         me.DisplayHoldingIndicator("<color=red>Grabbed!</color>");
         Host.Run(0.4f);
-        Assert.True(me.transform.Find("LoadingIndicator").gameObject.activeSelf);
+        Assert.True(Child("LoadingIndicator").activeSelf);
         Host.Run(0.2f);
-        Assert.False(me.transform.Find("LoadingIndicator").gameObject.activeSelf);
+        Assert.False(Child("LoadingIndicator").activeSelf);
         Assert.Null(me.player.holdZombie);
         Host.Run(0.2f);
         Assert.True(z.transform.position.x > 0.35f);
@@ -319,14 +322,14 @@ public class PlayerTests : HostTest, IDisposable
         Host.Step();
         Assert.Contains("aimHandgunSFX", Sounds);
         Assert.True(me.aiming);
-        Assert.Equal("playerHandgunSprite", me.transform.Find("PlayerSprite").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("playerHandgunSprite", Look);
         Host.Run(0.6f);
         Assert.InRange(me.transform.eulerAngles.z, 89f, 91f);
         Assert.True(me.GetComponent<LineRenderer>().enabled);
-        Assert.InRange(me.transform.Find("LaserDot").position.y, 0.55f, 0.65f);
+        Assert.InRange(Child("LaserDot").transform.position.y, 0.55f, 0.65f);
         RewiredInput.Release("Aim");
         Host.Step();
-        Assert.False(me.aiming || me.GetComponent<LineRenderer>().enabled || me.transform.Find("LaserDot").gameObject.activeSelf);
+        Assert.False(me.aiming || me.GetComponent<LineRenderer>().enabled || Child("LaserDot").activeSelf);
         Assert.Equal(Player.SpriteState.IDLE, me.player.inventory.multiplayerState);
     }
 
@@ -339,14 +342,12 @@ public class PlayerTests : HostTest, IDisposable
         Shoot();
         Assert.Equal(4875, z.enemy.health);
         Assert.Equal(me.gameObject, z.targetPlayer);
-        Assert.Equal(8, me.player.inventory.items[0].count);
-        Assert.Equal(8, Prop("Slot0Count"));
-        Assert.Equal(1, Prop("sfire"));
-        Assert.Equal(1, Prop("svalid"));
+        Assert.Equal(8, Slots[0].count);
+        Assert.Equal(new object[] { 8, 1, 1 }, Props("Slot0Count", "sfire", "svalid"));
         Assert.Contains("pistolFireSFX", Sounds);
         Assert.Equal(1, Count("BloodStrike"));
         Assert.Equal(1, Count("BloodStainSmall"));
-        Assert.True(me.transform.Find("MuzzleFlashAnim").gameObject.activeSelf);
+        Assert.True(Child("MuzzleFlashAnim").activeSelf);
     }
 
     [Fact]
@@ -360,15 +361,15 @@ public class PlayerTests : HostTest, IDisposable
         {
             var z = Foe(0.5f);
             Equip(table[r, 0], 1);
-            me.player.inventory.items[1] = new InventoryItem(table[r, 4], 50);
+            Slots[1] = new InventoryItem(table[r, 4], 50);
             Shoot();
             Assert.Equal(table[r, 1], 5000 - z.enemy.health);
-            Assert.Equal(table[r, 2] / 1000f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+            Assert.Equal(table[r, 2] / 1000f, Cooldown, 3);
             Object.Destroy(z.gameObject);
             Host.Run(table[r, 2] / 1000f);
             Tap("Inventory");
-            Assert.Equal(table[r, 3], me.player.inventory.items[0].count);
-            Assert.Equal(table[r, 5] / 1000f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+            Assert.Equal(table[r, 3], Slots[0].count);
+            Assert.Equal(table[r, 5] / 1000f, Cooldown, 3);
             RewiredInput.Release("Aim");
             Host.Run(table[r, 5] / 1000f);
         }
@@ -394,8 +395,7 @@ public class PlayerTests : HostTest, IDisposable
         Tap("Attack");
         Assert.Equal(5000, behind.enemy.health);
         Assert.Contains("fireDingSFX", Sounds);
-        Assert.Equal(2, Prop("sfire"));
-        Assert.Equal(1, Prop("svalid"));
+        Assert.Equal(new object[] { 2, 1 }, Props("sfire", "svalid"));
     }
 
     [Fact]
@@ -425,13 +425,13 @@ public class PlayerTests : HostTest, IDisposable
         var z = Foe(0.35f);
         Shoot();
         Assert.Contains("knifeFireSFX", Sounds);
-        Assert.True(me.transform.Find("Melee").gameObject.activeSelf);
-        Assert.Equal(1.5f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+        Assert.True(Child("Melee").activeSelf);
+        Assert.Equal(1.5f, Cooldown, 3);
         Assert.Equal(9, Prop("Slot0Count"));
         Host.Run(0.5f);
         Assert.True(z.enemy.health < 5000);
-        Assert.False(me.transform.Find("Melee").gameObject.activeSelf);
-        me.player.inventory.items[0].count = 1;
+        Assert.False(Child("Melee").activeSelf);
+        Slots[0].count = 1;
         Host.Run(1f);
         Tap("Attack");
         Assert.Equal("Your Fire Axe broke!\nYour bare hands will be ineffective as a weapon!", Said);
@@ -441,7 +441,7 @@ public class PlayerTests : HostTest, IDisposable
         Host.Run(1.5f);
         Tap("Attack");
         Assert.Contains("handsFireSFX", Sounds);
-        Assert.Equal(1.2f, Get<float>(me, "fireCooldown") + 1 / 60f, 3);
+        Assert.Equal(1.2f, Cooldown, 3);
     }
 
     [Fact]
@@ -449,23 +449,23 @@ public class PlayerTests : HostTest, IDisposable
     {
         Level();
         Equip(28, 0);
-        me.player.inventory.items[1] = new InventoryItem(2, 5);
-        me.player.inventory.items[2] = new InventoryItem(2, 30);
+        Slots[1] = new InventoryItem(2, 5);
+        Slots[2] = new InventoryItem(2, 30);
         Shoot();
-        Assert.Equal(5, me.player.inventory.items[0].count);
-        Assert.Equal(new[] { 2, 30, 0 }, new[] { me.player.inventory.items[1].name, me.player.inventory.items[1].count, me.player.inventory.items[2].name });
+        Assert.Equal(5, Slots[0].count);
+        Assert.Equal(new[] { 2, 30, 0 }, new[] { Slots[1].name, Slots[1].count, Slots[2].name });
         Assert.Equal(30, Prop("Slot1Count"));
-        Assert.Equal("Reloading...", me.transform.Find("LoadingIndicator/SpinnerText").GetComponent<TextMesh>().text);
+        Assert.Equal("Reloading...", Child("LoadingIndicator/SpinnerText").GetComponent<TextMesh>().text);
         Assert.Contains("reloadHandgunSFX", Sounds);
         Host.Run(2.5f);
         Tap("Inventory");
-        Assert.Equal(9, me.player.inventory.items[0].count);
+        Assert.Equal(9, Slots[0].count);
         Assert.Equal(26, Prop("Slot1Count"));
         Host.Run(2.5f);
         Tap("Inventory");
-        Assert.Equal(26, me.player.inventory.items[1].count);
+        Assert.Equal(26, Slots[1].count);
         Equip(28, 0);
-        me.player.inventory.items[1] = new InventoryItem();
+        Slots[1] = new InventoryItem();
         Tap("Attack");
         Assert.Contains("emptyGunSFX", Sounds);
     }
@@ -477,11 +477,11 @@ public class PlayerTests : HostTest, IDisposable
         var item = Front("Item", 15).AddComponent<Item>();
         item.photonView = item.gameObject.AddComponent<PhotonView>();
         item.UpdateInternalState(new InventoryItem(3, 1));
-        for (int i = 1; i < 4; i++) me.player.inventory.items[i] = new InventoryItem(4, 1);
+        for (int i = 1; i < 4; i++) Slots[i] = new InventoryItem(4, 1);
         Tap("Interact");
         Assert.Equal("Not enough inventory space to pick\nup the Aid Spray.", Said);
         Assert.Contains("failSFX", Sounds);
-        me.player.inventory.items[3] = new InventoryItem();
+        Slots[3] = new InventoryItem();
         Tap("Interact");
         Assert.True(item.underContention);
         Assert.Equal(PhotonNetwork.player.ID, item.underContentionOwner);
@@ -572,7 +572,7 @@ public class PlayerTests : HostTest, IDisposable
         Assert.Contains("purchaseSFX", Sounds);
         Tap("Interact");
         Assert.Equal("Not enough points to purchase the Handgun Bullets.", Said);
-        Assert.Equal(30, me.player.inventory.items[1].count);
+        Assert.Equal(30, Slots[1].count);
     }
 
     [Fact]
@@ -621,7 +621,7 @@ public class PlayerTests : HostTest, IDisposable
     public void FlashlightButtonTogglesTheLight()
     {
         Level();
-        var light = me.transform.Find("Flashlight").GetComponent<Light>();
+        var light = Child("Flashlight").GetComponent<Light>();
         Tap("Flashlight");
         Assert.False(me.player.flashlight || light.enabled);
         Assert.Contains("aimHandgunSFX", Sounds);
@@ -714,7 +714,7 @@ public class PlayerTests : HostTest, IDisposable
     {
         Level();
         Host.Prefab("Magazine", go => go.AddComponent<PhotonView>());
-        me.player.inventory.items[1] = new InventoryItem(2, 45);
+        Slots[1] = new InventoryItem(2, 45);
         Assert.True(me.AddItemToInventory(new InventoryItem(2, 30)));
         Assert.Equal(new[] { 50, 2, 25 }, new[] { (int)Prop("Slot1Count"), (int)Prop("Slot2Name"), (int)Prop("Slot2Count") });
         Assert.True(me.AddItemToInventory(new InventoryItem(11, 6), true));
@@ -722,11 +722,11 @@ public class PlayerTests : HostTest, IDisposable
         Assert.False(me.AddItemToInventory(new InventoryItem(4, 1)));
         Assert.False(me.AddItemToInventory(new InventoryItem(0, 1)));
         Assert.True(me.AddItemToInventory(new InventoryItem(2, 40)));
-        Assert.Equal(50, me.player.inventory.items[2].count);
+        Assert.Equal(50, Slots[2].count);
         Assert.Equal(15, GameObject.Find("Magazine(Clone)").GetComponent<PhotonView>().instantiationData[0]);
         var herb = new GameObject("Herb").AddComponent<Item>();
         herb.UpdateInternalState(new InventoryItem(4, 1));
-        me.player.inventory.items[3] = new InventoryItem();
+        Slots[3] = new InventoryItem();
         Assert.True(me.AddItemToInventory(herb));
         Host.Step();
         Assert.True(herb == null);
@@ -799,7 +799,7 @@ public class PlayerTests : HostTest, IDisposable
     public void NoticeIconShowsWhatCanBeUsedInFrontInItsColour()
     {
         Level();
-        var icon = me.transform.Find("NoticeIcon").GetComponent<SpriteRenderer>();
+        var icon = Child("NoticeIcon").GetComponent<SpriteRenderer>();
         var item = Front("Item", 15).AddComponent<Item>();
         var mapIcon = item.gameObject.AddComponent<TORVATRA.DMMapIcon>();
         mapIcon.enabled = false;
@@ -840,21 +840,21 @@ public class PlayerTests : HostTest, IDisposable
     public void VisualCallsSetTheSpriteAndSpawnTheirEffects()
     {
         Level();
-        var sprite = me.transform.Find("PlayerSprite").GetComponent<SpriteRenderer>();
+        var sprite = Child("PlayerSprite").GetComponent<SpriteRenderer>();
         me.photonView.RPC("SetPlayerSprite", PhotonTargets.All, 0, 11, Player.SpriteState.AIMING);
         Assert.Equal("playerMagnumSprite", sprite.sprite.name);
         me.photonView.RPC("SetPlayerSprite", PhotonTargets.All, 0, -1, Player.SpriteState.RUNNING);
-        Assert.True(me.transform.Find("PlayerRunSprite").gameObject.activeSelf && !sprite.gameObject.activeSelf);
+        Assert.True(Child("PlayerRunSprite").activeSelf && !sprite.gameObject.activeSelf);
         Assert.Equal(Player.SpriteState.RUNNING, me.player.inventory.multiplayerState);
         me.photonView.RPC("ToggleBloodSplatter", PhotonTargets.All, Vector3.zero, false, 0, false);
         me.photonView.RPC("SpawnPoisonStrike", PhotonTargets.All, Vector3.zero);
         me.photonView.RPC("SpawnBloodCritical", PhotonTargets.All, Vector3.zero);
         Assert.Equal(3, Count("BloodStrike") + Count("PoisonStrike") + Count("BloodCritical"));
         me.photonView.RPC("ToggleBulletImpact", PhotonTargets.All, new Vector3(1f, 1f, 0f), true, false);
-        Assert.True(me.transform.Find("Sparks/Glow").GetComponent<Light>().enabled);
+        Assert.True(Child("Sparks/Glow").GetComponent<Light>().enabled);
         Assert.Contains("fireDingSFX", Sounds);
         me.photonView.RPC("ToggleMeleeAnimation", PhotonTargets.All, false);
-        Assert.True(me.transform.Find("Melee").gameObject.activeSelf);
+        Assert.True(Child("Melee").activeSelf);
     }
 
     [Fact]
