@@ -190,7 +190,7 @@ public class PlayerTests : HostTest, IDisposable
 
     static object[] Props(params string[] keys) { return keys.Select(Prop).ToArray(); }
 
-    string Look { get { return Look; } }
+    string Look { get { return Child("PlayerSprite").GetComponent<SpriteRenderer>().sprite.name; } }
 
     static string Said { get { return GameObject.Find("InspectionText").GetComponent<Text>().text; } }
 
