@@ -163,6 +163,22 @@ public class PlayerTests : HostTest, IDisposable
         Make("End", null, typeof(AudioSource)).AddComponent<VictoryController>();
     }
 
+    // The inventory screen as far as the pickup question shows it.
+    static void InventoryScreen()
+    {
+        var view = Make("InventoryView", null).transform;
+        foreach (string n in new[] { "Choice Text", "HealthText", "EquipText", "PlayerNameText", "Selected Description" }) Make(n, view, typeof(Text));
+        foreach (string n in new[] { "Choice Background", "VitalSigns", "CharLogo", "CharLogoBig", "EquipImage", "Selected Image" }) Make(n, view, typeof(Image));
+        foreach (string n in new[] { "Exit", "Equip Weapon", "Use", "Discard", "Combine", "Yes Choice", "No Choice" }) Make(n, view, typeof(Image), typeof(Button));
+        for (int i = 1; i <= 8; i++)
+        {
+            Make("Slot" + i + "Button", Make("Slot" + i, view, typeof(Image)).transform, typeof(Image), typeof(Button));
+            foreach (string n in new[] { "Crosshair", "Image", "Name", "Count" }) Make("Slot" + i + n, view, n == "Crosshair" || n == "Image" ? typeof(Image) : typeof(Text));
+        }
+        var inventory = Make("Inventory", null).AddComponent<InventoryController>();
+        inventory.audioSource = inventory.gameObject.AddComponent<AudioSource>();
+    }
+
     void Equip(int id, int count)
     {
         Slots[0] = new InventoryItem(id, count);
@@ -473,7 +489,7 @@ public class PlayerTests : HostTest, IDisposable
     [Fact]
     public void InteractingWithAnItemAsksTheHostOrSaysThereIsNoRoom()
     {
-        Level();
+        Level(more: InventoryScreen);
         var item = Front("Item", 15).AddComponent<Item>();
         item.photonView = item.gameObject.AddComponent<PhotonView>();
         item.UpdateInternalState(new InventoryItem(3, 1));
@@ -483,11 +499,9 @@ public class PlayerTests : HostTest, IDisposable
         Assert.Contains("failSFX", Sounds);
         Slots[3] = new InventoryItem();
         Tap("Interact");
-        Assert.True(item.underContention);
         Assert.Equal(PhotonNetwork.player.ID, item.underContentionOwner);
-        // The host allowed it: the pickup screen (INV-8), not built in this scene, is the next step.
-        Assert.Contains(Host.Exceptions, e => e.StackTrace.Contains("EnterPickupMode"));
-        Host.Exceptions.Clear();
+        Assert.True(gm.inventoryController.inUse && me.player.blockPlayerAction);
+        Assert.Equal("Will you pick up the <color=yellow>Aid Spray</color>?", GameObject.Find("Choice Text").GetComponent<Text>().text);
     }
 
     [Fact]
