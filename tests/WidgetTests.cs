@@ -50,7 +50,9 @@ public class WidgetTests : HostTest
     public void ThemeRecoloursControlsAndSetsTheFont()
     {
         var mom = new Font { material = new Material(null) };
+        var tick = new Sprite();
         Host.AddResource("UI/Mom", mom);
+        Host.AddResource("UI/rb1", tick);
         Button ready = null, kick = null;
         Dropdown level = null;
         Text option = null;
@@ -76,6 +78,7 @@ public class WidgetTests : HostTest
             option = new GameObject("Item Label").AddComponent<Text>();
             option.fontSize = 24;
             option.transform.SetParent(level.template);
+            new GameObject("Item Checkmark", typeof(Image)).transform.SetParent(level.template);
             level.template.gameObject.SetActive(false);
             volume = new GameObject("Volume").AddComponent<Slider>();
             var area = new GameObject("Fill Area").transform;
@@ -93,6 +96,7 @@ public class WidgetTests : HostTest
         Assert.Equal(theme, level.template.GetComponent<Image>().color);
         Assert.Equal(theme, volume.transform.Find("Fill Area/Fill").GetComponent<Image>().color);
         Assert.Same(mom, option.font);
+        Assert.Same(tick, level.template.Find("Item Checkmark").GetComponent<Image>().sprite);
         Assert.Equal(20, option.fontSize);
         Assert.Equal(12, kick.GetComponentInChildren<Text>().fontSize);
         Assert.Same(mom.material, title.GetComponent<MeshRenderer>().material);
@@ -142,7 +146,7 @@ public class WidgetTests : HostTest
         Load("Stats", () =>
         {
             Menu();
-            list = Listing("Server List", 3, d => picked.Add(d.uid)).gameObject.AddComponent<TableNavigate>();
+            list = Listing("Server List", 4, d => picked.Add(d.uid)).gameObject.AddComponent<TableNavigate>();
             list.selectOnInitial = false;
             list.onUp = top = new GameObject("Refresh");
             list.onDown = bottom = new GameObject("Back");
@@ -161,10 +165,10 @@ public class WidgetTests : HostTest
         Assert.False(list.hasFocus);
         Enter();
         RewiredInput.Press("NavDown");
-        Host.Run(0.5f);
+        Host.Run(0.6f);
         RewiredInput.Release("NavDown");
         Host.Run(0.1f);
-        Assert.Equal("2", table.selectedDatum.uid);
+        Assert.Equal("3", table.selectedDatum.uid);
         Tap("NavDown");
         Assert.Same(bottom, EventSystem.current.currentSelectedGameObject);
         Enter();
@@ -172,7 +176,7 @@ public class WidgetTests : HostTest
         Assert.Same(side, EventSystem.current.currentSelectedGameObject);
         Enter();
         Tap("NavOK");
-        Assert.Equal(new[] { "2" }, picked);
+        Assert.Equal(new[] { "3" }, picked);
         Assert.Same(play, EventSystem.current.currentSelectedGameObject);
     }
 
