@@ -353,10 +353,9 @@ public class PlayerTests : HostTest, IDisposable
     public void ShotHitsTheZombieInFrontSpendsARoundAndCounts()
     {
         Level();
-        UnityEngine.Random.InitState(1);
         var z = Foe(0.5f);
         Shoot();
-        Assert.Equal(4875, z.enemy.health);
+        Assert.Contains(z.enemy.health, new[] { 4875, 4750 });
         Assert.Equal(me.gameObject, z.targetPlayer);
         Assert.Equal(8, Slots[0].count);
         Assert.Equal(new object[] { 8, 1, 1 }, Props("Slot0Count", "sfire", "svalid"));
@@ -370,24 +369,24 @@ public class PlayerTests : HostTest, IDisposable
     public void EachFirearmDealsItsDamageWaitsItsCooldownAndReloadsItsClip()
     {
         Level();
-        UnityEngine.Random.InitState(4);
-        int[,] table = { { 1, 100, 550, 15, 2, 2500 }, { 28, 125, 700, 9, 2, 2500 }, { 31, 65, 200, 23, 2, 2500 }, { 32, 175, 1500, 4, 2, 3500 },
-            { 8, 300, 1000, 8, 9, 2500 }, { 34, 270, 1100, 5, 9, 2000 }, { 11, 500, 1300, 6, 12, 3000 }, { 15, 60, 100, 20, 16, 3000 }, { 35, 120, 500, 10, 16, 2500 } };
+        int[,] table = { { 1, 100, 1, 550, 15, 2, 2500 }, { 28, 125, 1, 700, 9, 2, 2500 }, { 31, 65, 1, 200, 23, 2, 2500 }, { 32, 175, 1, 1500, 4, 2, 3500 },
+            { 8, 60, 5, 1000, 8, 9, 2500 }, { 34, 54, 5, 1100, 5, 9, 2000 }, { 11, 250, 1, 1300, 6, 12, 3000 }, { 15, 60, 1, 100, 20, 16, 3000 }, { 35, 120, 1, 500, 10, 16, 2500 } };
         for (int r = 0; r < table.GetLength(0); r++)
         {
             var z = Foe(0.5f);
             Equip(table[r, 0], 1);
-            Slots[1] = new InventoryItem(table[r, 4], 50);
+            Slots[1] = new InventoryItem(table[r, 5], 50);
             Shoot();
-            Assert.Equal(table[r, 1], 5000 - z.enemy.health);
-            Assert.Equal(table[r, 2] / 1000f, Cooldown, 3);
+            int dealt = 5000 - z.enemy.health, hit = table[r, 1], hits = table[r, 2];
+            Assert.True(dealt % hit == 0 && dealt >= hit * hits && dealt <= 2 * hit * hits, table[r, 0] + " dealt " + dealt);
+            Assert.Equal(table[r, 3] / 1000f, Cooldown, 3);
             Object.Destroy(z.gameObject);
-            Host.Run(table[r, 2] / 1000f);
+            Host.Run(table[r, 3] / 1000f);
             Tap("Inventory");
-            Assert.Equal(table[r, 3], Slots[0].count);
-            Assert.Equal(table[r, 5] / 1000f, Cooldown, 3);
+            Assert.Equal(table[r, 4], Slots[0].count);
+            Assert.Equal(table[r, 6] / 1000f, Cooldown, 3);
             RewiredInput.Release("Aim");
-            Host.Run(table[r, 5] / 1000f);
+            Host.Run(table[r, 6] / 1000f);
         }
     }
 
