@@ -651,4 +651,15 @@ public class EndOfGameTests : HostTest, IDisposable
         Tap(KeyCode.F11);
         Assert.False(ssa.GetAchUnlocked(0));
     }
+
+    [Fact]
+    public void WithoutASteamClientTheStatsAndInventoryQuitTheGame()
+    {
+        SteamManager.s_ClientDown = true;
+        Load("TitleScreen", () => Stats());
+        Assert.True(Host.QuitRequested);
+        Application.s_Quit = false;
+        Load("MainMenu", () => Items());
+        Assert.True(Host.QuitRequested);
+    }
 }

@@ -41,6 +41,7 @@ namespace Steamworks
             SteamUserStats.Reset();
             SteamInventory.Reset();
             SteamManager.s_Instance = null;
+            SteamManager.s_ClientDown = false;
         }
     }
 

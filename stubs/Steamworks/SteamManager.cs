@@ -5,11 +5,14 @@ using UnityEngine;
 public class SteamManager : MonoBehaviour
 {
     internal static SteamManager s_Instance;
+    // The tests may stop the Steam client, as when the user has not started it.
+    internal static bool s_ClientDown;
 
     public static bool Initialized
     {
         get
         {
+            if (s_ClientDown) return false;
             if (s_Instance == null) s_Instance = new GameObject("SteamManager").AddComponent<SteamManager>();
             return true;
         }
