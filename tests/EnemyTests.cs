@@ -183,9 +183,11 @@ public class EnemyTests : HostTest, IDisposable
         var gm = Level("Outbreak");
         var me = Me(gm, 1f);
         ZombiePrefab();
-        var z = Spawn(gm, 0f);
+        Zombie z = Spawn(gm, 0f), seeker = Spawn(gm, -5f);
+        seeker.endlessSeek = true;
         Host.Run(0.5f);
         Assert.Same(me.gameObject, z.targetPlayer);
+        Assert.Same(me.gameObject, seeker.targetPlayer);
         Assert.True(z.blindSeek);
         Assert.InRange(z.transform.position.x, 0.1f, 0.8f);
     }
@@ -268,20 +270,34 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     [Fact]
-    public void BareHandedSwingHurtsStaggersAndBloodiesTheZombie()
+    public void SwingHurtsByWeaponStaggersAndBloodiesTheZombie()
     {
         var gm = Level("Outbreak");
         Effects("BloodStrike", "BloodCritical", "BloodStainSmall");
         var me = Me(gm, 0f);
-        ZombiePrefab("Zombie", z => z.startupSpeed = 0);
+        ZombiePrefab("Zombie", z =>
+        {
+            z.startupSpeed = 0;
+            z.GetComponent<Rigidbody2D>().mass = 1000f;
+            z.GetComponent<Rigidbody2D>().drag = 10f;
+        });
         var z = Spawn(gm, 0.28f);
         RewiredInput.Press("Aim");
         Host.Run(0.6f);
         RewiredInput.Press("Attack");
         Host.Run(0.1f);
-        Assert.Contains(z.enemy.health, new[] { 475, 450 });
+        int health = z.enemy.health;
+        Assert.Contains(health, new[] { 475, 450 });
         Assert.InRange(z.enemy.holdingTime, 0.8f, 1f);
         Assert.NotNull(GameObject.Find("BloodStainSmall(Clone)"));
+        me.player.inventory.items[0] = new InventoryItem(Items.Knife, 5);
+        me.player.inventory.equippedItem = 0;
+        RewiredInput.Release("Attack");
+        Host.Run(1.3f);
+        RewiredInput.Press("Attack");
+        Host.Run(0.1f);
+        Assert.Contains(health - z.enemy.health, new[] { 80, 160 });
+        Assert.Equal(4, me.player.inventory.items[0].count);
     }
 
     [Fact]
@@ -302,6 +318,26 @@ public class EnemyTests : HostTest, IDisposable
         Assert.Equal(1, me.player.kills);
         Assert.Equal(1, PhotonNetwork.player.customProperties["kills"]);
         Assert.Equal(45, PhotonNetwork.player.GetScore());
+    }
+
+    [Fact]
+    public void OnlineKillIsDealtOnceAndRemovedByTheMasterClient()
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonNetwork.CreateRoom("Mine");
+        Host.Run(0.1f);
+        var gm = Level("Outbreak");
+        Effects("Zombie Die", "Remains2", "BloodStain4");
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        Host.Step();
+        z.TakeDamage(300, true);
+        Assert.Equal(200, z.enemy.health);
+        z.TakeDamage(200, true);
+        Host.Step();
+        Assert.True(z == null);
+        Assert.NotNull(GameObject.Find("Zombie Die(Clone)"));
     }
 
     [Fact]
