@@ -422,6 +422,32 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     [Fact]
+    public void SpawnerSkipsAPointAZombieStandsOn()
+    {
+        MonsterSpawn spawner = null;
+        var gm = Level("Outbreak", g => spawner = Spawner(s =>
+        {
+            s.activeSpawning = true;
+            s.timeBetweenSpawns = 1f;
+            s.monsterList = new[] { 0 };
+            s.spawnLocations = new[] { new GameObject("Taken"), new GameObject("Free") };
+            s.spawnLocations[1].transform.position = new Vector3(5f, 0f, 0f);
+        }));
+        Effects("GreenStrike");
+        Me(gm, 50f);
+        ZombiePrefab();
+        var sitter = Spawn(gm, 0f);
+        Host.Run(20.05f);
+        for (int i = 0; i < 2; i++)
+        {
+            var z = Array.Find(Object.FindObjectsOfType<Zombie>(), o => o != sitter);
+            Assert.InRange(z.transform.position.x, 4.5f, 5.5f);
+            Object.Destroy(z.gameObject);
+            Host.Run(1f);
+        }
+    }
+
+    [Fact]
     public void SpawnerWakesWhenThePlayerWalksIn()
     {
         MonsterSpawn spawner = null;

@@ -627,7 +627,7 @@ public class MonsterSpawn : MonoBehaviour
                     }
                 }
 
-                Collider2D[] hits = Physics2D.OverlapCircleAll(new Vector2(spawnPos.x, spawnPos.y), 2, 1 << LayerMask.NameToLayer("Players"));
+                Collider2D[] hits = Physics2D.OverlapCircleAll(new Vector2(spawnPos.x, spawnPos.y), 2, 1 << LayerMask.NameToLayer("Players") | 1 << LayerMask.NameToLayer("Enemies"));
 
                 for(int h = 0; h < hits.Length; h++)
                 {
