@@ -67,7 +67,7 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     // The local player as InitializeGame spawns and wires it: the children Player.Awake caches, eight empty slots, the swing collider tagged "Melee".
-    static Player Me(GameManager gm, float x, float y = 0f)
+    static Player Me(GameManager gm, float x)
     {
         Host.Prefab("Mason", go =>
         {
@@ -87,7 +87,7 @@ public class EnemyTests : HostTest, IDisposable
             swing.transform.localPosition = new Vector3(0.2f, 0f, 0f);
             Child(Child(go, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
         });
-        var me = PhotonNetwork.Instantiate("Mason", new Vector3(x, y, 0f), Quaternion.identity, 0).GetComponent<Player>();
+        var me = PhotonNetwork.Instantiate("Mason", new Vector3(x, 0f, 0f), Quaternion.identity, 0).GetComponent<Player>();
         me.player.mainPlayer = true;
         me.melee.tag = "Melee";
         me.victoryController = gm.victoryController;
@@ -122,11 +122,12 @@ public class EnemyTests : HostTest, IDisposable
         foreach (string n in names) Host.Prefab(n, go => go.AddComponent<PhotonView>());
     }
 
-    static GameObject Body(string name, string tag, float x, float size = 0.2f)
+    // A networked body with just the tag a hazard looks for.
+    static GameObject Body(string name, string tag, float x)
     {
         var go = new GameObject(name, typeof(Rigidbody2D), typeof(PhotonView));
         go.tag = tag;
-        go.AddComponent<BoxCollider2D>().size = new Vector2(size, size);
+        go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
         go.transform.position = new Vector3(x, 0f, 0f);
         return go;
     }
@@ -146,6 +147,18 @@ public class EnemyTests : HostTest, IDisposable
         s.destroyOnSuccess = new GameObject[0];
         setup(s);
         return s;
+    }
+
+    // The launcher's networked prefabs: the grenade and its blast, a trigger box.
+    static void Grenades(bool hurtPlayer = false)
+    {
+        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
+        Host.Prefab("Grenade Explosion", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<ExplosionRadius>().hurtPlayer = hurtPlayer;
+        });
     }
 
     static string Hud(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
@@ -401,8 +414,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void ActiveSpawnerSendsAMonsterAtThePlayerFromAPointAwayFromThem()
     {
-        MonsterSpawn spawner = null;
-        var gm = Level("Outbreak", g => spawner = Spawner(s =>
+        var gm = Level("Outbreak", g => Spawner(s =>
         {
             s.activeSpawning = true;
             s.monsterList = new[] { 0 };
@@ -424,8 +436,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void SpawnerSkipsAPointAZombieStandsOn()
     {
-        MonsterSpawn spawner = null;
-        var gm = Level("Outbreak", g => spawner = Spawner(s =>
+        var gm = Level("Outbreak", g => Spawner(s =>
         {
             s.activeSpawning = true;
             s.timeBetweenSpawns = 1f;
@@ -488,11 +499,11 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void IntermissionEndsWithTheWaveTitleAndTheSurviveObjective()
     {
-        var horde = Onslaught();
+        Onslaught();
         Assert.Equal(0.6f, GameObject.Find("Sound - Ambient Rain").GetComponent<AmbientRain>().musicVolume);
         Host.Run(60.2f, 0.1f);
-        Assert.Equal("Begin Wave 1!", GameObject.Find("PlayerMiddleAlertText").GetComponent<Text>().text);
-        Assert.Equal("A Trivial Challenge", GameObject.Find("PlayerMiddleAlertTextTiny").GetComponent<Text>().text);
+        Assert.Equal("Begin Wave 1!", Hud("PlayerMiddleAlertText"));
+        Assert.Equal("A Trivial Challenge", Hud("PlayerMiddleAlertTextTiny"));
         Assert.Contains("Survive", Hud("PlayerObjectiveText"));
         Assert.Contains("Enemies Remaining: </color>2", Hud("PlayerHordeText"));
     }
@@ -506,8 +517,8 @@ public class EnemyTests : HostTest, IDisposable
         Host.Step();
         horde.deaths = 2;
         Host.Step();
-        Assert.Equal("Wave 1 Cleared!", GameObject.Find("PlayerMiddleAlertText").GetComponent<Text>().text);
-        Assert.Equal("Prepare for the next wave!\nClear Bonus: 60", GameObject.Find("PlayerMiddleAlertTextTiny").GetComponent<Text>().text);
+        Assert.Equal("Wave 1 Cleared!", Hud("PlayerMiddleAlertText"));
+        Assert.Equal("Prepare for the next wave!\nClear Bonus: 60", Hud("PlayerMiddleAlertTextTiny"));
         Assert.Contains("Prepare For Next Wave", Hud("PlayerObjectiveText"));
         Assert.Equal(60, PhotonNetwork.player.GetScore());
         Assert.True(z == null);
@@ -581,13 +592,7 @@ public class EnemyTests : HostTest, IDisposable
     public void GrenadeFliesUntilItHitsAWallAndExplodesWithItsDamage()
     {
         Level("Outbreak", g => Wall(1f, 0f, 0.2f, 2f));
-        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
-        Host.Prefab("Grenade Explosion", go =>
-        {
-            go.AddComponent<PhotonView>();
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<ExplosionRadius>();
-        });
+        Grenades();
         var grenade = PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 350, 3f });
         Host.Run(0.5f);
         Assert.InRange(grenade.transform.position.x, 0.6f, 0.65f);
@@ -603,8 +608,7 @@ public class EnemyTests : HostTest, IDisposable
     public void GrenadeWhoseFuseEndsAtAWallExplodesOnce()
     {
         Level("Outbreak", g => Wall(0f, 0f, 1f, 1f));
-        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
-        Host.Prefab("Grenade Explosion", go => go.AddComponent<PhotonView>().gameObject.AddComponent<ExplosionRadius>());
+        Grenades();
         PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 250, 0.01f });
         Host.Step();
         Assert.Single(Object.FindObjectsOfType<ExplosionRadius>());
@@ -615,12 +619,7 @@ public class EnemyTests : HostTest, IDisposable
     {
         var gm = Level("Outbreak");
         Effects("BloodStrike", "BloodStainSmall");
-        Host.Prefab("Grenade Explosion", go =>
-        {
-            go.AddComponent<PhotonView>();
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<ExplosionRadius>().hurtPlayer = true;
-        });
+        Grenades(true);
         var me = Me(gm, 0.3f);
         ZombiePrefab();
         Zombie z = Spawn(gm, -0.3f), late = Spawn(gm, -5f);
@@ -735,6 +734,6 @@ public class EnemyTests : HostTest, IDisposable
         player.transform.position = Vector3.zero;
         Host.Run(0.1f);
         Assert.Equal("East Wing", Hud("PlayerLocationText"));
-        Assert.Equal("East Wing", GameObject.Find("PlayerLocationEnterText").GetComponent<Text>().text);
+        Assert.Equal("East Wing", Hud("PlayerLocationEnterText"));
     }
 }
