@@ -720,20 +720,34 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     [Fact]
-    public void EnteringAZoneNamesItOnTheHud()
+    public void EnteringAZoneNamesItOnTheHudAndTheStartZoneAnnouncesOnlyOnReturn()
     {
         Level("Outbreak", g =>
         {
-            var zone = new GameObject("East Wing Zone").AddComponent<Location>();
-            zone.locationText = "East Wing";
-            zone.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            foreach (string n in new[] { "Lobby", "East Wing" })
+            {
+                var zone = new GameObject(n).AddComponent<Location>();
+                zone.locationText = n;
+                zone.applyAtStart = n == "Lobby";
+                zone.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+                zone.transform.position = new Vector3(n == "Lobby" ? 5f : 0f, 0f, 0f);
+            }
         });
-        var player = Body("Player", "Player", 5f);
-        Host.Step();
-        Assert.Equal("", Hud("PlayerLocationText"));
-        player.transform.position = Vector3.zero;
+        var player = Body("Player", "Player", 0f);
+        Assert.Equal("Lobby", Hud("PlayerLocationText"));
         Host.Run(0.1f);
         Assert.Equal("East Wing", Hud("PlayerLocationText"));
         Assert.Equal("East Wing", Hud("PlayerLocationEnterText"));
+        void Walk(float x)
+        {
+            player.transform.position = new Vector3(x, 0f, 0f);
+            Host.Run(0.1f);
+        }
+        Walk(5f);
+        Assert.Equal("Lobby", Hud("PlayerLocationText"));
+        Assert.Equal("East Wing", Hud("PlayerLocationEnterText"));
+        Walk(0f);
+        Walk(5f);
+        Assert.Equal("Lobby", Hud("PlayerLocationEnterText"));
     }
 }
