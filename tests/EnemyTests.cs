@@ -67,7 +67,7 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     // The local player as InitializeGame spawns and wires it: the children Player.Awake caches, eight empty slots, the swing collider tagged "Melee".
-    static Player Me(GameManager gm, float x)
+    static Player Me(GameManager gm, float x, float y = 0f)
     {
         Host.Prefab("Mason", go =>
         {
@@ -87,7 +87,7 @@ public class EnemyTests : HostTest, IDisposable
             swing.transform.localPosition = new Vector3(0.2f, 0f, 0f);
             Child(Child(go, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
         });
-        var me = PhotonNetwork.Instantiate("Mason", new Vector3(x, 0f, 0f), Quaternion.identity, 0).GetComponent<Player>();
+        var me = PhotonNetwork.Instantiate("Mason", new Vector3(x, y, 0f), Quaternion.identity, 0).GetComponent<Player>();
         me.player.mainPlayer = true;
         me.melee.tag = "Melee";
         me.victoryController = gm.victoryController;
@@ -235,6 +235,28 @@ public class EnemyTests : HostTest, IDisposable
         Assert.False(z.blindSeek);
         Assert.True(Mathf.Abs(path[0].y) > 0.5f);
         Assert.True(new Vector2(1f, 0f) == path[path.Length - 1]);
+    }
+
+    [Fact]
+    public void ZombieTakesTheShortestWayThroughTheWalls()
+    {
+        var walls = new[] { 2.3f, 2.6f, 2f, 0.4f, 1.1f, 1f, 2f, 0.6f, 0.4f, 2.6f, 1.5f, 1.9f, 3.4f, 1.8f, 0.2f, 2.1f, 1.6f, 0.4f, 0.4f, 0.6f, 2.3f, 4.3f, 0.8f, 2f };
+        var gm = Level("Outbreak", g =>
+        {
+            for (int i = 0; i < walls.Length; i += 4) Wall(walls[i], walls[i + 1], walls[i + 2], walls[i + 3]);
+        });
+        Me(gm, 3.2f, 4.6f);
+        ZombiePrefab("Zombie", z => z.startupDetectionRadius = 50f);
+        var zed = Spawn(gm, 0.7f, 0.4f);
+        Host.Step();
+        float length = 0f;
+        Vector2 at = new Vector2(0.7f, 0.4f);
+        foreach (Vector2 p in Get<Vector2[]>(zed, "waypoints"))
+        {
+            length += (p - at).magnitude;
+            at = p;
+        }
+        Assert.Equal(7.139f, length, 2);
     }
 
     // The local player stands just in front of a zombie that attacks as arm sets.

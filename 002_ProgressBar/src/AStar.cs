@@ -48,8 +48,8 @@ internal static class AStar
                     if (!open.Contains(link))						//Om grannen inte finns med i listan "open", för över noden till listan med noder som ska undersökas ("open")
                     {
                         open.Add(link);
-                        open.UpdateItem(link);
                     }
+                    open.UpdateItem(link);
                 }
             }
         }
