@@ -161,6 +161,19 @@ public class EnemyTests : HostTest, IDisposable
         });
     }
 
+    // The player's barricade, a networked prefab, and the effects it sends.
+    static void Barricades()
+    {
+        Effects("Effect Smoke", "Effect Explosion");
+        Host.Prefab("Blocker", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+            go.AddComponent<Blocker>();
+        });
+    }
+
     static string Hud(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 
     [Fact]
@@ -669,7 +682,12 @@ public class EnemyTests : HostTest, IDisposable
         var me = Me(gm, 0f);
         Host.Run(0.1f);
         Assert.StartsWith("<color=white>CO2 Level:</color> <color=green>", Hud("PlayerToxicText"));
-        Host.Run(2f);
+        Host.Run(0.5f);
+        Assert.Contains("<color=yellow>", Hud("PlayerToxicText"));
+        Host.Run(0.5f);
+        Assert.Contains("<color=orange>", Hud("PlayerToxicText"));
+        Assert.False(me.player.poisoned);
+        Host.Run(1f);
         Assert.Equal("<color=white>CO2 Level:</color> <color=red>100%</color>", Hud("PlayerToxicText"));
         Assert.True(me.player.poisoned);
         me.transform.position = new Vector3(5f, 0f, 0f);
@@ -722,14 +740,7 @@ public class EnemyTests : HostTest, IDisposable
     public void BarricadeWearsUnderAZombieAndCollapses()
     {
         var gm = Level("Outbreak");
-        Effects("Effect Smoke", "Effect Explosion");
-        Host.Prefab("Blocker", go =>
-        {
-            go.AddComponent<PhotonView>();
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
-            go.AddComponent<Blocker>();
-        });
+        Barricades();
         gm.InstantiatePrefab("Blocker", Vector3.zero, Quaternion.identity);
         Body("Zed", "Zombie", 0.3f);
         Host.Run(2f);
@@ -739,6 +750,24 @@ public class EnemyTests : HostTest, IDisposable
         Host.Run(7.5f);
         Assert.True(blocker == null);
         Assert.NotNull(GameObject.Find("Effect Explosion(Clone)"));
+    }
+
+    [Fact]
+    public void BarricadeOnHardFallsSoonerAndAnyBarricadeGoesAfterTwentySeconds()
+    {
+        var gm = Level("Outbreak", g => g.gameDifficulty = 1);
+        Barricades();
+        gm.InstantiatePrefab("Blocker", Vector3.zero, Quaternion.identity);
+        gm.InstantiatePrefab("Blocker", new Vector3(5f, 0f, 0f), Quaternion.identity);
+        Body("Zed", "Zombie", 0.3f);
+        Host.Run(4.9f);
+        Assert.Equal(2, Object.FindObjectsOfType<Blocker>().Length);
+        Host.Run(0.2f);
+        Assert.Single(Object.FindObjectsOfType<Blocker>());
+        Host.Run(14.8f);
+        Assert.Single(Object.FindObjectsOfType<Blocker>());
+        Host.Run(0.2f);
+        Assert.Empty(Object.FindObjectsOfType<Blocker>());
     }
 
     [Fact]
