@@ -122,11 +122,12 @@ public class EnemyTests : HostTest, IDisposable
         foreach (string n in names) Host.Prefab(n, go => go.AddComponent<PhotonView>());
     }
 
-    static GameObject Body(string name, string tag, float x, float size = 0.2f)
+    // A networked body with just the tag a hazard looks for.
+    static GameObject Body(string name, string tag, float x)
     {
         var go = new GameObject(name, typeof(Rigidbody2D), typeof(PhotonView));
         go.tag = tag;
-        go.AddComponent<BoxCollider2D>().size = new Vector2(size, size);
+        go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
         go.transform.position = new Vector3(x, 0f, 0f);
         return go;
     }
@@ -146,6 +147,31 @@ public class EnemyTests : HostTest, IDisposable
         s.destroyOnSuccess = new GameObject[0];
         setup(s);
         return s;
+    }
+
+    // The launcher's networked prefabs: the grenade and its blast, a trigger box.
+    static void Grenades(bool hurtPlayer = false)
+    {
+        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
+        Host.Prefab("Grenade Explosion", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<ExplosionRadius>().hurtPlayer = hurtPlayer;
+        });
+    }
+
+    // The player's barricade, a networked prefab, and the effects it sends.
+    static void Barricades()
+    {
+        Effects("Effect Smoke", "Effect Explosion");
+        Host.Prefab("Blocker", go =>
+        {
+            go.AddComponent<PhotonView>();
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+            go.AddComponent<Blocker>();
+        });
     }
 
     static string Hud(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
@@ -183,9 +209,11 @@ public class EnemyTests : HostTest, IDisposable
         var gm = Level("Outbreak");
         var me = Me(gm, 1f);
         ZombiePrefab();
-        var z = Spawn(gm, 0f);
+        Zombie z = Spawn(gm, 0f), seeker = Spawn(gm, -5f);
+        seeker.endlessSeek = true;
         Host.Run(0.5f);
         Assert.Same(me.gameObject, z.targetPlayer);
+        Assert.Same(me.gameObject, seeker.targetPlayer);
         Assert.True(z.blindSeek);
         Assert.InRange(z.transform.position.x, 0.1f, 0.8f);
     }
@@ -220,6 +248,28 @@ public class EnemyTests : HostTest, IDisposable
         Assert.False(z.blindSeek);
         Assert.True(Mathf.Abs(path[0].y) > 0.5f);
         Assert.True(new Vector2(1f, 0f) == path[path.Length - 1]);
+    }
+
+    [Fact]
+    public void ZombieTakesTheShortestWayThroughTheWalls()
+    {
+        var walls = new[] { 2.3f, 2.6f, 2f, 0.4f, 1.1f, 1f, 2f, 0.6f, 0.4f, 2.6f, 1.5f, 1.9f, 3.4f, 1.8f, 0.2f, 2.1f, 1.6f, 0.4f, 0.4f, 0.6f, 2.3f, 4.3f, 0.8f, 2f };
+        var gm = Level("Outbreak", g =>
+        {
+            for (int i = 0; i < walls.Length; i += 4) Wall(walls[i], walls[i + 1], walls[i + 2], walls[i + 3]);
+        });
+        Me(gm, 3.2f, 4.6f);
+        ZombiePrefab("Zombie", z => z.startupDetectionRadius = 50f);
+        var zed = Spawn(gm, 0.7f, 0.4f);
+        Host.Step();
+        float length = 0f;
+        Vector2 at = new Vector2(0.7f, 0.4f);
+        foreach (Vector2 p in Get<Vector2[]>(zed, "waypoints"))
+        {
+            length += (p - at).magnitude;
+            at = p;
+        }
+        Assert.Equal(7.139f, length, 2);
     }
 
     // The local player stands just in front of a zombie that attacks as arm sets.
@@ -268,20 +318,34 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     [Fact]
-    public void BareHandedSwingHurtsStaggersAndBloodiesTheZombie()
+    public void SwingHurtsByWeaponStaggersAndBloodiesTheZombie()
     {
         var gm = Level("Outbreak");
         Effects("BloodStrike", "BloodCritical", "BloodStainSmall");
         var me = Me(gm, 0f);
-        ZombiePrefab("Zombie", z => z.startupSpeed = 0);
+        ZombiePrefab("Zombie", z =>
+        {
+            z.startupSpeed = 0;
+            z.GetComponent<Rigidbody2D>().mass = 1000f;
+            z.GetComponent<Rigidbody2D>().drag = 10f;
+        });
         var z = Spawn(gm, 0.28f);
         RewiredInput.Press("Aim");
         Host.Run(0.6f);
         RewiredInput.Press("Attack");
         Host.Run(0.1f);
-        Assert.Contains(z.enemy.health, new[] { 475, 450 });
+        int health = z.enemy.health;
+        Assert.Contains(health, new[] { 475, 450 });
         Assert.InRange(z.enemy.holdingTime, 0.8f, 1f);
         Assert.NotNull(GameObject.Find("BloodStainSmall(Clone)"));
+        me.player.inventory.items[0] = new InventoryItem(Items.Knife, 5);
+        me.player.inventory.equippedItem = 0;
+        RewiredInput.Release("Attack");
+        Host.Run(1.3f);
+        RewiredInput.Press("Attack");
+        Host.Run(0.1f);
+        Assert.Contains(health - z.enemy.health, new[] { 80, 160 });
+        Assert.Equal(4, me.player.inventory.items[0].count);
     }
 
     [Fact]
@@ -302,6 +366,26 @@ public class EnemyTests : HostTest, IDisposable
         Assert.Equal(1, me.player.kills);
         Assert.Equal(1, PhotonNetwork.player.customProperties["kills"]);
         Assert.Equal(45, PhotonNetwork.player.GetScore());
+    }
+
+    [Fact]
+    public void OnlineKillIsDealtOnceAndRemovedByTheMasterClient()
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonNetwork.CreateRoom("Mine");
+        Host.Run(0.1f);
+        var gm = Level("Outbreak");
+        Effects("Zombie Die", "Remains2", "BloodStain4");
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        Host.Step();
+        z.TakeDamage(300, true);
+        Assert.Equal(200, z.enemy.health);
+        z.TakeDamage(200, true);
+        Host.Step();
+        Assert.True(z == null);
+        Assert.NotNull(GameObject.Find("Zombie Die(Clone)"));
     }
 
     [Fact]
@@ -365,8 +449,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void ActiveSpawnerSendsAMonsterAtThePlayerFromAPointAwayFromThem()
     {
-        MonsterSpawn spawner = null;
-        var gm = Level("Outbreak", g => spawner = Spawner(s =>
+        var gm = Level("Outbreak", g => Spawner(s =>
         {
             s.activeSpawning = true;
             s.monsterList = new[] { 0 };
@@ -383,6 +466,31 @@ public class EnemyTests : HostTest, IDisposable
         Assert.InRange(z.transform.position.x, 9f, 11f);
         Assert.Same(me.gameObject, z.targetPlayer);
         Assert.NotNull(GameObject.Find("GreenStrike(Clone)"));
+    }
+
+    [Fact]
+    public void SpawnerSkipsAPointAZombieStandsOn()
+    {
+        var gm = Level("Outbreak", g => Spawner(s =>
+        {
+            s.activeSpawning = true;
+            s.timeBetweenSpawns = 1f;
+            s.monsterList = new[] { 0 };
+            s.spawnLocations = new[] { new GameObject("Taken"), new GameObject("Free") };
+            s.spawnLocations[1].transform.position = new Vector3(5f, 0f, 0f);
+        }));
+        Effects("GreenStrike");
+        Me(gm, 50f);
+        ZombiePrefab();
+        var sitter = Spawn(gm, 0f);
+        Host.Run(20.05f);
+        for (int i = 0; i < 2; i++)
+        {
+            var z = Array.Find(Object.FindObjectsOfType<Zombie>(), o => o != sitter);
+            Assert.InRange(z.transform.position.x, 4.5f, 5.5f);
+            Object.Destroy(z.gameObject);
+            Host.Run(1f);
+        }
     }
 
     [Fact]
@@ -426,11 +534,11 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void IntermissionEndsWithTheWaveTitleAndTheSurviveObjective()
     {
-        var horde = Onslaught();
+        Onslaught();
         Assert.Equal(0.6f, GameObject.Find("Sound - Ambient Rain").GetComponent<AmbientRain>().musicVolume);
         Host.Run(60.2f, 0.1f);
-        Assert.Equal("Begin Wave 1!", GameObject.Find("PlayerMiddleAlertText").GetComponent<Text>().text);
-        Assert.Equal("A Trivial Challenge", GameObject.Find("PlayerMiddleAlertTextTiny").GetComponent<Text>().text);
+        Assert.Equal("Begin Wave 1!", Hud("PlayerMiddleAlertText"));
+        Assert.Equal("A Trivial Challenge", Hud("PlayerMiddleAlertTextTiny"));
         Assert.Contains("Survive", Hud("PlayerObjectiveText"));
         Assert.Contains("Enemies Remaining: </color>2", Hud("PlayerHordeText"));
     }
@@ -444,8 +552,8 @@ public class EnemyTests : HostTest, IDisposable
         Host.Step();
         horde.deaths = 2;
         Host.Step();
-        Assert.Equal("Wave 1 Cleared!", GameObject.Find("PlayerMiddleAlertText").GetComponent<Text>().text);
-        Assert.Equal("Prepare for the next wave!\nClear Bonus: 60", GameObject.Find("PlayerMiddleAlertTextTiny").GetComponent<Text>().text);
+        Assert.Equal("Wave 1 Cleared!", Hud("PlayerMiddleAlertText"));
+        Assert.Equal("Prepare for the next wave!\nClear Bonus: 60", Hud("PlayerMiddleAlertTextTiny"));
         Assert.Contains("Prepare For Next Wave", Hud("PlayerObjectiveText"));
         Assert.Equal(60, PhotonNetwork.player.GetScore());
         Assert.True(z == null);
@@ -519,13 +627,7 @@ public class EnemyTests : HostTest, IDisposable
     public void GrenadeFliesUntilItHitsAWallAndExplodesWithItsDamage()
     {
         Level("Outbreak", g => Wall(1f, 0f, 0.2f, 2f));
-        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
-        Host.Prefab("Grenade Explosion", go =>
-        {
-            go.AddComponent<PhotonView>();
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<ExplosionRadius>();
-        });
+        Grenades();
         var grenade = PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 350, 3f });
         Host.Run(0.5f);
         Assert.InRange(grenade.transform.position.x, 0.6f, 0.65f);
@@ -541,8 +643,7 @@ public class EnemyTests : HostTest, IDisposable
     public void GrenadeWhoseFuseEndsAtAWallExplodesOnce()
     {
         Level("Outbreak", g => Wall(0f, 0f, 1f, 1f));
-        Host.Prefab("Grenade Bullet", go => go.AddComponent<PhotonView>().gameObject.AddComponent<Projectile>());
-        Host.Prefab("Grenade Explosion", go => go.AddComponent<PhotonView>().gameObject.AddComponent<ExplosionRadius>());
+        Grenades();
         PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 250, 0.01f });
         Host.Step();
         Assert.Single(Object.FindObjectsOfType<ExplosionRadius>());
@@ -553,12 +654,7 @@ public class EnemyTests : HostTest, IDisposable
     {
         var gm = Level("Outbreak");
         Effects("BloodStrike", "BloodStainSmall");
-        Host.Prefab("Grenade Explosion", go =>
-        {
-            go.AddComponent<PhotonView>();
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<ExplosionRadius>().hurtPlayer = true;
-        });
+        Grenades(true);
         var me = Me(gm, 0.3f);
         ZombiePrefab();
         Zombie z = Spawn(gm, -0.3f), late = Spawn(gm, -5f);
@@ -586,7 +682,12 @@ public class EnemyTests : HostTest, IDisposable
         var me = Me(gm, 0f);
         Host.Run(0.1f);
         Assert.StartsWith("<color=white>CO2 Level:</color> <color=green>", Hud("PlayerToxicText"));
-        Host.Run(2f);
+        Host.Run(0.5f);
+        Assert.Contains("<color=yellow>", Hud("PlayerToxicText"));
+        Host.Run(0.5f);
+        Assert.Contains("<color=orange>", Hud("PlayerToxicText"));
+        Assert.False(me.player.poisoned);
+        Host.Run(1f);
         Assert.Equal("<color=white>CO2 Level:</color> <color=red>100%</color>", Hud("PlayerToxicText"));
         Assert.True(me.player.poisoned);
         me.transform.position = new Vector3(5f, 0f, 0f);
@@ -639,14 +740,7 @@ public class EnemyTests : HostTest, IDisposable
     public void BarricadeWearsUnderAZombieAndCollapses()
     {
         var gm = Level("Outbreak");
-        Effects("Effect Smoke", "Effect Explosion");
-        Host.Prefab("Blocker", go =>
-        {
-            go.AddComponent<PhotonView>();
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
-            go.AddComponent<Blocker>();
-        });
+        Barricades();
         gm.InstantiatePrefab("Blocker", Vector3.zero, Quaternion.identity);
         Body("Zed", "Zombie", 0.3f);
         Host.Run(2f);
@@ -659,20 +753,52 @@ public class EnemyTests : HostTest, IDisposable
     }
 
     [Fact]
-    public void EnteringAZoneNamesItOnTheHud()
+    public void BarricadeOnHardFallsSoonerAndAnyBarricadeGoesAfterTwentySeconds()
+    {
+        var gm = Level("Outbreak", g => g.gameDifficulty = 1);
+        Barricades();
+        gm.InstantiatePrefab("Blocker", Vector3.zero, Quaternion.identity);
+        gm.InstantiatePrefab("Blocker", new Vector3(5f, 0f, 0f), Quaternion.identity);
+        Body("Zed", "Zombie", 0.3f);
+        Host.Run(4.9f);
+        Assert.Equal(2, Object.FindObjectsOfType<Blocker>().Length);
+        Host.Run(0.2f);
+        Assert.Single(Object.FindObjectsOfType<Blocker>());
+        Host.Run(14.8f);
+        Assert.Single(Object.FindObjectsOfType<Blocker>());
+        Host.Run(0.2f);
+        Assert.Empty(Object.FindObjectsOfType<Blocker>());
+    }
+
+    [Fact]
+    public void EnteringAZoneNamesItOnTheHudAndTheStartZoneAnnouncesOnlyOnReturn()
     {
         Level("Outbreak", g =>
         {
-            var zone = new GameObject("East Wing Zone").AddComponent<Location>();
-            zone.locationText = "East Wing";
-            zone.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            foreach (string n in new[] { "Lobby", "East Wing" })
+            {
+                var zone = new GameObject(n).AddComponent<Location>();
+                zone.locationText = n;
+                zone.applyAtStart = n == "Lobby";
+                zone.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+                zone.transform.position = new Vector3(n == "Lobby" ? 5f : 0f, 0f, 0f);
+            }
         });
-        var player = Body("Player", "Player", 5f);
-        Host.Step();
-        Assert.Equal("", Hud("PlayerLocationText"));
-        player.transform.position = Vector3.zero;
+        var player = Body("Player", "Player", 0f);
+        Assert.Equal("Lobby", Hud("PlayerLocationText"));
         Host.Run(0.1f);
         Assert.Equal("East Wing", Hud("PlayerLocationText"));
-        Assert.Equal("East Wing", GameObject.Find("PlayerLocationEnterText").GetComponent<Text>().text);
+        Assert.Equal("East Wing", Hud("PlayerLocationEnterText"));
+        void Walk(float x)
+        {
+            player.transform.position = new Vector3(x, 0f, 0f);
+            Host.Run(0.1f);
+        }
+        Walk(5f);
+        Assert.Equal("Lobby", Hud("PlayerLocationText"));
+        Assert.Equal("East Wing", Hud("PlayerLocationEnterText"));
+        Walk(0f);
+        Walk(5f);
+        Assert.Equal("Lobby", Hud("PlayerLocationEnterText"));
     }
 }
