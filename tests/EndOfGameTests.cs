@@ -1,6 +1,5 @@
 using System;
 using LORMETRO.Widgets.Table;
-using ProgressBar;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -243,23 +242,12 @@ public class EndOfGameTests : HostTest, IDisposable
         GameManager gm = null;
         Load(scene, () =>
         {
-            new GameObject("EventSystem", typeof(EventSystem));
-            new GameObject("Main Camera", typeof(Camera));
-            gm = new GameObject("GameScripts").AddComponent<GameManager>();
-            gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+            gm = Scenes.LevelHud();
             gm.clickSFX = new AudioClip();
             new GameObject("Fader", typeof(Image)).AddComponent<Fader>();
-            foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "Load Text", "InspectionText", "PlayerLocationText", "PlayerToxicText", "PlayerHordeText" }) new GameObject(n, typeof(Text));
-            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
-            new GameObject("BlockadeBar");
-            new GameObject("ProgressBarLabelInside", typeof(Image), typeof(ProgressBarBehaviour));
-            new GameObject("Nav", typeof(PolyNav2D));
-            new GameObject("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
-            new GameObject("Map Fader", typeof(Image));
-            new GameObject("Map", typeof(TORVATRA.DMMap));
-            new GameObject("Map Control", typeof(MapController));
-            new GameObject("InspectionView", typeof(Image));
-            new GameObject("Inspection", typeof(InspectionController));
+            foreach (string n in new[] { "Load Text", "PlayerLocationText", "PlayerToxicText", "PlayerHordeText" }) new GameObject(n, typeof(Text));
+            Scenes.Map();
+            Scenes.Inspection();
             var view = new GameObject("VictoryView").transform;
             new GameObject("Victory Image", typeof(Image)).transform.SetParent(view);
             foreach (string n in new[] { "A Button", "Y Button", "Left Bumper Button", "Right Bumper Button", "Back Button", "Victory Play Timer" }) new GameObject(n).transform.SetParent(view);
@@ -426,13 +414,6 @@ public class EndOfGameTests : HostTest, IDisposable
         Assert.Equal("<color=yellow>Playtime:</color> 00:01:05", shown.text);
     }
 
-    static Transform Child(Transform parent, string name, params Type[] types)
-    {
-        var t = new GameObject(name, types).transform;
-        t.SetParent(parent, false);
-        return t;
-    }
-
     // A player as the level spawns it ("Mason2": tag, body, what Player.Awake caches, eight empty slots).
     static Player Spawn(Vector3 at, bool mine = true)
     {
@@ -440,20 +421,7 @@ public class EndOfGameTests : HostTest, IDisposable
         {
             go.tag = "Player";
             go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-            go.AddComponent<Rigidbody2D>();
-            go.AddComponent<Animator>();
-            go.AddComponent<LineRenderer>();
-            var p = go.AddComponent<Player>();
-            p.photonView = go.AddComponent<PhotonView>();
-            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem(0, 0);
-            var t = go.transform;
-            Child(t, "PlayerSprite", typeof(SpriteRenderer));
-            foreach (string n in new[] { "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Child(t, n);
-            Child(t, "Melee", typeof(TrailRenderer));
-            Child(Child(t, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
-            var hint = Child(t, "Hint");
-            foreach (string n in new[] { "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR" }) Child(hint, n, typeof(SpriteRenderer));
-            Child(hint, "HintText", typeof(TextMesh));
+            Scenes.PlayerBody(go);
         });
         var me = PhotonNetwork.Instantiate("Mason2", at, Quaternion.identity, 0).GetComponent<Player>();
         me.player.mainPlayer = mine;
@@ -468,7 +436,7 @@ public class EndOfGameTests : HostTest, IDisposable
         zone.transform.position = new Vector3(5f, 0f, 0f);
         zone.AddComponent<CircleCollider2D>().isTrigger = true;
         zone.AddComponent<VictoryZone>();
-        return Child(zone.transform, "Readout", typeof(TextMesh)).GetComponent<TextMesh>();
+        return Scenes.Child(zone.transform, "Readout", typeof(TextMesh)).GetComponent<TextMesh>();
     }
 
     static void Move(Component c, float x)
