@@ -1,5 +1,4 @@
 using System;
-using ProgressBar;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -25,18 +24,8 @@ public class InventoryTests : HostTest, IDisposable
         GameManager gm = null;
         Load("Enkindle", () =>
         {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            new GameObject("Main Camera").AddComponent<Camera>();
-            gm = new GameObject("GameScripts").AddComponent<GameManager>();
-            gm.photonView = gm.gameObject.AddComponent<PhotonView>();
-            foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "InspectionText" }) new GameObject(n).AddComponent<Text>();
-            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text)).AddComponent<UITextFader>();
-            new GameObject("BlockadeBar");
-            new GameObject("ProgressBarLabelInside", typeof(Image)).AddComponent<ProgressBarBehaviour>();
-            new GameObject("Nav").AddComponent<PolyNav2D>();
-            new GameObject("Sound - Monster Music", typeof(AudioSource)).AddComponent<MonsterMusic>();
-            new GameObject("InspectionView").AddComponent<Image>();
-            new GameObject("Inspection").AddComponent<InspectionController>();
+            gm = Scenes.LevelHud();
+            Scenes.Inspection();
             var menus = new GameObject("Menus");
             menus.SetActive(false);
             gm.controlsController = menus.AddComponent<ControlsController>();
@@ -255,16 +244,9 @@ public class InventoryTests : HostTest, IDisposable
         Assert.True(rubble == null && door == null);
     }
 
-    static Transform Child(Transform parent, string name, params Type[] types)
-    {
-        var t = new GameObject(name, types).transform;
-        t.SetParent(parent, false);
-        return t;
-    }
-
     static void Ui<T>(Transform parent, params string[] names) where T : Component
     {
-        foreach (string n in names) Child(parent, n, typeof(T));
+        foreach (string n in names) Scenes.Child(parent, n, typeof(T));
     }
 
     static bool Showing(string name) { return GameObject.Find(name) != null; }
@@ -279,20 +261,7 @@ public class InventoryTests : HostTest, IDisposable
         Host.Prefab("Mason2", go =>
         {
             go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-            go.AddComponent<Rigidbody2D>();
-            go.AddComponent<Animator>();
-            go.AddComponent<LineRenderer>();
-            var p = go.AddComponent<Player>();
-            p.photonView = go.AddComponent<PhotonView>();
-            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem(0, 0);
-            var t = go.transform;
-            Child(t, "PlayerSprite", typeof(SpriteRenderer));
-            foreach (string n in new[] { "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Child(t, n);
-            Child(t, "Melee", typeof(TrailRenderer));
-            Child(Child(t, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
-            var hint = Child(t, "Hint");
-            Ui<SpriteRenderer>(hint, "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR");
-            Child(hint, "HintText", typeof(TextMesh));
+            Scenes.PlayerBody(go);
         });
         var me = PhotonNetwork.Instantiate("Mason2", Vector3.zero, Quaternion.identity, 0).GetComponent<Player>();
         me.player.mainPlayer = true;
@@ -440,14 +409,14 @@ public class InventoryTests : HostTest, IDisposable
         var t = new GameObject("InventoryView").transform;
         for (int i = 1; i <= 8; i++)
         {
-            Child(t, "Slot" + i + "Button", typeof(Image), typeof(Button));
+            Scenes.Child(t, "Slot" + i + "Button", typeof(Image), typeof(Button));
             Ui<Image>(t, "Slot" + i, "Slot" + i + "Crosshair", "Slot" + i + "Image");
             Ui<Text>(t, "Slot" + i + "Name", "Slot" + i + "Count");
         }
         Ui<Button>(t, "Exit", "Equip Weapon", "Use", "Discard", "Combine");
         Ui<Image>(t, "VitalSigns", "CharLogo", "CharLogoBig", "EquipImage", "Selected Image");
         Ui<Text>(t, "PlayerNameText", "HealthText", "EquipText", "Selected Description");
-        var choice = Child(t, "Choice Background");
+        var choice = Scenes.Child(t, "Choice Background");
         Ui<Button>(choice, "Yes Choice", "No Choice");
         Ui<Text>(choice, "Choice Text");
         var bag = new GameObject("Inventory").AddComponent<InventoryController>();
