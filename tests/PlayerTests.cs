@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using ExitGames.Client.Photon;
-using ProgressBar;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
@@ -35,29 +33,19 @@ public class PlayerTests : HostTest, IDisposable
         go.tag = "Player";
         go.layer = 8;
         go.AddComponent<CircleCollider2D>().radius = 0.1f;
-        go.AddComponent<Rigidbody2D>().drag = 200f;
-        go.AddComponent<Animator>();
-        go.AddComponent<LineRenderer>();
         go.AddComponent<TORVATRA.DMMapIcon>();
-        var p = go.AddComponent<Player>();
-        p.photonView = go.AddComponent<PhotonView>();
+        var p = Scenes.PlayerBody(go);
+        go.GetComponent<Rigidbody2D>().drag = 200f;
         foreach (FieldInfo f in typeof(Player).GetFields())
         {
             if (f.FieldType == typeof(AudioClip)) f.SetValue(p, new AudioClip { name = f.Name });
             if (f.FieldType == typeof(Sprite)) f.SetValue(p, new Sprite { name = f.Name });
         }
-        for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem();
         var t = go.transform;
-        foreach (string n in new[] { "PlayerSprite", "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Make(n, t, typeof(SpriteRenderer));
-        var melee = Make("Melee", t, typeof(CircleCollider2D));
+        var melee = t.Find("Melee").gameObject.AddComponent<CircleCollider2D>();
         melee.transform.localPosition = new Vector3(0.2f, 0f, 0f);
-        melee.GetComponent<CircleCollider2D>().isTrigger = true;
-        melee.GetComponent<CircleCollider2D>().radius = 0.1f;
-        Make("Trail", melee.transform, typeof(TrailRenderer));
-        Make("SpinnerText", Make("LoadingIndicator", t).transform, typeof(TextMesh));
-        var hint = Make("Hint", t).transform;
-        foreach (string n in new[] { "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR" }) Make(n, hint, typeof(SpriteRenderer));
-        Make("HintText", hint, typeof(TextMesh));
+        melee.isTrigger = true;
+        melee.radius = 0.1f;
         Make("Flashlight", t, typeof(Light)).tag = "Flashlight";
         Make("Muzzleflash", t, typeof(Light)).tag = "Muzzleflash";
         Make("NoticeIcon", t, typeof(SpriteRenderer)).tag = "NoticeIcon";
@@ -95,22 +83,10 @@ public class PlayerTests : HostTest, IDisposable
         Host.Prefab(new[] { "Mason2", "Alendra2", "Ethan2", "Quies2" }[chr], Body);
         Load(scene, () =>
         {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-            gm = new GameObject("GameScripts").AddComponent<GameManager>();
-            gm.photonView = gm.gameObject.AddComponent<PhotonView>();
-            foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "InspectionText" }) new GameObject(n).AddComponent<Text>();
-            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text)).AddComponent<UITextFader>();
-            new GameObject("BlockadeBar");
-            new GameObject("ProgressBarLabelInside", typeof(Image)).AddComponent<ProgressBarBehaviour>();
-            new GameObject("Nav").AddComponent<PolyNav2D>();
-            new GameObject("Sound - Monster Music", typeof(AudioSource)).AddComponent<MonsterMusic>();
-            new GameObject("Map").AddComponent<TORVATRA.DMMap>().configs.AddRange(new[] { new TORVATRA.DMMapConfig(), new TORVATRA.DMMapConfig() });
-            new GameObject("InspectionView").AddComponent<Image>();
-            new GameObject("Inspection").AddComponent<InspectionController>();
+            gm = Scenes.LevelHud();
+            Scenes.Map();
+            Scenes.Inspection();
             new GameObject("Spawn").tag = "Spawn";
-            new GameObject("Map Fader").AddComponent<Image>().color = Color.clear;
-            new GameObject("Map Control").AddComponent<MapController>();
             var views = new GameObject("Views");
             views.SetActive(false);
             foreach (FieldInfo f in typeof(GameManager).GetFields())
