@@ -1,7 +1,5 @@
 using System;
-using ProgressBar;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
@@ -28,16 +26,9 @@ public class EnemyTests : HostTest, IDisposable
         GameManager gm = null;
         Load(scene, () =>
         {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            new GameObject("Main Camera").AddComponent<Camera>();
-            gm = new GameObject("GameScripts").AddComponent<GameManager>();
-            gm.photonView = gm.gameObject.AddComponent<PhotonView>();
-            foreach (string n in new[] { "Map Location", "PlayerObjectiveText", "PlayerHordeText", "PlayerToxicText", "PlayerLocationText" }) new GameObject(n).AddComponent<Text>();
-            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text)).AddComponent<UITextFader>();
-            new GameObject("BlockadeBar");
-            new GameObject("ProgressBarLabelInside", typeof(Image)).AddComponent<ProgressBarBehaviour>();
-            new GameObject("Nav").AddComponent<PolyNav2D>();
-            new GameObject("Sound - Monster Music", typeof(AudioSource)).AddComponent<MonsterMusic>().music = new[] { new AudioClip() };
+            gm = Scenes.LevelHud();
+            foreach (string n in new[] { "PlayerHordeText", "PlayerToxicText", "PlayerLocationText" }) new GameObject(n).AddComponent<Text>();
+            Object.FindObjectOfType<MonsterMusic>().music = new[] { new AudioClip() };
             new GameObject("Sound - Ambient Rain", typeof(AudioSource)).AddComponent<AmbientRain>().onslaughtMusic = new[] { new AudioClip() };
             var menus = new GameObject("Menus");
             menus.SetActive(false);
@@ -59,13 +50,6 @@ public class EnemyTests : HostTest, IDisposable
         Host.Run(0.1f);
     }
 
-    static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     // The local player as InitializeGame spawns and wires it: the children Player.Awake caches, eight empty slots, the swing collider tagged "Melee".
     static Player Me(GameManager gm, float x, float y = 0f)
     {
@@ -74,18 +58,11 @@ public class EnemyTests : HostTest, IDisposable
             go.tag = "Player";
             go.layer = LayerMask.NameToLayer("Players");
             go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-            go.AddComponent<Rigidbody2D>();
-            go.AddComponent<LineRenderer>();
-            var p = go.AddComponent<Player>();
-            p.photonView = go.AddComponent<PhotonView>();
-            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem(0, 0);
-            Child(go, "PlayerSprite", typeof(SpriteRenderer));
-            foreach (string n in new[] { "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim", "Hint" }) Child(go, n);
-            var swing = Child(go, "Melee", typeof(TrailRenderer)).AddComponent<CircleCollider2D>();
+            Scenes.PlayerBody(go);
+            var swing = go.transform.Find("Melee").gameObject.AddComponent<CircleCollider2D>();
             swing.radius = 0.1f;
             swing.isTrigger = true;
             swing.transform.localPosition = new Vector3(0.2f, 0f, 0f);
-            Child(Child(go, "LoadingIndicator"), "SpinnerText", typeof(TextMesh));
         });
         var me = PhotonNetwork.Instantiate("Mason", new Vector3(x, y, 0f), Quaternion.identity, 0).GetComponent<Player>();
         me.player.mainPlayer = true;
