@@ -20,12 +20,10 @@ public class GameManagerTests : HostTest
     // "GameScripts" with its view, clips, event system and fader, as every scene holds them.
     void Scripts()
     {
-        gm = Make("GameScripts").AddComponent<GameManager>();
-        gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+        gm = Scenes.Scripts();
         gm.clickSFX = new AudioClip();
         gm.waveStartSFX = new AudioClip();
         gm.waveEndSFX = new AudioClip();
-        Make("EventSystem", typeof(EventSystem));
         Make("Fader", typeof(Image)).AddComponent<Fader>();
     }
 
@@ -55,15 +53,9 @@ public class GameManagerTests : HostTest
             idle.SetActive(false);
             foreach (var f in typeof(GameManager).GetFields().Where(f => f.Name.EndsWith("Controller") && f.Name != "chatBoxController" && f.Name != "mapController")) f.SetValue(gm, idle.AddComponent(f.FieldType));
             Set(gm.ingameOptionsController, "gameManager", gm);
-            foreach (string n in new[] { "Load Text", "Map Location", "PlayerObjectiveText" }) Make(n, typeof(Text));
-            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) Make(n, typeof(Text), typeof(UITextFader));
-            Make("BlockadeBar");
-            Make("ProgressBarLabelInside", typeof(Image), typeof(ProgressBar.ProgressBarBehaviour));
-            Make("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
-            Make("Nav", typeof(PolyNav2D));
-            Make("Map Fader", typeof(Image)).GetComponent<Image>().color = Color.clear;
-            Make("Map Control", typeof(MapController));
-            Make("Map", typeof(TORVATRA.DMMap)).GetComponent<TORVATRA.DMMap>().configs.AddRange(new[] { new TORVATRA.DMMapConfig(), new TORVATRA.DMMapConfig() });
+            Make("Load Text", typeof(Text));
+            Scenes.Hud();
+            Scenes.Map();
             Make("Main Camera", typeof(Camera)).tag = "MainCamera";
             Spawn(3f, 4f);
             extra?.Invoke();
@@ -81,19 +73,9 @@ public class GameManagerTests : HostTest
     static void Character(GameObject go)
     {
         go.AddComponent<BoxCollider2D>();
-        go.AddComponent<Rigidbody2D>();
-        go.AddComponent<LineRenderer>();
         go.AddComponent<TORVATRA.DMMapIcon>();
-        var p = go.AddComponent<Player>();
-        p.photonView = go.AddComponent<PhotonView>();
-        for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem();
-        foreach (string n in new[] { "PlayerSprite", "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim", "Melee", "LoadingIndicator", "Hint" }) Child(go.transform, n, n == "Melee" ? typeof(TrailRenderer) : typeof(SpriteRenderer));
-        Child(go.transform.Find("LoadingIndicator"), "SpinnerText", typeof(TextMesh));
-        foreach (string n in new[] { "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR" }) Child(go.transform.Find("Hint"), n, typeof(SpriteRenderer));
-        Child(go.transform.Find("Hint"), "HintText", typeof(TextMesh));
+        Scenes.PlayerBody(go);
     }
-
-    static void Child(Transform parent, string name, Type component) { Make(name, component).transform.SetParent(parent); }
 
     // Connects and enters a room with other players: this client's own (it is master) or the host's; each player
     // gets spawn point 0 and 100 health, as the lobby gives them.
