@@ -18,15 +18,12 @@ public class SinglePlayerTests : HostTest
     // plus the event system and the fader every scene holds.
     static GameManager Scripts()
     {
-        var go = new GameObject("GameScripts");
-        var gm = go.AddComponent<GameManager>();
-        gm.photonView = go.AddComponent<PhotonView>();
+        var gm = Scenes.Scripts();
         foreach (FieldInfo f in typeof(GameManager).GetFields())
         {
             if (f.FieldType == typeof(Sprite)) f.SetValue(gm, new Sprite { name = f.Name });
         }
         gm.clickSFX = new AudioClip();
-        new GameObject("EventSystem").AddComponent<EventSystem>();
         new GameObject("Fader", typeof(Image)).AddComponent<Fader>();
         return gm;
     }
@@ -94,13 +91,9 @@ public class SinglePlayerTests : HostTest
         {
             if (f.Name.EndsWith("Controller") && f.Name != "chatBoxController" && f.Name != "mapController") f.SetValue(gm, views.AddComponent(f.FieldType));
         }
-        foreach (string n in new[] { "Load Text", "Map Location", "PlayerObjectiveText" }) Make(n, null, null, typeof(Text));
-        foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) Make(n, null, null, typeof(Text), typeof(UITextFader));
-        Make("BlockadeBar");
-        Make("ProgressBarLabelInside", null, null, typeof(Image), typeof(ProgressBar.ProgressBarBehaviour));
-        Make("Sound - Monster Music", null, null, typeof(AudioSource), typeof(MonsterMusic));
-        Make("Nav", null, null, typeof(PolyNav2D));
-        Make("Map", null, null, typeof(TORVATRA.DMMap)).GetComponent<TORVATRA.DMMap>().configs.AddRange(new[] { new TORVATRA.DMMapConfig(), new TORVATRA.DMMapConfig() });
+        Make("Load Text", null, null, typeof(Text));
+        Scenes.Hud();
+        Scenes.Map();
         Make("Main Camera", null, null, typeof(Camera)).tag = "MainCamera";
         var spawn = Make("Spawn");
         spawn.tag = "Spawn";
@@ -109,17 +102,7 @@ public class SinglePlayerTests : HostTest
         Host.Prefab(character, go =>
         {
             go.AddComponent<BoxCollider2D>();
-            go.AddComponent<Rigidbody2D>();
-            go.AddComponent<LineRenderer>();
-            var p = go.AddComponent<Player>();
-            p.photonView = go.AddComponent<PhotonView>();
-            for (int i = 0; i < 8; i++) p.player.inventory.items[i] = new InventoryItem();
-            foreach (string n in new[] { "PlayerSprite", "PlayerRunSprite", "PlayerWalkSprite", "LaserDot", "MuzzleFlashAnim" }) Make(n, go.transform, null, typeof(SpriteRenderer));
-            Make("Melee", go.transform, null, typeof(TrailRenderer));
-            Make("SpinnerText", Make("LoadingIndicator", go.transform).transform, null, typeof(TextMesh));
-            Transform hint = Make("Hint", go.transform).transform;
-            foreach (string n in new[] { "HintSpriteBackground", "HintSpriteUL", "HintSpriteUR", "HintSpriteBL", "HintSpriteBR" }) Make(n, hint, null, typeof(SpriteRenderer));
-            Make("HintText", hint, null, typeof(TextMesh));
+            Scenes.PlayerBody(go);
         });
     }
 
