@@ -24,15 +24,6 @@ public class LobbyTests : HostTest
     // The row of a table the lobby keeps (hidden tables are not found by name): "playerListview2" or "ListView2".
     static Datum Row(string table, int i) { return Get<Table>(Nm, table).data[i]; }
 
-    // The "GameScripts" object with the GameManager, as every scene holds it, and the event system.
-    static GameManager Scripts()
-    {
-        new GameObject("EventSystem", typeof(EventSystem));
-        var gm = new GameObject("GameScripts").AddComponent<GameManager>();
-        gm.photonView = gm.gameObject.AddComponent<PhotonView>();
-        return gm;
-    }
-
     // Registers the "GameSetup" scene with the objects NetworkManager looks up and the UI events the scene wires to
     // it, and the voice prefab it spawns; extra adds objects a test needs.
     static void AddLobby(Action<NetworkManager> extra = null)
@@ -43,7 +34,7 @@ public class LobbyTests : HostTest
         });
         Host.AddScene("GameSetup", () =>
         {
-            Scripts();
+            Scenes.Scripts();
             new GameObject("Fader", typeof(Image), typeof(Fader));
             new GameObject("SteamInventoryService", typeof(SteamInventoryService));
             foreach (string n in Plain.Split('|')) new GameObject(n);
@@ -128,7 +119,7 @@ public class LobbyTests : HostTest
         ChatboxController chat = null;
         Load("Lab", () =>
         {
-            Scripts().enabled = false;
+            Scenes.Scripts().enabled = false;
             var log = new GameObject("Event Log");
             new GameObject("Event List Text", typeof(Text)).transform.SetParent(log.transform);
             new GameObject("Scrollbar Vertical", typeof(Scrollbar)).transform.SetParent(log.transform);
