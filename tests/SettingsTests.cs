@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Rewired.UI.ControlMapper;
-using TORVATRA;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -39,9 +38,7 @@ public class SettingsTests : HostTest
     // What every scene with the game manager holds: event system, "GameScripts", fader, busy icon.
     static GameManager Scripts()
     {
-        new GameObject("EventSystem", typeof(EventSystem));
-        var gm = new GameObject("GameScripts").AddComponent<GameManager>();
-        gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+        var gm = Scenes.Scripts();
         gm.clickSFX = new AudioClip();
         new GameObject("Fader", typeof(Image), typeof(Fader));
         new GameObject("Load Text", typeof(Text));
@@ -100,16 +97,9 @@ public class SettingsTests : HostTest
         {
             gm = Scripts();
             gm.firstTimeSetupDone = true;
-            new GameObject("Map Location", typeof(Text));
             new GameObject("Spawn").tag = "Spawn";
-            foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
-            new GameObject("PlayerObjectiveText", typeof(Text));
-            Make("ProgressBarLabelInside", new GameObject("BlockadeBar").transform, typeof(Image), typeof(ProgressBar.ProgressBarBehaviour));
-            new GameObject("Map", typeof(DMMap));
-            W<Image>("Map Fader").color = Color.clear;
-            new GameObject("Map Controller", typeof(MapController));
-            new GameObject("Nav", typeof(PolyNav2D));
-            new GameObject("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
+            Scenes.Hud();
+            Scenes.Map();
             new GameObject("Rain", typeof(AudioSource), typeof(AmbientRain));
 
             var view = new GameObject("OptionsView").transform;
