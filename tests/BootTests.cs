@@ -1,5 +1,4 @@
 using ExitGames.Client.Photon;
-using ProgressBar;
 using Rewired.UI.ControlMapper;
 using TypeWriter;
 using UnityEngine;
@@ -81,10 +80,8 @@ public class BootTests : HostTest
     // What every menu scene holds: "GameScripts" (GameManager and its PhotonView), an EventSystem, a canvas raycaster and the Fader's overlay.
     void Basics()
     {
-        gm = new GameObject("GameScripts").AddComponent<GameManager>();
-        gm.photonView = gm.gameObject.AddComponent<PhotonView>();
+        gm = Scenes.Scripts();
         gm.clickSFX = new AudioClip();
-        new GameObject("EventSystem", typeof(EventSystem));
         ray = new GameObject("Canvas").AddComponent<GraphicRaycaster>();
         fader = new GameObject("Fader", typeof(Image)).AddComponent<Fader>();
     }
@@ -119,13 +116,7 @@ public class BootTests : HostTest
         Basics();
         caption = Txt("Load Text");
         new GameObject("Load Spinner");
-        Txt("Map Location");
-        Txt("PlayerObjectiveText");
-        foreach (string n in new[] { "PlayerMiddleAlertText", "PlayerMiddleAlertTextTiny", "PlayerLocationEnterText" }) new GameObject(n, typeof(Text), typeof(UITextFader));
-        new GameObject("BlockadeBar");
-        new GameObject("ProgressBarLabelInside", typeof(Image), typeof(ProgressBarBehaviour));
-        new GameObject("Sound - Monster Music", typeof(AudioSource), typeof(MonsterMusic));
-        new GameObject("Nav", typeof(PolyNav2D));
+        Scenes.Hud();
     }
 
     static Text Txt(string name) { return new GameObject(name).AddComponent<Text>(); }
