@@ -279,7 +279,7 @@ public class EndOfGameTests : HostTest, IDisposable
     public void EndScreenStartsHiddenAndItsExitLeavesForTheMainMenu()
     {
         Host.AddScene("MainMenu", null);
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         var vc = gm.victoryController;
         Assert.NotNull(vc);
         Assert.Null(Find("VictoryView"));
@@ -294,8 +294,8 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void VictoryCallShowsTheEndScreenOverTheHud()
     {
-        var gm = Level("Outbreak");
-        gm.SetRoomProperty("Level", "Outbreak");
+        var gm = Level(Scenes.Scenario1);
+        gm.SetRoomProperty("Level", Scenes.Scenario1);
         gm.photonView.RPC("Victory", PhotonTargets.All);
         Assert.True(gm.victoryController.inUse);
         Assert.True(Find("VictoryView"));
@@ -311,7 +311,7 @@ public class EndOfGameTests : HostTest, IDisposable
     {
         SteamStatsAndAchievements ssa = null;
         foreach (string n in new[] { "CHASMAL_CLEARS", "MIASMA_CLEARS", "ENKINDLE_CLEARS" }) SteamUserStats.s_Stored[n] = 1;
-        var gm = Level("Outbreak", () => ssa = Stats());
+        var gm = Level(Scenes.Scenario1, () => ssa = Stats());
         gm.gameDifficulty = 1;
         PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "kills", 1 } });
         Host.Step();
@@ -319,7 +319,7 @@ public class EndOfGameTests : HostTest, IDisposable
         gm.victoryController.Enable(2);
         gm.victoryController.Enable(2);
         Host.Step();
-        foreach (string n in new[] { "SCENARIOS_CLEARED", "HARD_CLEARS", "PACIFISM_CLEARS", "OUTBREAK_CLEARS", "ALL_SCN_CLEAR" }) Assert.Equal(1, SteamUserStats.s_Stored[n]);
+        foreach (string n in new[] { "SCENARIOS_CLEARED", "HARD_CLEARS", "PACIFISM_CLEARS", Scenes.Scenario1.ToUpper() + "_CLEARS", "ALL_SCN_CLEAR" }) Assert.Equal(1, SteamUserStats.s_Stored[n]);
         Assert.Equal(0, SteamUserStats.s_Stored["NORMAL_CLEARS"]);
         Assert.Same(gm.victoryController.victoryBanner, Find("Victory Image").GetComponent<Image>().sprite);
     }
@@ -342,7 +342,7 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void ScoreboardShowsEachPlayersNameCharacterHealthKillsAndAccuracy()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         PhotonNetwork.player.name = "Ann";
         PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "chr", 1 }, { "Health", 20 }, { "MaxHealth", 100 }, { "Poison", 0 }, { "kills", 3 }, { "svalid", 1 }, { "sfire", 4 } });
         gm.victoryController.Enable(2);
@@ -358,7 +358,7 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void ScoreToggleHidesAndShowsTheTableAndBanner()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         gm.victoryController.Enable(2);
         string[] parts = { "Scores ListView2", "Main Victory FadeOut", "Victory Options Gradient", "Victory Controls Gradient", "Victory Image", "Victory Play Timer" };
         Click(Find("Score Toggle"));
@@ -370,7 +370,7 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void EndScreenHidesUnderAMenuAndComesBackOnResume()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         gm.victoryController.Enable(2);
         string[] parts = { "Exit Victory", "Score Toggle", "Scores ListView2", "Victory Image", "A Button", "Back Button", "Victory Play Timer" };
         gm.victoryController.ShowHideAll(false);
@@ -385,7 +385,7 @@ public class EndOfGameTests : HostTest, IDisposable
     {
         Host.AddScene("MainMenu", null);
         GameOverController over = null;
-        var gm = Level("Outbreak", () =>
+        var gm = Level(Scenes.Scenario1, () =>
         {
             new GameObject("GameOverView");
             new GameObject("Exit GameOver", typeof(Button));
@@ -406,7 +406,7 @@ public class EndOfGameTests : HostTest, IDisposable
     public void PlaytimeShowsOnTheEndScreen()
     {
         Text shown = null;
-        var gm = Level("Outbreak", () => new GameObject("Timer").AddComponent<IngameTimeElapsed>().displayText = shown = new GameObject("Playtime", typeof(Text)).GetComponent<Text>());
+        var gm = Level(Scenes.Scenario1, () => new GameObject("Timer").AddComponent<IngameTimeElapsed>().displayText = shown = new GameObject("Playtime", typeof(Text)).GetComponent<Text>());
         Host.Run(65f, 0.1f);
         Assert.Equal("", shown.text);
         gm.victoryController.Enable(2);
@@ -449,7 +449,7 @@ public class EndOfGameTests : HostTest, IDisposable
     public void EvacZoneCountsThePlayersInsideAndWinsWhenAllAreIn()
     {
         TextMesh readout = null;
-        var gm = Level("Outbreak", () => readout = Zone());
+        var gm = Level(Scenes.Scenario1, () => readout = Zone());
         Player a = Spawn(Vector3.zero), b = Spawn(new Vector3(-2f, 0f, 0f), false);
         Host.Run(1.1f);
         Assert.Equal("Evac Zone\n0/2", readout.text);
@@ -471,7 +471,7 @@ public class EndOfGameTests : HostTest, IDisposable
     {
         GameObject zombie = null;
         TextMesh readout = null;
-        var gm = Level("Outbreak", () =>
+        var gm = Level(Scenes.Scenario1, () =>
         {
             readout = Zone();
             zombie = new GameObject("Zombie", typeof(CircleCollider2D), typeof(Rigidbody2D));
@@ -492,7 +492,7 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void SpectatingStartsOnTheLocalPlayerAndCyclesThroughAll()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Player other = Spawn(new Vector3(4f, 0f, 0f), false), me = Spawn(Vector3.zero);
         gm.victoryController.Enable(2);
         gm.firstTimeSetupDone = true;
@@ -521,7 +521,7 @@ public class EndOfGameTests : HostTest, IDisposable
         SteamInventory.Add(new SteamItemDef_t(200), 1);
         SteamInventory.Add(new SteamItemDef_t(305), 1);
         SteamInventoryService sis = null;
-        Level("Outbreak", () => sis = Items());
+        Level(Scenes.Scenario1, () => sis = Items());
         Host.Step();
         PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "ew", "Handgun" }, { "ea", "Handgun Bullets" }, { "eh", "Gold Salve" } });
         Player me = Spawn(Vector3.zero);
@@ -544,7 +544,7 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void ScoreboardNamesEachHealthState()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         gm.victoryController.Enable(2);
         var table = Find("Scores ListView2").GetComponent<Table>();
         foreach (var (health, poison, shown) in new[] { (0, 1, "<color=white>Dead</color>"), (20, 1, "<color=magenta>Poison</color>"), (40, 0, "<color=orange>Caution</color>"), (60, 0, "<color=yellow>Warning</color>"), (75, 0, "<color=green>Fine</color>") })
@@ -558,7 +558,7 @@ public class EndOfGameTests : HostTest, IDisposable
     [Fact]
     public void OnlineScoreboardColoursEachRoleAndTheHostMayContinueWithTheParty()
     {
-        var gm = Level("Outbreak", null, true);
+        var gm = Level(Scenes.Scenario1, null, true);
         var bob = PhotonServer.AddPlayer("Bob");
         Host.Run(0.1f);
         Props(PhotonNetwork.player, 0, 100);

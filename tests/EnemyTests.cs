@@ -156,7 +156,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void EnemyLevelRaisesHealthAndStartSetsTheZombieUp()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         ZombiePrefab();
         Zombie strong = Spawn(gm, 0f, 0f, 7), plain = Spawn(gm, 3f);
         Host.Step();
@@ -169,7 +169,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void ZombiesStandStillOnceTheGameIsWon()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         var me = Me(gm, 1f);
         ZombiePrefab();
         var z = Spawn(gm, 0f);
@@ -183,7 +183,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void ZombieSeesThePlayerAndWalksStraightAtThem()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         var me = Me(gm, 1f);
         ZombiePrefab();
         Zombie z = Spawn(gm, 0f), seeker = Spawn(gm, -5f);
@@ -200,7 +200,7 @@ public class EnemyTests : HostTest, IDisposable
     {
         JoinOnline("Host");
         ZombiePrefab();
-        Level("Outbreak", g => Object.Instantiate(Resources.Load("Zombie")));
+        Level(Scenes.Scenario1, g => Object.Instantiate(Resources.Load("Zombie")));
         var z = Object.FindObjectOfType<Zombie>();
         void Receive(float x) { Call(z, "OnPhotonSerializeView", new PhotonStream(false, new object[] { new Vector3(x, 0f, 0f), Quaternion.identity }), default(PhotonMessageInfo)); }
         Receive(1f);
@@ -216,7 +216,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void ZombieRoutesAroundAWallToThePlayer()
     {
-        var gm = Level("Outbreak", g => Wall(0.5f, 0f, 0.1f, 1f));
+        var gm = Level(Scenes.Scenario1, g => Wall(0.5f, 0f, 0.1f, 1f));
         Me(gm, 1f);
         ZombiePrefab();
         var z = Spawn(gm, 0f);
@@ -231,7 +231,7 @@ public class EnemyTests : HostTest, IDisposable
     public void ZombieTakesTheShortestWayThroughTheWalls()
     {
         var walls = new[] { 2.3f, 2.6f, 2f, 0.4f, 1.1f, 1f, 2f, 0.6f, 0.4f, 2.6f, 1.5f, 1.9f, 3.4f, 1.8f, 0.2f, 2.1f, 1.6f, 0.4f, 0.4f, 0.6f, 2.3f, 4.3f, 0.8f, 2f };
-        var gm = Level("Outbreak", g =>
+        var gm = Level(Scenes.Scenario1, g =>
         {
             for (int i = 0; i < walls.Length; i += 4) Wall(walls[i], walls[i + 1], walls[i + 2], walls[i + 3]);
         });
@@ -252,7 +252,7 @@ public class EnemyTests : HostTest, IDisposable
     // The local player stands just in front of a zombie that attacks as arm sets.
     static (Zombie z, Player me) Attacked(Action<Zombie> arm)
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Effects("BloodStrike", "BloodStainSmall", "ToxicAttack");
         var me = Me(gm, 0.25f);
         ZombiePrefab("Zombie", arm);
@@ -297,7 +297,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void SwingHurtsByWeaponStaggersAndBloodiesTheZombie()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Effects("BloodStrike", "BloodCritical", "BloodStainSmall");
         var me = Me(gm, 0f);
         ZombiePrefab("Zombie", z =>
@@ -352,7 +352,7 @@ public class EnemyTests : HostTest, IDisposable
         Host.Run(0.1f);
         PhotonNetwork.CreateRoom("Mine");
         Host.Run(0.1f);
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Effects("Zombie Die", "Remains2", "BloodStain4");
         ZombiePrefab();
         var z = Spawn(gm, 0f);
@@ -369,7 +369,7 @@ public class EnemyTests : HostTest, IDisposable
     public void DeadZombieDropsItsItemsLeavesRemainsAndCountsForTheHorde()
     {
         MonsterSpawn horde = null;
-        var gm = Level("Outbreak", g => horde = Spawner(s => s.isHorde = true));
+        var gm = Level(Scenes.Scenario1, g => horde = Spawner(s => s.isHorde = true));
         Effects("Zombie Die", "Remains2", "BloodStain4", "Green Potion");
         ZombiePrefab("Zombie", z => z.startupDropItems = new[] { new InventoryItem(Items.GreenHerb, 2) });
         var zed = Spawn(gm, 0f);
@@ -384,7 +384,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void HitZombieTurnsOnItsAttackerAndIsPushedBackWhileStaggered()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         var me = Me(gm, 5f);
         ZombiePrefab();
         var z = Spawn(gm, 0f);
@@ -402,7 +402,7 @@ public class EnemyTests : HostTest, IDisposable
     public void SpawnerSitsOutEasierGamesAndAddsMonstersForHarderOnes()
     {
         MonsterSpawn hard = null, scaled = null;
-        Level("Outbreak", gm =>
+        Level(Scenes.Scenario1, gm =>
         {
             gm.gameDifficulty = 2;
             hard = Spawner(s => s.difficult = 1);
@@ -418,7 +418,7 @@ public class EnemyTests : HostTest, IDisposable
     {
         JoinOnline("Host", "Ann");
         MonsterSpawn spawner = null;
-        Level("Outbreak", g => spawner = Spawner(s => s.monstersToSpawn = 2));
+        Level(Scenes.Scenario1, g => spawner = Spawner(s => s.monstersToSpawn = 2));
         Assert.Equal(4, spawner.monstersToSpawn);
         Assert.Equal(25f, Get<float>(spawner, "spawnTimer"));
     }
@@ -426,7 +426,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void ActiveSpawnerSendsAMonsterAtThePlayerFromAPointAwayFromThem()
     {
-        var gm = Level("Outbreak", g => Spawner(s =>
+        var gm = Level(Scenes.Scenario1, g => Spawner(s =>
         {
             s.activeSpawning = true;
             s.monsterList = new[] { 0 };
@@ -448,7 +448,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void SpawnerSkipsAPointAZombieStandsOn()
     {
-        var gm = Level("Outbreak", g => Spawner(s =>
+        var gm = Level(Scenes.Scenario1, g => Spawner(s =>
         {
             s.activeSpawning = true;
             s.timeBetweenSpawns = 1f;
@@ -474,7 +474,7 @@ public class EnemyTests : HostTest, IDisposable
     public void SpawnerWakesWhenThePlayerWalksIn()
     {
         MonsterSpawn spawner = null;
-        Level("Outbreak", g => spawner = Spawner(s =>
+        Level(Scenes.Scenario1, g => spawner = Spawner(s =>
         {
             s.spawnOnEntry = true;
             s.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -560,7 +560,7 @@ public class EnemyTests : HostTest, IDisposable
     {
         MonsterSpawn horde = null;
         GameObject barrier = null;
-        Level("Outbreak", g =>
+        Level(Scenes.Scenario1, g =>
         {
             barrier = new GameObject("Barrier", typeof(PhotonView));
             horde = Spawner(s =>
@@ -582,7 +582,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void VomitPuddleHurtsThePlayerOnceAndFadesAway()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Effects("BloodStrike", "BloodStainSmall");
         Host.Prefab("ToxicAttack", go =>
         {
@@ -603,7 +603,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void GrenadeFliesUntilItHitsAWallAndExplodesWithItsDamage()
     {
-        Level("Outbreak", g => Wall(1f, 0f, 0.2f, 2f));
+        Level(Scenes.Scenario1, g => Wall(1f, 0f, 0.2f, 2f));
         Grenades();
         var grenade = PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 350, 3f });
         Host.Run(0.5f);
@@ -619,7 +619,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void GrenadeWhoseFuseEndsAtAWallExplodesOnce()
     {
-        Level("Outbreak", g => Wall(0f, 0f, 1f, 1f));
+        Level(Scenes.Scenario1, g => Wall(0f, 0f, 1f, 1f));
         Grenades();
         PhotonNetwork.Instantiate("Grenade Bullet", Vector3.zero, Quaternion.identity, 0, new object[] { Vector3.right, 250, 0.01f });
         Host.Step();
@@ -629,7 +629,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void BlastHurtsTheZombieOnceTurnsItOnThePlayerAndHurtsThePlayer()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Effects("BloodStrike", "BloodStainSmall");
         Grenades(true);
         var me = Me(gm, 0.3f);
@@ -649,7 +649,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void GasThickensAroundThePlayerPoisonsAtFullAndClearsOnLeaving()
     {
-        var gm = Level("Outbreak", g =>
+        var gm = Level(Scenes.Scenario1, g =>
         {
             var gas = new GameObject("Gas", typeof(SpriteRenderer));
             gas.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -675,7 +675,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void PowerUpsPayCreditsAndHurtEveryZombieOnTouch()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Effects("Effect Powerup", "BloodStrike");
         foreach (string n in new[] { "Powerup Credits", "Powerup Damage" }) Host.Prefab(n, go =>
         {
@@ -701,7 +701,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void UntouchedPowerUpVanishesAfterThirtySeconds()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Effects("Effect Powerup");
         Host.Prefab("Powerup Credits", go => go.AddComponent<PhotonView>().gameObject.AddComponent<PowerUp>().awardCredits = 100);
         gm.InstantiateScenePrefab("Powerup Credits", Vector3.zero);
@@ -716,7 +716,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void BarricadeWearsUnderAZombieAndCollapses()
     {
-        var gm = Level("Outbreak");
+        var gm = Level(Scenes.Scenario1);
         Barricades();
         gm.InstantiatePrefab("Blocker", Vector3.zero, Quaternion.identity);
         Body("Zed", "Zombie", 0.3f);
@@ -732,7 +732,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void BarricadeOnHardFallsSoonerAndAnyBarricadeGoesAfterTwentySeconds()
     {
-        var gm = Level("Outbreak", g => g.gameDifficulty = 1);
+        var gm = Level(Scenes.Scenario1, g => g.gameDifficulty = 1);
         Barricades();
         gm.InstantiatePrefab("Blocker", Vector3.zero, Quaternion.identity);
         gm.InstantiatePrefab("Blocker", new Vector3(5f, 0f, 0f), Quaternion.identity);
@@ -750,7 +750,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void EnteringAZoneNamesItOnTheHudAndTheStartZoneAnnouncesOnlyOnReturn()
     {
-        Level("Outbreak", g =>
+        Level(Scenes.Scenario1, g =>
         {
             foreach (string n in new[] { "Lobby", "East Wing" })
             {

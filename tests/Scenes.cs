@@ -7,6 +7,15 @@ using UnityEngine.UI;
 /// <summary>Scene-making code several test classes share.</summary>
 internal static class Scenes
 {
+    // Scenario 1's level name, as the game's own table gives it.
+    internal static readonly string Scenario1 = ScenarioLevel(1);
+
+    static string ScenarioLevel(int scenario)
+    {
+        new GameManager().GetLevelAndTileLevel(scenario, out string level, out string tile);
+        return level;
+    }
+
     // A new object named name with types, under parent (null: at the root).
     public static Transform Child(Transform parent, string name, params Type[] types)
     {
