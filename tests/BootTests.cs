@@ -431,18 +431,24 @@ public class BootTests : HostTest
     public void LevelCaptionStaysUntilTheManagerIsSetUpThenTheOverlayFadesOut()
     {
         PhotonNetwork.offlineMode = true;
-        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "Level", "Lab" }, { "dif", 1 } });
-        Load("Lab", Level);
+        PhotonNetwork.CreateRoom("Offline");
+        PhotonNetwork.player.SetCustomProperties(new Hashtable { { "Level", "Lab" }, { "TileLevel", "enkindle" }, { "dif", 1 }, { "chr", 0 } });
+        Load("Outside", () => { Level(); Scenes.Level(gm, "enkindle", "Mason2"); });
         GameObject spinner = GameObject.Find("Load Spinner");
         Assert.Equal("Loading <color=yellow>Lab</color>\non <color=yellow>Hard</color>", caption.text);
         Host.Run(2f);
+        Assert.False(gm.firstTimeSetupDone);
         Assert.True(caption.gameObject.activeSelf && spinner.activeSelf);
         Assert.Equal(1f, fader.GetComponent<Image>().color.a);
-        gm.firstTimeSetupDone = true; // as GameManager.InitializeGame ends (a game scene's own tests)
-        Host.Run(1.05f);
-        Assert.False(caption.gameObject.activeSelf || spinner.activeSelf);
+        Host.AddScene("Title", null);
+        Host.AddScene("Lab", () => { Level(); Scenes.Level(gm, "enkindle", "Mason2"); });
+        SceneManager.LoadScene("Lab");
+        Host.Run(1.1f);
+        Assert.True(gm.firstTimeSetupDone);
+        Assert.False(caption.gameObject.activeSelf || GameObject.Find("Load Spinner") != null);
         Host.Run(0.3f);
         Assert.False(fader.GetComponent<Image>().enabled);
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using ProgressBar;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -59,6 +60,30 @@ internal static class Scenes
         new GameObject("Map", typeof(TORVATRA.DMMap)).GetComponent<TORVATRA.DMMap>().configs.AddRange(new[] { new TORVATRA.DMMapConfig(), new TORVATRA.DMMapConfig() });
         new GameObject("Map Fader", typeof(Image)).GetComponent<Image>().color = Color.clear;
         new GameObject("Map Control", typeof(MapController));
+    }
+
+    // What GameManager.InitializeGame needs of a level beside the scripts: its menu controllers (on an inactive
+    // object, so they don't run), the HUD, map, main camera, a spawn point at (3, 4), the tile map and the character.
+    public static void Level(GameManager gm, string tileLevel, string character)
+    {
+        var views = new GameObject("Views");
+        views.SetActive(false);
+        foreach (FieldInfo f in typeof(GameManager).GetFields())
+        {
+            if (f.Name.EndsWith("Controller") && f.Name != "chatBoxController" && f.Name != "mapController") f.SetValue(gm, views.AddComponent(f.FieldType));
+        }
+        Hud();
+        Map();
+        new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+        var spawn = new GameObject("Spawn");
+        spawn.tag = "Spawn";
+        spawn.transform.position = new Vector3(3f, 4f, 0f);
+        UnityStandIn.Host.AddResource(tileLevel, new TextAsset("tiles"));
+        UnityStandIn.Host.Prefab(character, go =>
+        {
+            go.AddComponent<BoxCollider2D>();
+            PlayerBody(go);
+        });
     }
 
     // The inspection text, view and controller.

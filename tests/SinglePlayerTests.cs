@@ -85,25 +85,8 @@ public class SinglePlayerTests : HostTest
     static void LevelScene(string tileLevel, string character)
     {
         var gm = Scripts();
-        var views = new GameObject("Views");
-        views.SetActive(false);
-        foreach (FieldInfo f in typeof(GameManager).GetFields())
-        {
-            if (f.Name.EndsWith("Controller") && f.Name != "chatBoxController" && f.Name != "mapController") f.SetValue(gm, views.AddComponent(f.FieldType));
-        }
         Make("Load Text", null, null, typeof(Text));
-        Scenes.Hud();
-        Scenes.Map();
-        Make("Main Camera", null, null, typeof(Camera)).tag = "MainCamera";
-        var spawn = Make("Spawn");
-        spawn.tag = "Spawn";
-        spawn.transform.position = new Vector3(3f, 4f, 0f);
-        Host.AddResource(tileLevel, new TextAsset("tiles"));
-        Host.Prefab(character, go =>
-        {
-            go.AddComponent<BoxCollider2D>();
-            Scenes.PlayerBody(go);
-        });
+        Scenes.Level(gm, tileLevel, character);
     }
 
     static void Click(string button) { GameObject.Find(button).GetComponent<Button>().onClick.Invoke(); }
