@@ -467,6 +467,7 @@ public class LobbyTests : HostTest
         roster.SetSelected(1, 0, true);
         Assert.True(Find<Button>("Kick Player").interactable);
         Click("Kick Player");
+        Assert.Contains(PhotonServer.Sent, s => s.to == ann && s.method == "KickMe");
         Assert.False(Find<Button>("Kick Player").interactable);
         Assert.False(Find<Button>("Mute Player").interactable);
         Assert.Same(GameObject.Find("Leave Game"), EventSystem.current.currentSelectedGameObject);
