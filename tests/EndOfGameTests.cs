@@ -144,6 +144,7 @@ public class EndOfGameTests : HostTest, IDisposable
         Load("TitleScreen", () => xbl = new GameObject("XBL").AddComponent<XBLiveServices>().gameObject);
         Host.Step();
         Assert.True(xbl == null);
+        Assert.DoesNotContain(Host.Log, l => l.Contains("Fetching Stats from XBL"));
     }
 
     [Fact]

@@ -204,10 +204,16 @@ namespace UnityEngine
                 s_StartQueue.Clear();
                 foreach (var mb in queue)
                 {
-                    if (!mb || !s_Enabled.Contains(mb) || !s_Started.Add(mb)) continue;
+                    if (!mb || !s_Enabled.Contains(mb) || Dying(mb) || !s_Started.Add(mb)) continue;
                     Messages.Call(mb, "Start");
                 }
             }
+        }
+
+        /// <summary>Handed to Destroy for the end of this frame, itself or through its object: such a component gets no Start.</summary>
+        static bool Dying(Component c)
+        {
+            return s_Destroy.Exists(d => d.time <= Time.time && (ReferenceEquals(d.obj, c) || d.obj is GameObject go && c.transform.IsChildOf(go.transform)));
         }
 
         /// <summary>One frame of the player loop.</summary>
