@@ -29,7 +29,7 @@ public class GameManagerTests : HostTest
 
     // A level at game build index 2 (after MainMenu and GameSetup), started offline unless already in a room:
     // the HUD, map, navigation, camera and "Spawn" GameManager looks up, the controllers it wires (idle), the
-    // tile map and the characters' prefabs.
+    // tile map and the characters' prefabs; run for a frame, so the player has started.
     void Level(string scene = "Chasmal", int chr = 0, int dif = 0, Action extra = null)
     {
         if (!PhotonNetwork.inRoom)
@@ -60,6 +60,7 @@ public class GameManagerTests : HostTest
             Spawn(3f, 4f);
             extra?.Invoke();
         });
+        Host.Step();
     }
 
     static void Spawn(float x, float y)
@@ -102,6 +103,16 @@ public class GameManagerTests : HostTest
         foreach (string n in new[] { "Note Content", "Previous Page Text", "Next Page Text" }) Make(n, typeof(Text));
         foreach (string n in new[] { "NoteView", "Previous Page", "Next Page", "Exit Note" }) Make(n, typeof(Button));
         Make("Note", typeof(NoteController));
+    }
+
+    // The options overlay, awake as in a level, with the buttons, sliders and toggle its controller looks up.
+    static void OptionsOverlay()
+    {
+        var view = Make("OptionsView").transform;
+        foreach (string n in new[] { "Back to Main", "Back to Defaults", "ApplyVideoButton", "ApplyAudioButton", "ApplyUserButton", "Controls" }) Scenes.Child(view, n, typeof(Button));
+        foreach (string n in new[] { "BrightnessSlider", "VoiceSlider", "VolumeSlider", "TurnSlider" }) Scenes.Child(view, n, typeof(Slider));
+        Scenes.Child(view, "AmbientAudioToggle", typeof(Toggle));
+        Make("Options", typeof(OptionsController));
     }
 
     static void ChatBox()
@@ -230,6 +241,7 @@ public class GameManagerTests : HostTest
     {
         Level("Chasmal", 0, 0, () => Host.AddResource("chasmal", null));
         Host.Run(1f);
+        Expect<NullReferenceException>();
         Assert.Equal("MainMenu", Scene());
         Assert.False(PhotonNetwork.offlineMode);
     }
@@ -347,8 +359,7 @@ public class GameManagerTests : HostTest
     [Fact]
     public void OptionsKeyClosesTheOpenPanelAndTogglesOptions()
     {
-        Level("Chasmal", 0, 0, NotePanel);
-        Set(gm.optionsController, "optionsView", Make("OptionsView"));
+        Level("Chasmal", 0, 0, () => { NotePanel(); OptionsOverlay(); });
         gm.EnterNoteView(new[] { "Day 1" });
         Tap("Options");
         Assert.False(gm.noteController.inUse);

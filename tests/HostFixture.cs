@@ -45,8 +45,17 @@ public abstract class HostTest : IDisposable
         return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
     }
 
+    /// <summary>Takes the exception of type T that the game's code is expected to throw during the test.</summary>
+    protected static void Expect<T>() where T : Exception
+    {
+        Assert.Contains(Host.Exceptions, e => e is T);
+        Host.Exceptions.RemoveAll(e => e is T);
+    }
+
+    /// <summary>A test fails when the game's code threw during it and the test did not expect it.</summary>
     public void Dispose()
     {
         if (Directory.Exists(prefsDir)) Directory.Delete(prefsDir, true);
+        Assert.Empty(Host.Exceptions);
     }
 }
