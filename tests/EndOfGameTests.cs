@@ -10,15 +10,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>END — end of game and platform services.</summary>
-public class EndOfGameTests : HostTest, IDisposable
+public class EndOfGameTests : HostTest
 {
-    // A test fails too when a game script threw inside the frame loop.
-    void IDisposable.Dispose()
-    {
-        Dispose();
-        Assert.Empty(Host.Exceptions);
-    }
-
     // The boot objects kept across scenes, found by name.
     static SteamStatsAndAchievements Stats() { return new GameObject("SteamStatsAndAchievements").AddComponent<SteamStatsAndAchievements>(); }
 

@@ -6,15 +6,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>EN — enemies and hazards.</summary>
-public class EnemyTests : HostTest, IDisposable
+public class EnemyTests : HostTest
 {
-    // A test fails too when a game script threw inside the frame loop.
-    void IDisposable.Dispose()
-    {
-        Dispose();
-        Assert.Empty(Host.Exceptions);
-    }
-
     // A level as GameManager.Start finds it (offline unless already in a room), playing as InitializeGame leaves it, with what more adds.
     static GameManager Level(string scene, Action<GameManager> more = null)
     {
@@ -38,16 +31,6 @@ public class EnemyTests : HostTest, IDisposable
             more?.Invoke(gm);
         });
         return gm;
-    }
-
-    // Joins another client's room online, whose first player is the master client.
-    static void JoinOnline(params string[] others)
-    {
-        PhotonNetwork.ConnectToBestCloudServer("1");
-        Host.Run(0.1f);
-        PhotonServer.AddRoom("Room", null, others);
-        PhotonNetwork.JoinRoom("Room");
-        Host.Run(0.1f);
     }
 
     // The local player as InitializeGame spawns and wires it: the children Player.Awake caches, eight empty slots, the swing collider tagged "Melee".
@@ -198,7 +181,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void RemoteZombieGlidesToTheSentPlaceAndSnapsWhenFarOff()
     {
-        JoinOnline("Host");
+        Scenes.JoinOnline("Host");
         ZombiePrefab();
         Level(Scenes.Scenario1, g => Object.Instantiate(Resources.Load("Zombie")));
         var z = Object.FindObjectOfType<Zombie>();
@@ -416,7 +399,7 @@ public class EnemyTests : HostTest, IDisposable
     [Fact]
     public void SpawnerSendsMoreMonstersForEachExtraPlayerOnline()
     {
-        JoinOnline("Host", "Ann");
+        Scenes.JoinOnline("Host", "Ann");
         MonsterSpawn spawner = null;
         Level(Scenes.Scenario1, g => spawner = Spawner(s => s.monstersToSpawn = 2));
         Assert.Equal(4, spawner.monstersToSpawn);

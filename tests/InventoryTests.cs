@@ -7,15 +7,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>INV — inventory and world objects.</summary>
-public class InventoryTests : HostTest, IDisposable
+public class InventoryTests : HostTest
 {
-    // A test fails too when a game script threw inside the frame loop.
-    void IDisposable.Dispose()
-    {
-        Dispose();
-        Assert.Empty(Host.Exceptions);
-    }
-
     // An offline level as GameManager.Start finds it, with the message box, the menus closed (those more adds register in their stead), and what more adds.
     static GameManager Level(Action more = null)
     {

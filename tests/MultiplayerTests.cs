@@ -8,16 +8,6 @@ using Xunit;
 /// <summary>Multiplayer — small networked and voice components (MP-*).</summary>
 public class MultiplayerTests : HostTest
 {
-    // Connects to the server and joins another client's room, whose players get IDs 1.. in order.
-    static void JoinOnline(params string[] others)
-    {
-        PhotonNetwork.ConnectToBestCloudServer("1");
-        Host.Run(0.1f);
-        PhotonServer.AddRoom("Room", null, others);
-        PhotonNetwork.JoinRoom("Room");
-        Host.Run(0.1f);
-    }
-
     static GameObject Owned(string name, int owner, params System.Type[] components)
     {
         var go = new GameObject(name, components);
@@ -31,7 +21,7 @@ public class MultiplayerTests : HostTest
         GameObject offline = null;
         Load("Game", () => offline = new GameObject("Speaking", typeof(Text), typeof(PlayersSpeaking)));
         Assert.False(offline.activeSelf);
-        JoinOnline("Ann");
+        Scenes.JoinOnline("Ann");
         PhotonNetwork.player.name = "Me";
         PhotonNetwork.room.SetCustomProperties(new Hashtable { { "1SP", 0 }, { "2SP", 2 } });
         Owned("Ann Voice", 1, typeof(AudioSource), typeof(PhotonVoiceSpeaker));
@@ -76,7 +66,7 @@ public class MultiplayerTests : HostTest
     [Fact]
     public void NameTagShowsOtherPlayersNameAndFollowsThemUpright()
     {
-        JoinOnline("Ann");
+        Scenes.JoinOnline("Ann");
         Transform tag = null;
         GameObject myTag = null;
         Load("Game", () =>
@@ -149,7 +139,7 @@ public class MultiplayerTests : HostTest
         GameObject avatar = null;
         CharacterInstantiation.OnCharacterInstantiated seen = go => avatar = go;
         CharacterInstantiation.CharacterInstantiated += seen;
-        JoinOnline("Host");
+        Scenes.JoinOnline("Host");
         CharacterInstantiation.CharacterInstantiated -= seen;
         Assert.Equal("Blue(Clone)", avatar.name);
         Assert.True(avatar.GetComponent<PhotonView>().isMine);

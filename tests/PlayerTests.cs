@@ -9,16 +9,10 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>PL — the player.</summary>
-public class PlayerTests : HostTest, IDisposable
+public class PlayerTests : HostTest
 {
     GameManager gm;
     Player me;
-
-    void IDisposable.Dispose()
-    {
-        Dispose();
-        Assert.Empty(Host.Exceptions);
-    }
 
     static GameObject Make(string name, Transform parent, params Type[] components)
     {

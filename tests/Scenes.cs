@@ -4,6 +4,7 @@ using ProgressBar;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityStandIn;
 
 /// <summary>Scene-making code several test classes share.</summary>
 internal static class Scenes
@@ -23,6 +24,16 @@ internal static class Scenes
         var t = new GameObject(name, types).transform;
         t.SetParent(parent, false);
         return t;
+    }
+
+    // Connects to the server and joins another client's room, whose players get IDs 1.. in order; the first is the master client.
+    public static void JoinOnline(params string[] others)
+    {
+        PhotonNetwork.ConnectToBestCloudServer("1");
+        Host.Run(0.1f);
+        PhotonServer.AddRoom("Room", null, others);
+        PhotonNetwork.JoinRoom("Room");
+        Host.Run(0.1f);
     }
 
     // "GameScripts" (GameManager and its PhotonView) and the event system, as every scene holds them.
