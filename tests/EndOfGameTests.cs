@@ -212,6 +212,15 @@ public class EndOfGameTests : HostTest
     }
 
     [Fact]
+    public void StatsMenuWithoutTheStatsObjectDrawsBothTablesEmpty()
+    {
+        StatsScene(out Table stats, out Table achievements);
+        Host.Step();
+        Assert.Empty(stats.rows);
+        Assert.Empty(achievements.rows);
+    }
+
+    [Fact]
     public void LeavingTheStatsMenuLoadsTheMainMenu()
     {
         Booted();

@@ -141,10 +141,11 @@ public class EnemyTests : HostTest
     {
         var gm = Level(Scenes.Scenario1);
         ZombiePrefab();
-        Zombie strong = Spawn(gm, 0f, 0f, 7), plain = Spawn(gm, 3f);
+        Zombie strong = Spawn(gm, 0f, 0f, 7), plain = Spawn(gm, 3f), levelZero = Spawn(gm, 6f, 0f, 0);
         Host.Step();
         Assert.Equal(713, strong.enemy.health);
         Assert.Equal(500, plain.enemy.health);
+        Assert.Equal(500, levelZero.enemy.health);
         Assert.Equal(3, strong.GetComponents<AudioSource>().Length);
         Assert.Equal(0.45f, strong.maxSpeed);
     }
@@ -176,6 +177,20 @@ public class EnemyTests : HostTest
         Assert.Same(me.gameObject, seeker.targetPlayer);
         Assert.True(z.blindSeek);
         Assert.InRange(z.transform.position.x, 0.1f, 0.8f);
+    }
+
+    [Fact]
+    public void ZombieKeepsItsTargetWhileAnotherPlayerIsAlsoNear()
+    {
+        var gm = Level(Scenes.Scenario1, g => { Wall(0.5f, 0f, 0.1f, 1f); Wall(-0.5f, 0f, 0.1f, 1f); });
+        Me(gm, 1f);
+        Body("Ann", "Player", -1f);
+        ZombiePrefab();
+        var z = Spawn(gm, 0f);
+        Host.Step();
+        GameObject first = z.targetPlayer;
+        Host.Step();
+        Assert.Same(first, z.targetPlayer);
     }
 
     [Fact]
@@ -627,6 +642,25 @@ public class EnemyTests : HostTest
         Assert.Equal(86, me.player.health);
         Assert.Same(me.gameObject, z.targetPlayer);
         Assert.NotNull(GameObject.Find("BloodStrike(Clone)"));
+    }
+
+    [Fact]
+    public void BlastHurtsAPlayerOnlyOnThatPlayersOwnClient()
+    {
+        Scenes.JoinOnline("Host");
+        var gm = Level(Scenes.Scenario1);
+        Effects("BloodStrike", "BloodStainSmall");
+        Grenades(true);
+        PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { PhotonNetwork.player.ID + "SP", 4 } });
+        var me = Me(gm, 3f);
+        Body("Host's player", "Player", 0f).GetComponent<PhotonView>().ownerId = 1;
+        PhotonNetwork.Instantiate("Grenade Explosion", Vector3.zero, Quaternion.identity, 0);
+        Host.Run(0.1f);
+        Assert.Equal(100, me.player.health);
+        var hostsBlast = Object.Instantiate(Resources.Load<GameObject>("Grenade Explosion"), me.transform.position, Quaternion.identity);
+        hostsBlast.GetComponent<PhotonView>().ownerId = 1;
+        Host.Run(0.1f);
+        Assert.Equal(86, me.player.health);
     }
 
     [Fact]

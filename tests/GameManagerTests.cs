@@ -397,7 +397,7 @@ public class GameManagerTests : HostTest
         Host.Run(0.1f);
         Assert.Empty(Host.Exceptions);
         Assert.Equal(("Ann", "AllowItemPickup", (object)id), Sent(0));
-        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to pick up the <color=yellow>17</color>"), Sent(1));
+        Assert.Equal(("Bob", "InspectMsg", (object)"Unable to pick up the <color=yellow>Knife</color>"), Sent(1));
         others[0].SetCustomProperties(new Hashtable { { "Health", 0 } });
         PhotonServer.RPC(others[1], gm.photonView, "CanIPickUp", id);
         Host.Run(0.1f);

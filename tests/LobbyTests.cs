@@ -477,11 +477,14 @@ public class LobbyTests : HostTest
     public void KickedPlayerLeavesWithANoticeForTheMainMenu()
     {
         Host.AddScene("MainMenu", null);
-        AddRoom("Alpha", 0, 0, "Ann");
+        AddRoom("Alpha", 0, 0, "Ann", "Bob");
         NetworkManager nm = Lobby();
         PhotonNetwork.JoinRoom("Alpha");
         Host.Run(0.1f);
-        nm.photonView.RPC("KickMe", PhotonNetwork.player);
+        PhotonServer.RPC(PhotonNetwork.otherPlayers[1], nm.photonView, "KickMe");
+        Host.Run(0.1f);
+        Assert.True(PhotonNetwork.inRoom);
+        PhotonServer.RPC(PhotonNetwork.otherPlayers[0], nm.photonView, "KickMe");
         Host.Run(1f);
         Assert.Equal("Kicked from Game", PlayerPrefs.GetString("errorTitle.txt"));
         Assert.Equal("You have been kicked from the game by the server administrator.", PlayerPrefs.GetString("errorText.txt"));

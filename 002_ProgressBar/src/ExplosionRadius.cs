@@ -50,8 +50,9 @@ public class ExplosionRadius : MonoBehaviour {
 
     void OnTriggerEnter2D(Collider2D collision)
     {
-        // Non host doesn't own the explosion so we shouldn't see what it hits
-        if(!photonView.isMine) {
+        // Non host doesn't own the explosion so we shouldn't see what it hits, but each client
+        // sees its own player hit
+        if(!photonView.isMine && collision.gameObject.tag != "Player") {
             return;
         }
 
@@ -85,7 +86,7 @@ public class ExplosionRadius : MonoBehaviour {
         if (hurtPlayer && collision.gameObject.tag == "Player")
         {
             PhotonView collider = collision.gameObject.GetComponent<PhotonView>();
-            if (collider == null)
+            if (collider == null || !collider.isMine)
             {
                 return;
             }

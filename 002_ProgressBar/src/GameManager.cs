@@ -814,7 +814,7 @@ public class GameManager : MonoBehaviour
                 Debug.Log("GameManager: InitializeGame() - Total amount of consumables: " + consumablesRandom.Count);
                 Debug.Log("GameManager: InitializeGame() - Removing Items Amount: " + amount);
 
-                int[] children = Enumerable.Range(0, (consumablesRandom.Count - 1)).OrderBy(t => random.Next(0, (consumablesRandom.Count - 1))).Take(amount).ToArray();
+                int[] children = Enumerable.Range(0, consumablesRandom.Count).OrderBy(t => random.Next(0, (consumablesRandom.Count - 1))).Take(amount).ToArray();
 
                 for (int i = 0; i < children.Length; i++)
                 {
@@ -851,7 +851,7 @@ public class GameManager : MonoBehaviour
             {
                 random = new System.Random();
 
-                int[] children = Enumerable.Range(0, (enemiesRandom.Count - 1)).OrderBy(t => random.Next(0, (enemiesRandom.Count - 1))).Take(amount).ToArray();
+                int[] children = Enumerable.Range(0, enemiesRandom.Count).OrderBy(t => random.Next(0, (enemiesRandom.Count - 1))).Take(amount).ToArray();
 
                 for (int i = 0; i < children.Length; i++)
                 {
@@ -2689,7 +2689,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            photonView.RPC("InspectMsg", info.sender, "Unable to pick up the <color=yellow>" + item.item.name + "</color>");
+            photonView.RPC("InspectMsg", info.sender, "Unable to pick up the <color=yellow>" + NameToName(item.item.name) + "</color>");
         }
     }
 

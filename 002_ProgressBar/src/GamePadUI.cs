@@ -19,7 +19,7 @@ public class GamePadUI : MonoBehaviour {
 	}
 
 	private void OnControllerDisconnected(ControllerStatusChangedEventArgs args) {
-		gameObject.SetActive(false);
+		gameObject.SetActive(ReInput.controllers.GetJoysticks().Length > 0);
 	}
 
 	private void OnDestroy() {

@@ -460,6 +460,8 @@ public class IngameOptionsController : Photon.PunBehaviour {
 		FetchSpeakerInformation();
 
 		if(player >= 0 && player < PhotonNetwork.playerList.Length) {
+			if(speakers[player] == null) { return; }
+
 			if(PhotonNetwork.playerList[player].isLocal) {
 				myRec.Transmit = !myRec.Transmit;
 

@@ -99,8 +99,8 @@ public class InspectionController : MonoBehaviour
 					void Update()
 				    {
 						
-						// if the view is active (it will be, by default) then fade stuff in
-        if (inspectionView.activeSelf == false)
+						// if the view or the player's hint is active (it will be, by default) then fade stuff in
+        if (inspectionView.activeSelf == false && (hint == null || hint.activeSelf == false))
 				        {
             return ;
 				        }
@@ -160,46 +160,46 @@ public class InspectionController : MonoBehaviour
 					public void SetAlphaOnContent(float alpha)
 				    {
 						// Set Image alpha
-        if (inspectionViewImage != null && spriteAlpha < 0.8f)
+        if (inspectionViewImage != null && alpha < 0.8f)
 				        {
-            inspectionViewImage.color = new Color(inspectionViewImage.color.r, inspectionViewImage.color.g, inspectionViewImage.color.b, spriteAlpha);
+            inspectionViewImage.color = new Color(inspectionViewImage.color.r, inspectionViewImage.color.g, inspectionViewImage.color.b, alpha);
 				        }
 						
 						// Set Text alpha
         if (inspectionText != null)
 				        {
-            inspectionText.color = new Color(inspectionText.color.r, inspectionText.color.g, inspectionText.color.b, spriteAlpha);
+            inspectionText.color = new Color(inspectionText.color.r, inspectionText.color.g, inspectionText.color.b, alpha);
 				        }
 						
 						// Set the hint sprites and text alpha
-						if (hintSpriteBackground != null && spriteAlpha < 0.55f)
+						if (hintSpriteBackground != null && alpha < 0.55f)
 				        {
-            hintSpriteBackground.color = new Color(hintSpriteBackground.color.r, hintSpriteBackground.color.g, hintSpriteBackground.color.b, spriteAlpha);
+            hintSpriteBackground.color = new Color(hintSpriteBackground.color.r, hintSpriteBackground.color.g, hintSpriteBackground.color.b, alpha);
 				        }
 						
         if (hintSpriteUL != null)
 				        {
-            hintSpriteUL.color = new Color(hintSpriteUL.color.r, hintSpriteUL.color.g, hintSpriteUL.color.b, spriteAlpha);
+            hintSpriteUL.color = new Color(hintSpriteUL.color.r, hintSpriteUL.color.g, hintSpriteUL.color.b, alpha);
 				        }
 						
         if (hintSpriteUR != null)
 				        {
-            hintSpriteUR.color = new Color(hintSpriteUR.color.r, hintSpriteUR.color.g, hintSpriteUR.color.b, spriteAlpha);
+            hintSpriteUR.color = new Color(hintSpriteUR.color.r, hintSpriteUR.color.g, hintSpriteUR.color.b, alpha);
 				        }
 						
         if (hintSpriteBL != null)
 				        {
-            hintSpriteBL.color = new Color(hintSpriteBL.color.r, hintSpriteBL.color.g, hintSpriteBL.color.b, spriteAlpha);
+            hintSpriteBL.color = new Color(hintSpriteBL.color.r, hintSpriteBL.color.g, hintSpriteBL.color.b, alpha);
 				        }
 						
         if (hintSpriteBR != null)
 				        {
-            hintSpriteBR.color = new Color(hintSpriteBR.color.r, hintSpriteBR.color.g, hintSpriteBR.color.b, spriteAlpha);
+            hintSpriteBR.color = new Color(hintSpriteBR.color.r, hintSpriteBR.color.g, hintSpriteBR.color.b, alpha);
 				        }
 						
         if (hintText != null)
 				        {
-            hintText.color = new Color(hintText.color.r, hintText.color.g, hintText.color.b, spriteAlpha);
+            hintText.color = new Color(hintText.color.r, hintText.color.g, hintText.color.b, alpha);
 				        }
 						
 						// End SetAlphaOnContent

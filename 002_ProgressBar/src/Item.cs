@@ -61,9 +61,8 @@ public class Item : MonoBehaviour {
 		this.underContentionOwner = ownerId;
 
 		if (!PhotonNetwork.offlineMode && sendNetwork) {
-			// Relayed with sendNetwork false so receivers don't rebroadcast. The sender's own
-			// player ID is passed, not ownerId.
-			photonView.RPC ("SetContention", PhotonTargets.Others, new object[]{ state, PhotonNetwork.player.ID, false});
+			// Relayed with sendNetwork false so receivers don't rebroadcast.
+			photonView.RPC ("SetContention", PhotonTargets.Others, new object[]{ state, ownerId, false});
 		}
 	}
 

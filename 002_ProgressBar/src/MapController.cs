@@ -61,7 +61,7 @@ public class MapController : MonoBehaviour {
 	}
 
 	public bool IsMapEnabled() {
-		return (DMMap.instance.gameObject.GetActive() || image.color.a > 0.0f);
+		return ((DMMap.instance != null && DMMap.instance.gameObject.GetActive()) || image.color.a > 0.0f);
 	}
 
 }

@@ -780,7 +780,7 @@ public class NetworkManager : Photon.PunBehaviour
 
         gameManager.PlayClickSound();
 
-        if(speakers == null || selectedPlayerIndex >= speakers.Length)
+        if(speakers == null || selectedPlayerIndex >= speakers.Length || speakers[selectedPlayerIndex] == null)
         { 
             mutePlayer.GetComponent<Button>().interactable = false;
             mutePlayer.GetComponentInChildren<Text>().text = "Mute";
@@ -1574,7 +1574,7 @@ public class NetworkManager : Photon.PunBehaviour
 
                 Debug.Log("My own muted microphone state changed to: " + myRec.Transmit);
             }
-            else
+            else if (speakers[selectedPlayerIndex] != null)
             {
                 if (speakers[selectedPlayerIndex].GetComponent<AudioSource>().volume != 0)
                 {
@@ -1602,8 +1602,13 @@ public class NetworkManager : Photon.PunBehaviour
     }
 
     [PunRPC]
-    public void KickMe()
+    public void KickMe(PhotonMessageInfo info)
     {
+        if (!info.sender.isMasterClient)
+        {
+            return;
+        }
+
         reconnectOnDisconnect = false;
         gameManager.DisplayErrorNotice(0, "Kicked from Game", "You have been kicked from the game by the server administrator.");
         ObliterateSpeakersAndRecorders();
@@ -1759,7 +1764,7 @@ public class NetworkManager : Photon.PunBehaviour
                 hostTag = "*";
             }
 
-            if (FindObjectOfType<PhotonVoiceRecorder>() != null && FindObjectOfType<PhotonVoiceRecorder>().IsTransmitting)
+            if (playerList[i].isLocal && FindObjectOfType<PhotonVoiceRecorder>() != null && FindObjectOfType<PhotonVoiceRecorder>().IsTransmitting)
             {
                 playerListview2.rows[i].datum.elements[1].value = "3";
             }

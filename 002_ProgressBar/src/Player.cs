@@ -1102,6 +1102,7 @@ public class Player : Photon.MonoBehaviour
             return Vector3.zero;
         }
 
+        System.Array.Sort (found, (a, b) => Vector2.Distance (transform.position, a.transform.position).CompareTo (Vector2.Distance (transform.position, b.transform.position)));
         for (int i = 0; i < found.Length; i++) {
             if (found [i]) {
                 if (PolyNav2D.current.CheckLOS (new Vector2 (transform.position.x, transform.position.y), new Vector2 (found [i].gameObject.transform.position.x, found [i].gameObject.transform.position.y))) {

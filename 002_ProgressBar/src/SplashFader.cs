@@ -120,7 +120,7 @@ public class SplashFader : MonoBehaviour {
             FadeToBlack();
         }
 
-        if (shortTimer <= 0f)
+        if (shortTimer <= 0f && currentScreen < splashScreens.Length)
         {
             if (rwPlayer.GetButtonDown("Cancel") || rwPlayer.GetButtonDown("Attack") || rwPlayer.GetButtonDown("Escape") || rwPlayer.GetButtonDown("Interact") || Input.anyKeyDown)
             {

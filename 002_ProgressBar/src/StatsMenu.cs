@@ -39,7 +39,7 @@ public class StatsMenu : MonoBehaviour {
 
         statsListView.Initialize(onStatsTableSelected);
 
-        for (int i = 0; i < steamStats.m_Stats.Length; i++)
+        for (int i = 0; steamStats != null && i < steamStats.m_Stats.Length; i++)
         {
             // The row index, as text, is the row key.
             Datum dat = Datum.Body(i.ToString());
@@ -69,7 +69,7 @@ public class StatsMenu : MonoBehaviour {
         // before this call.
         achievementsListView.Initialize(onAchTableSelected, imageList);
 
-        for(int i = 0; i < steamStats.GetAchCount(); i ++)
+        for(int i = 0; steamStats != null && i < steamStats.GetAchCount(); i ++)
         {
             Datum dat = Datum.Body(i.ToString());
             dat.elements.Add(steamStats.GetAchName(i));

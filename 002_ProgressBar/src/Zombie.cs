@@ -92,8 +92,8 @@ public class Zombie : Photon.MonoBehaviour
         {
             Debug.Log("<color=yellow>Enemy health was: " + enemy.health + "</color>.");
 
-            //If the RST number is actually like zero, EG: higher difficulty, then increase the health of the enemy...
-            if ((int)photonView.instantiationData[0] != -1)
+            //If the RST number is set, EG: higher difficulty, then increase the health of the enemy...
+            if ((int)photonView.instantiationData[0] > 0)
             {
                 enemy.health = enemy.health + ((enemy.health / (int)(photonView.instantiationData[0])) * 3);
             }
@@ -495,6 +495,11 @@ public class Zombie : Photon.MonoBehaviour
         {
             return;
         }
+
+        if (!gameManager.firstTimeSetupDone || gameManager.victoryController == null || gameManager.victoryController.state == VictoryController.EndState.TEAMWIPE)
+        {
+            return;
+        }
         InitiateGrab(collision);
     }
 
@@ -670,10 +675,9 @@ public class Zombie : Photon.MonoBehaviour
             f.y += Mathf.Sin(rot);
             ApplyForce(f * knockbackForce);
 
-            photonView.RPC("PlaySound", PhotonTargets.All, Sounds.CRITICAL);
-
             if (didCrit)
             {
+                photonView.RPC("PlaySound", PhotonTargets.All, Sounds.CRITICAL);
                 photonView.RPC("SpawnBloodCritical", PhotonTargets.All, new Vector3(transform.position.x, transform.position.y, transform.position.z));
             }
             else
@@ -828,6 +832,11 @@ public class Zombie : Photon.MonoBehaviour
                 if (blindSeek) return;
             }
             Collider2D[] playersNearby = Physics2D.OverlapCircleAll(new Vector2(transform.position.x, transform.position.y), enemy.detectionRadius / 9);
+            // A target still within range is kept.
+            if (System.Array.Exists(playersNearby, p => p.gameObject == targetPlayer))
+            {
+                return;
+            }
             for (int ii = 0; ii < playersNearby.Length; ii++)
             {
                 if ((playersNearby[ii].tag == "Player") && targetPlayer != playersNearby[ii].gameObject)

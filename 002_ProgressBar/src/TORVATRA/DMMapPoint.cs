@@ -21,7 +21,8 @@ namespace TORVATRA{
 		public void OnDestroy() {
 			
 			// Runs on every destroy, edit mode included, so the owning shape drops this point.
-			parentShape.RemovePoint(this);
+			if (parentShape != null)
+				parentShape.RemovePoint(this);
 			
 			parentShape = null;
 		}
