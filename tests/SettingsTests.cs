@@ -536,6 +536,9 @@ public class SettingsTests : HostTest
         Row(1, "PKick").onClick.Invoke();
         Row(2, "PKick").onClick.Invoke();
         Assert.Equal(new[] { (ann, gm.photonView, "KickPlayer") }, PhotonServer.Sent.Select(r => (r.to, r.view, r.method)));
+        PhotonServer.RPC(ann, gm.photonView, "KickPlayer");
+        Host.Run(0.1f);
+        Assert.True(PhotonNetwork.inRoom);
         PhotonServer.SetMasterClient(ann);
         Host.Run(0.1f);
         Row(2, "PKick").onClick.Invoke();

@@ -1130,8 +1130,13 @@ public class GameManager : MonoBehaviour
     }
 
     [PunRPC]
-    public void KickPlayer()
+    public void KickPlayer(PhotonMessageInfo info)
     {
+        if (!info.sender.isMasterClient)
+        {
+            return;
+        }
+
         DisplayErrorNotice(0, "Kicked from Game", "You have been kicked from the game by the server administrator.");
 
         ReturnToMainMenu(false);
