@@ -16,16 +16,13 @@ public partial class CarCamAround : MonoBehaviour {
     this.lastPos = this.target.position;
     this.rot += Time.deltaTime;
     this.wantedRotationAngle = -45f - (this.rot * 30f);
-    float currentRotationAngle = this.transform.eulerAngles.y;
     float currentHeight = this.transform.position.y;
-    currentRotationAngle = this.wantedRotationAngle;
-    Quaternion currentRotation = Quaternion.Euler(0f, currentRotationAngle, 0f);
+    Quaternion currentRotation = Quaternion.Euler(0f, this.wantedRotationAngle, 0f);
     Vector3 wantedPosition = this.target.position;
     wantedPosition -= currentRotation * Vector3.forward * this.distance;
     wantedPosition.y = currentHeight;
     this.transform.position = Vector3.Lerp(this.transform.position, wantedPosition, Time.deltaTime * 10f);
-    Vector3 targetPosition = this.target.position;
-    this.transform.LookAt(targetPosition);
+    this.transform.LookAt(this.target.position);
   }
 
   public virtual void Main() {
