@@ -2593,11 +2593,11 @@ public class GameManager : MonoBehaviour
 
     private void sceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode loadMode)
     {
-        var x = scene.buildIndex;
+        var buildIndex = scene.buildIndex;
 
-        Debug.Log("GameManager : OnLevelWasLoaded() - Scene loaded: " + x);
+        Debug.Log("GameManager : OnLevelWasLoaded() - Scene loaded: " + buildIndex);
 
-        if (x == 2 || x == 5 || x == 8 || x == 12 || x == 14 || x == 15 || x == 16 || x == 17 || x == 18 || x == 19)
+        if (buildIndex == 2 || buildIndex == 5 || buildIndex == 8 || buildIndex == 12 || buildIndex == 14 || buildIndex == 15 || buildIndex == 16 || buildIndex == 17 || buildIndex == 18 || buildIndex == 19)
         {
             Debug.Log("GameManager : OnLevelWasLoaded() - setting levelWasLoaded = true");
             levelWasLoaded = true;
