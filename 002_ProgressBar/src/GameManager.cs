@@ -268,8 +268,8 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        bool bret = false;
-        bool bctrl = false;
+        bool inputHandled = false;
+        bool optionsOpened = false;
 
         if (rwPlayer.GetButtonDown("Chat") && PhotonNetwork.inRoom)
         {
@@ -325,14 +325,14 @@ public class GameManager : MonoBehaviour
                         ingameOptionsController.ExitButton();
                     }
 
-                    bctrl = true;
-                    bret = true;
+                    optionsOpened = true;
+                    inputHandled = true;
                     EnterOptionsView();
                 }
             }
         }
 
-        if (!bret)
+        if (!inputHandled)
         {
             if (rwPlayer.GetButtonDown("Inventory"))
             {
@@ -351,7 +351,7 @@ public class GameManager : MonoBehaviour
 
                         if (!busy)
                         {
-                            bret = true;
+                            inputHandled = true;
                             EnterInventoryView();
                         }
                     }
@@ -359,7 +359,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (!bret)
+        if (!inputHandled)
         {
             if (rwPlayer.GetButtonDown("Cancel"))
             {
@@ -432,7 +432,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (!bret)
+        if (!inputHandled)
         {
             if (rwPlayer.GetButtonDown("Lobby"))
             {
@@ -450,7 +450,7 @@ public class GameManager : MonoBehaviour
 
                         if (!busy)
                         {
-                            bctrl = true;
+                            optionsOpened = true;
                             EnterIngameOptionsView();
                         }
                     }
@@ -458,7 +458,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (!bret && !bctrl)
+        if (!inputHandled && !optionsOpened)
         {
             if (rwPlayer.GetButtonDown("Escape"))
             {
