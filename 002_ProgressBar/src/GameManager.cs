@@ -2701,19 +2701,19 @@ public class GameManager : MonoBehaviour
     [PunRPC]
     public void AllowItemPickup(int viewId)
     {
-        PhotonView photonView = PhotonView.Find(viewId);
+        PhotonView itemView = PhotonView.Find(viewId);
 
-        if(photonView == null)
+        if(itemView == null)
         {
             return;
         }
 
-        if(photonView.gameObject == null)
+        if(itemView.gameObject == null)
         {
             return;
         }
 
-        Item item = photonView.gameObject.GetComponent<Item>();
+        Item item = itemView.gameObject.GetComponent<Item>();
 
         if (item == null || item.item.name == 0)
         {
@@ -2784,19 +2784,19 @@ public class GameManager : MonoBehaviour
     [PunRPC]
     public void AllowLockInteract(int viewId)
     {
-        PhotonView photonView = PhotonView.Find(viewId);
+        PhotonView lockView = PhotonView.Find(viewId);
 
-        if (photonView == null)
+        if (lockView == null)
         {
             return;
         }
 
-        if (photonView.gameObject == null)
+        if (lockView.gameObject == null)
         {
             return;
         }
 
-        Lock item = photonView.gameObject.GetComponent<Lock>();
+        Lock item = lockView.gameObject.GetComponent<Lock>();
 
         if (item == null)
         {
