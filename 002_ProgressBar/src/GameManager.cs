@@ -1587,8 +1587,7 @@ public class GameManager : MonoBehaviour
 
         for (int i = 0; i < PhotonNetwork.playerList.Length; i++)
         {
-            ExitGames.Client.Photon.Hashtable temp = PhotonNetwork.playerList[i].customProperties;
-            int health = (int)temp["Health"];
+            int health = (int)PhotonNetwork.playerList[i].customProperties["Health"];
 
             if (health > 0)
             {
