@@ -651,8 +651,8 @@ public class GameManager : MonoBehaviour
                         {
                             switch ( items[i].item.name )
                             {
-                                case 12:
-                                case 10:
+                                case Items.MagnumRounds:
+                                case Items.GoldHerb:
                                 {
                                     destroy = true;
                                     break;
@@ -664,12 +664,12 @@ public class GameManager : MonoBehaviour
                         {
                             switch ( items[i].item.name )
                             {
-                                case 3:
-                                case 5:
-                                case 7:
-                                case 29:
-                                case 30:
-                                case 11:
+                                case Items.AidSpray:
+                                case Items.RedHerb:
+                                case Items.PurpleHerb:
+                                case Items.Axe:
+                                case Items.Pick:
+                                case Items.Magnum:
                                 {
                                     destroy = true;
                                     break;
@@ -1053,10 +1053,10 @@ public class GameManager : MonoBehaviour
             return false;
         }
 
-        if(item.item.name == 2 || item.item.name == 9 || item.item.name == 16 || item.item.name == 12
-            || item.item.name == 38 || item.item.name == 4 || item.item.name == 5 || item.item.name == 6 
-            || item.item.name == 7 || item.item.name == 10 || item.item.name == 17 || item.item.name == 29
-            || item.item.name == 30 || item.item.name == 3)
+        if(item.item.name == Items.HandgunMagazine || item.item.name == Items.ShotgunShells || item.item.name == Items.AssaultRifleRounds || item.item.name == Items.MagnumRounds
+            || item.item.name == Items.GrenadeAmmo || item.item.name == Items.GreenHerb || item.item.name == Items.RedHerb || item.item.name == Items.BlueHerb 
+            || item.item.name == Items.PurpleHerb || item.item.name == Items.GoldHerb || item.item.name == Items.Knife || item.item.name == Items.Axe
+            || item.item.name == Items.Pick || item.item.name == Items.AidSpray)
         {
             return true;
         }
@@ -1623,7 +1623,7 @@ public class GameManager : MonoBehaviour
                 int item = (int)properties[slot];
                 int itemCount = (int)properties[count];
 
-                if (item == 0)
+                if (item == Items.DefaultItem)
                 {
                     continue;
                 }
@@ -1732,115 +1732,115 @@ public class GameManager : MonoBehaviour
 
         switch (item)
         {
-            case 1:
+            case Items.Handgun:
                 prefab = "Handgun";
                 break;
-            case 2:
+            case Items.HandgunMagazine:
                 prefab = "Magazine";
                 break;
-            case 3:
+            case Items.AidSpray:
                 prefab = "Aid Spray";
                 break;
-            case 4:
+            case Items.GreenHerb:
                 prefab = "Green Potion";
                 break;
-            case 5:
+            case Items.RedHerb:
                 prefab = "Red Potion";
                 break;
-            case 6:
+            case Items.BlueHerb:
                 prefab = "Blue Potion";
                 break;
-            case 7:
+            case Items.PurpleHerb:
                 prefab = "Purple Potion";
                 break;
-            case 10:
+            case Items.GoldHerb:
                 prefab = "Gold Potion";
                 break;
-            case 8:
+            case Items.Shotgun:
                 prefab = "Shotgun";
                 break;
-            case 9:
+            case Items.ShotgunShells:
                 prefab = "Shotgun Shells";
                 break;
-            case 11:
+            case Items.Magnum:
                 prefab = "Magnum";
                 break;
-            case 12:
+            case Items.MagnumRounds:
                 prefab = "Magnum Rounds";
                 break;
-            case 13:
+            case Items.SilverKey:
                 prefab = "Silver Key";
                 break;
-            case 14:
+            case Items.GoldKey:
                 prefab = "Gold Key";
                 break;
-            case 15:
+            case Items.AssaultRifle:
                 prefab = "Assault Rifle";
                 break;
-            case 16:
+            case Items.AssaultRifleRounds:
                 prefab = "Assault Rifle Rounds";
                 break;
-            case 17:
+            case Items.Knife:
                 prefab = "Knife";
                 break;
-            case 18:
+            case Items.KeycardPlain:
                 prefab = "Keycard Plain";
                 break;
-            case 19:
+            case Items.KeycardRed:
                 prefab = "Keycard Red";
                 break;
-            case 20:
+            case Items.KeycardBlue:
                 prefab = "Keycard Blue";
                 break;
-            case 21:
+            case Items.KeycardYellow:
                 prefab = "Keycard Yellow";
                 break;
-            case 22:
+            case Items.KeycardOrange:
                 prefab = "Keycard Orange";
                 break;
-            case 23:
+            case Items.Crank:
                 prefab = "Crank";
                 break;
-            case 24:
+            case Items.Floppy:
                 prefab = "Floppy";
                 break;
-            case 25:
+            case Items.CD:
                 prefab = "CD";
                 break;
-            case 26:
+            case Items.C4:
                 prefab = "C4";
                 break;
-            case 27:
+            case Items.Detonator:
                 prefab = "Detonator";
                 break;
-            case 28:
+            case Items.Pistol:
                 prefab = "Pistol";
                 break;
-            case 29:
+            case Items.Axe:
                 prefab = "Axe";
                 break;
-            case 30:
+            case Items.Pick:
                 prefab = "Pick";
                 break;
-            case 31:
+            case Items.PistolB:
                 prefab = "PistolB";
                 break;
-            case 32:
+            case Items.PistolC:
                 prefab = "PistolC";
                 break;
-            case 34:
+            case Items.ShotgunB:
                 prefab = "Old Shotgun";
                 break;
-            case 35:
+            case Items.AssaultRifleB:
                 prefab = "DMR";
                 break;
-            case 38:
+            case Items.GrenadeAmmo:
                 prefab = "Grenade Rounds";
                 break;
-            case 36:
+            case Items.GrenadeLauncherA:
                 prefab = "Grenade Launcher A";
                 break;
-            case 37:
+            case Items.GrenadeLauncherB:
                 prefab = "Grenade Launcher B";
                 break;
         }
@@ -1893,79 +1893,79 @@ public class GameManager : MonoBehaviour
     {
         switch (name)
         {
-            case 1: // handgun
+            case Items.Handgun: // handgun
                 return handgunSprite;
-            case 2: // handgun ammo
+            case Items.HandgunMagazine: // handgun ammo
                 return magazineSprite;
-            case 3: // aid spray
+            case Items.AidSpray: // aid spray
                 return aidSpraySprite;
-            case 4: // green herb
+            case Items.GreenHerb: // green herb
                 return greenHerbSprite;
-            case 5:
+            case Items.RedHerb:
                 return redHerbSprite;
-            case 6:
+            case Items.BlueHerb:
                 return blueHerbSprite;
-            case 7:
+            case Items.PurpleHerb:
                 return purpleHerbSprite;
-            case 10:
+            case Items.GoldHerb:
                 return goldHerbSprite;
-            case 8:
+            case Items.Shotgun:
                 return shotgunSprite;
-            case 9:
+            case Items.ShotgunShells:
                 return shotgunShellsSprite;
-            case 11:
+            case Items.Magnum:
                 return magnumSprite;
-            case 12:
+            case Items.MagnumRounds:
                 return magnumRoundsSprite;
-            case 13:
+            case Items.SilverKey:
                 return silverKeySprite;
-            case 14:
+            case Items.GoldKey:
                 return goldKeySprite;
-            case 15:
+            case Items.AssaultRifle:
                 return assaultRifleSprite;
-            case 16:
+            case Items.AssaultRifleRounds:
                 return assaultRifleRoundsSprite;
-            case 17:
+            case Items.Knife:
                 return knifeSprite;
-            case 18:
+            case Items.KeycardPlain:
                 return keycardPlainSprite;
-            case 20:
+            case Items.KeycardBlue:
                 return keycardBlueSprite;
-            case 19:
+            case Items.KeycardRed:
                 return keycardRedSprite;
-            case 21:
+            case Items.KeycardYellow:
                 return keycardYellowSprite;
-            case 22:
+            case Items.KeycardOrange:
                 return keycardOrangeSprite;
-            case 23:
+            case Items.Crank:
                 return crankSprite;
-            case 24:
+            case Items.Floppy:
                 return floppySprite;
-            case 25:
+            case Items.CD:
                 return cdSprite;
-            case 26:
+            case Items.C4:
                 return c4Sprite;
-            case 27:
+            case Items.Detonator:
                 return detonatorSprite;
-            case 28:
+            case Items.Pistol:
                 return pistolSprite;
-            case 29:
+            case Items.Axe:
                 return axeSprite;
-            case 30:
+            case Items.Pick:
                 return pickSprite;
-            case 31:
+            case Items.PistolB:
                 return pistolBSprite;
-            case 32:
+            case Items.PistolC:
                 return pistolCSprite;
-            case 34:
+            case Items.ShotgunB:
                 return shotgunBSprite;
-            case 35:
+            case Items.AssaultRifleB:
                 return assaultRifleBSprite;
-            case 38:
+            case Items.GrenadeAmmo:
                 return grenadeAmmoSprite;
-            case 36:
+            case Items.GrenadeLauncherA:
                 return grenadeLauncherASprite;
-            case 37:
+            case Items.GrenadeLauncherB:
                 return grenadeLauncherBSprite;
             default:
                 return transparentSprite;
@@ -1978,19 +1978,19 @@ public class GameManager : MonoBehaviour
 
         switch (type)
         {
-            case 2: // handgun rounds
+            case Items.HandgunMagazine: // handgun rounds
                 amount = 50;
                 break;
-            case 9: // shells
+            case Items.ShotgunShells: // shells
                 amount = 20;
                 break;
-            case 12: // magnum rounds
+            case Items.MagnumRounds: // magnum rounds
                 amount = 12;
                 break;
-            case 16: // assault rifle
+            case Items.AssaultRifleRounds: // assault rifle
                 amount = 120;
                 break;
-            case 38: // grenade rounds
+            case Items.GrenadeAmmo: // grenade rounds
                 amount = 18;
                 break;
         }
@@ -2002,79 +2002,79 @@ public class GameManager : MonoBehaviour
     {
         switch (name)
         {
-            case 1: // handgun
+            case Items.Handgun: // handgun
                 return "Handgun";
-            case 2: // handgun ammo
+            case Items.HandgunMagazine: // handgun ammo
                 return "Handgun Bullets";
-            case 3: // aid spray
+            case Items.AidSpray: // aid spray
                 return "Aid Spray";
-            case 4: // green herb
+            case Items.GreenHerb: // green herb
                 return "Green Salve";
-            case 5:
+            case Items.RedHerb:
                 return "Red Salve";
-            case 6:
+            case Items.BlueHerb:
                 return "Blue Salve";
-            case 7:
+            case Items.PurpleHerb:
                 return "Purple Salve";
-            case 10:
+            case Items.GoldHerb:
                 return "Gold Salve";
-            case 8:
+            case Items.Shotgun:
                 return "Shotgun";
-            case 9:
+            case Items.ShotgunShells:
                 return "Shotgun Shells";
-            case 11:
+            case Items.Magnum:
                 return "Magnum";
-            case 12:
+            case Items.MagnumRounds:
                 return "Magnum Rounds";
-            case 13:
+            case Items.SilverKey:
                 return "Silver Key";
-            case 14:
+            case Items.GoldKey:
                 return "Gold Key";
-            case 15:
+            case Items.AssaultRifle:
                 return "Assault Rifle";
-            case 16:
+            case Items.AssaultRifleRounds:
                 return "Assault Rifle Rounds";
-            case 17:
+            case Items.Knife:
                 return "Knife";
-            case 18:
+            case Items.KeycardPlain:
                 return "Keycard";
-            case 19:
+            case Items.KeycardRed:
                 return "Red Keycard";
-            case 20:
+            case Items.KeycardBlue:
                 return "Blue Keycard";
-            case 21:
+            case Items.KeycardYellow:
                 return "Yellow Keycard";
-            case 22:
+            case Items.KeycardOrange:
                 return "Orange Keycard";
-            case 23:
+            case Items.Crank:
                 return "Crank";
-            case 24:
+            case Items.Floppy:
                 return "Floppy";
-            case 25:
+            case Items.CD:
                 return "CD";
-            case 26:
+            case Items.C4:
                 return "C4";
-            case 27:
+            case Items.Detonator:
                 return "Detonator";
-            case 28:
+            case Items.Pistol:
                 return "HP Handgun";
-            case 29:
+            case Items.Axe:
                 return "Fire Axe";
-            case 30:
+            case Items.Pick:
                 return "Ice Pick";
-            case 31:
+            case Items.PistolB:
                 return "Valery";
-            case 32:
+            case Items.PistolC:
                 return "Kraus";
-            case 34:
+            case Items.ShotgunB:
                 return "Old Shotgun";
-            case 35:
+            case Items.AssaultRifleB:
                 return "DMR";
-            case 38:
+            case Items.GrenadeAmmo:
                 return "Grenade Rounds";
-            case 36:
+            case Items.GrenadeLauncherA:
                 return "M150 Grenade Launcher";
-            case 37:
+            case Items.GrenadeLauncherB:
                 return "M400 Grenade Launcher";
             default:
                 return string.Empty;
@@ -2086,79 +2086,79 @@ public class GameManager : MonoBehaviour
 
         switch (name)
         {
-            case 1: // handgun
+            case Items.Handgun: // handgun
                 return "Kunai 90 Special.\n\nA typical law enforcement sidearm.\n\nIt fires 9mm parabellum rounds.";
-            case 2: // handgun ammo
+            case Items.HandgunMagazine: // handgun ammo
                 return "A box containing 9mm parabellum rounds for handguns.";
-            case 3: // aid spray
+            case Items.AidSpray: // aid spray
                 return "Anti-bacterial spray that heals wounds.";
-            case 4: // green herb
+            case Items.GreenHerb: // green herb
                 return "A basic healing salve.\n\nIt's not particularly effective on its own...";
-            case 5:
+            case Items.RedHerb:
                 return "A chemical that enhances the healing properties of other salves.\n\nIt cannot be used on its own...";
-            case 6:
+            case Items.BlueHerb:
                 return "An effective anti-venom that can cure many common ailments.";
-            case 7:
+            case Items.PurpleHerb:
                 return "An advanced healing salve that is highly effective.\n\nIt will heal even the most advanced wounds.";
-            case 10:
+            case Items.GoldHerb:
                 return "An extremely rare, highly effective healing salve.\n\nIt will restore perfect health and remove any poisons.";
-            case 8:
+            case Items.Shotgun:
                 return "A Kaufmann & Klein pump-action shotgun.\n\nIt fires 12-gauge shotgun shells.";
-            case 9:
+            case Items.ShotgunShells:
                 return "A box containing hunting grade 12-gauge shotgun shells.";
-            case 11:
+            case Items.Magnum:
                 return "A massive handcannon that fires .357 magnum rounds.\n\nIts formidable firepower makes it an effective weapon against advanced threats.";
-            case 12:
+            case Items.MagnumRounds:
                 return "A box containing .357 magnum rounds that provide superior stopping power.";
-            case 13:
+            case Items.SilverKey:
                 return "An old silver key with signs of constant use.";
-            case 14:
+            case Items.GoldKey:
                 return "A faded gold key with no immediate markings.";
-            case 15:
+            case Items.AssaultRifle:
                 return "A civilian version of the R16 assault rifle. It fires 5.56mm rounds.\n\nUnlike its military counterpart, this model can only be fired in semi-auto mode.";
-            case 16:
+            case Items.AssaultRifleRounds:
                 return "A box containing 5.56mm rifle rounds.";
-            case 17:
+            case Items.Knife:
                 return "A survival knife with a serrated edge.\n\nIt's not much, although better than your bare hands.";
-            case 18:
+            case Items.KeycardPlain:
                 return "A standard-looking keycard.\n\nIt can probably release a lock somewhere...";
-            case 19:
+            case Items.KeycardRed:
                 return "A red keycard that looks exceedingly important.\n\nIt can probably release a lock somewhere...";
-            case 20:
+            case Items.KeycardBlue:
                 return "A blue keycard.\n\nIt can probably release a lock somewhere...";
-            case 21:
+            case Items.KeycardYellow:
                 return "A yellow keycard with caution written on the back.\n\nIt can probably release a lock somewhere...";
-            case 22:
+            case Items.KeycardOrange:
                 return "An orange keycard with an unknown marking on the back.\n\nIt can probably release a lock somewhere...";
-            case 23:
+            case Items.Crank:
                 return "A crank with a square end.\n\nThere should be machinery nearby that can be operated with this.";
-            case 24:
+            case Items.Floppy:
                 return "A high-capacity floppy disk.";
-            case 25:
+            case Items.CD:
                 return "A circular disc.\n\nThere must be a terminal nearby that can use this.";
-            case 26:
+            case Items.C4:
                 return "An improvised plastic explosive device.\n\nThis has enough firepower to take out a wall.\n\nIt needs a detonator to be used.";
-            case 27:
+            case Items.Detonator:
                 return "A detonator that can be used as a catalyst with a plastic explosive.";
-            case 28:
+            case Items.Pistol:
                 return "A Lehmann & Brooks semi-auto.\n\nCustom modifications have increased stopping power.\n\nIt fires 9mm parabellum rounds.";
-            case 29:
+            case Items.Axe:
                 return "A fire axe designed for destroying barriers.\n\nIt's sharp edge and hefty weight make it an effective weapon.";
-            case 30:
+            case Items.Pick:
                 return "An ice pick typically used for climbing.\n\nIt wasn't designed to be a weapon and will likely break quickly.";
-            case 31:
+            case Items.PistolB:
                 return "A semi-automatic handgun with a hair trigger.\n\nIt supports a large magazine but has no stopping power.\n\nIt fires 9mm parabellum rounds.";
-            case 32:
+            case Items.PistolC:
                 return "A unique handgun with extreme stopping power.\n\nIt's difficult to handle and has an extremely small magazine.\n\nIt fires 9mm parabellum rounds.";
-            case 34:
+            case Items.ShotgunB:
                 return "An old hunting shotgun.\n\nIt fires 12-gauge shotgun shells.";
-            case 35:
+            case Items.AssaultRifleB:
                 return "Civilian-version of a designated marksman rifle.\n\nBullets fired will be able to pierce soft targets.\n\nIt fires 5.56mm rounds.";
-            case 38:
+            case Items.GrenadeAmmo:
                 return "Explosive shells designed for grenade launchers.\n\nThe resulting explosions provide excellent crowd control.";
-            case 36:
+            case Items.GrenadeLauncherA:
                 return "M150 anti-personnel grenade launcher with good range.\n\nIt has been retrofitted from the military model.\n\nIt uses standard grenade rounds.";
-            case 37:
+            case Items.GrenadeLauncherB:
                 return "M400 anti-tank launcher with poor range but powerful modifications to increase damage.\n\nIt uses standard grenade rounds.";
             default:
                 return string.Empty;
@@ -2167,7 +2167,7 @@ public class GameManager : MonoBehaviour
 
     public bool ShouldDisplayItemCount(int item)
     {
-        if (item == 4 || item == 5 || item == 6 || item == 7 || item == 10 || item == 3 || item == 13 || item == 14 || item == 18 || item == 19 || item == 20 || item == 22 || item == 21 || item == 23 || item == 24 || item == 25 || item == 26 || item == 27 || item == 17 || item == 29 || item == 30)
+        if (item == Items.GreenHerb || item == Items.RedHerb || item == Items.BlueHerb || item == Items.PurpleHerb || item == Items.GoldHerb || item == Items.AidSpray || item == Items.SilverKey || item == Items.GoldKey || item == Items.KeycardPlain || item == Items.KeycardRed || item == Items.KeycardBlue || item == Items.KeycardOrange || item == Items.KeycardYellow || item == Items.Crank || item == Items.Floppy || item == Items.CD || item == Items.C4 || item == Items.Detonator || item == Items.Knife || item == Items.Axe || item == Items.Pick)
         {
             return false;
         }
@@ -2407,12 +2407,12 @@ public class GameManager : MonoBehaviour
 
     public void DiscardItem(InventoryItem item, Vector3 position, Quaternion rotation)
     {
-        if (item == null || item.name == 0)
+        if (item == null || item.name == Items.DefaultItem)
         {
             return;
         }
 
-        if(item.name == 0)
+        if(item.name == Items.DefaultItem)
         {
             return;
         }
@@ -2440,7 +2440,7 @@ public class GameManager : MonoBehaviour
         for (int i = 0; i < 4; i++)
         {
             // Stop at the first empty slot
-            if (p.player.inventory.items[i].name == 0)
+            if (p.player.inventory.items[i].name == Items.DefaultItem)
             {
                 break;
             }
@@ -2457,7 +2457,7 @@ public class GameManager : MonoBehaviour
             p.player.maxHealth = 100;
             p.player.lockpick = true;
 
-            p.player.inventory.items[freeSlot].name = 17; // Give knife
+            p.player.inventory.items[freeSlot].name = Items.Knife; // Give knife
             p.player.inventory.items[freeSlot].count = 20; // Give knife
 
             if (freeSlot == 0)
@@ -2469,7 +2469,7 @@ public class GameManager : MonoBehaviour
             p.player.health = 105;
             p.player.maxHealth = 105;
 
-            p.player.inventory.items[freeSlot].name = 4; // Give herb
+            p.player.inventory.items[freeSlot].name = Items.GreenHerb; // Give herb
             p.player.inventory.items[freeSlot].count = 1; // Give herb
         }
         else if (charIDI == 3)
@@ -2479,7 +2479,7 @@ public class GameManager : MonoBehaviour
             p.player.maxHealth = 100;
             p.player.inventory.inventorySize = 6;
 
-            p.player.inventory.items[freeSlot].name = 29; // Give fire axe
+            p.player.inventory.items[freeSlot].name = Items.Axe; // Give fire axe
             p.player.inventory.items[freeSlot].count = 10; // Give fire axe
 
             if (freeSlot == 0)
@@ -2491,7 +2491,7 @@ public class GameManager : MonoBehaviour
             p.player.health = 120;
             p.player.maxHealth = 120; // Default is Mason
 
-            p.player.inventory.items[freeSlot].name = 28; // Give Hp handgun
+            p.player.inventory.items[freeSlot].name = Items.Pistol; // Give Hp handgun
             p.player.inventory.items[freeSlot].count = 9; // Give Hp handgun
 
             if (freeSlot == 0)
@@ -2714,7 +2714,7 @@ public class GameManager : MonoBehaviour
 
         Item item = itemView.gameObject.GetComponent<Item>();
 
-        if (item == null || item.item.name == 0)
+        if (item == null || item.item.name == Items.DefaultItem)
         {
             return;
         }
