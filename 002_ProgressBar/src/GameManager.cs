@@ -1979,19 +1979,19 @@ public class GameManager : MonoBehaviour
         switch (type)
         {
             case Items.HandgunMagazine: // handgun rounds
-                amount = 50;
+                amount = Weapon.HANDGUN_MAX_CLIP_COMBINED_SIZE;
                 break;
             case Items.ShotgunShells: // shells
-                amount = 20;
+                amount = Weapon.SHOTGUN_MAX_CLIP_COMBINED_SIZE;
                 break;
             case Items.MagnumRounds: // magnum rounds
-                amount = 12;
+                amount = Weapon.MAGNUM_MAX_CLIP_COMBINED_SIZE;
                 break;
             case Items.AssaultRifleRounds: // assault rifle
-                amount = 120;
+                amount = Weapon.AR_MAX_CLIP_COMBINED_SIZE;
                 break;
             case Items.GrenadeAmmo: // grenade rounds
-                amount = 18;
+                amount = Weapon.GRA_MAX_CLIP_COMBINED_SIZE;
                 break;
         }
 
