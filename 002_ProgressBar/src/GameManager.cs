@@ -708,7 +708,7 @@ public class GameManager : MonoBehaviour
                     }
                     else
                     {
-                        if (!enemies[i].cullExempt && enemies[i].enemy.type != 1 && enemies[i].enemy.type != 2)
+                        if (!enemies[i].cullExempt && enemies[i].enemy.type != EnemyTypes.ZombieSeek && enemies[i].enemy.type != EnemyTypes.BruteUnkillableSeek)
                         {
                             enemiesRandom.Add(i);
                         }
@@ -716,7 +716,7 @@ public class GameManager : MonoBehaviour
                 }
                 else
                 {
-                    if (!enemies[i].cullExempt && enemies[i].enemy.type != 1 && enemies[i].enemy.type != 2)
+                    if (!enemies[i].cullExempt && enemies[i].enemy.type != EnemyTypes.ZombieSeek && enemies[i].enemy.type != EnemyTypes.BruteUnkillableSeek)
                     {
                         enemiesRandom.Add(i);
                     }
@@ -1651,73 +1651,73 @@ public class GameManager : MonoBehaviour
 
         switch (enemy)
         {
-            case 0:
+            case EnemyTypes.Zombie:
                 prefab = "Zombie";
                 break;
-            case 1:
+            case EnemyTypes.ZombieSeek:
                 prefab = "ZombieSeek";
                 break;
-            case 2:
+            case EnemyTypes.BruteUnkillableSeek:
                 prefab = "Zombie Brute Unkillable";
                 break;
-            case 3:
+            case EnemyTypes.Brute:
                 prefab = "Zombie Brute";
                 break;
-            case 4:
+            case EnemyTypes.ZombiePoison:
                 prefab = "Zombie Poison";
                 break;
-            case 5:
+            case EnemyTypes.ZombieStrong:
                 prefab = "Zombie Strong";
                 break;
-            case 8:
+            case EnemyTypes.ZombieSeekFire:
                 prefab = "ZombieSeekFire";
                 break;
-            case 6:
+            case EnemyTypes.Hound:
                 prefab = "Zombie Hound";
                 break;
-            case 7:
+            case EnemyTypes.Monstrosity:
                 prefab = "Zombie Monstrosity";
                 break;
-            case 9:
+            case EnemyTypes.ZombieHoundSeek:
                 prefab = "Zombie Hound Seek";
                 break;
-            case 10:
+            case EnemyTypes.ZombieSeekStrong:
                 prefab = "ZombieSeekStrong";
                 break;
-            case 11:
+            case EnemyTypes.ZombieSeekPoison:
                 prefab = "ZombieSeekPoison";
                 break;
-            case 12:
+            case EnemyTypes.ZombieSeekMonstrosity:
                 prefab = "ZombieSeekMonstrosity";
                 break;
-            case 13:
+            case EnemyTypes.ZombieSeekBrute:
                 prefab = "ZombieSeekBrute";
                 break;
-            case 14:
+            case EnemyTypes.ZombieSeekElectric:
                 prefab = "ZombieSeekElectric";
                 break;
-            case 15:
+            case EnemyTypes.BruteElectric:
                 prefab = "Zombie Brute Electric";
                 break;
-            case 16:
+            case EnemyTypes.BruteFire:
                 prefab = "Zombie Brute Fire";
                 break;
-            case 17:
+            case EnemyTypes.ZombieSeekBruteFire:
                 prefab = "ZombieSeekBruteFire";
                 break;
-            case 18:
+            case EnemyTypes.ZombieSeekBruteElectric:
                 prefab = "ZombieSeekBruteElectric";
                 break;
-            case 19:
+            case EnemyTypes.HoundNormal:
                 prefab = "Zombie Hound Normal";
                 break;
-            case 20:
+            case EnemyTypes.HoundElectric:
                 prefab = "Zombie Hound Electric";
                 break;
-            case 22:
+            case EnemyTypes.ZombieHoundSeekElectric:
                 prefab = "Zombie Hound Seek Electric";
                 break;
-            case 21:
+            case EnemyTypes.ZombieHoundSeekNormal:
                 prefab = "Zombie Hound Seek Normal";
                 break;
 
@@ -3531,71 +3531,71 @@ public class GameManager : MonoBehaviour
 
         switch(enemy)
         {
-            case 0:
-            case 1:
+            case EnemyTypes.Zombie:
+            case EnemyTypes.ZombieSeek:
                 amount = 45;
                 break;
-            case 14:
+            case EnemyTypes.ZombieSeekElectric:
                 amount = 50;
                 break;
-            case 8:
+            case EnemyTypes.ZombieSeekFire:
                 amount = 50;
                 break;
-            case 4:
+            case EnemyTypes.ZombiePoison:
                 amount = 60;
                 break;
-            case 11:
+            case EnemyTypes.ZombieSeekPoison:
                 amount = 60;
                 break;
-            case 5:
+            case EnemyTypes.ZombieStrong:
                 amount = 70;
                 break;
-            case 10:
+            case EnemyTypes.ZombieSeekStrong:
                 amount = 70;
                 break;
-            case 3:
+            case EnemyTypes.Brute:
                 amount = 90;
                 break;
-            case 13:
+            case EnemyTypes.ZombieSeekBrute:
                 amount = 90;
                 break;
-            case 15:
+            case EnemyTypes.BruteElectric:
                 amount = 90;
                 break;
-            case 16:
+            case EnemyTypes.BruteFire:
                 amount = 90;
                 break;
-            case 17:
+            case EnemyTypes.ZombieSeekBruteFire:
                 amount = 90;
                 break;
-            case 18:
+            case EnemyTypes.ZombieSeekBruteElectric:
                 amount = 90;
                 break;
-            case 2:
+            case EnemyTypes.BruteUnkillableSeek:
                 amount = 100;
                 break;
-            case 6:
+            case EnemyTypes.Hound:
                 amount = 35;
                 break;
-            case 9:
+            case EnemyTypes.ZombieHoundSeek:
                 amount = 35;
                 break;
-            case 19:
+            case EnemyTypes.HoundNormal:
                 amount = 35;
                 break;
-            case 20:
+            case EnemyTypes.HoundElectric:
                 amount = 35;
                 break;
-            case 21:
+            case EnemyTypes.ZombieHoundSeekNormal:
                 amount = 35;
                 break;
-            case 22:
+            case EnemyTypes.ZombieHoundSeekElectric:
                 amount = 35;
                 break;
-            case 7:
+            case EnemyTypes.Monstrosity:
                 amount = 105;
                 break;
-            case 12:
+            case EnemyTypes.ZombieSeekMonstrosity:
                 amount = 105;
                 break;
         }
