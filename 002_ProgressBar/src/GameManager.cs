@@ -630,7 +630,7 @@ public class GameManager : MonoBehaviour
                 {
                     PhotonNetwork.Destroy(items[i].gameObject);
                 }
-                else if (items[i].difficulty != 99)
+                else if (items[i].difficulty != Difficulty.INVALID)
                 {
                     if (gameDifficulty < items[i].difficulty)
                     {
@@ -643,11 +643,11 @@ public class GameManager : MonoBehaviour
                 }
                 else
                 {
-                    if (gameDifficulty > 0)
+                    if (gameDifficulty > Difficulty.NORMAL)
                     {
                         bool destroy = false;
 
-                        if (gameDifficulty >= 1)
+                        if (gameDifficulty >= Difficulty.HARD)
                         {
                             switch ( items[i].item.name )
                             {
@@ -660,7 +660,7 @@ public class GameManager : MonoBehaviour
                             }
                         }
 
-                        if (gameDifficulty == 2)
+                        if (gameDifficulty == Difficulty.BIOHAZARD)
                         {
                             switch ( items[i].item.name )
                             {
@@ -700,7 +700,7 @@ public class GameManager : MonoBehaviour
 
             for (int i = 0; i < enemies.Length; i++)
             {
-                if (enemies[i].difficulty != 99)
+                if (enemies[i].difficulty != Difficulty.INVALID)
                 {
                     if (gameDifficulty < enemies[i].difficulty)
                     {
@@ -727,7 +727,7 @@ public class GameManager : MonoBehaviour
 
             for (int i = 0; i < doors.Length; i++)
             {
-                if (doors[i].difficulty != 99)
+                if (doors[i].difficulty != Difficulty.INVALID)
                 {
                     if (gameDifficulty < doors[i].difficulty)
                     {
@@ -740,7 +740,7 @@ public class GameManager : MonoBehaviour
 
             for (int i = 0; i < locks.Length; i++)
             {
-                if (locks[i].difficulty != 99)
+                if (locks[i].difficulty != Difficulty.INVALID)
                 {
                     if (gameDifficulty < locks[i].difficulty)
                     {
@@ -753,7 +753,7 @@ public class GameManager : MonoBehaviour
 
             for (int i = 0; i < interests.Length; i++)
             {
-                if (interests[i].difficulty != 99)
+                if (interests[i].difficulty != Difficulty.INVALID)
                 {
                     if (gameDifficulty < interests[i].difficulty)
                     {
@@ -766,7 +766,7 @@ public class GameManager : MonoBehaviour
 
             for (int i = 0; i < notes.Length; i++)
             {
-                if (notes[i].difficulty != 99)
+                if (notes[i].difficulty != Difficulty.INVALID)
                 {
                     if (gameDifficulty < notes[i].difficulty)
                     {
@@ -796,15 +796,15 @@ public class GameManager : MonoBehaviour
             // Cull consumables
             if (consumablesRandom != null && consumablesRandom.Count > 0)
             {
-                if (gameDifficulty == 0)
+                if (gameDifficulty == Difficulty.NORMAL)
                 {
                     amount = ((int)(consumablesRandom.Count * (0.20f - diff)));
                 }
-                else if (gameDifficulty == 1)
+                else if (gameDifficulty == Difficulty.HARD)
                 {
                     amount = ((int)(consumablesRandom.Count * (0.30f - diff)));
                 }
-                else if (gameDifficulty == 2)
+                else if (gameDifficulty == Difficulty.BIOHAZARD)
                 {
                     amount = ((int)(consumablesRandom.Count * (0.40f - diff)));
                 }
@@ -828,15 +828,15 @@ public class GameManager : MonoBehaviour
             // Cull enemies
             amount = 1;
 
-            if (gameDifficulty == 0)
+            if (gameDifficulty == Difficulty.NORMAL)
             {
                 amount = ((int)(enemiesRandom.Count * (0.25f - diff)));
             }
-            else if (gameDifficulty == 1)
+            else if (gameDifficulty == Difficulty.HARD)
             {
                 amount = ((int)(enemiesRandom.Count * (0.2f - diff)));
             }
-            else if (gameDifficulty == 2)
+            else if (gameDifficulty == Difficulty.BIOHAZARD)
             {
                 amount = 0;
             }
@@ -2369,15 +2369,15 @@ public class GameManager : MonoBehaviour
     {
         string name = string.Empty;
 
-        if (difficulty == 0)
+        if (difficulty == Difficulty.NORMAL)
         {
             name = "Normal";
         }
-        else if (difficulty == 1)
+        else if (difficulty == Difficulty.HARD)
         {
             name = "Hard";
         }
-        else if (difficulty == 2)
+        else if (difficulty == Difficulty.BIOHAZARD)
         {
             name = "Biohazard";
         }
@@ -2389,15 +2389,15 @@ public class GameManager : MonoBehaviour
     {
         string name = string.Empty;
 
-        if (difficulty == 0)
+        if (difficulty == Difficulty.NORMAL)
         {
             name = "Challenges are reasonable. Supplies are numerous. You will survive, but won't learn the whole story.";
         }
-        else if (difficulty == 1)
+        else if (difficulty == Difficulty.HARD)
         {
             name = "Numerous new threats. No time for preparation. Your survival isn't guaranteed, but you'll learn more about the outbreak.";
         }
-        else if (difficulty == 2)
+        else if (difficulty == Difficulty.BIOHAZARD)
         {
             name = "Ridiculous odds. Virtually no supplies. No aspect of the nightmare can be avoided. You will know the truth of the outbreak.";
         }
@@ -2502,17 +2502,17 @@ public class GameManager : MonoBehaviour
         {
             Debug.Log("<color=purple>Giving single player boost!</color>");
 
-            if(gameDifficulty == 0)
+            if(gameDifficulty == Difficulty.NORMAL)
             {
                 p.player.health += 100;
                 p.player.maxHealth += 100;
             }
-            else if (gameDifficulty == 1)
+            else if (gameDifficulty == Difficulty.HARD)
             {
                 p.player.health += 50;
                 p.player.maxHealth += 50;
             }
-            else if (gameDifficulty == 2)
+            else if (gameDifficulty == Difficulty.BIOHAZARD)
             {
                 p.player.health += 25;
                 p.player.maxHealth += 25;
