@@ -907,19 +907,19 @@ public class GameManager : MonoBehaviour
         // Spawn the player as attained by room master
         GameObject player = null;
 
-        if (gameCharacter == 0)
+        if (gameCharacter == Character.MASON)
         {
             player = PhotonNetwork.Instantiate("Mason2", chosenSpawn.transform.position, chosenSpawn.transform.rotation, 0);
         }
-        else if (gameCharacter == 1)
+        else if (gameCharacter == Character.ALENDRA)
         {
             player = PhotonNetwork.Instantiate("Alendra2", chosenSpawn.transform.position, chosenSpawn.transform.rotation, 0);
         }
-        else if (gameCharacter == 2)
+        else if (gameCharacter == Character.ETHAN)
         {
             player = PhotonNetwork.Instantiate("Ethan2", chosenSpawn.transform.position, chosenSpawn.transform.rotation, 0);
         }
-        else if (gameCharacter == 3)
+        else if (gameCharacter == Character.QUIES)
         {
             player = PhotonNetwork.Instantiate("Quies2", chosenSpawn.transform.position, chosenSpawn.transform.rotation, 0);
         }
@@ -977,7 +977,7 @@ public class GameManager : MonoBehaviour
         {
             if (PhotonNetwork.offlineMode || PhotonNetwork.inRoom)
             {
-                if (gameCharacter == 0)
+                if (gameCharacter == Character.MASON)
                 {
                     PhotonNetwork.player.SetScore(70);
                 }
@@ -2179,19 +2179,19 @@ public class GameManager : MonoBehaviour
     {
         string name = string.Empty;
 
-        if(character == 0)
+        if(character == Character.MASON)
         {
             name = "Mason";
         }
-        else if (character == 1)
+        else if (character == Character.ALENDRA)
         {
             name = "Alendra";
         }
-        else if (character == 2)
+        else if (character == Character.ETHAN)
         {
             name = "Ethan";
         }
-        else if (character == 3)
+        else if (character == Character.QUIES)
         {
             name = "Quies";
         }
@@ -2203,19 +2203,19 @@ public class GameManager : MonoBehaviour
     {
         string name = string.Empty;
 
-        if (character == 0)
+        if (character == Character.MASON)
         {
             name = "A seasoned police officer and military veteran. Mason has lived in the area most of his life.\n\n<color=yellow>Age:</color> 34\n<color=yellow>Height:</color> 178cm\n<color=yellow>Weight:</color> 79kg\n\n<color=orange>Traits:</color>\n     <color=green>+ Damage Resistance\n     + Starts with Sidearm</color>";
         }
-        else if (character == 1)
+        else if (character == Character.ALENDRA)
         {
             name = "A computer scientist and engineer. Alendra bypasses simple locks without a key.\n\n<color=yellow>Age:</color> 29\n<color=yellow>Height:</color> 160cm\n<color=yellow>Weight:</color> 68kg\n\n<color=orange>Traits:</color>\n     <color=green>+ Starts with Lockpick</color>\n     <color=red>- Weak Against Attacks</color>";
         }
-        else if (character == 2)
+        else if (character == Character.ETHAN)
         {
             name = "A college student working on his bioscience degree. Ethan heals faster when using first aid.\n\n<color=yellow>Age:</color> 18\n<color=yellow>Height:</color> 170cm\n<color=yellow>Weight:</color> 73kg\n\n<color=orange>Traits:</color>\n     <color=green>+ Healing Boost</color>\n     <color=green>+ Starts with Healing Item</color>";
         }
-        else if (character == 3)
+        else if (character == Character.QUIES)
         {
             name = "A para-legal working on her law degree. Quies can carry additional items in her backpack.\n\n<color=yellow>Age:</color> 23\n<color=yellow>Height:</color> 162cm\n<color=yellow>Weight:</color> 69kg\n\n<color=orange>Traits:</color>\n     <color=green>+ Larger Inventory</color>\n     <color=red>- Can't Combine Heal Items</color>";
         }
@@ -2450,7 +2450,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (charIDI == 1)
+        if (charIDI == Character.ALENDRA)
         {
             Debug.Log("GameManager : SetupCharacter() - Local player is Alendra");
             p.player.health = 100;
@@ -2463,7 +2463,7 @@ public class GameManager : MonoBehaviour
             if (freeSlot == 0)
                 p.player.inventory.equippedItem = freeSlot;
         }
-        else if (charIDI == 2)
+        else if (charIDI == Character.ETHAN)
         {
             Debug.Log("GameManager : SetupCharacter() - Local player is Ethan");
             p.player.health = 105;
@@ -2472,7 +2472,7 @@ public class GameManager : MonoBehaviour
             p.player.inventory.items[freeSlot].name = Items.GreenHerb; // Give herb
             p.player.inventory.items[freeSlot].count = 1; // Give herb
         }
-        else if (charIDI == 3)
+        else if (charIDI == Character.QUIES)
         {
             Debug.Log("GameManager : SetupCharacter() - Local player is Quies");
             p.player.health = 100;
