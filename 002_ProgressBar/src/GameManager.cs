@@ -2225,47 +2225,47 @@ public class GameManager : MonoBehaviour
 
     public void GetLevelAndTileLevel(int scenario, out string level, out string levelTile)
     {
-        if (scenario == 0)
+        if (scenario == Scenario.TUTORIAL)
         {
             level = "Tutorial";
             levelTile = "tutorial";
         }
-        else if (scenario == 1)
+        else if (scenario == Scenario.OUTBREAK)
         {
             level = "Outbreak";
             levelTile = "outbreak";
         }
-        else if (scenario == 2)
+        else if (scenario == Scenario.CHASMAL)
         {
             level = "Chasmal";
             levelTile = "chasmal";
         }
-        else if (scenario == 3)
+        else if (scenario == Scenario.MIASMA)
         {
             level = "Miasma";
             levelTile = "miasma";
         }
-        else if (scenario == 4)
+        else if (scenario == Scenario.ENKINDLE)
         {
             level = "Enkindle";
             levelTile = "enkindle";
         }
-        else if (scenario == 5)
+        else if (scenario == Scenario.LAB)
         {
             level = "Lab";
             levelTile = "enkindle";
         }
-        else if (scenario == 6)
+        else if (scenario == Scenario.LYCEUM)
         {
             level = "Lyceum";
             levelTile = "miasma";
         }
-        else if (scenario == 7)
+        else if (scenario == Scenario.SUNKEN)
         {
             level = "Sunken";
             levelTile = "chasmal";
         }
-        else if (scenario == 8)
+        else if (scenario == Scenario.TORRID)
         {
             level = "Torrid";
             levelTile = "chasmal";
@@ -2281,39 +2281,39 @@ public class GameManager : MonoBehaviour
     {
         string name = string.Empty;
 
-        if (scenario == 0)
+        if (scenario == Scenario.TUTORIAL)
         {
             name = "Tutorial";
         }
-        else if (scenario == 1)
+        else if (scenario == Scenario.OUTBREAK)
         {
             name = "Outbreak";
         }
-        else if (scenario == 2)
+        else if (scenario == Scenario.CHASMAL)
         {
             name = "Chasmal";
         }
-        else if (scenario == 3)
+        else if (scenario == Scenario.MIASMA)
         {
             name = "Miasma";
         }
-        else if (scenario == 4)
+        else if (scenario == Scenario.ENKINDLE)
         {
             name = "Enkindle";
         }
-        else if (scenario == 5)
+        else if (scenario == Scenario.LAB)
         {
             name = "Lab";
         }
-        else if (scenario == 6)
+        else if (scenario == Scenario.LYCEUM)
         {
             name = "Lyceum";
         }
-        else if (scenario == 7)
+        else if (scenario == Scenario.SUNKEN)
         {
             name = "Sunken";
         }
-        else if (scenario == 8)
+        else if (scenario == Scenario.TORRID)
         {
             name = "Torrid";
         }
@@ -2325,39 +2325,39 @@ public class GameManager : MonoBehaviour
     {
         string name = string.Empty;
 
-        if (scenario == 0)
+        if (scenario == Scenario.TUTORIAL)
         {
             name = "Learn the basics of survival.\n<color=orange>1 Player Recommended</color>\n<color=yellow>Consumables cannot be used!</color>";
         }
-        else if (scenario == 1)
+        else if (scenario == Scenario.OUTBREAK)
         {
             name = "Arzt Memorial Hospital was at the epicenter of the outbreak.\n<color=orange>1-4 Players Recommended</color>";
         }
-        else if (scenario == 2)
+        else if (scenario == Scenario.CHASMAL)
         {
             name = "The underground tunnels would offer no safe refuge.\n<color=orange>1-4 Players Recommended</color>";
         }
-        else if (scenario == 3)
+        else if (scenario == Scenario.MIASMA)
         {
             name = "Only shadows remain from the lyceum's festival.\n<color=orange>1-4 Players Recommended</color>";
         }
-        else if (scenario == 4)
+        else if (scenario == Scenario.ENKINDLE)
         {
             name = "The source of the outbreak...\n<color=orange>1-4 Players Recommended</color>";
         }
-        else if (scenario == 5)
+        else if (scenario == Scenario.LAB)
         {
             name = "Grotesque horrors roam the labs.\n<color=orange>2-4 Players Recommended</color>\n<color=yellow>Onslaught Mode</color>";
         }
-        else if (scenario == 6)
+        else if (scenario == Scenario.LYCEUM)
         {
             name = "Failed defense of the medical college.\n<color=orange>2-4 Players Recommended</color>\n<color=yellow>Onslaught Mode</color>";
         }
-        else if (scenario == 7)
+        else if (scenario == Scenario.SUNKEN)
         {
             name = "Tormented souls trapped within.\n<color=orange>2-4 Players Recommended</color>\n<color=yellow>Onslaught Mode</color>";
         }
-        else if (scenario == 8)
+        else if (scenario == Scenario.TORRID)
         {
             name = "Flames wouldn't purify the contagion.\n<color=orange>2-4 Players Recommended</color>\n<color=yellow>Onslaught Mode</color>";
         }
