@@ -1754,7 +1754,7 @@ public class NetworkManager : Photon.PunBehaviour
 
         for (int i = 0; i < playerList.Length; i++)
         {
-            int player = GetPlayerProperty(i, "chr");
+            int character = GetPlayerProperty(i, "chr");
 
             string hostTag = string.Empty;
 
@@ -1778,7 +1778,7 @@ public class NetworkManager : Photon.PunBehaviour
 
             string colorTwo = "<color=green>";
             playerListview2.rows[i].datum.elements[2].value = color + playerList[i].name + "</color>";
-            playerListview2.rows[i].datum.elements[3].value = colorTwo + gameManager.CharacterName(player) + "</color>";
+            playerListview2.rows[i].datum.elements[3].value = colorTwo + gameManager.CharacterName(character) + "</color>";
         }
     }
 
@@ -1867,9 +1867,9 @@ public class NetworkManager : Photon.PunBehaviour
                 continue;
             }
 
-            int player = GetPlayerProperty(i, "chr");
+            int character = GetPlayerProperty(i, "chr");
 
-            if (chr == player)
+            if (chr == character)
             {
                 return false;
             }
