@@ -485,11 +485,11 @@ public class NetworkManager : Photon.PunBehaviour
             if (PhotonNetwork.isMasterClient)
             {
                 PhotonNetwork.room.open = true;
-                int roomVisible = 0;
+                int privateValue = 0;
 
-                if ((roomVisible = GetRoomProperty<int>("prv")) != 0)
+                if ((privateValue = GetRoomProperty<int>("prv")) != 0)
                 {
-                    PhotonNetwork.room.visible = roomVisible == 1 ? false : true;
+                    PhotonNetwork.room.visible = privateValue == 1 ? false : true;
                 }
                 else
                 {
@@ -508,11 +508,11 @@ public class NetworkManager : Photon.PunBehaviour
             }
             else
             {
-                int roomVisible = 0;
+                int privateValue = 0;
 
-                if ((roomVisible = GetRoomProperty<int>("prv")) != 0)
+                if ((privateValue = GetRoomProperty<int>("prv")) != 0)
                 {
-                    visibleToggleActual.isOn = roomVisible == 1 ? true : false;
+                    visibleToggleActual.isOn = privateValue == 1 ? true : false;
                 }
                 else
                 {
@@ -1223,9 +1223,9 @@ public class NetworkManager : Photon.PunBehaviour
 
         if (props.ContainsKey("prv") && visibleToggleActual != null)
         {
-            int newVisible = (int)props["prv"];
-            Debug.Log("NetworkManager : OnPhotonCustomRoomPropertiesChanged() - Room private toggle set to: " + newVisible);
-            visibleToggleActual.isOn = newVisible == 1 ? true : false;
+            int newPrivateValue = (int)props["prv"];
+            Debug.Log("NetworkManager : OnPhotonCustomRoomPropertiesChanged() - Room private toggle set to: " + newPrivateValue);
+            visibleToggleActual.isOn = newPrivateValue == 1 ? true : false;
         }
 
         //handle level loading
