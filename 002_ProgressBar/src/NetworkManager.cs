@@ -379,11 +379,11 @@ public class NetworkManager : Photon.PunBehaviour
 
         ListView2 = GameObject.Find("ListView2").GetComponent<Table>();
 
-        Dictionary<string, Sprite> inventorySprites = new Dictionary<string, Sprite>();
-        inventorySprites.Add("1", hostImage);
-        inventorySprites.Add("2", transparentImage);
-        inventorySprites.Add("3", micImage);
-        inventorySprites.Add("4", muteImage);
+        Dictionary<string, Sprite> playerListSprites = new Dictionary<string, Sprite>();
+        playerListSprites.Add("1", hostImage);
+        playerListSprites.Add("2", transparentImage);
+        playerListSprites.Add("3", micImage);
+        playerListSprites.Add("4", muteImage);
 
         playerListview2 = GameObject.Find("PlayerListview2").GetComponent<Table>();
         playerListview2.ResetTable();
@@ -391,7 +391,7 @@ public class NetworkManager : Photon.PunBehaviour
         playerListview2.AddImageColumn("", null, 16, 16);
         playerListview2.AddTextColumn("<color=white>Player</color>", null, 158, 148);
         playerListview2.AddTextColumn("<color=white>Character</color>", null, 258, 258);
-        playerListview2.Initialize(onTableSelected, inventorySprites);
+        playerListview2.Initialize(onTableSelected, playerListSprites);
 
         for (int i = 0; i < 4; i++)
         {
