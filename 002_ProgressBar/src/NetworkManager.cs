@@ -1776,9 +1776,8 @@ public class NetworkManager : Photon.PunBehaviour
                 color = "<color=yellow>";
             }
 
-            string colorTwo = "<color=green>";
             playerListview2.rows[i].datum.elements[2].value = color + playerList[i].name + "</color>";
-            playerListview2.rows[i].datum.elements[3].value = colorTwo + gameManager.CharacterName(character) + "</color>";
+            playerListview2.rows[i].datum.elements[3].value = "<color=green>" + gameManager.CharacterName(character) + "</color>";
         }
     }
 
