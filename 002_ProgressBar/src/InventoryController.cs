@@ -718,7 +718,7 @@ public class InventoryController : MonoBehaviour{
 					bool shouldDestroy = script.consumeItem;
 					if(script.TryItem(itemToTry.name)){ //Puzzle was solved
 						if(gameManager.GetSteamStats() != null){
-							gameManager.GetSteamStats().IncrementStat(11);
+							gameManager.GetSteamStats().IncrementStat(Stats.STAT_PUZZLE_USED);
 						}
 						gameManager.inspectionController.Enable("You used the <color=yellow>" + gameManager.NameToName(itemToTry.name) + "</color>.", 3.0f);
 						if(shouldDestroy){
@@ -786,7 +786,7 @@ public class InventoryController : MonoBehaviour{
 		}
 		
 		if(gameManager.GetSteamStats() != null){
-			gameManager.GetSteamStats().IncrementStat(10);
+			gameManager.GetSteamStats().IncrementStat(Stats.STAT_HEAL_USED);
 		}
 		ThrowAwayItem(curPlayer.inventory.selectedItem);
 		OptionsBarState(false);

@@ -255,10 +255,10 @@ public class MonsterSpawn : MonoBehaviour
 
             if(gameManager.GetSteamStats() != null)
             {
-                int currentWave = gameManager.GetSteamStats().GetStatValue(24);
+                int currentWave = gameManager.GetSteamStats().GetStatValue(Stats.STAT_MAX_WAVE);
                 if(wave > currentWave)
                 {
-                    gameManager.GetSteamStats().IncrementStat(24, 1, true);
+                    gameManager.GetSteamStats().IncrementStat(Stats.STAT_MAX_WAVE, 1, true);
                 }
             }
         }
