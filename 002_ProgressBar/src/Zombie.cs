@@ -378,7 +378,7 @@ public class Zombie : Photon.MonoBehaviour
                 f.y += Mathf.Sin(rot);
                 if (rb2d.velocity.magnitude < this.maxSpeed)
                 {
-                    trueForce += f * ((float)enemy.speed * 140f) * Time.deltaTime;
+                    trueForce += f * (enemy.speed * 140f) * Time.deltaTime;
 
                 }
 
