@@ -57,37 +57,37 @@ public class XBLiveServices : MonoBehaviour
 
     /// <summary>
     /// Entries are not in id order, so an index into this array is not a stat id. The number given
-    /// to each entry matches the case labels in IncrementStat and GetStatValue, and id 23 has a
-    /// counter there but no entry here.
+    /// to each entry matches the case labels in IncrementStat and GetStatValue, and
+    /// STAT_ALL_SCN_CLEAR has a counter there but no entry here.
     /// </summary>
     public Stat_t[] m_Stats = new Stat_t[]
     {
-        new Stat_t(1, "Scenarios Cleared", "Clears of non-tutorial scenarios."),
-        new Stat_t(2, "Scenarios Failed", "Failures across non-tutorial scenarios."),
-        new Stat_t(12, "Deaths", "Times the player has died."),
-        new Stat_t(0, "Total Kills", "Kills across all enemy types."),
-        new Stat_t(3, "Zombie Kills", "Kills across all basic zombie types."),
-        new Stat_t(4, "Brute Kills", "Kills across all brute types."),
-        new Stat_t(5, "Hound Kills", "Kills across all hound types."),
-        new Stat_t(6, "Monstrosity Kills", "Kills across all monstrosity types."),
-        new Stat_t(7, "Total Attacks", "Attacks across melee and ranged weapons."),
-        new Stat_t(8, "Successful Hits", "Attacks that landed on enemies."),
-        new Stat_t(9, "Missed Hits", "Attacks that didn't hit an enemy."),
-        new Stat_t(21, "Critical Hits", "Critical hits on an enemy."),
-        new Stat_t(10, "Heals", "Healing items across all types used."),
-        new Stat_t(11, "Puzzles Solved", "Puzzles of any type solved."),
-        new Stat_t(13, "Tutorial Clears", "Clears of the Tutorial scenario."),
-        new Stat_t(14, "Outbreak Clears", "Clears of the Outbreak scenario."),
-        new Stat_t(15, "Chasmal Clears", "Clears of the Chasmal scenario."),
-        new Stat_t(20, "Miasma Clears", "Clears of the Miasma scenario."),
-        new Stat_t(22, "Enkindle Clears", "Clears of the Enkindle scenario."),
-        new Stat_t(16, "Normal Clears", "Non-tutorial clears on Normal difficulty."),
-        new Stat_t(17, "Hard Clears", "Non-tutorial clears on Hard difficulty."),
-        new Stat_t(18, "Biohazard Clears", "Non-tutorial clears on Biohazard difficulty."),
-        new Stat_t(19, "Pacifism Clears", "Non-tutorial clears on Hard/Biohazard with one or fewer kills."),
-        new Stat_t(24, "Max Onslaught Wave", "Highest Onslaught wave survived on any map."),
-        new Stat_t(25, "Barricades Built", "Barricades built across all modes."),
-        new Stat_t(26, "Onslaught Purchases", "Equipment purchased across all Onslaught scenarios.")
+        new Stat_t(Stats.STAT_SCENARIOS_CLEARED, "Scenarios Cleared", "Clears of non-tutorial scenarios."),
+        new Stat_t(Stats.STAT_SCENARIOS_FAILED, "Scenarios Failed", "Failures across non-tutorial scenarios."),
+        new Stat_t(Stats.STAT_TOTAL_DEATHS, "Deaths", "Times the player has died."),
+        new Stat_t(Stats.STAT_ALL_KILLS, "Total Kills", "Kills across all enemy types."),
+        new Stat_t(Stats.STAT_ZOMBIE_KILLS, "Zombie Kills", "Kills across all basic zombie types."),
+        new Stat_t(Stats.STAT_BRUTE_KILLS, "Brute Kills", "Kills across all brute types."),
+        new Stat_t(Stats.STAT_HOUND_KILLS, "Hound Kills", "Kills across all hound types."),
+        new Stat_t(Stats.STAT_MONSTROSITY_KILLS, "Monstrosity Kills", "Kills across all monstrosity types."),
+        new Stat_t(Stats.STAT_TOTAL_FIRE, "Total Attacks", "Attacks across melee and ranged weapons."),
+        new Stat_t(Stats.STAT_TOTAL_FIRE_HIT, "Successful Hits", "Attacks that landed on enemies."),
+        new Stat_t(Stats.STAT_TOTAL_FIRE_MISS, "Missed Hits", "Attacks that didn't hit an enemy."),
+        new Stat_t(Stats.STAT_TOTAL_CRITICAL, "Critical Hits", "Critical hits on an enemy."),
+        new Stat_t(Stats.STAT_HEAL_USED, "Heals", "Healing items across all types used."),
+        new Stat_t(Stats.STAT_PUZZLE_USED, "Puzzles Solved", "Puzzles of any type solved."),
+        new Stat_t(Stats.STAT_TUTORIAL_CLEAR, "Tutorial Clears", "Clears of the Tutorial scenario."),
+        new Stat_t(Stats.STAT_OUTBREAK_CLEAR, "Outbreak Clears", "Clears of the Outbreak scenario."),
+        new Stat_t(Stats.STAT_CHASMAL_CLEAR, "Chasmal Clears", "Clears of the Chasmal scenario."),
+        new Stat_t(Stats.STAT_MIASMA_CLEAR, "Miasma Clears", "Clears of the Miasma scenario."),
+        new Stat_t(Stats.STAT_ENKINDLE_CLEAR, "Enkindle Clears", "Clears of the Enkindle scenario."),
+        new Stat_t(Stats.STAT_NORMAL_CLEARS, "Normal Clears", "Non-tutorial clears on Normal difficulty."),
+        new Stat_t(Stats.STAT_HARD_CLEARS, "Hard Clears", "Non-tutorial clears on Hard difficulty."),
+        new Stat_t(Stats.STAT_BIOHAZARD_CLEARS, "Biohazard Clears", "Non-tutorial clears on Biohazard difficulty."),
+        new Stat_t(Stats.STAT_PACIFISM_CLEARS, "Pacifism Clears", "Non-tutorial clears on Hard/Biohazard with one or fewer kills."),
+        new Stat_t(Stats.STAT_MAX_WAVE, "Max Onslaught Wave", "Highest Onslaught wave survived on any map."),
+        new Stat_t(Stats.STAT_BAR_BUILT, "Barricades Built", "Barricades built across all modes."),
+        new Stat_t(Stats.STAT_ON_BUY, "Onslaught Purchases", "Equipment purchased across all Onslaught scenarios.")
     };
 
     /// <summary>
@@ -202,87 +202,87 @@ public class XBLiveServices : MonoBehaviour
         if (inc <= 0) { return; }
         switch (stat)
         {
-            case 0: // Total Kills
+            case Stats.STAT_ALL_KILLS: // Total Kills
                 m_nAllKills += inc;
                 break;
-            case 1: // Scenarios Cleared
+            case Stats.STAT_SCENARIOS_CLEARED: // Scenarios Cleared
                 m_nScenariosCleared += inc;
                 break;
-            case 2: // Scenarios Failed
+            case Stats.STAT_SCENARIOS_FAILED: // Scenarios Failed
                 m_nScenariosFailed += inc;
                 break;
-            case 3: // Zombie Kills
+            case Stats.STAT_ZOMBIE_KILLS: // Zombie Kills
                 m_nZombieKills += inc;
                 break;
-            case 4: // Brute Kills
+            case Stats.STAT_BRUTE_KILLS: // Brute Kills
                 m_nBruteKills += inc;
                 break;
-            case 5: // Hound Kills
+            case Stats.STAT_HOUND_KILLS: // Hound Kills
                 m_nHoundKills += inc;
                 break;
-            case 6: // Monstrosity Kills
+            case Stats.STAT_MONSTROSITY_KILLS: // Monstrosity Kills
                 m_nMonstrosityKills += inc;
                 break;
-            case 7: // Total Attacks
+            case Stats.STAT_TOTAL_FIRE: // Total Attacks
                 m_nTotalFire += inc;
                 Debug.Log("Total Fire Logged");
                 break;
-            case 8: // Successful Hits
+            case Stats.STAT_TOTAL_FIRE_HIT: // Successful Hits
                 m_nTotalFireHit += inc;
                 break;
-            case 9: // Missed Hits
+            case Stats.STAT_TOTAL_FIRE_MISS: // Missed Hits
                 m_nTotalFireMiss += inc;
                 break;
-            case 10: // Heals
+            case Stats.STAT_HEAL_USED: // Heals
                 m_nHealUsed += inc;
                 break;
-            case 11: // Puzzles Solved
+            case Stats.STAT_PUZZLE_USED: // Puzzles Solved
                 m_nPuzzleUsed += inc;
                 break;
-            case 12: // Deaths
+            case Stats.STAT_TOTAL_DEATHS: // Deaths
                 m_nTotalDeaths += inc;
                 break;
-            case 13: // Tutorial Clears
+            case Stats.STAT_TUTORIAL_CLEAR: // Tutorial Clears
                 m_nTutorialClear += inc;
                 break;
-            case 14: // Outbreak Clears
+            case Stats.STAT_OUTBREAK_CLEAR: // Outbreak Clears
                 m_nOutbreakClear += inc;
                 break;
-            case 15: // Chasmal Clears
+            case Stats.STAT_CHASMAL_CLEAR: // Chasmal Clears
                 m_nChasmalClear += inc;
                 break;
-            case 20: // Miasma Clears
+            case Stats.STAT_MIASMA_CLEAR: // Miasma Clears
                 m_nMiasmaClear += inc;
                 break;
-            case 22: // Enkindle Clears
+            case Stats.STAT_ENKINDLE_CLEAR: // Enkindle Clears
                 m_nEnkindleClear += inc;
                 break;
-            case 16: // Normal Clears
+            case Stats.STAT_NORMAL_CLEARS: // Normal Clears
                 m_nNormalClears += inc;
                 break;
-            case 17: // Hard Clears
+            case Stats.STAT_HARD_CLEARS: // Hard Clears
                 m_nHardClears += inc;
                 break;
-            case 18: // Biohazard Clears
+            case Stats.STAT_BIOHAZARD_CLEARS: // Biohazard Clears
                 m_nBiohazardClears += inc;
                 break;
-            case 19: // Pacifism Clears
+            case Stats.STAT_PACIFISM_CLEARS: // Pacifism Clears
                 m_nPacifismClears += inc;
                 break;
-            case 21: // Critical Hits
+            case Stats.STAT_TOTAL_CRITICAL: // Critical Hits
                 m_nTotalCritical += inc;
                 break;
-            case 23: // All Campaign Clears
+            case Stats.STAT_ALL_SCN_CLEAR: // All Campaign Clears
                 m_nAllScnClear += inc;
                 break;
             // This adds to the stored wave value rather than keeping the larger of the two.
-            case 24: // Max Onslaught Wave
+            case Stats.STAT_MAX_WAVE: // Max Onslaught Wave
                 m_nMaxWave += inc;
                 break;
-            case 25: // Barricades Built
+            case Stats.STAT_BAR_BUILT: // Barricades Built
                 m_nBarBuilt += inc;
                 break;
-            case 26: // Onslaught Purchases
+            case Stats.STAT_ON_BUY: // Onslaught Purchases
                 m_nOnBuy += inc;
                 break;
         }
@@ -297,85 +297,85 @@ public class XBLiveServices : MonoBehaviour
         int retVal = 0;
         switch (id)
         {
-            case 0: // Total Kills
+            case Stats.STAT_ALL_KILLS: // Total Kills
                 retVal = m_nAllKills;
                 break;
-            case 1: // Scenarios Cleared
+            case Stats.STAT_SCENARIOS_CLEARED: // Scenarios Cleared
                 retVal = m_nScenariosCleared;
                 break;
-            case 2: // Scenarios Failed
+            case Stats.STAT_SCENARIOS_FAILED: // Scenarios Failed
                 retVal = m_nScenariosFailed;
                 break;
-            case 3: // Zombie Kills
+            case Stats.STAT_ZOMBIE_KILLS: // Zombie Kills
                 retVal = m_nZombieKills;
                 break;
-            case 4: // Brute Kills
+            case Stats.STAT_BRUTE_KILLS: // Brute Kills
                 retVal = m_nBruteKills;
                 break;
-            case 5: // Hound Kills
+            case Stats.STAT_HOUND_KILLS: // Hound Kills
                 retVal = m_nHoundKills;
                 break;
-            case 6: // Monstrosity Kills
+            case Stats.STAT_MONSTROSITY_KILLS: // Monstrosity Kills
                 retVal = m_nMonstrosityKills;
                 break;
-            case 7: // Total Attacks
+            case Stats.STAT_TOTAL_FIRE: // Total Attacks
                 retVal = m_nTotalFire;
                 break;
-            case 8: // Successful Hits
+            case Stats.STAT_TOTAL_FIRE_HIT: // Successful Hits
                 retVal = m_nTotalFireHit;
                 break;
-            case 9: // Missed Hits
+            case Stats.STAT_TOTAL_FIRE_MISS: // Missed Hits
                 retVal = m_nTotalFireMiss;
                 break;
-            case 10: // Heals
+            case Stats.STAT_HEAL_USED: // Heals
                 retVal = m_nHealUsed;
                 break;
-            case 11: // Puzzles Solved
+            case Stats.STAT_PUZZLE_USED: // Puzzles Solved
                 retVal = m_nPuzzleUsed;
                 break;
-            case 12: // Deaths
+            case Stats.STAT_TOTAL_DEATHS: // Deaths
                 retVal = m_nTotalDeaths;
                 break;
-            case 13: // Tutorial Clears
+            case Stats.STAT_TUTORIAL_CLEAR: // Tutorial Clears
                 retVal = m_nTutorialClear;
                 break;
-            case 14: // Outbreak Clears
+            case Stats.STAT_OUTBREAK_CLEAR: // Outbreak Clears
                 retVal = m_nOutbreakClear;
                 break;
-            case 15: // Chasmal Clears
+            case Stats.STAT_CHASMAL_CLEAR: // Chasmal Clears
                 retVal = m_nChasmalClear;
                 break;
-            case 20: // Miasma Clears
+            case Stats.STAT_MIASMA_CLEAR: // Miasma Clears
                 retVal = m_nMiasmaClear;
                 break;
-            case 22: // Enkindle Clears
+            case Stats.STAT_ENKINDLE_CLEAR: // Enkindle Clears
                 retVal = m_nEnkindleClear;
                 break;
-            case 16: // Normal Clears
+            case Stats.STAT_NORMAL_CLEARS: // Normal Clears
                 retVal = m_nNormalClears;
                 break;
-            case 17: // Hard Clears
+            case Stats.STAT_HARD_CLEARS: // Hard Clears
                 retVal = m_nHardClears;
                 break;
-            case 18: // Biohazard Clears
+            case Stats.STAT_BIOHAZARD_CLEARS: // Biohazard Clears
                 retVal = m_nBiohazardClears;
                 break;
-            case 19: // Pacifism Clears
+            case Stats.STAT_PACIFISM_CLEARS: // Pacifism Clears
                 retVal = m_nPacifismClears;
                 break;
-            case 21: // Critical Hits
+            case Stats.STAT_TOTAL_CRITICAL: // Critical Hits
                 retVal = m_nTotalCritical;
                 break;
-            case 23: // All Campaign Clears
+            case Stats.STAT_ALL_SCN_CLEAR: // All Campaign Clears
                 retVal = m_nAllScnClear;
                 break;
-            case 24: // Max Onslaught Wave
+            case Stats.STAT_MAX_WAVE: // Max Onslaught Wave
                 retVal = m_nMaxWave;
                 break;
-            case 25: // Barricades Built
+            case Stats.STAT_BAR_BUILT: // Barricades Built
                 retVal = m_nBarBuilt;
                 break;
-            case 26: // Onslaught Purchases
+            case Stats.STAT_ON_BUY: // Onslaught Purchases
                 retVal = m_nOnBuy;
                 break;
         }
