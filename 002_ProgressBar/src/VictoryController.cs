@@ -108,17 +108,17 @@ public class VictoryController: Photon.PunBehaviour
 
  		if(PhotonNetwork.offlineMode) 
         {
-            Navigation navValue = new Navigation();
-            navValue.mode = Navigation.Mode.Explicit;
-            navValue.selectOnRight = exit.GetComponent<Button>();
-            scores.GetComponent<Button>().navigation = navValue;
+            Navigation scoresNavigation = new Navigation();
+            scoresNavigation.mode = Navigation.Mode.Explicit;
+            scoresNavigation.selectOnRight = exit.GetComponent<Button>();
+            scores.GetComponent<Button>().navigation = scoresNavigation;
         }
 
         if (PhotonNetwork.offlineMode) {
-            Navigation navValue2 = new Navigation();
-            navValue2.mode = Navigation.Mode.Explicit;
-            navValue2.selectOnLeft = scores.GetComponent<Button>();
-            exit.GetComponent<Button>().navigation = navValue2;
+            Navigation exitNavigation = new Navigation();
+            exitNavigation.mode = Navigation.Mode.Explicit;
+            exitNavigation.selectOnLeft = scores.GetComponent<Button>();
+            exit.GetComponent<Button>().navigation = exitNavigation;
         }
 
         nextPlayer = GameObject.Find("Next Player");
@@ -207,8 +207,8 @@ public class VictoryController: Photon.PunBehaviour
 
         if(whoSpectate >= 0 && whoSpectate < players.Length && players[whoSpectate] != null)
         {        
-            Vector3 v1 = new Vector3(players[whoSpectate].transform.position.x, players[whoSpectate].transform.position.y, cam.transform.position.z);
-            cam.transform.position = Vector3.Slerp(cam.transform.position, v1, Time.deltaTime);
+            Vector3 targetPosition = new Vector3(players[whoSpectate].transform.position.x, players[whoSpectate].transform.position.y, cam.transform.position.z);
+            cam.transform.position = Vector3.Slerp(cam.transform.position, targetPosition, Time.deltaTime);
             cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, 1.5f, Time.deltaTime);
         }
     }
@@ -415,9 +415,9 @@ public class VictoryController: Photon.PunBehaviour
                 }
             }   
 
-            int value = gameManager.GetPlayerProperty<int>("kills");
+            int kills = gameManager.GetPlayerProperty<int>("kills");
 
-            if(value <= 1)
+            if(kills <= 1)
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
@@ -561,7 +561,7 @@ public class VictoryController: Photon.PunBehaviour
 
         for(int i = 0; i < PhotonNetwork.playerList.Length; i++)
         {
-            string text = PhotonNetwork.playerList[i].name;
+            string playerName = PhotonNetwork.playerList[i].name;
             if(PhotonNetwork.playerList[i].isMasterClient)
             {
                 scoresListView2.rows[i].datum.elements[0].value = "1";
@@ -623,7 +623,7 @@ public class VictoryController: Photon.PunBehaviour
 
             if(PhotonNetwork.playerList[i].isLocal)
             {
-                text = "<color=yellow>" + text + "</color>";
+                playerName = "<color=yellow>" + playerName + "</color>";
             }
 
             if(!PhotonNetwork.offlineMode && PhotonNetwork.inRoom)
@@ -655,7 +655,7 @@ public class VictoryController: Photon.PunBehaviour
             string kString = "<color=white>" + kills + "</color>";
             string accString = "<color=white>" + acc.ToString("0.00") + "%" + "</color>";
 
-            scoresListView2.rows[i].datum.elements[1].value = text;
+            scoresListView2.rows[i].datum.elements[1].value = playerName;
             scoresListView2.rows[i].datum.elements[2].value = playerChar;
             scoresListView2.rows[i].datum.elements[3].value = healthCondition;
             scoresListView2.rows[i].datum.elements[4].value = kString;
@@ -700,13 +700,13 @@ public class VictoryController: Photon.PunBehaviour
     }
 
     private void ScoresListView_SelectedIndexChanged(object sender, System.EventArgs e) {
-        Endgame.ListView t = sender as Endgame.ListView;
+        Endgame.ListView listView = sender as Endgame.ListView;
 
-        if(t == null) {
+        if(listView == null) {
             return;
         }
 
-        Endgame.ListView.SelectedListViewItemCollection selectedItems = t.SelectedItems;
+        Endgame.ListView.SelectedListViewItemCollection selectedItems = listView.SelectedItems;
 
         if(selectedItems.Count <= 0) {
             return;
