@@ -31,7 +31,7 @@ public class Blocker : MonoBehaviour
 		
 		// Any difficulty other than 0 drops health to 75, so at 25 per hit the barrier falls after
 		// three hits instead of four.
-		if(gameManager.gameDifficulty != 0)
+		if(gameManager.gameDifficulty != Difficulty.NORMAL)
 			health = 75;
 	}
 	
@@ -119,11 +119,11 @@ public class Blocker : MonoBehaviour
 		// 5 seconds on hard (3 hits, 2.5 s apart).
 		health -= 25; 
 
-		if(gameManager.gameDifficulty == 0)
+		if(gameManager.gameDifficulty == Difficulty.NORMAL)
 			damageTimeout = HIT_TIMEOUT_NORMAL;
-		else if(gameManager.gameDifficulty == 1)
+		else if(gameManager.gameDifficulty == Difficulty.HARD)
 			damageTimeout = HIT_TIMEOUT_HARD;
-		else if(gameManager.gameDifficulty == 2)
+		else if(gameManager.gameDifficulty == Difficulty.BIOHAZARD)
 			damageTimeout = HIT_TIMEOUT_BIOHAZARD;
 		else
 			damageTimeout = HIT_TIMEOUT_NORMAL;
