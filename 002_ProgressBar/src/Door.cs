@@ -14,7 +14,7 @@ public class Door : MonoBehaviour {
     public GameObject[] destroyOnUnlock;
     public bool[] unlockReqsMet;
     public bool victory;
-    public int difficulty = 99;
+    public int difficulty = Difficulty.INVALID;
     public string interactText = string.Empty;
     public string unlockText = string.Empty;
     public bool consumeItem = true;

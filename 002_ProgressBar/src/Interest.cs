@@ -16,7 +16,7 @@ using UnityEngine;
     public Sprite displayOnPlayerBR ;
 					
 					// OPTIONAL
-    public int difficulty = 99 ; // null -> n/a [DEFAULT = 99]
+    public int difficulty = Difficulty.INVALID ; // null -> n/a [DEFAULT = 99]
     public float displayTime = 3f;
     public string displayOnPlayerText = string.Empty;
     public string objectiveOnEntry = string.Empty;

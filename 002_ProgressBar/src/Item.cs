@@ -13,7 +13,7 @@ public class Item : MonoBehaviour {
 
 	// Lock state
 	public int minPlayers = 1;
-	public int difficulty = 99;
+	public int difficulty = Difficulty.INVALID;
 	public bool underContention = false;
 	public int underContentionOwner = -1;
 	public string objectiveOnPickup = string.Empty;

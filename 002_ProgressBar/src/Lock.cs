@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class Lock : MonoBehaviour {
 	public PhotonView photonView;
-	public int difficulty = 99;
+	public int difficulty = Difficulty.INVALID;
 	public string keycode = "00000";
 	public GameObject[] activateOnSuccess;
 	public GameObject[] destroyOnSuccess;

@@ -5,7 +5,7 @@ public class Note : MonoBehaviour
 {
 	public string[] content;
 	public bool viewed = false; // so we play sound effect on this objects first play
-	public int difficulty = 99; // default to 99, if less than game defined difficulty will not destroy this object
+	public int difficulty = Difficulty.INVALID; // default to 99, if less than game defined difficulty will not destroy this object
 
     // Use this for initialization
     void Start()
