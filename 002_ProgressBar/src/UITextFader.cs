@@ -10,7 +10,7 @@ public class UITextFader : MonoBehaviour {
     /// <summary>
     /// A time of zero or less never starts the hold countdown, so the text stays until FadeOut.
     /// </summary>
-    private float fadeHoldTime = 3.0f;
+    private float fadeHoldTime = FADE_HOLD_TIME_DEFAULT;
     private const float FADE_HOLD_TIME_DEFAULT = 3.0f;
 
     private float fadeAmount = 0.0f;
