@@ -96,14 +96,14 @@ public class ExplosionRadius : MonoBehaviour {
 
             pViewsHit.Add(collider.viewID);
 
-            bool cureOp = false;
+            bool applyPoison = false;
             // With poison set, about one hit in five passes true as the second damage argument.
             if(poison && (Random.Range(0.0f, 1.0f) <= 0.2f))
             {
-                cureOp = true;
+                applyPoison = true;
             }
 
-            gameManager.curPlayer.TakeDamage(inflictPlayerDamage, cureOp);
+            gameManager.curPlayer.TakeDamage(inflictPlayerDamage, applyPoison);
             gameManager.curPlayer.ToggleBloodSplatter(gameManager.curPlayer.transform.position, false, 0, true);
             gameManager.VibrateController(1.0f, 0.5f, 0.5f);
         }

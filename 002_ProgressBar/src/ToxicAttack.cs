@@ -79,13 +79,13 @@ public class ToxicAttack : MonoBehaviour {
 		// Only the owner, or any client when offline, applies the hit. Damage goes to the local
 		// curPlayer, with a 20% poison chance.
 		if (PhotonNetwork.offlineMode || view.isMine) {
-			bool psn = false;
+			bool applyPoison = false;
 			if (poison) {
 				if (Random.Range(0f, 1f) <= 0.2f) {
-					psn = true;
+					applyPoison = true;
 				}
 			}
-			gameManager.curPlayer.TakeDamage (15, psn);
+			gameManager.curPlayer.TakeDamage (15, applyPoison);
 			gameManager.curPlayer.photonView.photonView.RPC ("SpawnBloodStrike", PhotonTargets.All, gameManager.curPlayer.transform.position);
 			gameManager.VibrateController (1.0f, 0.5f, 0.5f);
 			hitMe = true;
