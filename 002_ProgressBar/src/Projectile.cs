@@ -70,9 +70,9 @@ public class Projectile : MonoBehaviour
 
         // Explode when we collide with a wall - but only when our player's Photon photonView
         // Using the wall set up we use rayLength to check for wall collision. Other layers are ignored
-        int layerMask1 = 1 << LayerMask.NameToLayer("Wall");
-        int layerMask2 = 1 << LayerMask.NameToLayer("Blocker");
-        LayerMask layerMask = layerMask1 | layerMask2;
+        int wallMask = 1 << LayerMask.NameToLayer("Wall");
+        int blockerMask = 1 << LayerMask.NameToLayer("Blocker");
+        LayerMask layerMask = wallMask | blockerMask;
 
         Collider2D overlapping = Physics2D.OverlapCircle(new Vector2(this.transform.position.x, this.transform.position.y), 0.01f, layerMask);
 
