@@ -11,8 +11,8 @@ public class DMMapIconLabel : MonoBehaviour {
 
     void Awake() {
         //Initialize the map label
-        GameObject lal = new GameObject("Icon_Label");
-        ui = lal.AddComponent<Text>();
+        GameObject labelObject = new GameObject("Icon_Label");
+        ui = labelObject.AddComponent<Text>();
         ui.text = text;
         ui.color = color;
         ui.font = font;
