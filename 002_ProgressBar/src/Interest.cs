@@ -47,29 +47,29 @@ using UnityEngine;
 						
 						// Check if we display the quantity
 						var checkDisplayQuantity = ShowCount(itemToPurchase) ;
-						var tmp = string.Empty ;
+						var playerText = string.Empty ;
 						
 						// Build the name of it
-						tmp += gameManager.NameToName (itemToPurchase);
+						playerText += gameManager.NameToName (itemToPurchase);
 						if (checkDisplayQuantity == true)
 				        {
-            tmp += " (x" + itemToPurchaseCount + ")";
+            playerText += " (x" + itemToPurchaseCount + ")";
 				        }
 						
-						displayOnPlayerText = tmp ;
+						displayOnPlayerText = playerText ;
 						
 						// Next set the content that will be appended inside the interest box itself
 						// Here, we will also consider the amount if necessary
-						var str = "<color=yellow>";
-						str += gameManager.NameToName (itemToPurchase);
+						var boxText = "<color=yellow>";
+						boxText += gameManager.NameToName (itemToPurchase);
 						if (checkDisplayQuantity == true)
 				        {
-            str += " (x" + itemToPurchaseCount.ToString() + ")";
+            boxText += " (x" + itemToPurchaseCount.ToString() + ")";
 				        }
-						str += "<BR>Price:</color> ";
-						str += itemToPurchaseCost.ToString ();
+						boxText += "<BR>Price:</color> ";
+						boxText += itemToPurchaseCost.ToString ();
 						
-						interestText = str ;
+						interestText = boxText ;
 						
 						Debug.Log ("Built purchasable text string");
 				    }
