@@ -23,10 +23,10 @@ public class SLE : MonoBehaviour
     {
         if (updateTextToPlayerName && PhotonNetwork.connected && PhotonNetwork.inRoom && !PhotonNetwork.offlineMode)
         {
-            var v = transform.parent.GetComponent<PhotonView>();
+            var view = transform.parent.GetComponent<PhotonView>();
             // The local player's own label is hidden; only other players get a name.
-            if (v != null && !v.isMine)
-                gameObject.GetComponent<TextMesh>().text = "<color=yellow>" + v.owner.name + "</color>";
+            if (view != null && !view.isMine)
+                gameObject.GetComponent<TextMesh>().text = "<color=yellow>" + view.owner.name + "</color>";
             else
                 gameObject.SetActive(false);
         }
