@@ -193,10 +193,10 @@ public class Door : MonoBehaviour {
     [PunRPC]
     public void DestroyGO(int photonViewID)
     {
-        PhotonView go = PhotonView.Find(photonViewID);
-        if (go != null)
+        PhotonView objectView = PhotonView.Find(photonViewID);
+        if (objectView != null)
         {
-            PhotonNetwork.Destroy(go);
+            PhotonNetwork.Destroy(objectView);
         }
     }
 
