@@ -44,15 +44,15 @@ namespace CielaSpike
                     _done = true;
                     break;
                 }
-                object y = _routine.Current;
-                if (y == Ninja.JumpToUnity) continue;
-                if (y == Ninja.JumpBack)
+                object yielded = _routine.Current;
+                if (yielded == Ninja.JumpToUnity) continue;
+                if (yielded == Ninja.JumpBack)
                 {
                     _onWorker = true;
                     ThreadPool.QueueUserWorkItem(_ => RunOnWorker());
                     return true;
                 }
-                _current = y;
+                _current = yielded;
                 return true;
             }
             return false;
