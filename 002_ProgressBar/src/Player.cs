@@ -304,10 +304,10 @@ public class Player : Photon.MonoBehaviour
         meleeTR.tag = "Untagged";
         melee.SetActive (false);
 
-        muzzleFlashAnim = transform.Find ("MuzzleFlashAnim").gameObject as GameObject;
+        muzzleFlashAnim = transform.Find ("MuzzleFlashAnim").gameObject;
         muzzleFlashAnim.SetActive (false);
 
-        loadingIndicator = transform.Find ("LoadingIndicator").gameObject as GameObject;
+        loadingIndicator = transform.Find ("LoadingIndicator").gameObject;
         loadingIndicatorText = transform.Find ("LoadingIndicator").transform.Find ("SpinnerText").gameObject.GetComponent<TextMesh> ();
         loadingIndicator.SetActive (false);
 
