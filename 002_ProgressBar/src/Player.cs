@@ -1031,9 +1031,9 @@ public class Player : Photon.MonoBehaviour
             Vector3 closestEnemy = GetClosestEnemy ();
             if (closestEnemy != Vector3.zero) {
                 Vector3 diff = closestEnemy - transform.position;
-                float angle2 = Mathf.Atan2 (diff.y, diff.x) * Mathf.Rad2Deg;
+                float angle = Mathf.Atan2 (diff.y, diff.x) * Mathf.Rad2Deg;
 
-                aimingLocation = Quaternion.AngleAxis (angle2, Vector3.forward);
+                aimingLocation = Quaternion.AngleAxis (angle, Vector3.forward);
             } else {
                 aimingLocation.eulerAngles = Vector3.zero;
             }
