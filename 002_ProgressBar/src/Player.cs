@@ -2388,10 +2388,10 @@ public class Player : Photon.MonoBehaviour
             return;
         }
 
-        ExitGames.Client.Photon.Hashtable rm = photonView.owner.customProperties;
+        ExitGames.Client.Photon.Hashtable ownerProperties = photonView.owner.customProperties;
 
         Vector3 pos = transform.position;
-        int randomID = photonView.owner.ID;
+        int dropTargetID = photonView.owner.ID;
 
         for (int i = 0; i < PhotonNetwork.playerList.Length; i++) {
             if (PhotonNetwork.playerList [i].ID == photonView.owner.ID) {
@@ -2402,7 +2402,7 @@ public class Player : Photon.MonoBehaviour
 
             int health = (int)tbl ["Health"];
             if (health > 0) {
-                randomID = PhotonNetwork.playerList [i].ID;
+                dropTargetID = PhotonNetwork.playerList [i].ID;
                 break;
             }
         }
@@ -2412,7 +2412,7 @@ public class Player : Photon.MonoBehaviour
         Player[] players = FindObjectsOfType (typeof(Player)) as Player[];
         if (players != null) {
             for (int i = 0; i < players.Length; i++) {
-                if (players [i].photonView.owner.ID == randomID) {
+                if (players [i].photonView.owner.ID == dropTargetID) {
                     pos = players [i].gameObject.transform.position;
                     msgName = players [i].photonView.owner.name;
                 }
@@ -2425,9 +2425,9 @@ public class Player : Photon.MonoBehaviour
             string name = "Slot" + i.ToString () + "Name";
             string count = "Slot" + i.ToString () + "Count";
 
-            if (rm.ContainsKey (name) && rm.ContainsKey (count)) {
-                int nameValue = (int)rm [name];
-                int countValue = (int)rm [count];
+            if (ownerProperties.ContainsKey (name) && ownerProperties.ContainsKey (count)) {
+                int nameValue = (int)ownerProperties [name];
+                int countValue = (int)ownerProperties [count];
 
                 if (nameValue == 0) {
                     continue;
