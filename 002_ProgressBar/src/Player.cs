@@ -2681,12 +2681,12 @@ public class Player : Photon.MonoBehaviour
 
     public void SetPlayerProperty<T>(string key, T value)
     {
-        ExitGames.Client.Photon.Hashtable room = new ExitGames.Client.Photon.Hashtable()
+        ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable()
         {
             { key, value },
         };
 
-        PhotonNetwork.player.SetCustomProperties (room);
+        PhotonNetwork.player.SetCustomProperties (properties);
     }
     
     public void SetPlayerProperty(ExitGames.Client.Photon.Hashtable table)
