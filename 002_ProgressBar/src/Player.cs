@@ -562,7 +562,7 @@ public class Player : Photon.MonoBehaviour
                 if (player.health > 5) {
                     Debug.Log ("Player has taken poison damage");
                     TakeDamage (5, false);
-                    PlaySound (12);
+                    PlaySound (Sounds.PLAYERHIT);
                 } else {
                     Debug.Log ("Poison would have killed player. Not taking damage");
                 }
@@ -654,7 +654,7 @@ public class Player : Photon.MonoBehaviour
 
         gameManager.InstantiatePrefab ("Blocker", transform.position, Quaternion.identity);
         gameManager.photonView.RPC ("InstantiatePrefabLocal", PhotonTargets.All, new object[]{ "Effect Smoke", transform.position, transform.rotation });
-        photonView.RPC ("PlaySound", PhotonTargets.All, 24);
+        photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.BARRICADE);
 
         barricadesBuilt++;
 
@@ -737,73 +737,73 @@ public class Player : Photon.MonoBehaviour
     public void PlaySound(int sound)
     {
         switch (sound) {
-            case 0:
+            case Sounds.PUNCH:
                 weaponFireSource.PlayOneShot (handsFireSFX);
                 break;
-            case 1:
+            case Sounds.KNIFE:
                 weaponFireSource.PlayOneShot (knifeFireSFX);
                 break;
-            case 2:
+            case Sounds.HANDGUNFIRE:
                 weaponFireSource.PlayOneShot (handgunFireSFX);
                 break;
-            case 3:
+            case Sounds.PISTOLFIRE:
                 weaponFireSource.PlayOneShot (pistolFireSFX);
                 break;
-            case 5:
+            case Sounds.SHOTGUNFIRE:
                 weaponFireSource.PlayOneShot (shotgunFireSFX);
                 break;
-            case 4:
+            case Sounds.MAGNUMFIRE:
                 weaponFireSource.PlayOneShot (magnumFireSFX);
                 break;
-            case 6:
+            case Sounds.ARFIRE:
                 weaponFireSource.PlayOneShot (assaultRifleFireSFX);
                 break;
-            case 7:
-            case 8:
+            case Sounds.HANDGUNRELOAD:
+            case Sounds.PISTOLRELOAD:
                 weaponFireSource.PlayOneShot (reloadHandgunSFX);
                 break;
-            case 9:
+            case Sounds.MAGNUMRELOAD:
                 weaponFireSource.PlayOneShot (reloadMagnumSFX);
                 break;
-            case 10:
+            case Sounds.SHOTGUNRELOAD:
                 weaponFireSource.PlayOneShot (reloadShotgunSFX);
                 break;
-            case 11:
+            case Sounds.ARRELOAD:
                 weaponFireSource.PlayOneShot (reloadAssaultRifleSFX);
                 break;
-            case 20:
+            case Sounds.GRENADEFIRE:
                 weaponFireSource.PlayOneShot (grenadeFireSFX);
                 break;
-            case 21:
+            case Sounds.GRRELOAD:
                 weaponFireSource.PlayOneShot (reloadGrenadeSFX);
                 break;
-            case 12:
+            case Sounds.PLAYERHIT:
                 Debug.Log ("Player hit sFX");
                 hitSource.PlayOneShot (hitSFX);
                 break;
-            case 13:
+            case Sounds.ZOMBIEHIT:
                 Debug.Log ("Zombie hit SFX");
                 hitSource.PlayOneShot (hitSFX);
                 break;
-            case 14:
+            case Sounds.EMPTYGUN:
                 weaponFireSource.PlayOneShot (emptyGunSFX);
                 break;
-            case 15:
+            case Sounds.AIMGUN:
                 weaponFireSource.PlayOneShot (aimHandgunSFX);
                 break;
-            case 16:
+            case Sounds.CRITICAL:
                 weaponFireSource.PlayOneShot (criticalSFX);
                 break;
-            case 23:
+            case Sounds.POWERUPCREDITS:
                 powerupSource.PlayOneShot (powerupSFX);
                 break;
-            case 22:
+            case Sounds.POWERUPDAMAGE:
                 powerupSource.PlayOneShot (powerupDamageSFX);
                 break;
-            case 24:
+            case Sounds.BARRICADE:
                 powerupSource.PlayOneShot (barricadeSFX);
                 break;
-            case 25:
+            case Sounds.BROKENWEAPON:
                 powerupSource.PlayOneShot (brokenWeaponSFX);
                 break;
         }
@@ -1038,7 +1038,7 @@ public class Player : Photon.MonoBehaviour
                 aimingLocation.eulerAngles = Vector3.zero;
             }
 
-            photonView.RPC ("PlaySound", PhotonTargets.All, 15);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.AIMGUN);
 
             fireCooldown = 0.55f;
 
@@ -1151,72 +1151,72 @@ public class Player : Photon.MonoBehaviour
 
         if (weapon.name == 1) {
             damage = 100;
-            photonView.RPC ("PlaySound", PhotonTargets.All, 2);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.HANDGUNFIRE);
             fireCooldown = 0.55f;
             zombiesHit = 1;
             criticalChance = 50;
         } else if (weapon.name == 28) {
             damage = 125;
-            photonView.RPC ("PlaySound", PhotonTargets.All, 3);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
             fireCooldown = 0.7f;
             zombiesHit = 1;
             criticalChance = 40;
         } else if (weapon.name == 31) {
             damage = 65;
-            photonView.RPC ("PlaySound", PhotonTargets.All, 3);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
             fireCooldown = 0.2f;
             zombiesHit = 1;
             criticalChance = 20;
         } else if (weapon.name == 32) {
             damage = 175;
-            photonView.RPC ("PlaySound", PhotonTargets.All, 3);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
             fireCooldown = 1.5f;
             zombiesHit = 2;
             criticalChance = 10;
         } else if (weapon.name == 8) {
-            photonView.RPC ("PlaySound", PhotonTargets.All, 5);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.SHOTGUNFIRE);
             damage = 60;
             fireCooldown = 1.0f;
             forceMult = 4.75f;
             zombiesHit = 2;
             criticalChance = 30;
         } else if (weapon.name == 34) {
-            photonView.RPC ("PlaySound", PhotonTargets.All, 5);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.SHOTGUNFIRE);
             damage = 54;
             fireCooldown = 1.1f;
             forceMult = 5.25f;
             zombiesHit = 3;
             criticalChance = 40;
         } else if (weapon.name == 11) {
-            photonView.RPC ("PlaySound", PhotonTargets.All, 4);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.MAGNUMFIRE);
             damage = 250;
             fireCooldown = 1.3f;
             forceMult = 8;
             zombiesHit = 3;
             criticalChance = 1000;
         } else if (weapon.name == 15) {
-            photonView.RPC ("PlaySound", PhotonTargets.All, 6);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.ARFIRE);
             damage = 60;
             fireCooldown = 0.1f;
             forceMult = 1.4f;
             zombiesHit = 1;
             criticalChance = 20;
         } else if (weapon.name == 35) {
-            photonView.RPC ("PlaySound", PhotonTargets.All, 6);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.ARFIRE);
             damage = 120;
             fireCooldown = 0.5f;
             forceMult = 4.0f;
             zombiesHit = 2;
             criticalChance = 40;
         } else if (weapon.name == 36) {
-            photonView.RPC ("PlaySound", PhotonTargets.All, 20);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.GRENADEFIRE);
             damage = 250;
             fireCooldown = 1.0f;
             forceMult = 4f;
             zombiesHit = 1;
             criticalChance = 20;
         } else if (weapon.name == 37) {
-            photonView.RPC ("PlaySound", PhotonTargets.All, 20);
+            photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.GRENADEFIRE);
             damage = 350;
             fireCooldown = 1.5f;
             forceMult = 4;
@@ -1306,7 +1306,7 @@ public class Player : Photon.MonoBehaviour
                             }
 
                             if (critical) {
-                                photonView.RPC ("PlaySound", PhotonTargets.All, 16);
+                                photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.CRITICAL);
                                 photonView.RPC ("SpawnBloodCritical", PhotonTargets.All, zombie.transform.position);
                             }
 
@@ -1604,22 +1604,22 @@ public class Player : Photon.MonoBehaviour
         bool hasWeapon = (player.inventory.equippedItem >= 0) && (player.inventory.equippedItem <= 7);
         InventoryItem currentWeapon = null;
         float delay = 1.2f;
-        int audioClip = 0;
+        int audioClip = Sounds.PUNCH;
 
         if (hasWeapon) {
             currentWeapon = player.inventory.items [player.inventory.equippedItem];
             switch (currentWeapon.name) {
                 case 17:
                     delay = 1.2f;
-                    audioClip = 1;
+                    audioClip = Sounds.KNIFE;
                     break;
                 case 29:
                     delay = 1.5f;
-                    audioClip = 1;
+                    audioClip = Sounds.KNIFE;
                     break;
                 case 30:
                     delay = 1.7f;
-                    audioClip = 1;
+                    audioClip = Sounds.KNIFE;
                     break;
             }
         }
@@ -1633,7 +1633,7 @@ public class Player : Photon.MonoBehaviour
             currentWeapon.count--;
             if (currentWeapon.count <= 0) {
                 gameManager.inspectionController.Enable ("Your <color=yellow>" + gameManager.NameToName (currentWeapon.name) + "</color> broke!<BR>Your <color=yellow>bare hands</color> will be ineffective as a weapon!", 4.0f);
-                photonView.RPC ("PlaySound", PhotonTargets.All, 25);
+                photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.BROKENWEAPON);
 
                 currentWeapon.name = 0;
                 currentWeapon.count = 0;
@@ -1660,74 +1660,74 @@ public class Player : Photon.MonoBehaviour
         int ammoType = -1;
         int ammoSize = 0;
         float reloadDelay = 0;
-        int audioClip = 7;
+        int audioClip = Sounds.HANDGUNRELOAD;
 
         switch (weapon.name) {
             case 1:
                 ammoType = 2;
                 ammoSize = 15;
                 reloadDelay = 2.5f;
-                audioClip = 7;
+                audioClip = Sounds.HANDGUNRELOAD;
                 break;
             case 28:
                 ammoType = 2;
                 ammoSize = 9;
                 reloadDelay = 2.5f;
-                audioClip = 8;
+                audioClip = Sounds.PISTOLRELOAD;
                 break;
             case 31:
                 ammoType = 2;
                 ammoSize = 23;
                 reloadDelay = 2.5f;
-                audioClip = 8;
+                audioClip = Sounds.PISTOLRELOAD;
                 break;
             case 32:
                 ammoType = 2;
                 ammoSize = 4;
                 reloadDelay = 3.5f;
-                audioClip = 8;
+                audioClip = Sounds.PISTOLRELOAD;
                 break;
             case 8:
                 ammoType = 9;
                 ammoSize = 8;
                 reloadDelay = 2.5f;
-                audioClip = 10;
+                audioClip = Sounds.SHOTGUNRELOAD;
                 break;
             case 34:
                 ammoType = 9;
                 ammoSize = 5;
                 reloadDelay = 2f;
-                audioClip = 10;
+                audioClip = Sounds.SHOTGUNRELOAD;
                 break;
             case 11:
                 ammoType = 12;
                 ammoSize = 6;
                 reloadDelay = 3.0f;
-                audioClip = 9;
+                audioClip = Sounds.MAGNUMRELOAD;
                 break;
             case 15:
                 ammoType = 16;
                 ammoSize = 20;
                 reloadDelay = 3.0f;
-                audioClip = 11;
+                audioClip = Sounds.ARRELOAD;
                 break;
             case 35:
                 ammoType = 16;
                 ammoSize = 10;
                 reloadDelay = 2.5f;
-                audioClip = 11;
+                audioClip = Sounds.ARRELOAD;
                 break;
             case 36:
                 ammoType = 38;
                 ammoSize = 6;
                 reloadDelay = 3.0f;
-                audioClip = 21;
+                audioClip = Sounds.GRRELOAD;
                 break;
             case 37:
                 ammoType = 38;
                 ammoSize = 3;
                 reloadDelay = 4.0f;
-                audioClip = 21;
+                audioClip = Sounds.GRRELOAD;
                 break;
         }
 
@@ -1775,7 +1775,7 @@ public class Player : Photon.MonoBehaviour
         }
 
         // can't find ammo, so play failure
-        photonView.RPC ("PlaySound", PhotonTargets.All, 14);
+        photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.EMPTYGUN);
     }
 
     private void RotatePlayer()
@@ -2348,7 +2348,7 @@ public class Player : Photon.MonoBehaviour
             SetPlayerProperty<int> ("Poison", 1);
         }
 
-        photonView.RPC ("PlaySound", PhotonTargets.All, 12);
+        photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PLAYERHIT);
 
         if (player.health <= 0) {
             if (player.mainPlayer) {
