@@ -659,7 +659,7 @@ public class Player : Photon.MonoBehaviour
         barricadesBuilt++;
 
         if (gameManager.GetSteamStats () != null) {
-            gameManager.GetSteamStats ().IncrementStat (25, 1);
+            gameManager.GetSteamStats ().IncrementStat (Stats.STAT_BAR_BUILT, 1);
         }
 
         barricadeTimeout = BARRICADE_TIMEOUT + barricadesBuilt;
@@ -1256,7 +1256,7 @@ public class Player : Photon.MonoBehaviour
         player.shotsFired++;
 
         if (gameManager.GetSteamStats () != null) {
-            gameManager.GetSteamStats ().IncrementStat (7, 1);
+            gameManager.GetSteamStats ().IncrementStat (Stats.STAT_TOTAL_FIRE, 1);
         }
 
         if (hit != null && hit.Length > 0) {
@@ -1282,10 +1282,10 @@ public class Player : Photon.MonoBehaviour
                             validHitFlagged = true;
 
                             if (gameManager.GetSteamStats () != null) {
-                                gameManager.GetSteamStats ().IncrementStat (8, 1);
+                                gameManager.GetSteamStats ().IncrementStat (Stats.STAT_TOTAL_FIRE_HIT, 1);
 
                                 if (critical) {
-                                    gameManager.GetSteamStats ().IncrementStat (21, 1);
+                                    gameManager.GetSteamStats ().IncrementStat (Stats.STAT_TOTAL_CRITICAL, 1);
                                 }
                             }
                         }
@@ -2353,7 +2353,7 @@ public class Player : Photon.MonoBehaviour
         if (player.health <= 0) {
             if (player.mainPlayer) {
                 if (gameManager.GetSteamStats () != null) {
-                    gameManager.GetSteamStats ().IncrementStat (12, 1);
+                    gameManager.GetSteamStats ().IncrementStat (Stats.STAT_TOTAL_DEATHS, 1);
                 }
 
                 DropPlayerInventory ();
