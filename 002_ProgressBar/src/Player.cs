@@ -611,8 +611,8 @@ public class Player : Photon.MonoBehaviour
             ReloadWeapon ();
         }
 
-        if (player.inventory.equippedItem < 0 || player.inventory.equippedItem > 7 || player.inventory.items [player.inventory.equippedItem].name == 17 ||
-            player.inventory.items [player.inventory.equippedItem].name == 29 || player.inventory.items [player.inventory.equippedItem].name == 30) {
+        if (player.inventory.equippedItem < 0 || player.inventory.equippedItem > 7 || player.inventory.items [player.inventory.equippedItem].name == Items.Knife ||
+            player.inventory.items [player.inventory.equippedItem].name == Items.Axe || player.inventory.items [player.inventory.equippedItem].name == Items.Pick) {
             MeleeAttack ();
         } else {
             FireWeapon ();
@@ -1149,73 +1149,73 @@ public class Player : Photon.MonoBehaviour
         float forceMult = 2.5f;
         int criticalChance = 0;
 
-        if (weapon.name == 1) {
+        if (weapon.name == Items.Handgun) {
             damage = 100;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.HANDGUNFIRE);
             fireCooldown = 0.55f;
             zombiesHit = 1;
             criticalChance = 50;
-        } else if (weapon.name == 28) {
+        } else if (weapon.name == Items.Pistol) {
             damage = 125;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
             fireCooldown = 0.7f;
             zombiesHit = 1;
             criticalChance = 40;
-        } else if (weapon.name == 31) {
+        } else if (weapon.name == Items.PistolB) {
             damage = 65;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
             fireCooldown = 0.2f;
             zombiesHit = 1;
             criticalChance = 20;
-        } else if (weapon.name == 32) {
+        } else if (weapon.name == Items.PistolC) {
             damage = 175;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
             fireCooldown = 1.5f;
             zombiesHit = 2;
             criticalChance = 10;
-        } else if (weapon.name == 8) {
+        } else if (weapon.name == Items.Shotgun) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.SHOTGUNFIRE);
             damage = 60;
             fireCooldown = 1.0f;
             forceMult = 4.75f;
             zombiesHit = 2;
             criticalChance = 30;
-        } else if (weapon.name == 34) {
+        } else if (weapon.name == Items.ShotgunB) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.SHOTGUNFIRE);
             damage = 54;
             fireCooldown = 1.1f;
             forceMult = 5.25f;
             zombiesHit = 3;
             criticalChance = 40;
-        } else if (weapon.name == 11) {
+        } else if (weapon.name == Items.Magnum) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.MAGNUMFIRE);
             damage = 250;
             fireCooldown = 1.3f;
             forceMult = 8;
             zombiesHit = 3;
             criticalChance = 1000;
-        } else if (weapon.name == 15) {
+        } else if (weapon.name == Items.AssaultRifle) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.ARFIRE);
             damage = 60;
             fireCooldown = 0.1f;
             forceMult = 1.4f;
             zombiesHit = 1;
             criticalChance = 20;
-        } else if (weapon.name == 35) {
+        } else if (weapon.name == Items.AssaultRifleB) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.ARFIRE);
             damage = 120;
             fireCooldown = 0.5f;
             forceMult = 4.0f;
             zombiesHit = 2;
             criticalChance = 40;
-        } else if (weapon.name == 36) {
+        } else if (weapon.name == Items.GrenadeLauncherA) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.GRENADEFIRE);
             damage = 250;
             fireCooldown = 1.0f;
             forceMult = 4f;
             zombiesHit = 1;
             criticalChance = 20;
-        } else if (weapon.name == 37) {
+        } else if (weapon.name == Items.GrenadeLauncherB) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.GRENADEFIRE);
             damage = 350;
             fireCooldown = 1.5f;
@@ -1232,12 +1232,12 @@ public class Player : Photon.MonoBehaviour
         direction.x += Mathf.Cos (angle);
         direction.y += Mathf.Sin (angle);
 
-        if (weapon.name == 36 || weapon.name == 37) {
+        if (weapon.name == Items.GrenadeLauncherA || weapon.name == Items.GrenadeLauncherB) {
             float timer = 5;
-            if (weapon.name == 36) {
+            if (weapon.name == Items.GrenadeLauncherA) {
                 // No cooking
                 timer = 3;
-            } else if (weapon.name == 37) {
+            } else if (weapon.name == Items.GrenadeLauncherB) {
                 // Cooking
                 timer = 1.75f;
             }
@@ -1265,7 +1265,7 @@ public class Player : Photon.MonoBehaviour
             List<int> hitIDs = new List<int> ();
 
             for (int i = 0; i < hit.Length; i++) {
-                if (weapon.name != 8 && weapon.name != 34 && (i >= zombiesHit || i >= 3)) {
+                if (weapon.name != Items.Shotgun && weapon.name != Items.ShotgunB && (i >= zombiesHit || i >= 3)) {
                     break;
                 }
 
@@ -1317,7 +1317,7 @@ public class Player : Photon.MonoBehaviour
                     } else if (hitItem.collider.tag == "Wall" || hitItem.collider.tag == "Item" || hitItem.collider.tag == "Note" || hitItem.collider.tag == "Door" || hitItem.collider.tag == "Blocker") {
                         ToggleBulletImpact (new Vector3 (hitItem.point.x, hitItem.point.y, bulletImpactPS.transform.position.z), !showedSparks);
 
-                        if (weapon.name != 8 && weapon.name != 34) {
+                        if (weapon.name != Items.Shotgun && weapon.name != Items.ShotgunB) {
                             break;
                         }
 
@@ -1362,12 +1362,12 @@ public class Player : Photon.MonoBehaviour
     private InventoryItem GetCurrentWeapon()
     {
         InventoryItem weapon = player.inventory.items [player.inventory.equippedItem];
-        if (weapon.name != 1 && weapon.name != 28 && 
-            weapon.name != 8 && weapon.name != 34 && 
-            weapon.name != 11 && weapon.name != 31 &&
-            weapon.name != 15 && weapon.name != 36 &&
-            weapon.name != 32 && weapon.name != 35 &&
-            weapon.name != 37) {
+        if (weapon.name != Items.Handgun && weapon.name != Items.Pistol && 
+            weapon.name != Items.Shotgun && weapon.name != Items.ShotgunB && 
+            weapon.name != Items.Magnum && weapon.name != Items.PistolB &&
+            weapon.name != Items.AssaultRifle && weapon.name != Items.GrenadeLauncherA &&
+            weapon.name != Items.PistolC && weapon.name != Items.AssaultRifleB &&
+            weapon.name != Items.GrenadeLauncherB) {
             return null;
         }
 
@@ -1376,8 +1376,8 @@ public class Player : Photon.MonoBehaviour
 
     public bool IsItAMeleeWeapon(int weapon)
     {
-        if (weapon == 33 || weapon == 17 ||
-            weapon == 29 || weapon == 30) {
+        if (weapon == Items.Punch || weapon == Items.Knife ||
+            weapon == Items.Axe || weapon == Items.Pick) {
             return true;
         } else {
             return false;
@@ -1427,16 +1427,16 @@ public class Player : Photon.MonoBehaviour
         Debug.DrawRay (transform.position, direction, Color.yellow, 1.0f);
 
         // needs to be unique for shotgun shells
-        if (weapon.name == 8 || weapon.name == 34) {
+        if (weapon.name == Items.Shotgun || weapon.name == Items.ShotgunB) {
             int MAX_BULLET = 1;
             float MAX_RANGE = 7.0f;
             float MAX_RANGE_2 = 7.0f;
 
-            if (weapon.name == 8) {
+            if (weapon.name == Items.Shotgun) {
                 MAX_BULLET = 2;
                 MAX_RANGE = 5.5f;
                 MAX_RANGE_2 = -5.5f;
-            } else if (weapon.name == 34) {
+            } else if (weapon.name == Items.ShotgunB) {
                 MAX_BULLET = 3;
                 MAX_RANGE = 7.0f;
                 MAX_RANGE_2 = -7.0f;
@@ -1560,27 +1560,27 @@ public class Player : Photon.MonoBehaviour
     private float CalculateFirearmRange(InventoryItem weapon)
     {
         float range = 2.0f;
-        if (weapon.name == 1) {
+        if (weapon.name == Items.Handgun) {
             range = 2.0f;
-        } else if (weapon.name == 28) {
+        } else if (weapon.name == Items.Pistol) {
             range = 2.5f;
-        } else if (weapon.name == 31) {
+        } else if (weapon.name == Items.PistolB) {
             range = 2.0f;
-        } else if (weapon.name == 32) {
+        } else if (weapon.name == Items.PistolC) {
             range = 2.5f;
-        } else if (weapon.name == 8) {
+        } else if (weapon.name == Items.Shotgun) {
             range = 1.05f;
-        } else if (weapon.name == 34) {
+        } else if (weapon.name == Items.ShotgunB) {
             range = 1.2f;
-        } else if (weapon.name == 11) {
+        } else if (weapon.name == Items.Magnum) {
             range = 2.4f;
-        } else if (weapon.name == 15) {
+        } else if (weapon.name == Items.AssaultRifle) {
             range = 2.0f;
-        } else if (weapon.name == 35) {
+        } else if (weapon.name == Items.AssaultRifleB) {
             range = 2.8f;
-        } else if (weapon.name == 36) {
+        } else if (weapon.name == Items.GrenadeLauncherA) {
             range = 2.0f;
-        } else if (weapon.name == 37) {
+        } else if (weapon.name == Items.GrenadeLauncherB) {
             range = 1.0f;
         }
 
@@ -1609,15 +1609,15 @@ public class Player : Photon.MonoBehaviour
         if (hasWeapon) {
             currentWeapon = player.inventory.items [player.inventory.equippedItem];
             switch (currentWeapon.name) {
-                case 17:
+                case Items.Knife:
                     delay = 1.2f;
                     audioClip = Sounds.KNIFE;
                     break;
-                case 29:
+                case Items.Axe:
                     delay = 1.5f;
                     audioClip = Sounds.KNIFE;
                     break;
-                case 30:
+                case Items.Pick:
                     delay = 1.7f;
                     audioClip = Sounds.KNIFE;
                     break;
@@ -1663,67 +1663,67 @@ public class Player : Photon.MonoBehaviour
         int audioClip = Sounds.HANDGUNRELOAD;
 
         switch (weapon.name) {
-            case 1:
+            case Items.Handgun:
                 ammoType = 2;
                 ammoSize = 15;
                 reloadDelay = 2.5f;
                 audioClip = Sounds.HANDGUNRELOAD;
                 break;
-            case 28:
+            case Items.Pistol:
                 ammoType = 2;
                 ammoSize = 9;
                 reloadDelay = 2.5f;
                 audioClip = Sounds.PISTOLRELOAD;
                 break;
-            case 31:
+            case Items.PistolB:
                 ammoType = 2;
                 ammoSize = 23;
                 reloadDelay = 2.5f;
                 audioClip = Sounds.PISTOLRELOAD;
                 break;
-            case 32:
+            case Items.PistolC:
                 ammoType = 2;
                 ammoSize = 4;
                 reloadDelay = 3.5f;
                 audioClip = Sounds.PISTOLRELOAD;
                 break;
-            case 8:
+            case Items.Shotgun:
                 ammoType = 9;
                 ammoSize = 8;
                 reloadDelay = 2.5f;
                 audioClip = Sounds.SHOTGUNRELOAD;
                 break;
-            case 34:
+            case Items.ShotgunB:
                 ammoType = 9;
                 ammoSize = 5;
                 reloadDelay = 2f;
                 audioClip = Sounds.SHOTGUNRELOAD;
                 break;
-            case 11:
+            case Items.Magnum:
                 ammoType = 12;
                 ammoSize = 6;
                 reloadDelay = 3.0f;
                 audioClip = Sounds.MAGNUMRELOAD;
                 break;
-            case 15:
+            case Items.AssaultRifle:
                 ammoType = 16;
                 ammoSize = 20;
                 reloadDelay = 3.0f;
                 audioClip = Sounds.ARRELOAD;
                 break;
-            case 35:
+            case Items.AssaultRifleB:
                 ammoType = 16;
                 ammoSize = 10;
                 reloadDelay = 2.5f;
                 audioClip = Sounds.ARRELOAD;
                 break;
-            case 36:
+            case Items.GrenadeLauncherA:
                 ammoType = 38;
                 ammoSize = 6;
                 reloadDelay = 3.0f;
                 audioClip = Sounds.GRRELOAD;
                 break;
-            case 37:
+            case Items.GrenadeLauncherB:
                 ammoType = 38;
                 ammoSize = 3;
                 reloadDelay = 4.0f;
@@ -2074,9 +2074,9 @@ public class Player : Photon.MonoBehaviour
         }
 
         // Look for stack slot
-        bool isAmmo = newItem.name == 2 || newItem.name == 9 ||
-            newItem.name == 12 || newItem.name == 38 || 
-            newItem.name == 16;
+        bool isAmmo = newItem.name == Items.HandgunMagazine || newItem.name == Items.ShotgunShells ||
+            newItem.name == Items.MagnumRounds || newItem.name == Items.GrenadeAmmo || 
+            newItem.name == Items.AssaultRifleRounds;
         if (isAmmo) {
             int max = gameManager.GetMaxCombinedAmmo (newItem.name);
             int stackSlot = 0;
@@ -2479,7 +2479,7 @@ public class Player : Photon.MonoBehaviour
             if (player.inventory.equippedItem != -1) {
                 weapon = player.inventory.items [player.inventory.equippedItem].name;
             } else if (state == SpriteState.AIMING || state == SpriteState.FIRING) {
-                weapon = 33;
+                weapon = Items.Punch;
             }
         }
 
@@ -2517,37 +2517,37 @@ public class Player : Photon.MonoBehaviour
             playerRunObject.SetActive (false);
 
             switch (weapon) {
-                case 33:
+                case Items.Punch:
                     playerSpriteRenderer.sprite = playerPunchSprite;
                     break;
-                case 17:
+                case Items.Knife:
                     playerSpriteRenderer.sprite = playerKnifeSprite;
                     break;
-                case 29:
+                case Items.Axe:
                     playerSpriteRenderer.sprite = playerAxeSprite;
                     break;
-                case 30:
+                case Items.Pick:
                     playerSpriteRenderer.sprite = playerPickSprite;
                     break;
-                case 28:
-                case 31:
-                case 32:
-                case 1:
+                case Items.Pistol:
+                case Items.PistolB:
+                case Items.PistolC:
+                case Items.Handgun:
                     playerSpriteRenderer.sprite = playerHandgunSprite;
                     break;
-                case 11:
+                case Items.Magnum:
                     playerSpriteRenderer.sprite = playerMagnumSprite;
                     break;
-                case 34:
-                case 8:
+                case Items.ShotgunB:
+                case Items.Shotgun:
                     playerSpriteRenderer.sprite = playerShotgunSprite;
                     break;
-                case 35:
-                case 15:
+                case Items.AssaultRifleB:
+                case Items.AssaultRifle:
                     playerSpriteRenderer.sprite = playerARSprite;
                     break;
-                case 36:
-                case 37:
+                case Items.GrenadeLauncherA:
+                case Items.GrenadeLauncherB:
                     playerSpriteRenderer.sprite = playerGrenadeSprite;
                     break;
                 default:
