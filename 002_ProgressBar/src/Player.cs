@@ -1150,78 +1150,78 @@ public class Player : Photon.MonoBehaviour
         int criticalChance = 0;
 
         if (weapon.name == Items.Handgun) {
-            damage = 100;
+            damage = Weapon.HANDGUN_DAMAGE;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.HANDGUNFIRE);
-            fireCooldown = 0.55f;
-            zombiesHit = 1;
-            criticalChance = 50;
+            fireCooldown = Weapon.HANDGUN_FIRE_COOLDOWN;
+            zombiesHit = Weapon.HANDGUN_PIERCE;
+            criticalChance = Weapon.HANDGUN_CRITICAL;
         } else if (weapon.name == Items.Pistol) {
-            damage = 125;
+            damage = Weapon.PISTOL_DAMAGE;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
-            fireCooldown = 0.7f;
-            zombiesHit = 1;
-            criticalChance = 40;
+            fireCooldown = Weapon.PISTOL_FIRE_COOLDOWN;
+            zombiesHit = Weapon.PISTOL_PIERCE;
+            criticalChance = Weapon.PISTOL_CRITICAL;
         } else if (weapon.name == Items.PistolB) {
-            damage = 65;
+            damage = Weapon.PISTOLB_DAMAGE;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
-            fireCooldown = 0.2f;
-            zombiesHit = 1;
-            criticalChance = 20;
+            fireCooldown = Weapon.PISTOLB_FIRE_COOLDOWN;
+            zombiesHit = Weapon.PISTOLB_PIERCE;
+            criticalChance = Weapon.PISTOLB_CRITICAL;
         } else if (weapon.name == Items.PistolC) {
-            damage = 175;
+            damage = Weapon.PISTOLC_DAMAGE;
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.PISTOLFIRE);
-            fireCooldown = 1.5f;
-            zombiesHit = 2;
-            criticalChance = 10;
+            fireCooldown = Weapon.PISTOLC_FIRE_COOLDOWN;
+            zombiesHit = Weapon.PISTOLC_PIERCE;
+            criticalChance = Weapon.PISTOLC_CRITICAL;
         } else if (weapon.name == Items.Shotgun) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.SHOTGUNFIRE);
-            damage = 60;
-            fireCooldown = 1.0f;
-            forceMult = 4.75f;
-            zombiesHit = 2;
-            criticalChance = 30;
+            damage = Weapon.SHOTGUN_DAMAGE;
+            fireCooldown = Weapon.SHOTGUN_FIRE_COOLDOWN;
+            forceMult = Weapon.SHOTGUN_KNOCKBACK;
+            zombiesHit = Weapon.SHOTGUN_PIERCE;
+            criticalChance = Weapon.SHOTGUN_CRITICAL;
         } else if (weapon.name == Items.ShotgunB) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.SHOTGUNFIRE);
-            damage = 54;
-            fireCooldown = 1.1f;
-            forceMult = 5.25f;
-            zombiesHit = 3;
-            criticalChance = 40;
+            damage = Weapon.SHOTGUNB_DAMAGE;
+            fireCooldown = Weapon.SHOTGUNB_FIRE_COOLDOWN;
+            forceMult = Weapon.SHOTGUNB_KNOCKBACK;
+            zombiesHit = Weapon.SHOTGUNB_PIERCE;
+            criticalChance = Weapon.SHOTGUNB_CRITICAL;
         } else if (weapon.name == Items.Magnum) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.MAGNUMFIRE);
-            damage = 250;
-            fireCooldown = 1.3f;
-            forceMult = 8;
-            zombiesHit = 3;
-            criticalChance = 1000;
+            damage = Weapon.MAGNUM_DAMAGE;
+            fireCooldown = Weapon.MAGNUM_FIRE_COOLDOWN;
+            forceMult = Weapon.MAGNUM_KNOCKBACK;
+            zombiesHit = Weapon.MAGNUM_PIERCE;
+            criticalChance = Weapon.MAGNUM_CRITICAL;
         } else if (weapon.name == Items.AssaultRifle) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.ARFIRE);
-            damage = 60;
-            fireCooldown = 0.1f;
-            forceMult = 1.4f;
-            zombiesHit = 1;
-            criticalChance = 20;
+            damage = Weapon.AR_DAMAGE;
+            fireCooldown = Weapon.AR_FIRE_COOLDOWN;
+            forceMult = Weapon.AR_KNOCKBACK;
+            zombiesHit = Weapon.AR_PIERCE;
+            criticalChance = Weapon.AR_CRITICAL;
         } else if (weapon.name == Items.AssaultRifleB) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.ARFIRE);
-            damage = 120;
-            fireCooldown = 0.5f;
-            forceMult = 4.0f;
-            zombiesHit = 2;
-            criticalChance = 40;
+            damage = Weapon.ARB_DAMAGE;
+            fireCooldown = Weapon.ARB_FIRE_COOLDOWN;
+            forceMult = Weapon.ARB_KNOCKBACK;
+            zombiesHit = Weapon.ARB_PIERCE;
+            criticalChance = Weapon.ARB_CRITICAL;
         } else if (weapon.name == Items.GrenadeLauncherA) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.GRENADEFIRE);
-            damage = 250;
-            fireCooldown = 1.0f;
-            forceMult = 4f;
-            zombiesHit = 1;
-            criticalChance = 20;
+            damage = Weapon.GRA_DAMAGE;
+            fireCooldown = Weapon.GRA_FIRE_COOLDOWN;
+            forceMult = Weapon.GRA_KNOCKBACK;
+            zombiesHit = Weapon.GRA_PIERCE;
+            criticalChance = Weapon.GRA_CRITICAL;
         } else if (weapon.name == Items.GrenadeLauncherB) {
             photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.GRENADEFIRE);
-            damage = 350;
-            fireCooldown = 1.5f;
-            forceMult = 4;
-            zombiesHit = 1;
-            criticalChance = 20;
+            damage = Weapon.GRB_DAMAGE;
+            fireCooldown = Weapon.GRB_FIRE_COOLDOWN;
+            forceMult = Weapon.GRB_KNOCKBACK;
+            zombiesHit = Weapon.GRB_PIERCE;
+            criticalChance = Weapon.GRB_CRITICAL;
         }
 
         forceMult *= 30.0f;
@@ -1265,7 +1265,7 @@ public class Player : Photon.MonoBehaviour
             List<int> hitIDs = new List<int> ();
 
             for (int i = 0; i < hit.Length; i++) {
-                if (weapon.name != Items.Shotgun && weapon.name != Items.ShotgunB && (i >= zombiesHit || i >= 3)) {
+                if (weapon.name != Items.Shotgun && weapon.name != Items.ShotgunB && (i >= zombiesHit || i >= Weapon.MAXIMUM_BULLET_PIERCE)) {
                     break;
                 }
 
@@ -1433,11 +1433,11 @@ public class Player : Photon.MonoBehaviour
             float MAX_RANGE_2 = 7.0f;
 
             if (weapon.name == Items.Shotgun) {
-                MAX_BULLET = 2;
+                MAX_BULLET = Weapon.SHOTGUN_PIERCE;
                 MAX_RANGE = 5.5f;
                 MAX_RANGE_2 = -5.5f;
             } else if (weapon.name == Items.ShotgunB) {
-                MAX_BULLET = 3;
+                MAX_BULLET = Weapon.SHOTGUNB_PIERCE;
                 MAX_RANGE = 7.0f;
                 MAX_RANGE_2 = -7.0f;
             }
@@ -1561,27 +1561,27 @@ public class Player : Photon.MonoBehaviour
     {
         float range = 2.0f;
         if (weapon.name == Items.Handgun) {
-            range = 2.0f;
+            range = Weapon.HANDGUN_RANGE;
         } else if (weapon.name == Items.Pistol) {
-            range = 2.5f;
+            range = Weapon.PISTOL_RANGE;
         } else if (weapon.name == Items.PistolB) {
-            range = 2.0f;
+            range = Weapon.PISTOLB_RANGE;
         } else if (weapon.name == Items.PistolC) {
-            range = 2.5f;
+            range = Weapon.PISTOLC_RANGE;
         } else if (weapon.name == Items.Shotgun) {
-            range = 1.05f;
+            range = Weapon.SHOTGUN_RANGE;
         } else if (weapon.name == Items.ShotgunB) {
-            range = 1.2f;
+            range = Weapon.SHOTGUNB_RANGE;
         } else if (weapon.name == Items.Magnum) {
-            range = 2.4f;
+            range = Weapon.MAGNUM_RANGE;
         } else if (weapon.name == Items.AssaultRifle) {
-            range = 2.0f;
+            range = Weapon.AR_RANGE;
         } else if (weapon.name == Items.AssaultRifleB) {
-            range = 2.8f;
+            range = Weapon.ARB_RANGE;
         } else if (weapon.name == Items.GrenadeLauncherA) {
-            range = 2.0f;
+            range = Weapon.GRA_RANGE;
         } else if (weapon.name == Items.GrenadeLauncherB) {
-            range = 1.0f;
+            range = Weapon.GRB_RANGE;
         }
 
         return range;
@@ -1603,22 +1603,22 @@ public class Player : Photon.MonoBehaviour
 
         bool hasWeapon = (player.inventory.equippedItem >= 0) && (player.inventory.equippedItem <= 7);
         InventoryItem currentWeapon = null;
-        float delay = 1.2f;
+        float delay = Weapon.MELEE_FIRE_COOLDOWN;
         int audioClip = Sounds.PUNCH;
 
         if (hasWeapon) {
             currentWeapon = player.inventory.items [player.inventory.equippedItem];
             switch (currentWeapon.name) {
                 case Items.Knife:
-                    delay = 1.2f;
+                    delay = Weapon.KNIFE_FIRE_COOLDOWN;
                     audioClip = Sounds.KNIFE;
                     break;
                 case Items.Axe:
-                    delay = 1.5f;
+                    delay = Weapon.AXE_FIRE_COOLDOWN;
                     audioClip = Sounds.KNIFE;
                     break;
                 case Items.Pick:
-                    delay = 1.7f;
+                    delay = Weapon.PICK_FIRE_COOLDOWN;
                     audioClip = Sounds.KNIFE;
                     break;
             }
@@ -1664,69 +1664,69 @@ public class Player : Photon.MonoBehaviour
 
         switch (weapon.name) {
             case Items.Handgun:
-                ammoType = 2;
-                ammoSize = 15;
-                reloadDelay = 2.5f;
+                ammoType = Weapon.HANDGUN_COMPATIBLE_AMMO;
+                ammoSize = Weapon.HANDGUN_MAX_CLIP;
+                reloadDelay = Weapon.HANDGUN_RELOAD_COOLDOWN;
                 audioClip = Sounds.HANDGUNRELOAD;
                 break;
             case Items.Pistol:
-                ammoType = 2;
-                ammoSize = 9;
-                reloadDelay = 2.5f;
+                ammoType = Weapon.PISTOL_COMPATIBLE_AMMO;
+                ammoSize = Weapon.PISTOL_MAX_CLIP;
+                reloadDelay = Weapon.PISTOL_RELOAD_COOLDOWN;
                 audioClip = Sounds.PISTOLRELOAD;
                 break;
             case Items.PistolB:
-                ammoType = 2;
-                ammoSize = 23;
-                reloadDelay = 2.5f;
+                ammoType = Weapon.PISTOLB_COMPATIBLE_AMMO;
+                ammoSize = Weapon.PISTOLB_MAX_CLIP;
+                reloadDelay = Weapon.PISTOLB_RELOAD_COOLDOWN;
                 audioClip = Sounds.PISTOLRELOAD;
                 break;
             case Items.PistolC:
-                ammoType = 2;
-                ammoSize = 4;
-                reloadDelay = 3.5f;
+                ammoType = Weapon.PISTOLC_COMPATIBLE_AMMO;
+                ammoSize = Weapon.PISTOLC_MAX_CLIP;
+                reloadDelay = Weapon.PISTOLC_RELOAD_COOLDOWN;
                 audioClip = Sounds.PISTOLRELOAD;
                 break;
             case Items.Shotgun:
-                ammoType = 9;
-                ammoSize = 8;
-                reloadDelay = 2.5f;
+                ammoType = Weapon.SHOTGUN_COMPATIBLE_AMMO;
+                ammoSize = Weapon.SHOTGUN_MAX_CLIP;
+                reloadDelay = Weapon.SHOTGUN_RELOAD_COOLDOWN;
                 audioClip = Sounds.SHOTGUNRELOAD;
                 break;
             case Items.ShotgunB:
-                ammoType = 9;
-                ammoSize = 5;
-                reloadDelay = 2f;
+                ammoType = Weapon.SHOTGUNB_COMPATIBLE_AMMO;
+                ammoSize = Weapon.SHOTGUNB_MAX_CLIP;
+                reloadDelay = Weapon.SHOTGUNB_RELOAD_COOLDOWN;
                 audioClip = Sounds.SHOTGUNRELOAD;
                 break;
             case Items.Magnum:
-                ammoType = 12;
-                ammoSize = 6;
-                reloadDelay = 3.0f;
+                ammoType = Weapon.MAGNUM_COMPATIBLE_AMMO;
+                ammoSize = Weapon.MAGNUM_MAX_CLIP;
+                reloadDelay = Weapon.MAGNUM_RELOAD_COOLDOWN;
                 audioClip = Sounds.MAGNUMRELOAD;
                 break;
             case Items.AssaultRifle:
-                ammoType = 16;
-                ammoSize = 20;
-                reloadDelay = 3.0f;
+                ammoType = Weapon.AR_COMPATIBLE_AMMO;
+                ammoSize = Weapon.AR_MAX_CLIP;
+                reloadDelay = Weapon.AR_RELOAD_COOLDOWN;
                 audioClip = Sounds.ARRELOAD;
                 break;
             case Items.AssaultRifleB:
-                ammoType = 16;
-                ammoSize = 10;
-                reloadDelay = 2.5f;
+                ammoType = Weapon.ARB_COMPATIBLE_AMMO;
+                ammoSize = Weapon.ARB_MAX_CLIP;
+                reloadDelay = Weapon.ARB_RELOAD_COOLDOWN;
                 audioClip = Sounds.ARRELOAD;
                 break;
             case Items.GrenadeLauncherA:
-                ammoType = 38;
-                ammoSize = 6;
-                reloadDelay = 3.0f;
+                ammoType = Weapon.GRA_COMPATIBLE_AMMO;
+                ammoSize = Weapon.GRA_MAX_CLIP;
+                reloadDelay = Weapon.GRA_RELOAD_COOLDOWN;
                 audioClip = Sounds.GRRELOAD;
                 break;
             case Items.GrenadeLauncherB:
-                ammoType = 38;
-                ammoSize = 3;
-                reloadDelay = 4.0f;
+                ammoType = Weapon.GRB_COMPATIBLE_AMMO;
+                ammoSize = Weapon.GRB_MAX_CLIP;
+                reloadDelay = Weapon.GRB_RELOAD_COOLDOWN;
                 audioClip = Sounds.GRRELOAD;
                 break;
         }
