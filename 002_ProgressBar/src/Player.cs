@@ -1066,9 +1066,9 @@ public class Player : Photon.MonoBehaviour
                     aimDot.SetActive (true);
                     aimDot.transform.position = new Vector3 (hit.point.x, hit.point.y, aimDot.transform.position.z);
 
-                    if (player.character == 1 || player.character == 0) {
+                    if (player.character == Character.ALENDRA || player.character == Character.MASON) {
                         aimDot.transform.localPosition -= new Vector3 (0, 0.05f, 0);
-                    } else if (player.character == 3) {
+                    } else if (player.character == Character.QUIES) {
                         aimDot.transform.localPosition -= new Vector3 (0, 0.07f, 0);
                     }
                 }
@@ -2271,25 +2271,25 @@ public class Player : Photon.MonoBehaviour
 
         if (PhotonNetwork.offlineMode) {
             Debug.Log ("<color=purple>Healing offline and giving a boost!</color>");
-            if (gameManager.gameDifficulty == 0) {
+            if (gameManager.gameDifficulty == Difficulty.NORMAL) {
                 health *= 2;
-            } else if (gameManager.gameDifficulty == 1) {
+            } else if (gameManager.gameDifficulty == Difficulty.HARD) {
                 health += (health / 2);
             }
         }
 
         switch (gameManager.gameDifficulty) {
-            case 0:
+            case Difficulty.NORMAL:
                 break;
-            case 1:
+            case Difficulty.HARD:
                 health -= (health / 4);
                 break;
-            case 2:
+            case Difficulty.BIOHAZARD:
                 health -= (health / 3);
                 break;
         }
 
-        if (player.character == 2) {
+        if (player.character == Character.ETHAN) {
             health += (health / 3);
         }
 
@@ -2313,22 +2313,22 @@ public class Player : Photon.MonoBehaviour
         }
 
         switch (gameManager.gameDifficulty) {
-            case 0:
+            case Difficulty.NORMAL:
                 break;
-            case 1:
+            case Difficulty.HARD:
                 damage += (damage / 4);
                 break;
-            case 2:
+            case Difficulty.BIOHAZARD:
                 damage += (damage / 2);
                 break;
         }
 
         switch (gameManager.gameCharacter) {
-            case 0:
+            case Character.MASON:
                 Debug.Log ("Mason took this much less damage: " + (damage / 10));
                 damage -= (damage / 10);
                 break;
-            case 1:
+            case Character.ALENDRA:
                 Debug.Log ("Alendra took this much more damage: " + (damage / 10));
                 damage += (damage / 10);
                 break;
