@@ -50,30 +50,30 @@ public class Options : MonoBehaviour
 		volumeSlider = GameObject.Find ("VolumeSlider").GetComponent <Slider>();
 		turnSlider = GameObject.Find ("TurnSlider").GetComponent <Slider>();
 
-		GameObject obj = GameObject.Find ("ResolutionDropdown");
-		if (obj != null) 
+		GameObject resolutionDropdownObj = GameObject.Find ("ResolutionDropdown");
+		if (resolutionDropdownObj != null) 
 		{
-			resolutionDropdown = obj.GetComponent <Dropdown>();
+			resolutionDropdown = resolutionDropdownObj.GetComponent <Dropdown>();
 		}
 		
-		GameObject obj2 = GameObject.Find ("QualityDropdown");
-		if (obj2 != null) 
+		GameObject qualityDropdownObj = GameObject.Find ("QualityDropdown");
+		if (qualityDropdownObj != null) 
 		{
-			qualityDropdown = obj2.GetComponent <Dropdown>();
+			qualityDropdown = qualityDropdownObj.GetComponent <Dropdown>();
 		}
 		
 		characterDropdown = GameObject.Find ("CharacterDropdown").GetComponent <Dropdown>();
 		
-		GameObject obj3 = GameObject.Find ("FullscreenToggle");
-		if (obj3 != null) 
+		GameObject fullscreenToggleObj = GameObject.Find ("FullscreenToggle");
+		if (fullscreenToggleObj != null) 
 		{
-			fullscreenToggle = obj3.GetComponent <Toggle>();
+			fullscreenToggle = fullscreenToggleObj.GetComponent <Toggle>();
 		}
 		
-		GameObject obj4 = GameObject.Find ("VSyncToggle");
-		if (obj4 != null) 
+		GameObject vsyncToggleObj = GameObject.Find ("VSyncToggle");
+		if (vsyncToggleObj != null) 
 		{
-			vsyncToggle = obj4.GetComponent <Toggle>();
+			vsyncToggle = vsyncToggleObj.GetComponent <Toggle>();
 		}
 		
 		ambientAudioToggle = GameObject.Find ("AmbientAudioToggle").GetComponent <Toggle>();
