@@ -137,7 +137,7 @@ public class Options : MonoBehaviour
 
 		if (PlayerPrefs.HasKey ("defaultCharacter.txt"))
 		{
-			defaultCharacter = (int)PlayerPrefs.GetInt ("defaultCharacter.txt");
+			defaultCharacter = PlayerPrefs.GetInt ("defaultCharacter.txt");
 			Debug.Log ("Found saved default character setting. Setting to: " + defaultCharacter);
 		}
 
