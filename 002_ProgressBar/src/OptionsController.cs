@@ -243,7 +243,7 @@ public class OptionsController : MonoBehaviour
             resolutionDropdown.ClearOptions();
         }
 
-        List<Dropdown.OptionData> items = new List<Dropdown.OptionData>();
+        List<Dropdown.OptionData> resolutionOptions = new List<Dropdown.OptionData>();
 
         if (resolutions != null)
         {
@@ -251,8 +251,8 @@ public class OptionsController : MonoBehaviour
             {
                 // Labels look like "1920x1080". If the list holds the same size more than once,
                 // the last match becomes the current index.
-                string optionOne = resolutions[i].width + "x" + resolutions[i].height;
-                items.Add(new Dropdown.OptionData(optionOne));
+                string option = resolutions[i].width + "x" + resolutions[i].height;
+                resolutionOptions.Add(new Dropdown.OptionData(option));
 
                 if (resolutions[i].width == Screen.width && resolutions[i].height == Screen.height)
                 {
@@ -264,7 +264,7 @@ public class OptionsController : MonoBehaviour
 
         if (resolutionDropdown != null)
         {
-            resolutionDropdown.AddOptions(items);
+            resolutionDropdown.AddOptions(resolutionOptions);
             resolutionDropdown.value = currentResolutionIndex;
             resolutionDropdown.RefreshShownValue();
         }
@@ -277,12 +277,12 @@ public class OptionsController : MonoBehaviour
             qualityDropdown.ClearOptions();
         }
 
-        List<Dropdown.OptionData> items2 = new List<Dropdown.OptionData>();
+        List<Dropdown.OptionData> qualityOptions = new List<Dropdown.OptionData>();
         if (qualitys != null)
         {
             for (int i = 0; i < qualitys.Length; i++)
             {
-                items2.Add(new Dropdown.OptionData(qualitys[i]));
+                qualityOptions.Add(new Dropdown.OptionData(qualitys[i]));
 
                 if (i == QualitySettings.GetQualityLevel())
                 {
@@ -293,7 +293,7 @@ public class OptionsController : MonoBehaviour
 
         if (qualityDropdown != null)
         {
-            qualityDropdown.AddOptions(items2);
+            qualityDropdown.AddOptions(qualityOptions);
             qualityDropdown.value = currentQualityIndex;
             qualityDropdown.RefreshShownValue();
         }
