@@ -189,7 +189,7 @@ public class MainMenu : MonoBehaviour
 
 		if (PlayerPrefs.HasKey ("globalAudio.txt")) {
 			Debug.Log ("MainMenu : Start() - Setting volume");
-			AudioListener.volume = (PlayerPrefs.GetFloat ("globalAudio.txt") / 3f);
+			AudioListener.volume = (PlayerPrefs.GetFloat ("globalAudio.txt") / GameInfo.GLOBAL_AUDIO_SCALE);
 		} else {
 			Debug.Log ("MainMenu : Start() - No audio saved. Using default.");
 			AudioListener.volume = (0.167f);

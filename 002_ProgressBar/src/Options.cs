@@ -442,7 +442,7 @@ public class Options : MonoBehaviour
 		anim.Enable(1f);
 
 		// global audio
-		AudioListener.volume = globalAudio/3f; // since unity caps on half sound wytf
+		AudioListener.volume = globalAudio/GameInfo.GLOBAL_AUDIO_SCALE; // since unity caps on half sound wytf
 
 		// ambience audio
 		GameObject[] objs = GameObject.FindGameObjectsWithTag("Audio");

@@ -428,7 +428,7 @@ public class OptionsController : MonoBehaviour
 	public void ApplyAudio() {
         FindObjectOfType<LoadingIcon>().Enable(1.0f);
 
-        AudioListener.volume = globalAudio / 3.0f;
+        AudioListener.volume = globalAudio / GameInfo.GLOBAL_AUDIO_SCALE;
         if (!ambientAudio)
         {
             ambientRain.StopPlaying();
