@@ -163,13 +163,13 @@ public class Fader : MonoBehaviour
 				Transform t = transform.FindChild("Goal Text");
 
 				GameObject spinner = GameObject.Find("Load Spinner");
-				GameObject GoalText = GameObject.Find("Load Text");
+				GameObject loadText = GameObject.Find("Load Text");
 				if(spinner != null)
 					spinner.SetActive(false);
 				if(t != null)
 					t.gameObject.SetActive(false);
-				if (GoalText != null) 
-					GoalText.SetActive(false);
+				if (loadText != null) 
+					loadText.SetActive(false);
 			}
 			
 			return;
