@@ -1972,7 +1972,7 @@ public class NetworkManager : Photon.PunBehaviour
 
         if (scenarioDescription != null)
         {
-            scenarioDescription.text = gameManager.ScenarioDescription(scn); ;
+            scenarioDescription.text = gameManager.ScenarioDescription(scn);
         }
     }
 

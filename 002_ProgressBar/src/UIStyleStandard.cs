@@ -95,7 +95,7 @@ public class UIStyleStandard : MonoBehaviour {
 
                     // The font is loaded once and shared by all the text branches below.
                     if (font == null)
-                        font = Resources.Load<Font>("UI/Mom"); ;
+                        font = Resources.Load<Font>("UI/Mom");
 
                     foreach (UnityEngine.UI.Text j in txt)
                     {
@@ -173,7 +173,7 @@ public class UIStyleStandard : MonoBehaviour {
         if (text != null)
         {
             if(font == null)
-                font = Resources.Load<Font>("UI/Mom"); ;
+                font = Resources.Load<Font>("UI/Mom");
 
 			foreach(UnityEngine.UI.Text t in text)
             {
@@ -189,7 +189,7 @@ public class UIStyleStandard : MonoBehaviour {
         if (textMesh != null)
         {
             if(font == null)
-                font = Resources.Load<Font>("UI/Mom"); ;
+                font = Resources.Load<Font>("UI/Mom");
 
             foreach (TextMesh t in textMesh)
             {
