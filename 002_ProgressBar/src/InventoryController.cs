@@ -609,20 +609,20 @@ public class InventoryController : MonoBehaviour{
 			ResetInventory();
 			return;
 		}
-		if(curPlayer.inventory.items[tempSlot].name != 1 && 
-		curPlayer.inventory.items[tempSlot].name != 28 && 
-		curPlayer.inventory.items[tempSlot].name != 8 && 
-		curPlayer.inventory.items[tempSlot].name != 34 && 
-		curPlayer.inventory.items[tempSlot].name != 11 && 
-		curPlayer.inventory.items[tempSlot].name != 15 && 
-		curPlayer.inventory.items[tempSlot].name != 35 && 
-		curPlayer.inventory.items[tempSlot].name != 36 && 
-		curPlayer.inventory.items[tempSlot].name != 37 && 
-		curPlayer.inventory.items[tempSlot].name != 17 && 
-		curPlayer.inventory.items[tempSlot].name != 30 && 
-		curPlayer.inventory.items[tempSlot].name != 29 && 
-		curPlayer.inventory.items[tempSlot].name != 31 && 
-		curPlayer.inventory.items[tempSlot].name != 32){
+		if(curPlayer.inventory.items[tempSlot].name != Items.Handgun && 
+		curPlayer.inventory.items[tempSlot].name != Items.Pistol && 
+		curPlayer.inventory.items[tempSlot].name != Items.Shotgun && 
+		curPlayer.inventory.items[tempSlot].name != Items.ShotgunB && 
+		curPlayer.inventory.items[tempSlot].name != Items.Magnum && 
+		curPlayer.inventory.items[tempSlot].name != Items.AssaultRifle && 
+		curPlayer.inventory.items[tempSlot].name != Items.AssaultRifleB && 
+		curPlayer.inventory.items[tempSlot].name != Items.GrenadeLauncherA && 
+		curPlayer.inventory.items[tempSlot].name != Items.GrenadeLauncherB && 
+		curPlayer.inventory.items[tempSlot].name != Items.Knife && 
+		curPlayer.inventory.items[tempSlot].name != Items.Pick && 
+		curPlayer.inventory.items[tempSlot].name != Items.Axe && 
+		curPlayer.inventory.items[tempSlot].name != Items.PistolB && 
+		curPlayer.inventory.items[tempSlot].name != Items.PistolC){
 			ResetInventory();
 			gameManager.inspectionController.Enable("You cannot equip the <color=yellow>" + gameManager.NameToName(curPlayer.inventory.items[tempSlot].name) + "</color> as a weapon.", 3.0f);
 			return;
@@ -701,7 +701,7 @@ public class InventoryController : MonoBehaviour{
 		InventoryItem itemToTry = curPlayer.inventory.items[curPlayer.inventory.selectedItem];
 		if(itemToTry == null){
 			return;
-		} else if(itemToTry.name == 3 || itemToTry.name == 4 || itemToTry.name == 7 || itemToTry.name == 6 || itemToTry.name == 10){
+		} else if(itemToTry.name == Items.AidSpray || itemToTry.name == Items.GreenHerb || itemToTry.name == Items.PurpleHerb || itemToTry.name == Items.BlueHerb || itemToTry.name == Items.GoldHerb){
 			SpendItem(itemToTry);
 			return;
 		}
@@ -743,7 +743,7 @@ public class InventoryController : MonoBehaviour{
 	}
 
 	public void SpendItem(InventoryItem item){
-		if(item.name == 3 || item.name == 7){ //First Aid Spray or Of All Trades (full)
+		if(item.name == Items.AidSpray || item.name == Items.PurpleHerb){ //First Aid Spray or Of All Trades (full)
 			if(!curPlayerScript.RestoreHealth(curPlayer.maxHealth)){ //Already at full health
 				gameManager.inspectionController.Enable("You're in perfect health.<BR>There is no reason to use the <color=yellow>" + gameManager.NameToName(item.name) + "</color>.", 3.0f);
 				ResetInventory(false);
@@ -751,7 +751,7 @@ public class InventoryController : MonoBehaviour{
 			} else{
 				gameManager.inspectionController.Enable("You've regained all health by using the <color=yellow>" + gameManager.NameToName(item.name) + "</color>.", 3.0f);
 			}
-		} else if(item.name == 4){ //Healing Herb (small)
+		} else if(item.name == Items.GreenHerb){ //Healing Herb (small)
 			if(!curPlayerScript.RestoreHealth(30)){ //Already at full health
 				gameManager.inspectionController.Enable("You're in perfect health.<BR>There is no reason to use the <color=yellow>" + gameManager.NameToName(item.name) + "</color>.", 3.0f);
 				ResetInventory(false);
@@ -759,7 +759,7 @@ public class InventoryController : MonoBehaviour{
 			} else{
 				gameManager.inspectionController.Enable("You've regained some health by using the <color=yellow>" + gameManager.NameToName(item.name) + "</color>.", 3.0f);
 			}
-		} else if(item.name == 6){ //Antidote Herb
+		} else if(item.name == Items.BlueHerb){ //Antidote Herb
 			if(curPlayerScript.player.poisoned){
 				gameManager.inspectionController.Enable("You've cured your poison by using the <color=yellow>" + gameManager.NameToName(item.name) + "</color>.", 3.0f);
 				curPlayer.poisoned = false;
@@ -769,7 +769,7 @@ public class InventoryController : MonoBehaviour{
 				ResetInventory();
 				return;
 			}
-		} else if(item.name == 10){ //Cure All Daubs
+		} else if(item.name == Items.GoldHerb){ //Cure All Daubs
 			//Perform Heal If Possible
 			if(!curPlayerScript.RestoreHealth(curPlayer.maxHealth) && !curPlayer.poisoned){ //Already at full health
 				gameManager.inspectionController.Enable("You're aren't damaged or poisoned.<BR>There is no reason to use the <color=yellow>" + gameManager.NameToName(item.name) + "</color>.", 3.0f);
@@ -849,26 +849,26 @@ public class InventoryController : MonoBehaviour{
 		FindCurrentPlayer();
 		InventoryItem currentItem = curPlayer.inventory.items[curPlayer.inventory.selectedItem];
 		if(
-		currentItem.name != 1 && 
-		currentItem.name != 28 && 
-		currentItem.name != 31 && 
-		currentItem.name != 32 && 
-		currentItem.name != 2 && 
-		currentItem.name != 4 && 
-		currentItem.name != 5 && 
-		currentItem.name != 7 && 
-		currentItem.name != 8 && 
-		currentItem.name != 34 && 
-		currentItem.name != 9 && 
-		currentItem.name != 38 && 
-		currentItem.name != 11 && 
-		currentItem.name != 12 && 
-		currentItem.name != 15 && 
-		currentItem.name != 35 && 
-		currentItem.name != 36 && 
-		currentItem.name != 37 && 
-		currentItem.name != 16 && 
-		currentItem.name != 6){ //Invalid
+		currentItem.name != Items.Handgun && 
+		currentItem.name != Items.Pistol && 
+		currentItem.name != Items.PistolB && 
+		currentItem.name != Items.PistolC && 
+		currentItem.name != Items.HandgunMagazine && 
+		currentItem.name != Items.GreenHerb && 
+		currentItem.name != Items.RedHerb && 
+		currentItem.name != Items.PurpleHerb && 
+		currentItem.name != Items.Shotgun && 
+		currentItem.name != Items.ShotgunB && 
+		currentItem.name != Items.ShotgunShells && 
+		currentItem.name != Items.GrenadeAmmo && 
+		currentItem.name != Items.Magnum && 
+		currentItem.name != Items.MagnumRounds && 
+		currentItem.name != Items.AssaultRifle && 
+		currentItem.name != Items.AssaultRifleB && 
+		currentItem.name != Items.GrenadeLauncherA && 
+		currentItem.name != Items.GrenadeLauncherB && 
+		currentItem.name != Items.AssaultRifleRounds && 
+		currentItem.name != Items.BlueHerb){ //Invalid
 			ResetInventory();
 			gameManager.inspectionController.Enable("<color=yellow>" + gameManager.NameToName(currentItem.name) + "</color> cannot be combined with anything.", 3.0f);
 			return;
@@ -896,29 +896,29 @@ public class InventoryController : MonoBehaviour{
 
 		//	Reload + Weapons	
 		if(
-		primary.name == 1 || 
-		primary.name == 28 || 
-		primary.name == 31 || 
-		primary.name == 32 || 
-		primary.name == 8 || 
-		primary.name == 34 || 
-		primary.name == 11 || 
-		primary.name == 15 || 
-		primary.name == 35 || 
-		primary.name == 36 || 
-		primary.name == 37){ //Weapon
+		primary.name == Items.Handgun || 
+		primary.name == Items.Pistol || 
+		primary.name == Items.PistolB || 
+		primary.name == Items.PistolC || 
+		primary.name == Items.Shotgun || 
+		primary.name == Items.ShotgunB || 
+		primary.name == Items.Magnum || 
+		primary.name == Items.AssaultRifle || 
+		primary.name == Items.AssaultRifleB || 
+		primary.name == Items.GrenadeLauncherA || 
+		primary.name == Items.GrenadeLauncherB){ //Weapon
 			bool success = ReloadWeapon(primary, secondary);
 			if(!success){ //Invalid
 				ResetInventory(true, true);
 				return;
 			}
-		} else if(primary.name == 2 || primary.name == 9 || primary.name == 12 || primary.name == 38 || primary.name == 16){ //Ammo
+		} else if(primary.name == Items.HandgunMagazine || primary.name == Items.ShotgunShells || primary.name == Items.MagnumRounds || primary.name == Items.GrenadeAmmo || primary.name == Items.AssaultRifleRounds){ //Ammo
 			bool success = CombineAmmo(primary, secondary);
 			if(!success){ //Invalid - error messages already handled
 				ResetInventory(true, true);
 				return;
 			}
-		} else if(primary.name == 4 && secondary.name == 5){ //Healing Herb + Green Herb = Purple Salve
+		} else if(primary.name == Items.GreenHerb && secondary.name == Items.RedHerb){ //Healing Herb + Green Herb = Purple Salve
 			if(curPlayer.character == 3){ //Quies
 				ResetInventory(true, true);
 				gameManager.inspectionController.Enable("<color=yellow>Quies</color> cannot combine healing items.", 3.0f);
@@ -929,7 +929,7 @@ public class InventoryController : MonoBehaviour{
 				ResetInventory(true, true);
 				return;
 			}
-		} else if(primary.name == 7 && secondary.name == 6){ //Purple Salve + Antidote Herb = Yellow Salve
+		} else if(primary.name == Items.PurpleHerb && secondary.name == Items.BlueHerb){ //Purple Salve + Antidote Herb = Yellow Salve
 			if(curPlayer.character == 3){ //Quies
 				ResetInventory(true, true);
 				return;
@@ -959,78 +959,78 @@ public class InventoryController : MonoBehaviour{
 		int indexSecondary = 0;
 		
 		//Reloadable weapons
-		if((indexPrimary = System.Array.IndexOf(allNames, 1)) != -1){ //Base
-			if((indexSecondary = System.Array.IndexOf(allNames, 2)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.Handgun)) != -1){ //Base
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.HandgunMagazine)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 28)) != -1){ //Shotgun
-			if((indexSecondary = System.Array.IndexOf(allNames, 2)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.Pistol)) != -1){ //Shotgun
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.HandgunMagazine)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 31)) != -1){ //Magnum
-			if((indexSecondary = System.Array.IndexOf(allNames, 2)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.PistolB)) != -1){ //Magnum
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.HandgunMagazine)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 32)) != -1){ //Double Barrel
-			if((indexSecondary = System.Array.IndexOf(allNames, 2)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.PistolC)) != -1){ //Double Barrel
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.HandgunMagazine)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 8)) != -1){ //BFG
-			if((indexSecondary = System.Array.IndexOf(allNames, 9)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.Shotgun)) != -1){ //BFG
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.ShotgunShells)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 34)) != -1){ //BFG Run & Gun
-			if((indexSecondary = System.Array.IndexOf(allNames, 9)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.ShotgunB)) != -1){ //BFG Run & Gun
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.ShotgunShells)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 36)) != -1){ //MK. II
-			if((indexSecondary = System.Array.IndexOf(allNames, 38)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.GrenadeLauncherA)) != -1){ //MK. II
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.GrenadeAmmo)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 37)) != -1){ //Auto MK. II
-			if((indexSecondary = System.Array.IndexOf(allNames, 38)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.GrenadeLauncherB)) != -1){ //Auto MK. II
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.GrenadeAmmo)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 11)) != -1){ //Uzi
-			if((indexSecondary = System.Array.IndexOf(allNames, 12)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.Magnum)) != -1){ //Uzi
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.MagnumRounds)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 15)) != -1){ //Colt SMG
-			if((indexSecondary = System.Array.IndexOf(allNames, 16)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.AssaultRifle)) != -1){ //Colt SMG
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.AssaultRifleRounds)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 35)) != -1){ //Winchester M12
-			if((indexSecondary = System.Array.IndexOf(allNames, 16)) != -1){ //Ammo
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.AssaultRifleB)) != -1){ //Winchester M12
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.AssaultRifleRounds)) != -1){ //Ammo
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
@@ -1038,15 +1038,15 @@ public class InventoryController : MonoBehaviour{
 		}
 		
 		//Healing
-		if((indexPrimary = System.Array.IndexOf(allNames, 4)) != -1){ //Healing Herb
-			if((indexSecondary = System.Array.IndexOf(allNames, 5)) != -1){ //Green Herb
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.GreenHerb)) != -1){ //Healing Herb
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.RedHerb)) != -1){ //Green Herb
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
 			}
 		}
-		if((indexPrimary = System.Array.IndexOf(allNames, 7)) != -1){ //Purple Salve
-			if((indexSecondary = System.Array.IndexOf(allNames, 6)) != -1){ //Antidote Herb
+		if((indexPrimary = System.Array.IndexOf(allNames, Items.PurpleHerb)) != -1){ //Purple Salve
+			if((indexSecondary = System.Array.IndexOf(allNames, Items.BlueHerb)) != -1){ //Antidote Herb
 				primary = allItems[indexPrimary];
 				secondary = allItems[indexSecondary];
 				return true;
@@ -1055,7 +1055,7 @@ public class InventoryController : MonoBehaviour{
 		
 		//Special Scenario: Same Ammunition Pack
 		if(allNames[0] == allNames[1]){ 
-			if(allNames[0] == 2 || allNames[0] == 9 || allNames[0] == 12 || allNames[0] == 38 || allNames[0] == 16){ //Ammo
+			if(allNames[0] == Items.HandgunMagazine || allNames[0] == Items.ShotgunShells || allNames[0] == Items.MagnumRounds || allNames[0] == Items.GrenadeAmmo || allNames[0] == Items.AssaultRifleRounds){ //Ammo
 				primary = allItems[0];
 				secondary = allItems[1];
 				return true;
@@ -1070,47 +1070,47 @@ public class InventoryController : MonoBehaviour{
 	bool ReloadWeapon(InventoryItem primary, InventoryItem secondary){
 		int maxAmmo = 0;
 		switch(primary.name){
-			case 1:{ //Handgun
+			case Items.Handgun:{ //Handgun
 				maxAmmo = 15;
 				break;
 			}
-			case 28:{ //Shotgun
+			case Items.Pistol:{ //Shotgun
 				maxAmmo = 9;
 				break;
 			}
-			case 31:{ //Magnum
+			case Items.PistolB:{ //Magnum
 				maxAmmo = 23;
 				break;
 			}
-			case 32:{ //Double Barrel
+			case Items.PistolC:{ //Double Barrel
 				maxAmmo = 4;
 				break;
 			}
-			case 8:{ //BFG
+			case Items.Shotgun:{ //BFG
 				maxAmmo = 8;
 				break;
 			}
-			case 34:{ //BFG Run & Gun
+			case Items.ShotgunB:{ //BFG Run & Gun
 				maxAmmo = 5;
 				break;
 			}
-			case 11:{ //Uzi
+			case Items.Magnum:{ //Uzi
 				maxAmmo = 6;
 				break;
 			}
-			case 15:{ //Colt SMG
+			case Items.AssaultRifle:{ //Colt SMG
 				maxAmmo = 20;
 				break;
 			}
-			case 35:{ //Winchester M12
+			case Items.AssaultRifleB:{ //Winchester M12
 				maxAmmo = 10;
 				break;
 			}
-			case 36:{ //MK. II
+			case Items.GrenadeLauncherA:{ //MK. II
 				maxAmmo = 6;
 				break;
 			}
-			case 37:{ //Auto MK. II
+			case Items.GrenadeLauncherB:{ //Auto MK. II
 				maxAmmo = 3;
 				break;
 			}
@@ -1218,21 +1218,21 @@ public class InventoryController : MonoBehaviour{
 			return false;
 		}
 		
-		if(primary.name == 4 && secondary.name == 5){ //Healing Herb + Green Herb = Purple Salve
+		if(primary.name == Items.GreenHerb && secondary.name == Items.RedHerb){ //Healing Herb + Green Herb = Purple Salve
 			gameManager.inspectionController.Enable("<color=yellow>" + gameManager.NameToName(primary.name) + "</color> and <color=yellow>" + gameManager.NameToName(secondary.name) + "</color> were<BR>combined into a <color=yellow>Purple Salve</color>.", 3.0f);
-			primary.name = 7;
+			primary.name = Items.PurpleHerb;
 			primary.count = 1;
-			SetPlayerProperty("Slot" + slot1.ToString() + "Name", 7);
+			SetPlayerProperty("Slot" + slot1.ToString() + "Name", Items.PurpleHerb);
 			SetPlayerProperty("Slot" + slot1.ToString() + "Count", 1);
 			secondary.name = 0;
 			secondary.count = 0;
 			SetPlayerProperty("Slot" + slot2.ToString() + "Name", 0);
 			SetPlayerProperty("Slot" + slot2.ToString() + "Count", 0);
-		} else if(primary.name == 7 && secondary.name == 6){ //Purple Salve + Antidote Herb = Yellow Salve
+		} else if(primary.name == Items.PurpleHerb && secondary.name == Items.BlueHerb){ //Purple Salve + Antidote Herb = Yellow Salve
 			gameManager.inspectionController.Enable("<color=yellow>" + gameManager.NameToName(primary.name) + "</color> and <color=yellow>" + gameManager.NameToName(secondary.name) + "</color> were<BR>combined into a <color=yellow>Yellow Salve</color>.", 3.0f);
-			primary.name = 10;
+			primary.name = Items.GoldHerb;
 			primary.count = 1;
-			SetPlayerProperty("Slot" + slot1.ToString() + "Name", 10);
+			SetPlayerProperty("Slot" + slot1.ToString() + "Name", Items.GoldHerb);
 			SetPlayerProperty("Slot" + slot1.ToString() + "Count", 1);
 			secondary.name = 0;
 			secondary.count = 0;
@@ -1316,20 +1316,20 @@ public class InventoryController : MonoBehaviour{
 		if(item == null){
 			return false;
 		}
-		if(item.name == 17 || 
-		item.name == 29 || 
-		item.name == 30 || 
-		item.name == 1 || 
-		item.name == 28 || 
-		item.name == 31 || 
-		item.name == 32 || 
-		item.name == 8 || 
-		item.name == 34 || 
-		item.name == 15 || 
-		item.name == 35 || 
-		item.name == 36 || 
-		item.name == 37 || 
-		item.name == 11){
+		if(item.name == Items.Knife || 
+		item.name == Items.Axe || 
+		item.name == Items.Pick || 
+		item.name == Items.Handgun || 
+		item.name == Items.Pistol || 
+		item.name == Items.PistolB || 
+		item.name == Items.PistolC || 
+		item.name == Items.Shotgun || 
+		item.name == Items.ShotgunB || 
+		item.name == Items.AssaultRifle || 
+		item.name == Items.AssaultRifleB || 
+		item.name == Items.GrenadeLauncherA || 
+		item.name == Items.GrenadeLauncherB || 
+		item.name == Items.Magnum){
 			return true;
 		}
 		return false;
@@ -1339,9 +1339,9 @@ public class InventoryController : MonoBehaviour{
 		if(item == null){
 			return false;
 		}
-		if(item.name == 17 || 
-		item.name == 29 || 
-		item.name == 30){
+		if(item.name == Items.Knife || 
+		item.name == Items.Axe || 
+		item.name == Items.Pick){
 			return true;
 		}
 		return false;
@@ -1351,11 +1351,11 @@ public class InventoryController : MonoBehaviour{
 		if(item == null){
 			return false;
 		}
-		if(item.name == 2 || 
-		item.name == 9 || 
-		item.name == 38 || 
-		item.name == 16 || 
-		item.name == 12){
+		if(item.name == Items.HandgunMagazine || 
+		item.name == Items.ShotgunShells || 
+		item.name == Items.GrenadeAmmo || 
+		item.name == Items.AssaultRifleRounds || 
+		item.name == Items.MagnumRounds){
 			return true;
 		}
 		return false;
@@ -1365,12 +1365,12 @@ public class InventoryController : MonoBehaviour{
 		if(item == null){
 			return false;
 		}
-		if(item.name == 3 || 
-		item.name == 4 || 
-		item.name == 5 || 
-		item.name == 6 || 
-		item.name == 7 || 
-		item.name == 10){
+		if(item.name == Items.AidSpray || 
+		item.name == Items.GreenHerb || 
+		item.name == Items.RedHerb || 
+		item.name == Items.BlueHerb || 
+		item.name == Items.PurpleHerb || 
+		item.name == Items.GoldHerb){
 			return true;
 		}
 		return false;
@@ -1381,10 +1381,10 @@ public class InventoryController : MonoBehaviour{
 			return false;
 		}
 		if(
-		item.name == 4 || 
-		item.name == 5 || 
-		item.name == 6 || 
-		item.name == 7){
+		item.name == Items.GreenHerb || 
+		item.name == Items.RedHerb || 
+		item.name == Items.BlueHerb || 
+		item.name == Items.PurpleHerb){
 			return true;
 		}
 		
@@ -1395,7 +1395,7 @@ public class InventoryController : MonoBehaviour{
 		if(item == null){
 			return false;
 		}
-		if(item.name == 5){
+		if(item.name == Items.RedHerb){
 			return true;
 		}
 		return false;
