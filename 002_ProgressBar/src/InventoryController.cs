@@ -1071,47 +1071,47 @@ public class InventoryController : MonoBehaviour{
 		int maxAmmo = 0;
 		switch(primary.name){
 			case Items.Handgun:{ //Handgun
-				maxAmmo = 15;
+				maxAmmo = Weapon.HANDGUN_MAX_CLIP;
 				break;
 			}
 			case Items.Pistol:{ //Shotgun
-				maxAmmo = 9;
+				maxAmmo = Weapon.PISTOL_MAX_CLIP;
 				break;
 			}
 			case Items.PistolB:{ //Magnum
-				maxAmmo = 23;
+				maxAmmo = Weapon.PISTOLB_MAX_CLIP;
 				break;
 			}
 			case Items.PistolC:{ //Double Barrel
-				maxAmmo = 4;
+				maxAmmo = Weapon.PISTOLC_MAX_CLIP;
 				break;
 			}
 			case Items.Shotgun:{ //BFG
-				maxAmmo = 8;
+				maxAmmo = Weapon.SHOTGUN_MAX_CLIP;
 				break;
 			}
 			case Items.ShotgunB:{ //BFG Run & Gun
-				maxAmmo = 5;
+				maxAmmo = Weapon.SHOTGUNB_MAX_CLIP;
 				break;
 			}
 			case Items.Magnum:{ //Uzi
-				maxAmmo = 6;
+				maxAmmo = Weapon.MAGNUM_MAX_CLIP;
 				break;
 			}
 			case Items.AssaultRifle:{ //Colt SMG
-				maxAmmo = 20;
+				maxAmmo = Weapon.AR_MAX_CLIP;
 				break;
 			}
 			case Items.AssaultRifleB:{ //Winchester M12
-				maxAmmo = 10;
+				maxAmmo = Weapon.ARB_MAX_CLIP;
 				break;
 			}
 			case Items.GrenadeLauncherA:{ //MK. II
-				maxAmmo = 6;
+				maxAmmo = Weapon.GRA_MAX_CLIP;
 				break;
 			}
 			case Items.GrenadeLauncherB:{ //Auto MK. II
-				maxAmmo = 3;
+				maxAmmo = Weapon.GRB_MAX_CLIP;
 				break;
 			}
 		}
