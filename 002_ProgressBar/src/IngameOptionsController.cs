@@ -312,7 +312,7 @@ public class IngameOptionsController : Photon.PunBehaviour {
 				}
 			}
 
-			int numSlots = chrProperty == 3 ? 6 : 4;
+			int numSlots = chrProperty == Character.QUIES ? 6 : 4;
 
 			for(int j = 1; j <= 8; j++) {
 				int slotName 	=  GetPlayerProperty<int>(i, "Slot"+(j-1).ToString()+"Name");

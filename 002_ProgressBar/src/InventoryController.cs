@@ -218,28 +218,28 @@ public class InventoryController : MonoBehaviour{
 		}
 
 		switch(gameManager.gameCharacter){
-			case 0:{ //Mason
+			case Character.MASON:{ //Mason
 				charLogo.SetActive(false);
 				charLogoBig.SetActive(true);
 				charLogoBig.GetComponent<Image>().sprite = masonLogo;
 				charLogoBig.GetComponent<Image>().transform.localScale = new Vector3(1.3f, 1.3f, charLogoBig.GetComponent<Image>().transform.localScale.z);
 				break;
 			}
-			case 1:{ //Alendra
+			case Character.ALENDRA:{ //Alendra
 				charLogo.SetActive(false);
 				charLogoBig.SetActive(true);
 				charLogoBig.GetComponent<Image>().sprite = alendraLogo;
 				charLogoBig.GetComponent<Image>().transform.localScale = new Vector3(1f, 1f, charLogoBig.GetComponent<Image>().transform.localScale.z);
 				break;
 			}
-			case 2:{ //Ethan
+			case Character.ETHAN:{ //Ethan
 				charLogo.SetActive(false);
 				charLogoBig.SetActive(true);
 				charLogoBig.GetComponent<Image>().sprite = ethanLogo;
 				charLogoBig.GetComponent<Image>().transform.localScale = new Vector3(1f, 1f, charLogoBig.GetComponent<Image>().transform.localScale.z);
 				break;
 			}
-			case 3:{ //Quies
+			case Character.QUIES:{ //Quies
 				charLogoBig.SetActive(false);
 				charLogo.SetActive(true);
 				charLogo.GetComponent<Image>().sprite = quiesLogo;
@@ -287,7 +287,7 @@ public class InventoryController : MonoBehaviour{
 			slot3Button.GetComponent<Button>().enabled = false;
 			slot4Button.GetComponent<Image>().color = new Color32(20, 32, 80, 255);
 			slot4Button.GetComponent<Button>().enabled = false;
-			if(curPlayer.character == 3){
+			if(curPlayer.character == Character.QUIES){
 				slot5Button.GetComponent<Image>().color = new Color32(20, 32, 80, 255);
 				slot6Button.GetComponent<Image>().color = new Color32(20, 32, 80, 255);
 			} else{
@@ -919,7 +919,7 @@ public class InventoryController : MonoBehaviour{
 				return;
 			}
 		} else if(primary.name == Items.GreenHerb && secondary.name == Items.RedHerb){ //Healing Herb + Green Herb = Purple Salve
-			if(curPlayer.character == 3){ //Quies
+			if(curPlayer.character == Character.QUIES){ //Quies
 				ResetInventory(true, true);
 				gameManager.inspectionController.Enable("<color=yellow>Quies</color> cannot combine healing items.", 3.0f);
 				return;
@@ -930,7 +930,7 @@ public class InventoryController : MonoBehaviour{
 				return;
 			}
 		} else if(primary.name == Items.PurpleHerb && secondary.name == Items.BlueHerb){ //Purple Salve + Antidote Herb = Yellow Salve
-			if(curPlayer.character == 3){ //Quies
+			if(curPlayer.character == Character.QUIES){ //Quies
 				ResetInventory(true, true);
 				return;
 			} 
