@@ -329,7 +329,7 @@ public class IngameOptionsController : Photon.PunBehaviour {
 					pSlot.GetComponent<Image>().color  = new Color32(50, 50, 150, 225);
 				}
 
-				if(slotName == 0) {
+				if(slotName == Items.DefaultItem) {
 					pSlot.transform.Find("PSlot" + j.ToString()+"Name").gameObject.GetComponent<Text>().text   = string.Empty;
 					pSlot.transform.Find("PSlot" + j.ToString()+"Count").gameObject.GetComponent<Text>().text  = string.Empty;
 					pSlot.transform.Find("PSlot" + j.ToString()+"Image").gameObject.GetComponent<Image>().sprite = gameManager.transparentSprite;

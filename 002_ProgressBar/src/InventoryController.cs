@@ -354,7 +354,7 @@ public class InventoryController : MonoBehaviour{
 				}
 			}
 			
-			if(curPlayer.inventory.items[i - 1].name == 0 ){
+			if(curPlayer.inventory.items[i - 1].name == Items.DefaultItem ){
 				if(i > curPlayer.inventory.inventorySize){
 					GameObject.Find("Slot" + i.ToString() + "Button").GetComponent<Image>().sprite = gameManager.transparentSprite;
 				} else{
@@ -506,7 +506,7 @@ public class InventoryController : MonoBehaviour{
 	
 	bool FindNextSlot(){
 		for(int i = 0; i < curPlayer.inventory.inventorySize; i++){
-			if(curPlayer.inventory.items[i].name != 0){
+			if(curPlayer.inventory.items[i].name != Items.DefaultItem){
 				curPlayer.inventory.selectedItem = -1;
 				SelectInventorySlot(i);
 				return true;
@@ -556,7 +556,7 @@ public class InventoryController : MonoBehaviour{
 		if(slot < 0 || slot > 7){
 			return;
 		}
-		if(curPlayer.inventory.items[slot].name == 0){
+		if(curPlayer.inventory.items[slot].name == Items.DefaultItem){
 			if(mode == InventoryMode.Combination){
 				mode = InventoryMode.Default;
 				audioSource.PlayOneShot(fail);
@@ -605,7 +605,7 @@ public class InventoryController : MonoBehaviour{
 		}
 		FindCurrentPlayer();
 		int tempSlot = curPlayer.inventory.selectedItem;
-		if(curPlayer.inventory.items[tempSlot].name == 0){ //Invalid
+		if(curPlayer.inventory.items[tempSlot].name == Items.DefaultItem){ //Invalid
 			ResetInventory();
 			return;
 		}
@@ -643,12 +643,12 @@ public class InventoryController : MonoBehaviour{
 		if(id < 0 || id > 7){
 			return;
 		}
-		if(curPlayer.inventory.items[id].name == 0){
+		if(curPlayer.inventory.items[id].name == Items.DefaultItem){
 			return;
 		}
 
-		curPlayer.inventory.items[id] = new InventoryItem(0, 0);
-		SetPlayerProperty("Slot" + id.ToString() + "Name", 0);
+		curPlayer.inventory.items[id] = new InventoryItem(Items.DefaultItem, 0);
+		SetPlayerProperty("Slot" + id.ToString() + "Name", Items.DefaultItem);
 		SetPlayerProperty("Slot" + id.ToString() + "Count", 0);
 		
 		SyncInventoryView();
@@ -672,7 +672,7 @@ public class InventoryController : MonoBehaviour{
 			return;
 		}
 		InventoryItem instItem = curPlayer.inventory.items[id];
-		if(instItem.name == 0){
+		if(instItem.name == Items.DefaultItem){
 			return;
 		}
 		string prefab = gameManager.ItemToPrefab(instItem.name);
@@ -722,9 +722,9 @@ public class InventoryController : MonoBehaviour{
 						}
 						gameManager.inspectionController.Enable("You used the <color=yellow>" + gameManager.NameToName(itemToTry.name) + "</color>.", 3.0f);
 						if(shouldDestroy){
-							itemToTry.name = 0;
+							itemToTry.name = Items.DefaultItem;
 							itemToTry.count = 0;
-							SetPlayerProperty("Slot" + curPlayer.inventory.selectedItem.ToString() + "Name", 0);
+							SetPlayerProperty("Slot" + curPlayer.inventory.selectedItem.ToString() + "Name", Items.DefaultItem);
 							SetPlayerProperty("Slot" + curPlayer.inventory.selectedItem.ToString() + "Count", 0);
 						}
 						audioSource.PlayOneShot(unlockDoorSFX);
@@ -797,7 +797,7 @@ public class InventoryController : MonoBehaviour{
 	}
 	
 	public void EnterPickupMode(Item pickup){
-		if(pickup == null || pickup.item.name == 0){
+		if(pickup == null || pickup.item.name == Items.DefaultItem){
 			return;
 		}
 		
@@ -947,7 +947,7 @@ public class InventoryController : MonoBehaviour{
 	
 	//Determines if items can be combined and outputs their primary and secondary.
 	bool IsValidCombination(InventoryItem item1, InventoryItem item2, out InventoryItem primary, out InventoryItem secondary){
-		if(item1 == null || item2 == null || item1.name == 0 || item2.name == 0){
+		if(item1 == null || item2 == null || item1.name == Items.DefaultItem || item2.name == Items.DefaultItem){
 			primary = null;
 			secondary = null;
 			return false;
@@ -1140,9 +1140,9 @@ public class InventoryController : MonoBehaviour{
 		}
 
 		if(secondary.count <= 0){ //Remove ammo pack if count becomes 0
-			secondary.name = 0;
+			secondary.name = Items.DefaultItem;
 			secondary.count = 0;
-			SetPlayerProperty("Slot" + slot2.ToString() + "Name", 0);
+			SetPlayerProperty("Slot" + slot2.ToString() + "Name", Items.DefaultItem);
 			SetPlayerProperty("Slot" + slot2.ToString() + "Count", 0);
 		} else{
 			SetPlayerProperty("Slot" + slot2.ToString() + "Count", secondary.count);
@@ -1185,9 +1185,9 @@ public class InventoryController : MonoBehaviour{
 		}
 		
 		if(secondary.count <= 0){ //Remove ammo pack if count becomes 0
-			secondary.name = 0;
+			secondary.name = Items.DefaultItem;
 			secondary.count = 0;
-			SetPlayerProperty("Slot" + slot2.ToString() + "Name", 0);
+			SetPlayerProperty("Slot" + slot2.ToString() + "Name", Items.DefaultItem);
 			SetPlayerProperty("Slot" + slot2.ToString() + "Count", 0);
 		} else{
 			SetPlayerProperty("Slot" + slot2.ToString() + "Count", secondary.count);
@@ -1224,9 +1224,9 @@ public class InventoryController : MonoBehaviour{
 			primary.count = 1;
 			SetPlayerProperty("Slot" + slot1.ToString() + "Name", Items.PurpleHerb);
 			SetPlayerProperty("Slot" + slot1.ToString() + "Count", 1);
-			secondary.name = 0;
+			secondary.name = Items.DefaultItem;
 			secondary.count = 0;
-			SetPlayerProperty("Slot" + slot2.ToString() + "Name", 0);
+			SetPlayerProperty("Slot" + slot2.ToString() + "Name", Items.DefaultItem);
 			SetPlayerProperty("Slot" + slot2.ToString() + "Count", 0);
 		} else if(primary.name == Items.PurpleHerb && secondary.name == Items.BlueHerb){ //Purple Salve + Antidote Herb = Yellow Salve
 			gameManager.inspectionController.Enable("<color=yellow>" + gameManager.NameToName(primary.name) + "</color> and <color=yellow>" + gameManager.NameToName(secondary.name) + "</color> were<BR>combined into a <color=yellow>Yellow Salve</color>.", 3.0f);
@@ -1234,9 +1234,9 @@ public class InventoryController : MonoBehaviour{
 			primary.count = 1;
 			SetPlayerProperty("Slot" + slot1.ToString() + "Name", Items.GoldHerb);
 			SetPlayerProperty("Slot" + slot1.ToString() + "Count", 1);
-			secondary.name = 0;
+			secondary.name = Items.DefaultItem;
 			secondary.count = 0;
-			SetPlayerProperty("Slot" + slot2.ToString() + "Name", 0);
+			SetPlayerProperty("Slot" + slot2.ToString() + "Name", Items.DefaultItem);
 			SetPlayerProperty("Slot" + slot2.ToString() + "Count", 0);
 		}
 		return true;
@@ -1263,7 +1263,7 @@ public class InventoryController : MonoBehaviour{
 		
 		bool hasItemAfterEmpty = false;
 		for(int i = 0; i < curPlayer.inventory.inventorySize; i++){
-			if(curPlayer.inventory.items[i].name == 0 || curPlayer.inventory.items[i].name == -1){
+			if(curPlayer.inventory.items[i].name == Items.DefaultItem || curPlayer.inventory.items[i].name == -1){
 				emptyFound = true;
 			} else{
 				if(emptyFound){
@@ -1287,7 +1287,7 @@ public class InventoryController : MonoBehaviour{
 		int index = 0;
 		int newEquip = -1;
 		for(int i = 0; i < curPlayer.inventory.inventorySize; i++){
-			if(curPlayer.inventory.items[i].name != 0 && curPlayer.inventory.items[i].name != -1){
+			if(curPlayer.inventory.items[i].name != Items.DefaultItem && curPlayer.inventory.items[i].name != -1){
 				sortNames[index] = curPlayer.inventory.items[i].name;
 				sortCounts[index] = curPlayer.inventory.items[i].count;
 				if(curPlayer.inventory.equippedItem == i){
