@@ -205,15 +205,15 @@ public class Player : Photon.MonoBehaviour
         rb2d = GetComponent<Rigidbody2D> ();
 
         weaponFireSource = gameObject.AddComponent<AudioSource>();
-        weaponFireSource.maxDistance = 4.5f;
-        weaponFireSource.minDistance = 0.1f;
+        weaponFireSource.maxDistance = Constants.AUDIOFALLOFF;
+        weaponFireSource.minDistance = Constants.AUDIOSTART;
         weaponFireSource.spatialBlend = 1.0f;
         weaponFireSource.rolloffMode = AudioRolloffMode.Linear;
         weaponFireSource.panStereo = 1;
 
         hitSource = gameObject.AddComponent<AudioSource>();
-        hitSource.maxDistance = 4.5f;
-        hitSource.minDistance = 0.1f;
+        hitSource.maxDistance = Constants.AUDIOFALLOFF;
+        hitSource.minDistance = Constants.AUDIOSTART;
         hitSource.spatialBlend = 1.0f;
         hitSource.rolloffMode = AudioRolloffMode.Linear;
         hitSource.panStereo = 1;
