@@ -1635,9 +1635,9 @@ public class Player : Photon.MonoBehaviour
                 gameManager.inspectionController.Enable ("Your <color=yellow>" + gameManager.NameToName (currentWeapon.name) + "</color> broke!<BR>Your <color=yellow>bare hands</color> will be ineffective as a weapon!", 4.0f);
                 photonView.RPC ("PlaySound", PhotonTargets.All, Sounds.BROKENWEAPON);
 
-                currentWeapon.name = 0;
+                currentWeapon.name = Items.DefaultItem;
                 currentWeapon.count = 0;
-                SetPlayerProperty<int> ("Slot" + player.inventory.equippedItem.ToString () + "Name", 0);
+                SetPlayerProperty<int> ("Slot" + player.inventory.equippedItem.ToString () + "Name", Items.DefaultItem);
                 SetPlayerProperty<int> ("Slot" + player.inventory.equippedItem.ToString () + "Count", 0);
                 player.inventory.equippedItem = -1;
                 inventoryController.RemoveInventorySpace ();
@@ -1756,7 +1756,7 @@ public class Player : Photon.MonoBehaviour
                 if (player.inventory.items [i].count <= 0) {
                     // Remove ammo item
                     player.inventory.items [i] = new InventoryItem ();
-                    SetPlayerProperty<int> ("Slot" + i.ToString () + "Name", 0);
+                    SetPlayerProperty<int> ("Slot" + i.ToString () + "Name", Items.DefaultItem);
                     SetPlayerProperty<int> ("Slot" + i.ToString () + "Count", 0);
                     inventoryController.RemoveInventorySpace ();
                 } else {
@@ -1935,7 +1935,7 @@ public class Player : Photon.MonoBehaviour
                         } else if ((interest != null && interest.viewed) || (note != null && note.viewed)) {
                             iconColor = new Color (0.7f, 0.7f, 0.7f);
                         } else if (hits [i].collider.tag == "Item") {
-                            if (hits [i].collider.gameObject.GetComponent<Item> ().item.name == 0) {
+                            if (hits [i].collider.gameObject.GetComponent<Item> ().item.name == Items.DefaultItem) {
                                 if (noticeSprite != null) {
                                     noticeSprite.SetActive (false);   
                                 }
@@ -2060,14 +2060,14 @@ public class Player : Photon.MonoBehaviour
     public bool AddItemToInventory(InventoryItem newItem, bool tryAutoEquip = false)
     {
         Debug.Log ("<color=orange>Trying to add to player inventory: " + newItem.name + " " + newItem.count);
-        if (newItem.name == 0) {
+        if (newItem.name == Items.DefaultItem) {
             return false;
         }
 
         // Look for free slot
         int freeSlot = 0;
         foreach (InventoryItem item in player.inventory.items) {
-            if (item.name == 0) {
+            if (item.name == Items.DefaultItem) {
                 break;
             }
             freeSlot++;
@@ -2441,8 +2441,8 @@ public class Player : Photon.MonoBehaviour
 
                 InstantiateScenePrefab (prefabName, pos, countValue);
 
-                player.inventory.items [i] = new InventoryItem (0, 0);
-                SetPlayerProperty<int> ("Slot" + i.ToString () + "Name", 0);
+                player.inventory.items [i] = new InventoryItem (Items.DefaultItem, 0);
+                SetPlayerProperty<int> ("Slot" + i.ToString () + "Name", Items.DefaultItem);
                 SetPlayerProperty<int> ("Slot" + i.ToString () + "Count", 0);
             }
         }
