@@ -996,12 +996,12 @@ public class Zombie : Photon.MonoBehaviour
             pScript.player.invulnTime = 3f;
             pScript.player.holdZombie = this;
 
-            bool posion = false;
+            bool poison = false;
             if (enemy.poisoned && Random.Range(0f, 1f) <= 0.2f)
             {
-                posion = true;
+                poison = true;
             }
-            pScript.TakeDamage(25, posion);
+            pScript.TakeDamage(25, poison);
 
             photonView.RPC("UpdateAttackState", PhotonTargets.Others, true, 4f);
             photonView.RPC("SpawnBloodStrike", PhotonTargets.All, new Vector3(hit2d.transform.position.x, hit2d.transform.position.y, transform.position.z));
