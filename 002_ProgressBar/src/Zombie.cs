@@ -231,7 +231,7 @@ public class Zombie : Photon.MonoBehaviour
             }
         }
 
-        if (enemy.holdingTime > -0f)
+        if (enemy.holdingTime > 0f)
         {
             if (animationState != EnemyState.IDLE)
             {
