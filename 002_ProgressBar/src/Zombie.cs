@@ -21,7 +21,7 @@ public class Zombie : Photon.MonoBehaviour
     public bool endlessSeek;
 
     public GameEnemy enemy;
-    public int difficulty = 99;
+    public int difficulty = Difficulty.INVALID;
 
     //network data (for when we instantiate an enemy over the network.):
     public int startupType;
