@@ -627,8 +627,8 @@ public class Zombie : Photon.MonoBehaviour
 
             if (player.player.inventory.equippedItem < 0 || player.player.inventory.equippedItem > 7)
             {
-                dmg = 25;
-                knockbackForce = 45f;
+                dmg = Weapon.MELEE_DAMAGE;
+                knockbackForce = Weapon.MELEE_KNOCKBACK;
                 critChance = 35;
             }
             else
@@ -636,18 +636,18 @@ public class Zombie : Photon.MonoBehaviour
                 switch (player.player.inventory.items[player.player.inventory.equippedItem].name)
                 {
                     case Items.Knife:
-                        dmg = 80;
-                        knockbackForce = 35f;
+                        dmg = Weapon.KNIFE_DAMAGE;
+                        knockbackForce = Weapon.KNIFE_KNOCKBACK;
                         critChance = 40;
                         break;
                     case Items.Axe:
-                        dmg = 130;
-                        knockbackForce = 45f;
+                        dmg = Weapon.AXE_DAMAGE;
+                        knockbackForce = Weapon.AXE_KNOCKBACK;
                         critChance = 45;
                         break;
                     case Items.Pick:
-                        dmg = 150;
-                        knockbackForce = 45f;
+                        dmg = Weapon.PICK_DAMAGE;
+                        knockbackForce = Weapon.PICK_KNOCKBACK;
                         critChance = 50;
                         break;
                 }
