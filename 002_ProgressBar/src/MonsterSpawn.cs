@@ -108,7 +108,7 @@ public class MonsterSpawn : MonoBehaviour
             int.TryParse(gameManager.GetRoomProperty<int>("dif").ToString(), out difficulty);
         }
 
-        if (difficulty != 99)
+        if (difficulty != Difficulty.INVALID)
         {
             if(difficulty < difficult)
             {
@@ -142,17 +142,17 @@ public class MonsterSpawn : MonoBehaviour
             }
         }
 
-        if(gameManager.gameDifficulty != 99)
+        if(gameManager.gameDifficulty != Difficulty.INVALID)
         {
-            if(gameManager.gameDifficulty > 0)
+            if(gameManager.gameDifficulty > Difficulty.NORMAL)
             {
                 monstersToSpawn += scalePerDifficulty;
             }
         }
 
-        if(gameManager.gameDifficulty != 99)
+        if(gameManager.gameDifficulty != Difficulty.INVALID)
         {
-            if(gameManager.gameDifficulty > 1)
+            if(gameManager.gameDifficulty > Difficulty.HARD)
             {
                 monstersToSpawn += scalePerDifficulty;
             }
