@@ -70,15 +70,15 @@ public class MonsterSpawn : MonoBehaviour
 
     private Player[] playersComp;
 
-    private int[] tier0 = new int[] { 9, 22, 21 };
-    private int[] tier1 = new int[] { 21, 1, 11 };
-    private int[] tier2 = new int[] { 22, 21, 1, 14, 18 };
-    private int[] tier3 = new int[] { 9, 21, 1, 1, 8, 11, 17 };
-    private int[] tier4 = new int[] { 8, 1, 11, 11, 13, 10 };
-    private int[] tier5 = new int[] { 10, 11, 11, 13, 17, 12 };
-    private int[] tier6 = new int[] { 10, 13, 12, 21, 9 };
-    private int[] tier7 = new int[] { 13, 12 };
-    private int[] tier8 = new int[] { 9, 9, 1, 10, 11, 10, 11, 8, 14, 13, 13, 13, 12, 12, 2, 21, 22, 18, 17 };
+    private int[] tier0 = new int[] { EnemyTypes.ZombieHoundSeek, EnemyTypes.ZombieHoundSeekElectric, EnemyTypes.ZombieHoundSeekNormal };
+    private int[] tier1 = new int[] { EnemyTypes.ZombieHoundSeekNormal, EnemyTypes.ZombieSeek, EnemyTypes.ZombieSeekPoison };
+    private int[] tier2 = new int[] { EnemyTypes.ZombieHoundSeekElectric, EnemyTypes.ZombieHoundSeekNormal, EnemyTypes.ZombieSeek, EnemyTypes.ZombieSeekElectric, EnemyTypes.ZombieSeekBruteElectric };
+    private int[] tier3 = new int[] { EnemyTypes.ZombieHoundSeek, EnemyTypes.ZombieHoundSeekNormal, EnemyTypes.ZombieSeek, EnemyTypes.ZombieSeek, EnemyTypes.ZombieSeekFire, EnemyTypes.ZombieSeekPoison, EnemyTypes.ZombieSeekBruteFire };
+    private int[] tier4 = new int[] { EnemyTypes.ZombieSeekFire, EnemyTypes.ZombieSeek, EnemyTypes.ZombieSeekPoison, EnemyTypes.ZombieSeekPoison, EnemyTypes.ZombieSeekBrute, EnemyTypes.ZombieSeekStrong };
+    private int[] tier5 = new int[] { EnemyTypes.ZombieSeekStrong, EnemyTypes.ZombieSeekPoison, EnemyTypes.ZombieSeekPoison, EnemyTypes.ZombieSeekBrute, EnemyTypes.ZombieSeekBruteFire, EnemyTypes.ZombieSeekMonstrosity };
+    private int[] tier6 = new int[] { EnemyTypes.ZombieSeekStrong, EnemyTypes.ZombieSeekBrute, EnemyTypes.ZombieSeekMonstrosity, EnemyTypes.ZombieHoundSeekNormal, EnemyTypes.ZombieHoundSeek };
+    private int[] tier7 = new int[] { EnemyTypes.ZombieSeekBrute, EnemyTypes.ZombieSeekMonstrosity };
+    private int[] tier8 = new int[] { EnemyTypes.ZombieHoundSeek, EnemyTypes.ZombieHoundSeek, EnemyTypes.ZombieSeek, EnemyTypes.ZombieSeekStrong, EnemyTypes.ZombieSeekPoison, EnemyTypes.ZombieSeekStrong, EnemyTypes.ZombieSeekPoison, EnemyTypes.ZombieSeekFire, EnemyTypes.ZombieSeekElectric, EnemyTypes.ZombieSeekBrute, EnemyTypes.ZombieSeekBrute, EnemyTypes.ZombieSeekBrute, EnemyTypes.ZombieSeekMonstrosity, EnemyTypes.ZombieSeekMonstrosity, EnemyTypes.BruteUnkillableSeek, EnemyTypes.ZombieHoundSeekNormal, EnemyTypes.ZombieHoundSeekElectric, EnemyTypes.ZombieSeekBruteElectric, EnemyTypes.ZombieSeekBruteFire };
 
 	private float intermissionTimer;
     private const float INTERMISSION_TIME = 60f;
@@ -593,7 +593,7 @@ public class MonsterSpawn : MonoBehaviour
             }
         }
 
-        int index = 1;
+        int index = EnemyTypes.ZombieSeek;
         if (listToUse != null && listToUse.Length > 0)
         {
             index = listToUse[Random.Range(0, listToUse.Length)];
