@@ -53,7 +53,7 @@ public class SinglePlayer : MonoBehaviour
         difficultyDescription = GameObject.Find("Difficulty Description").GetComponent<Text>();
         difficultyDescription.supportRichText = true;
 
-        InitiateScenarioChange(0);
+        InitiateScenarioChange(Scenario.TUTORIAL);
 
         characterBackground = GameObject.Find("Character Background");
         characterName = GameObject.Find("Character Name").GetComponent<Text>();
@@ -219,47 +219,47 @@ public class SinglePlayer : MonoBehaviour
         string scnFile = string.Empty;
         string tileFile = string.Empty;
 
-        if (scn == 0)
+        if (scn == Scenario.TUTORIAL)
         {
             scnFile = "Tutorial";
             tileFile = "tutorial";
         }
-        else if (scn == 1)
+        else if (scn == Scenario.OUTBREAK)
         {
             scnFile = "Outbreak";
             tileFile = "outbreak";
         }
-        else if (scn == 2)
+        else if (scn == Scenario.CHASMAL)
         {
             scnFile = "Chasmal";
             tileFile = "chasmal";
         }
-        else if (scn == 3)
+        else if (scn == Scenario.MIASMA)
         {
             scnFile = "Miasma";
             tileFile = "miasma";
         }
-        else if (scn == 4)
+        else if (scn == Scenario.ENKINDLE)
         {
             scnFile = "Enkindle";
             tileFile = "enkindle";
         }
-        else if (scn == 5)
+        else if (scn == Scenario.LAB)
         {
             scnFile = "Lab";
             tileFile = "enkindle";
         }
-        else if (scn == 6)
+        else if (scn == Scenario.LYCEUM)
         {
             scnFile = "Lyceum";
             tileFile = "miasma";
         }
-        else if (scn == 7)
+        else if (scn == Scenario.SUNKEN)
         {
             scnFile = "Sunken";
             tileFile = "chasmal";
         }
-        else if (scn == 8)
+        else if (scn == Scenario.TORRID)
         {
             scnFile = "Torrid";
             tileFile = "chasmal";
@@ -312,42 +312,42 @@ public class SinglePlayer : MonoBehaviour
     public void OpenScenarioMenu()
     {
         scenarioChoices.SetActive(true);
-        if (GetPlayerProperty<int>("scn") == 1) // Outbreak
+        if (GetPlayerProperty<int>("scn") == Scenario.OUTBREAK) // Outbreak
         {
             if (outbreak)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(outbreak);
         }
-        else if (GetPlayerProperty<int>("scn") == 2) // Chasmal
+        else if (GetPlayerProperty<int>("scn") == Scenario.CHASMAL) // Chasmal
         {
             if (chasmal)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(chasmal);
         }
-        else if (GetPlayerProperty<int>("scn") == 3) // Miasma
+        else if (GetPlayerProperty<int>("scn") == Scenario.MIASMA) // Miasma
         {
             if (miasma)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(miasma);
         }
-        else if (GetPlayerProperty<int>("scn") == 4) // Enkindle
+        else if (GetPlayerProperty<int>("scn") == Scenario.ENKINDLE) // Enkindle
         {
             if (enkindle)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(enkindle);
         }
-        else if (GetPlayerProperty<int>("scn") == 5) // Lab
+        else if (GetPlayerProperty<int>("scn") == Scenario.LAB) // Lab
         {
             if (lab)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(lab);
         }
-        else if (GetPlayerProperty<int>("scn") == 6) // Lyceum
+        else if (GetPlayerProperty<int>("scn") == Scenario.LYCEUM) // Lyceum
         {
             if (lyceum)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(lyceum);
         }
-        else if (GetPlayerProperty<int>("scn") == 7) // Sunken
+        else if (GetPlayerProperty<int>("scn") == Scenario.SUNKEN) // Sunken
         {
             if (sunken)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(sunken);
         }
-        else if (GetPlayerProperty<int>("scn") == 8) // Torrid
+        else if (GetPlayerProperty<int>("scn") == Scenario.TORRID) // Torrid
         {
             if (torrid)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(torrid);
