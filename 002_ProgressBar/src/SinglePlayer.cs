@@ -155,7 +155,7 @@ public class SinglePlayer : MonoBehaviour
         {
             InitiateCharacterChange(0);
         }
-        InitiateDifficultyChange(0);
+        InitiateDifficultyChange(Difficulty.NORMAL);
 	
         if(SteamManager.Initialized)
         {
@@ -371,12 +371,12 @@ public class SinglePlayer : MonoBehaviour
     public void OpenDifficultyMenu()
     {
         difficultyChoices.SetActive(true);
-        if (GetPlayerProperty<int>("dif") == 1)
+        if (GetPlayerProperty<int>("dif") == Difficulty.HARD)
         {
             if (hard)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(hard);
         }
-        else if (GetPlayerProperty<int>("dif") == 2)
+        else if (GetPlayerProperty<int>("dif") == Difficulty.BIOHAZARD)
         {
             if (biohazard)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(biohazard);
