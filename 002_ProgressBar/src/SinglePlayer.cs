@@ -153,7 +153,7 @@ public class SinglePlayer : MonoBehaviour
         }
         else
         {
-            InitiateCharacterChange(0);
+            InitiateCharacterChange(Character.MASON);
         }
         InitiateDifficultyChange(Difficulty.NORMAL);
 	
@@ -399,17 +399,17 @@ public class SinglePlayer : MonoBehaviour
     public void OpenCharacterMenu()
     {
         characterChoices.SetActive(true);
-        if (GetPlayerProperty<int>("chr") == 1) // Alendra
+        if (GetPlayerProperty<int>("chr") == Character.ALENDRA) // Alendra
         {
             if (alendra)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(alendra);
         }
-        else if (GetPlayerProperty<int>("chr") == 2) // Ethan
+        else if (GetPlayerProperty<int>("chr") == Character.ETHAN) // Ethan
         {
             if (ethan)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(ethan);
         }
-        else if (GetPlayerProperty<int>("chr") == 3)
+        else if (GetPlayerProperty<int>("chr") == Character.QUIES)
         {
             if (quies)
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(quies);
@@ -637,22 +637,22 @@ public class SinglePlayer : MonoBehaviour
             images[i].sprite = gameManager.transparentSprite;
         }
 
-        if (GetPlayerProperty<int>("chr") == 0) //mason
+        if (GetPlayerProperty<int>("chr") == Character.MASON) //mason
         {
             images[activeItems].sprite = gameManager.pistolSprite;
             activeItems++;
         }
-        else if (GetPlayerProperty<int>("chr") == 1) //alendra
+        else if (GetPlayerProperty<int>("chr") == Character.ALENDRA) //alendra
         {
             images[activeItems].sprite = gameManager.knifeSprite;
             activeItems++;
         }
-        else if (GetPlayerProperty<int>("chr") == 2) //ethan
+        else if (GetPlayerProperty<int>("chr") == Character.ETHAN) //ethan
         {
             images[activeItems].sprite = gameManager.greenHerbSprite;
             activeItems++;
         }
-        else if (GetPlayerProperty<int>("chr") == 3)
+        else if (GetPlayerProperty<int>("chr") == Character.QUIES)
         {
             images[activeItems].sprite = gameManager.axeSprite;
             activeItems++;
