@@ -391,7 +391,7 @@ public class VictoryController: Photon.PunBehaviour
 
         if(SceneManager.GetActiveScene().name != "Tutorial")
         {
-            if(gameManager.gameDifficulty == 0)
+            if(gameManager.gameDifficulty == Difficulty.NORMAL)
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
@@ -399,7 +399,7 @@ public class VictoryController: Photon.PunBehaviour
                 }
             }  
 
-            else if (gameManager.gameDifficulty == 1)
+            else if (gameManager.gameDifficulty == Difficulty.HARD)
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
@@ -407,7 +407,7 @@ public class VictoryController: Photon.PunBehaviour
                 }
             }
 
-            else if(gameManager.gameDifficulty == 2)
+            else if(gameManager.gameDifficulty == Difficulty.BIOHAZARD)
             {
                 if(!teamVictoryRegistered && gameManager.GetSteamStats() != null)
                 {
