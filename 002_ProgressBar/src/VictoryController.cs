@@ -298,7 +298,7 @@ public class VictoryController: Photon.PunBehaviour
 
     public void ScoresToggleButton()
     {
-		if(GameObjectExtensions.GetActive(scoresListView2.gameObject))
+		if(scoresListView2.gameObject.GetActive())
         {
 			scoresListView2.gameObject.SetActive(false);
             victoryFadeout.SetActive(false);
