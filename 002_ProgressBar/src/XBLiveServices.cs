@@ -170,7 +170,7 @@ public class XBLiveServices : MonoBehaviour
 
     void Awake()
     {
-        Destroy(base.gameObject);
+        Destroy(gameObject);
     }
 
     /// <summary>
