@@ -447,7 +447,7 @@ public class XBLiveServices : MonoBehaviour
         }
         if (foundAt == -1)
         {
-            inventory.items.Add(new XBLiveServices.XBLInventoryItem(name, count));
+            inventory.items.Add(new XBLInventoryItem(name, count));
         }
         else
         {
