@@ -593,13 +593,13 @@ public class MonsterSpawn : MonoBehaviour
             }
         }
 
-        int index = EnemyTypes.ZombieSeek;
+        int enemyType = EnemyTypes.ZombieSeek;
         if (listToUse != null && listToUse.Length > 0)
         {
-            index = listToUse[Random.Range(0, listToUse.Length)];
+            enemyType = listToUse[Random.Range(0, listToUse.Length)];
         }
 
-        string spawnableEnemyName = gameManager.EnemyToPrefab(index);
+        string spawnableEnemyName = gameManager.EnemyToPrefab(enemyType);
 
         Vector3 spawnPos = transform.position;
 
