@@ -133,8 +133,8 @@ public class Zombie : Photon.MonoBehaviour
         }
 
         hitSource = gameObject.AddComponent<AudioSource>();
-        hitSource.minDistance = 0.1f;
-        hitSource.maxDistance = 4.5f;
+        hitSource.minDistance = Constants.AUDIOSTART;
+        hitSource.maxDistance = Constants.AUDIOFALLOFF;
         hitSource.spatialBlend = 1;
         hitSource.panStereo = 1;
         hitSource.rolloffMode = AudioRolloffMode.Linear;
