@@ -458,8 +458,8 @@ public class NetworkManager : Photon.PunBehaviour
         }
         else
         {
-            InitiateScenarioChange(0);
-            InitiateDifficultyChange(0);
+            InitiateScenarioChange(Scenario.TUTORIAL);
+            InitiateDifficultyChange(Difficulty.NORMAL);
             SetSearchView();
         }
 
@@ -2253,56 +2253,56 @@ public class NetworkManager : Photon.PunBehaviour
     {
         scenarioChoices.SetActive(true);
 
-        if (GetRoomProperty<int>("scn") == 1)
+        if (GetRoomProperty<int>("scn") == Scenario.OUTBREAK)
         {
             if ((bool)outbreak)
             {
                 EventSystem.current.SetSelectedGameObject(outbreak);
             }
         }
-        else if (GetRoomProperty<int>("scn") == 2)
+        else if (GetRoomProperty<int>("scn") == Scenario.CHASMAL)
         {
             if ((bool)chasmal)
             {
                 EventSystem.current.SetSelectedGameObject(chasmal);
             }
         }
-        else if (GetRoomProperty<int>("scn") == 3)
+        else if (GetRoomProperty<int>("scn") == Scenario.MIASMA)
         {
             if ((bool)miasma)
             {
                 EventSystem.current.SetSelectedGameObject(miasma);
             }
         }
-        else if (GetRoomProperty<int>("scn") == 4)
+        else if (GetRoomProperty<int>("scn") == Scenario.ENKINDLE)
         {
             if ((bool)enkindle)
             {
                 EventSystem.current.SetSelectedGameObject(enkindle);
             }
         }
-        else if (GetRoomProperty<int>("scn") == 5)
+        else if (GetRoomProperty<int>("scn") == Scenario.LAB)
         {
             if ((bool)lab)
             {
                 EventSystem.current.SetSelectedGameObject(lab);
             }
         }
-        else if (GetRoomProperty<int>("scn") == 6)
+        else if (GetRoomProperty<int>("scn") == Scenario.LYCEUM)
         {
             if ((bool)lyceum)
             {
                 EventSystem.current.SetSelectedGameObject(lyceum);
             }
         }
-        else if (GetRoomProperty<int>("scn") == 7)
+        else if (GetRoomProperty<int>("scn") == Scenario.SUNKEN)
         {
             if ((bool)sunken)
             {
                 EventSystem.current.SetSelectedGameObject(sunken);
             }
         }
-        else if (GetRoomProperty<int>("scn") == 8)
+        else if (GetRoomProperty<int>("scn") == Scenario.TORRID)
         {
             if ((bool)torrid)
             {
@@ -2334,14 +2334,14 @@ public class NetworkManager : Photon.PunBehaviour
     {
         difficultyChoices.SetActive(true);
 
-        if (GetRoomProperty<int>("dif") == 1)
+        if (GetRoomProperty<int>("dif") == Difficulty.HARD)
         {
             if ((bool)hard)
             {
                 EventSystem.current.SetSelectedGameObject(hard);
             }
         }
-        else if (GetRoomProperty<int>("dif") == 2)
+        else if (GetRoomProperty<int>("dif") == Difficulty.BIOHAZARD)
         {
             if ((bool)biohazard)
             {
@@ -2373,21 +2373,21 @@ public class NetworkManager : Photon.PunBehaviour
     {
         characterChoices.SetActive(true);
 
-        if (GetPlayerProperty<int>("chr") == 1)
+        if (GetPlayerProperty<int>("chr") == Character.ALENDRA)
         {
             if ((bool)alendra)
             {
                 EventSystem.current.SetSelectedGameObject(alendra);
             }
         }
-        else if (GetPlayerProperty<int>("chr") == 2)
+        else if (GetPlayerProperty<int>("chr") == Character.ETHAN)
         {
             if ((bool)ethan)
             {
                 EventSystem.current.SetSelectedGameObject(ethan);
             }
         }
-        else if (GetPlayerProperty<int>("chr") == 3)
+        else if (GetPlayerProperty<int>("chr") == Character.QUIES)
         {
             if ((bool)quies)
             {
