@@ -1013,7 +1013,7 @@ public class Player : Photon.MonoBehaviour
             weaponFireSource.PlayOneShot (purchaseSFX);
 
             if (gameManager.GetSteamStats () != null) {
-                gameManager.GetSteamStats ().IncrementStat (26, 1);
+                gameManager.GetSteamStats ().IncrementStat (Stats.STAT_ON_BUY, 1);
             }
 
             Debug.Log ("Purchased item off wall.");
